@@ -1,0 +1,58 @@
+using UnityEngine;
+using Rensaren.Core;
+using App.ActorCartridge;
+using App.DataTableAbility;
+using App.DataTableCollider;
+using App.AISubstance;
+using App.DataTableActAction;
+using App.DataTableWeapon;
+using App.DataTableWeaponPart;
+using App.DataTableTranslate;
+using App.DataTableTranslateData;
+using App.DataTableExtraAction;
+using App.SystemFlag;
+using App.DataTableUI;
+using App.DataTableActorType;
+using App.DataTableAct;
+using App.DataTableSE;
+using App.DataTableGround;
+using App.DataTableVoice;
+using App.DataTableActionFX;
+using App.Gimmick;
+
+/// <summary>
+/// デコイギミック
+/// </summary>
+public class ActorBrainGimmickDecoy : AIGimmickLayoutBase
+{
+    public static float ATTRACT_LENGTH = 60.0f;
+
+    private float lifeTime { get; set; }
+
+    public override void AIInitialize(bool fromPool)
+    {
+        base.AIInitialize(fromPool);
+        this.lifeTime = 0.0f;
+    }
+
+    public override void AIUpdate(float deltaTime)
+    {
+        base.AIUpdate(deltaTime);
+
+        // Once the lifetime reaches the constant, DEAD_F is requested, and re-requested only if
+        // another act replaces it; the timer stops advancing from then on.
+        if (this.lifeTime >= App.Constants.kGimmickDecoyLifeTime && this.actor.actPlayback.activeActID != App.DataTableAct.ID.DEAD_F)
+        {
+            this.actor.actPlayback.RequestAct(App.DataTableAct.ID.DEAD_F, false);
+        }
+        else
+        {
+            this.lifeTime += deltaTime;
+        }
+    }
+
+    protected override void OnRemoveActor(Actor actor,bool isSystemRemove)
+    {
+        base.OnRemoveActor(actor,isSystemRemove);
+    }
+}

@@ -1,0 +1,29 @@
+using App.ActorCartridge;
+using Cysharp.Threading.Tasks;
+
+/// <summary>
+/// This brain has empty hooks, so the actor's act data alone drives its behaviour.
+/// </summary>
+public class ActorBrainGimmickKunai : IActorBrain
+{
+	public async UniTask FirstInitializeTask(Actor actor)
+	{
+		await UniTask.DelayFrame(0, PlayerLoopTiming.Update);
+	}
+
+	public void Initialize(Actor actor, bool fromPool)
+	{
+	}
+
+	public void PreFixedUpdate(Actor actor, float deltaTime)
+	{
+	}
+
+	public void FixedUpdateLast(Actor actor, float deltaTime)
+	{
+	}
+
+	public void Update(Actor actor, float deltaTime)
+	{
+	}
+}

@@ -1,0 +1,48 @@
+namespace App {
+	/// <summary>
+	/// アクション演出で使用するアクションの開始時間の基本パラメータ
+	/// </summary>
+	[global::System.Serializable]
+	public struct ActPlaybackSystemParameter {
+		/// <summary>
+		/// 再生開始位置
+		/// </summary>
+		public double start;
+		/// <summary>
+		/// 再生終了位置
+		/// </summary>
+		public double end;
+
+		/// <summary>
+		/// トラック番号
+		/// </summary>
+		public int trackIndex;
+
+		/// <summary>
+		/// 基本演出パラメータをセット
+		/// </summary>
+		/// <param name="_start">開始位置</param>
+		/// <param name="_end">終了位置</param>
+		/// <param name="_trackIndex">トラック番号</param>
+		public void SetData(double _start, double _end, int _trackIndex) {
+			this.start = _start;
+			this.end = _end;
+			this.trackIndex = _trackIndex;
+		}
+
+		/// <summary>
+		/// 再生開始位置による遅い速い比較
+		/// </summary>
+		/// <param name="b"></param>
+		/// <returns></returns>
+		public int CompareTo(in ActPlaybackSystemParameter b) {
+			// This orders by start only. Entries with the same start compare equal regardless of
+			// end or track, so a sort that is not stable may reorder them.
+			if(this.start < b.start)
+				return -1;
+			else if(this.start > b.start)
+				return 1;
+			return 0;
+		}
+	}
+}

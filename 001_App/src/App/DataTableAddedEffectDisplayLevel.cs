@@ -1,0 +1,81 @@
+#define __MASTERDATA_EXIST
+
+using System;
+using System.Collections.Generic;
+using Rensaren.Core;
+using Rensaren.Tool.DataTable;
+
+namespace App
+{
+    /// <summary>
+    /// Display level table: each level key maps to a hashed name text ID.
+    /// </summary>
+    public class DataTableAddedEffectDisplayLevel : BaseClass<DataTableAddedEffectDisplayLevel, DataTableAddedEffectDisplayLevel.DataPack, DataTableAddedEffectDisplayLevel.ID, DataTableAddedEffectDisplayLevel.EnumCompare>
+    {
+        /// <summary>
+        /// Values must equal the int-cast CRC32 of the key text in column 0.
+        /// </summary>
+        public enum ID : int
+        {
+            NONE = 1225125243,
+            Level_S = -1307033771,
+            Level_M = 1209467446,
+            Level_L = 1058026144,
+        }
+
+        public class EnumCompare : System.Collections.Generic.IEqualityComparer<ID>
+        {
+            public bool Equals(ID x, ID y) { return x == y; }
+            public int GetHashCode(ID obj) { return (int)obj; }
+        }
+        
+        /// <summary>
+        /// Editor-only; builds without UNITY_EDITOR drop the call.
+        /// </summary>
+        [System.Diagnostics.Conditional("UNITY_EDITOR")]
+        public void SetDataFromTableDataPack(List<List<string>> rows)
+        {
+            var keyTable = new HashSet<uint>();
+            m_keys = new ID[rows.Count];
+            m_datas = new DataPack[rows.Count];
+
+            int loopIndex = 0;
+            uint csvid = Rensaren.Core.CRC32.ComputeWithCheck("NONE");
+            try
+            {
+                foreach (var row in rows)
+                {
+                    // 最初の行はキー列となる
+                    var key = row[0];
+                    uint CRC32 = Rensaren.Core.CRC32.ComputeWithCheck(key);
+                    // Hashes above int.MaxValue become negative IDs through this cast.
+                    m_keys[loopIndex] = (ID)CRC32;
+                    // Duplicate key hashes raise here.
+                    Rensaren.Core.ExceptionCheck.Argument(keyTable.Add(CRC32), "重複したIDが使用されています[{0}][{1}]", CRC32, key);
+                    // Column 1 is a text key hashed to int, not a literal number.
+                    var dp = new DataPack(
+                        Rensaren.Core.CRC32.ComputeIntWithCheck((string)row[1]));                    
+                    m_datas[loopIndex] = dp;
+                   
+                    loopIndex++;
+                }
+            }
+            catch (Exception)
+            {
+                // ここまで来たらCSV設定ミスです。そのままではゲームの実行に支障が出る箇所のため、修正依頼を出してください。
+            }
+        }
+
+        [Serializable]
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 4)]
+        public struct DataPack
+        {
+            public int nameTextID;
+
+            public DataPack(int _nameTextID)
+            {
+                nameTextID = _nameTextID;
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using Rensaren.GameFrame;
+using CutinPlayables;
+using App.Core;
+using App;
+using App.DataTableRealTimeCutInActors;
+using System;
+
+namespace RealTimeCutIn
+{
+    /// <summary>
+    /// Voice variant that passes the actor's LipSyncController so the voice drives lip sync.
+    /// </summary>
+    [System.Serializable]
+    public class RTCutInVoiceBehaviour : RTCutInSEBehaviour
+    {
+        override protected CriAtomSourceController PlaySE(ActorCartridge.Actor actor)
+        {
+            // Dereferences actor unguarded, so a voice clip needs an actor that GetActor resolves.
+            LipSyncController   lipSyacController = actor.GetComponentInChildren<LipSyncController>();
+            return CartridgeBase<SoundPlayerGF>.Instance.PlaySEFromTableID(this.parameter.seId, Vector3.zero, false, null, App.DataTableSESelectorLabel.ID.NONE, lipSyacController);
+        }
+    }
+
+    [System.Serializable]
+    public class RTCutInVoiceClip : App.CutInPlayables.CutInSimpleClipBase<RTCutInVoiceBehaviour>
+    {
+    }
+}   // RealTimeCutIn

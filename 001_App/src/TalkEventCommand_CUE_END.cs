@@ -1,0 +1,11 @@
+using App.DataTableTalkEventCommand;
+using App.DataTableSESheet;
+using X2Audio;
+using Cysharp.Threading.Tasks;
+
+/// <summary>
+/// CUE_ENDコマンド
+/// </summary>
+public sealed class TalkEventCommand_CUE_END : TalkEventCommandBase
+{
+}

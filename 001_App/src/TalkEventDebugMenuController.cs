@@ -1,0 +1,101 @@
+using System;
+using System.Threading;
+
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+
+using Cysharp.Threading.Tasks;
+
+using Rensaren.GameFrame;
+using Rensaren.GameFrame.Cartridge;
+
+using App;
+using App.Core;
+
+
+/// <summary>
+/// Debug scene that lists talk events, plays the chosen one, and then returns to this scene.
+/// </summary>
+public sealed class TalkEventDebugMenuController
+:	MenuSceneController
+{
+#region	Accessors
+	public override int				SubPanelCount					{ get { return SubPanel.Count; } }
+#endregion
+
+#region	Implimentation
+	/// <summary>
+	/// Queues the talk event and then this scene, so playback ends back in this menu.
+	/// </summary>
+	public void						LockLoadTalkEventSequence(DataTableTalkEvent.ID _eTalkEventID)
+	{
+		CartridgeBase<GameManager>
+		.Instance
+		.CreateSceneProgressSequence(
+		
+			new TalkEventSceneProgressDatum(				_eTalkEventID),
+			new AssetReferenceSceneProgressDatum(			m_ownScene)
+		);
+	}
+
+	protected override void			DoAdvanceChapter()
+	{
+		CartridgeBase<GameManager>
+		.Instance
+		.AdvanceSceneProgress(() => DoOnSceneChangeGeneric());
+	}
+
+	protected override async UniTask DoAdditionalAsyncInit(CancellationToken _cancellationToken)
+	{
+		await PersistentUIControllerGF.AwaitPreLoadAll(  		_cancellationToken);
+
+		await SetupPanelProperties();
+	}
+
+	protected sealed override void	OnAsyncInitComplete()
+	{
+		UXDTalkEventSelectPanel			nextEventPanel	= m_subPanels[SubPanel.EventSelect] as UXDTalkEventSelectPanel;
+
+		DataTableTalkEvent.ID				eTalkEventID	
+		=								CartridgeBase<GameManager>
+										.Instance
+										.TalkEvent
+										.PlayID;
+		
+		// Preselects the event that was last played, so returning to the menu keeps the cursor on
+		// it.
+		if (DataTableTalkEvent.ID.NONE != eTalkEventID)
+		{
+			nextEventPanel.RequestSelectTalkEventOnNextActive(eTalkEventID);
+		}
+		
+		ChangeActivePanelInstantOnEnter(SubPanel.EventSelect);
+		
+		base.OnAsyncInitComplete();
+	}
+
+	protected override void		DoDispose()
+	{
+		m_ownScene						= null;
+		
+		base.DoDispose();
+	}
+#endregion
+
+
+	[SerializeField]
+	private AssetReference			m_ownScene						= null;
+
+	
+#region	Structures
+	public static class				SubPanel
+	{
+		public const int				EventSelect						= 0;
+		/// <summary>
+		/// Count must stay one more than the highest panel index.
+		/// </summary>
+		public const int				Count							= 1;
+		public const int				Undefined						= -1;
+	}
+#endregion
+}

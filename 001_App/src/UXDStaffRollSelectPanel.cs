@@ -1,0 +1,129 @@
+using System;
+using System.Numerics;
+using System.Collections.Generic;
+using System.Linq;
+
+using UnityEngine.InputSystem;
+
+using DG.Tweening;
+
+using Rensaren.GameFrame;
+
+using App;
+using App.Core;
+
+
+
+/// <summary>
+/// List of every staff roll ID except NONE, sorted by table index; confirming an item queues it and
+/// closes the panel.
+/// </summary>
+public sealed class UXDStaffRollSelectPanel
+:	UXJKSCommonListPanel<UXDStaffRollSelectPanel.ListDatum>
+{
+	protected override void			OnCloseCompleted()
+	{
+		base.OnCloseCompleted();
+
+		// Advancing after the close animation ends starts the sequence queued in OnItemConfirmed.
+		DebugMenuMaster.RequestAdvanceChapter();
+	}
+	
+	protected override void			OnItemConfirmedImmediate(int _nIdx)
+	{
+		UXSEPlayer.Play(UXSEPlayer.eSE.OK);
+		
+		// Blocks further input so a second confirm cannot queue another sequence.
+		AllowInput						= false;
+	}
+	
+	protected override void			OnItemConfirmed(int _nIdx)
+	{
+		ListDatum						datum		= GetRowDatum(_nIdx);
+		
+		DebugMenuMaster.LockLoadStaffRollSequence(datum.StaffRollID);
+
+		Close();
+	}
+	
+	public void						RequestSelectStaffRollOnNextActive(DataTableStaffRoll.ID _eStaffRollID)
+	{
+		// Falls back to the first row when the ID is not listed.
+		int								nSelectIndex	= 0;
+		
+		for (int nRowIdx = 0; nRowIdx < RowDataCount; ++nRowIdx)
+		{
+			ListDatum						datum		= GetRowDatum(nRowIdx);
+			if (datum == null) continue;
+			
+			if (datum.StaffRollID == _eStaffRollID)
+			{
+				nSelectIndex					= datum.DynamicIndex;
+				break;
+			}
+		}
+	
+		SelectIndexOnShowStart				= nSelectIndex;
+	}
+
+#region	Common Implimentation
+	protected override void			OnCreate()
+	{
+		base.OnCreate();
+
+		// Table Setup
+		DataTable						dataTable		= CartridgeBase<DataTable>.Instance;
+		DataTableStaffRoll				talkEventTable= dataTable.GetTable<DataTableStaffRoll>();
+		List<DataTableStaffRoll.ID>		enumValues		= EnumUtils.GetValues<DataTableStaffRoll.ID>().ToList();
+		// Subtraction is used as the comparer, so table indexes are assumed small enough not to
+		// overflow an int.
+		enumValues.Sort((eX, eY) =>
+			talkEventTable.Data(eX).index - talkEventTable.Data(eY).index
+		);
+			
+		int								nValidIndex		= 0;
+
+		foreach (DataTableStaffRoll.ID sceneID in enumValues)
+		{
+			if (DataTableStaffRoll.ID.NONE == sceneID) continue;
+			
+			// Row indexes are numbered after NONE is skipped, so they stay contiguous from 0.
+			AddRowDatum(new ListDatum(nValidIndex++, sceneID));
+		}
+		
+		RefreshRowData();
+	}
+		
+
+	private StaffRollDebugMenuController DebugMenuMaster
+	{
+		get { return (StaffRollDebugMenuController)MasterPanel; }
+	}
+#endregion
+
+
+#region Structures
+	public sealed class	ListDatum
+	:	UXListDatum
+	{
+		public ListDatum(int _nIndex, DataTableStaffRoll.ID _eStaffRollID) : base(_nIndex)
+		{
+			m_eStaffRollID				= _eStaffRollID;
+		}
+		
+		public DataTableStaffRoll.ID	StaffRollID							{ get { return m_eStaffRollID; } }
+
+		public override void			Apply(UXListItem _target)
+		{
+			UXJKSCommonListItem			item		= _target as UXJKSCommonListItem;
+			if (null == item)			return;
+
+			item.Index						= this.DynamicIndex;
+			item.SetNameText(m_eStaffRollID.ToString());
+			item.IsBadgeActive				= false;
+		}
+		
+		private	DataTableStaffRoll.ID		m_eStaffRollID					= DataTableStaffRoll.ID.NONE;
+	}
+#endregion
+}

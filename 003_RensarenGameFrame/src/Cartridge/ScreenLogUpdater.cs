@@ -1,0 +1,35 @@
+using System;
+using UnityEngine;
+using UniRx;
+
+namespace Rensaren.GameFrame.Cartridge
+{
+    /// <summary>
+    /// ログ操作用カートリッジ.
+    /// </summary>
+    public class ScreenLogUpdater : CartridgeBase<ScreenLogUpdater>
+    {
+        #region CartridgeBase
+
+        /// <summary>
+        /// エントリーポイント
+        /// </summary>
+        /// <param name="gameFrame"></param>
+        public override void Entry(GameFrame gameFrame)
+        {
+            // Hooks the late-update phase so per-frame log work runs after all other Update
+            // callbacks.
+            gameFrame.entryPoints.onLateUpdate.Subscribe(dt =>
+            {
+             
+            });
+            SetReady();
+        }
+
+        public override void Remove()
+        {
+     
+        }
+        #endregion CartridgeBase
+    }
+}
