@@ -9,6 +9,7 @@ using Rensaren.GameFrame.Cartridge;
 
 namespace Rensaren.GameFrame
 {
+#if false // Duplicate of LancherEntryPoints.cs, the copy LauncherOrganizer and the cartridges use: out of the build.
 	//! エントリーポイント
 	public class LancherEntryPoints 
 	{
@@ -39,6 +40,7 @@ namespace Rensaren.GameFrame
 			}
 		}
 	}
+#endif
 
 	/*! レイヤリング/エントリーを管理するクラス
 	 *  レイヤーはレイヤー順に描画される

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UniRx;
+using Rensaren.Core;
 
 namespace Rensaren.GameFrame.Cartridge
 {
@@ -21,7 +22,8 @@ namespace Rensaren.GameFrame.Cartridge
             // callbacks.
             gameFrame.entryPoints.onLateUpdate.Subscribe(dt =>
             {
-             
+                ScreenLog.OutPutToUnityText(gameFrame.debugScreenUIText);
+                ScreenLog.Clear();
             });
             SetReady();
         }

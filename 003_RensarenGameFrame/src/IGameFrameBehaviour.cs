@@ -1,0 +1,9 @@
+namespace Rensaren.GameFrame
+{
+	/// <summary>
+	/// Marks a MonoBehaviour as a game-frame behaviour.
+	/// </summary>
+	public interface IGameFrameBehaviour
+	{
+	}
+}
