@@ -450,7 +450,7 @@ namespace Rensaren.GameFrame.Cartridge
 
         public bool IsUsingTouchDevice()
         {
-            return  false;
+            return Touchscreen.current != null;
         }
 
         internal bool IsTouchTouchSimulation()
