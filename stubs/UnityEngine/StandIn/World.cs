@@ -1,0 +1,447 @@
+// Stand-in engine: the object world (objects, scenes, engine messages, coroutines, destroy queue) behind UnityEngine's object model.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace StandIn
+{
+    internal static class World
+    {
+        internal static readonly List<GameObject> s_gameObjects = new List<GameObject>();
+        internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+        internal static readonly List<ScriptableObject> s_scriptables = new List<ScriptableObject>();
+        internal static readonly List<Object> s_others = new List<Object>();
+        static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
+        static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
+        internal static int s_building;
+        static World() { s_activeScene = NewScene("SampleScene", 0).handle; }
+
+        // ---- scenes ----
+        internal sealed class SceneData { public int handle; public string name, path; public int buildIndex; public bool loaded; }
+        internal const int DontDestroyHandle = -1;
+        internal static readonly List<SceneData> s_scenes = new List<SceneData>();
+        internal static int s_activeScene;
+        static int s_nextScene;
+        internal static SceneData NewScene(string name, int buildIndex)
+        {
+            var s = new SceneData { handle = ++s_nextScene, name = name, path = "Assets/Scenes/" + name + ".unity", buildIndex = buildIndex, loaded = true };
+            s_scenes.Add(s);
+            return s;
+        }
+        internal static SceneData GetScene(int handle) => handle == DontDestroyHandle ? new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad", buildIndex = -1, loaded = true } : s_scenes.Find(s => s.handle == handle);
+        internal static Scene SceneOf(GameObject go) => go.m_isAsset ? default : new Scene(go.transform.root.m_go.m_scene);
+        internal static List<GameObject> Roots(int scene) => s_gameObjects.FindAll(g => !g.m_destroyed && !g.m_isAsset && g.transform.m_parent == null && g.m_scene == scene);
+        internal static List<Transform> RootSiblings(Transform t) => Roots(t.m_go.m_scene).ConvertAll(g => g.transform);
+        internal static void UnloadScene(int handle)
+        {
+            foreach (var g in Roots(handle)) DestroyNow(g);
+            var s = GetScene(handle);
+            if (s == null) return;
+            s.loaded = false; s_scenes.Remove(s);
+            if (s_activeScene == handle && s_scenes.Count > 0) s_activeScene = s_scenes[0].handle;
+        }
+
+        // ---- creation ----
+        internal static void Register(GameObject go) { go.m_scene = s_activeScene; s_gameObjects.Add(go); }
+        internal static Component NewComponent(Type t, GameObject go)
+        {
+            Component c;
+            try { c = (Component)Activator.CreateInstance(t, true); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+            c.m_go = go; go.m_components.Add(c);
+            if (c is MonoBehaviour mb) s_behaviours.Add(mb);
+            return c;
+        }
+        internal static Component AddComponent(GameObject go, Type t)
+        {
+            if (Object.IsNull(go)) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed");
+            if (t.IsAbstract || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("AddComponent: cannot add " + t); return null; }
+            if (typeof(Transform).IsAssignableFrom(t)) return ReplaceTransform(go, t);
+            foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
+            var c = NewComponent(t, go);
+            if (s_building == 0 && !go.m_isAsset && go.activeInHierarchy) WakeOne(c);
+            return c;
+        }
+        static Component ReplaceTransform(GameObject go, Type t)
+        {
+            var old = go.transform;
+            if (old.GetType() == t || !t.IsSubclassOf(old.GetType())) return old;
+            var n = (Transform)Activator.CreateInstance(t, true);
+            n.m_go = go; n.m_parent = old.m_parent; n.m_children.AddRange(old.m_children);
+            n.m_LocalPosition = old.m_LocalPosition; n.m_LocalRotation = old.m_LocalRotation; n.m_LocalScale = old.m_LocalScale;
+            foreach (var c in n.m_children) c.m_parent = n;
+            if (n.m_parent != null) n.m_parent.m_children[n.m_parent.m_children.IndexOf(old)] = n;
+            go.m_components[0] = n; old.m_destroyed = true;
+            return n;
+        }
+        internal static ScriptableObject CreateScriptable(Type t, bool wake)
+        {
+            ScriptableObject so;
+            try { so = (ScriptableObject)Activator.CreateInstance(t, true); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+            s_scriptables.Add(so);
+            if (wake) WakeScriptable(so);
+            return so;
+        }
+        internal static void WakeScriptable(ScriptableObject so)
+        {
+            so.m_awoken = true; Send(so, "Awake");
+            if (!so.m_destroyed) { so.m_enabledCalled = true; Send(so, "OnEnable"); }
+        }
+
+        // ---- activation and messages ----
+        static void WakeOne(Component c)
+        {
+            if (!(c is MonoBehaviour mb) || mb.m_destroyed) return;
+            if (!mb.m_awoken) { mb.m_awoken = true; Send(mb, "Awake"); }
+            if (mb.m_Enabled && !mb.m_enabledCalled && !mb.m_destroyed && mb.m_go.activeInHierarchy) { mb.m_enabledCalled = true; Send(mb, "OnEnable"); }
+        }
+        internal static void Wake(GameObject go)
+        {
+            if (go.m_isAsset || go.m_destroyed || !go.activeInHierarchy) return;
+            foreach (var c in go.m_components.ToArray()) { if (!go.activeInHierarchy) return; WakeOne(c); }
+            foreach (var t in go.transform.m_children.ToArray()) Wake(t.m_go);
+        }
+        internal static void Sleep(GameObject go)
+        {
+            foreach (var c in go.m_components.ToArray())
+                if (c is MonoBehaviour mb && mb.m_enabledCalled) { mb.m_enabledCalled = false; StopCoroutine(mb, null, null); Send(mb, "OnDisable"); }
+            foreach (var t in go.transform.m_children.ToArray()) Sleep(t.m_go);
+        }
+        internal static void SetActive(GameObject go, bool value)
+        {
+            if (go.m_activeSelf == value) return;
+            bool before = go.activeInHierarchy;
+            go.m_activeSelf = value;
+            if (s_building > 0 || before == go.activeInHierarchy) return;
+            if (value) Wake(go); else Sleep(go);
+        }
+        internal static void SetEnabled(Behaviour b, bool value)
+        {
+            if (b.m_Enabled == value) return;
+            b.m_Enabled = value;
+            if (!(b is MonoBehaviour mb) || !mb.m_awoken || mb.m_destroyed || !mb.m_go.activeInHierarchy) return;
+            if (value && !mb.m_enabledCalled) { mb.m_enabledCalled = true; Send(mb, "OnEnable"); }
+            else if (!value && mb.m_enabledCalled) { mb.m_enabledCalled = false; Send(mb, "OnDisable"); }
+        }
+        internal static void SetParent(Transform t, Transform p, bool worldStays)
+        {
+            if (t.m_parent == p) return;
+            for (var q = p; q != null; q = q.m_parent) if (q == t) { Debug.LogError("SetParent: cannot parent an object to its own child"); return; }
+            bool before = t.m_go.activeInHierarchy;
+            Vector3 pos = t.position, scale = t.lossyScale; Quaternion rot = t.rotation;
+            if (t.m_parent != null) t.m_parent.m_children.Remove(t);
+            else if (p != null) t.m_go.m_scene = p.root.m_go.m_scene;
+            if (p == null && t.m_parent != null) t.m_go.m_scene = t.root.m_go.m_scene;
+            t.m_parent = p;
+            if (p != null) p.m_children.Add(t);
+            if (worldStays)
+            {
+                t.position = pos; t.rotation = rot;
+                var ps = p == null ? Vector3.one : p.lossyScale;
+                t.m_LocalScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
+            }
+            if (s_building > 0 || before == t.m_go.activeInHierarchy) return;
+            if (before) Sleep(t.m_go); else Wake(t.m_go);
+        }
+
+        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        internal static MethodInfo FindMethod(Type type, string name)
+        {
+            var key = new KeyValuePair<Type, string>(type, name);
+            if (s_methods.TryGetValue(key, out var m)) return m;
+            for (var t = type; m == null && t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var c in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (c.Name == name && c.GetParameters().Length <= 1 && !c.IsGenericMethodDefinition) { m = c; break; }
+            return s_methods[key] = m;
+        }
+        internal static bool Has(Object o, string name) => FindMethod(o.GetType(), name) != null;
+        internal static object Send(Object o, string name, object arg = null)
+        {
+            var m = FindMethod(o.GetType(), name);
+            if (m == null) return null;
+            try { return m.Invoke(o, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+        }
+        internal static void Broadcast(string name, object arg)
+        {
+            foreach (var mb in s_behaviours.ToArray()) if (mb.m_enabledCalled && !mb.m_destroyed) Send(mb, name, arg);
+        }
+
+        // ---- per-frame work of the engine's own player-loop systems ----
+        internal static void RunStarts()
+        {
+            foreach (var mb in s_behaviours.ToArray())
+            {
+                if (mb.m_started || !mb.m_enabledCalled || mb.m_destroyed) continue;
+                mb.m_started = true;
+                if (Send(mb, "Start") is IEnumerator e) StartCoroutine(mb, e);
+            }
+        }
+        internal static void RunMessage(string name)
+        {
+            foreach (var mb in s_behaviours.ToArray())
+                if (mb.m_started && mb.m_enabledCalled && !mb.m_destroyed && Has(mb, name)) Send(mb, name);
+        }
+
+        // ---- coroutines ----
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (mb.m_destroyed || !mb.m_go.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine { m_owner = mb, m_routine = routine };
+            c.m_stack.Push(routine);
+            s_coroutines.Add(c);
+            Step(c);
+            return c;
+        }
+        internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
+        {
+            foreach (var c in s_coroutines.ToArray())
+                if (c.m_owner == (object)mb && (co == null && routine == null || c == co || c.m_routine == routine)) Finish(c);
+        }
+        static void Finish(Coroutine c) { c.m_done = true; s_coroutines.Remove(c); }
+        static void Step(Coroutine c)
+        {
+            while (!c.m_done)
+            {
+                var top = c.m_stack.Peek();
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); Finish(c); return; }
+                if (c.m_done) return;
+                if (!more)
+                {
+                    c.m_stack.Pop();
+                    if (c.m_stack.Count == 0) { Finish(c); return; }
+                    continue;
+                }
+                var y = top.Current;
+                if (y is IEnumerator nested) { c.m_stack.Push(nested); continue; }
+                c.m_wait = y; c.m_waitFrame = Time.frameCount;
+                if (y is WaitForSeconds w) c.m_resumeAt = Time.time + w.m_Seconds;
+                return;
+            }
+        }
+        internal enum Phase { Fixed, Update, EndOfFrame }
+        internal static void RunCoroutines(Phase phase)
+        {
+            foreach (var c in s_coroutines.ToArray())
+            {
+                if (c.m_done) continue;
+                if (c.m_owner.m_destroyed || !c.m_owner.m_go.activeInHierarchy) { Finish(c); continue; }
+                bool ready;
+                switch (c.m_wait)
+                {
+                    case WaitForFixedUpdate _: ready = phase == Phase.Fixed; break;
+                    case WaitForEndOfFrame _: ready = phase == Phase.EndOfFrame; break;
+                    case WaitForSeconds _: ready = phase == Phase.Update && Time.time >= c.m_resumeAt; break;
+                    case Coroutine other: ready = phase == Phase.Update && other.m_done; break;
+                    case AsyncOperation op: ready = phase == Phase.Update && op.isDone; break;
+                    default: ready = phase == Phase.Update && c.m_waitFrame < Time.frameCount; break;
+                }
+                if (ready) Step(c);
+            }
+        }
+        sealed class InvokeRoutine : IEnumerator
+        {
+            public string method; public float delay, repeat; public MonoBehaviour owner; float next = -1f;
+            public object Current => null;
+            public void Reset() { }
+            public bool MoveNext()
+            {
+                if (next < 0f) next = Time.time + delay;
+                if (Time.time < next) return true;
+                Send(owner, method);
+                if (repeat < 0f) return false;
+                next += Mathf.Max(repeat, 1e-5f); return true;
+            }
+        }
+        internal static IEnumerator InvokeLater(MonoBehaviour mb, string method, float delay, float repeat) => new InvokeRoutine { owner = mb, method = method, delay = delay, repeat = repeat };
+        internal static void CancelInvoke(MonoBehaviour mb, string method)
+        {
+            foreach (var c in s_coroutines.ToArray())
+                if (c.m_owner == (object)mb && c.m_routine is InvokeRoutine r && (method == null || r.method == method)) Finish(c);
+        }
+
+        // ---- destruction ----
+        internal static void Destroy(Object o, float t)
+        {
+            if (Object.IsNull(o)) return;
+            o.m_pendingDestroy = true;
+            s_destroyQueue.Add(new KeyValuePair<Object, float>(o, t > 0f ? Time.time + t : -1f));
+        }
+        internal static void ProcessDestroyQueue()
+        {
+            for (bool any = true; any;)
+            {
+                any = false;
+                foreach (var kv in s_destroyQueue.ToArray())
+                {
+                    if (kv.Value > Time.time) continue;
+                    s_destroyQueue.Remove(kv); any = true;
+                    DestroyNow(kv.Key);
+                }
+            }
+        }
+        internal static void DestroyNow(Object o)
+        {
+            if (Object.IsNull(o)) return;
+            switch (o)
+            {
+                case GameObject go: DestroyGameObject(go); break;
+                case Transform t: if (t.m_go.m_destroyed) t.m_destroyed = true; else Debug.LogError("Can't destroy Transform component of '" + t.name + "'."); break;
+                case Component c: DestroyComponent(c); break;
+                case ScriptableObject so:
+                    if (so.m_enabledCalled) { so.m_enabledCalled = false; Send(so, "OnDisable"); }
+                    if (so.m_awoken) Send(so, "OnDestroy");
+                    so.m_destroyed = true; s_scriptables.Remove(so); break;
+                default: o.m_destroyed = true; s_others.Remove(o); break;
+            }
+        }
+        static void DestroyGameObject(GameObject go)
+        {
+            if (go.m_destroyed) return;
+            Sleep(go);
+            DestroyTree(go);
+            var p = go.transform.m_parent;
+            if (p != null) p.m_children.Remove(go.transform);
+        }
+        static void DestroyTree(GameObject go)
+        {
+            foreach (var c in go.m_components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+            foreach (var t in go.transform.m_children.ToArray()) DestroyTree(t.m_go);
+            go.m_destroyed = true; go.transform.m_destroyed = true;
+            s_gameObjects.Remove(go);
+        }
+        static void DestroyComponent(Component c)
+        {
+            if (c.m_destroyed) return;
+            if (c is MonoBehaviour mb)
+            {
+                if (mb.m_enabledCalled) { mb.m_enabledCalled = false; Send(mb, "OnDisable"); }
+                if (mb.m_awoken) Send(mb, "OnDestroy");
+                StopCoroutine(mb, null, null);
+                s_behaviours.Remove(mb);
+            }
+            c.m_destroyed = true;
+            c.m_go.m_components.Remove(c);
+        }
+        internal static void DontDestroyOnLoad(Object o)
+        {
+            var go = o as GameObject ?? (o as Component)?.gameObject;
+            if (Object.IsNull(go)) return;
+            if (go.transform.m_parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+            go.m_scene = DontDestroyHandle;
+        }
+
+        // ---- instantiate ----
+        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+        {
+            var o = Instantiate(original, parent, true);
+            var t = (o as GameObject)?.transform ?? (o as Component)?.transform;
+            if (t != null) { t.position = position; t.rotation = rotation; }
+            return o;
+        }
+        internal static Object Instantiate(Object original, Transform parent, bool worldStays)
+        {
+            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original is GameObject || original is Component)
+            {
+                var srcGo = original as GameObject ?? ((Component)original).gameObject;
+                var map = new Dictionary<Object, Object>();
+                GameObject root;
+                s_building++;
+                try
+                {
+                    root = CloneTree(srcGo, map);
+                    foreach (var kv in map) if (kv.Key is Component c) Serial.CopyFields(c, kv.Value, map);
+                    root.name = srcGo.name + "(Clone)";
+                    if (parent != null)
+                    {
+                        if (worldStays) SetParent(root.transform, parent, true);
+                        else { root.transform.m_parent = parent; parent.m_children.Add(root.transform); }
+                    }
+                }
+                finally { s_building--; }
+                Wake(root);
+                return map[original];
+            }
+            if (original is ScriptableObject so)
+            {
+                var clone = CreateScriptable(so.GetType(), false);
+                Serial.CopyFields(so, clone, new Dictionary<Object, Object> { { so, clone } });
+                clone.name = so.name + "(Clone)";
+                WakeScriptable(clone);
+                return clone;
+            }
+            var other = (Object)Serial.Create(original.GetType());
+            Serial.CopyFields(original, other, null);
+            other.name = original.name + "(Clone)";
+            s_others.Add(other);
+            return other;
+        }
+        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
+        {
+            var dst = new GameObject(src.name, false) { tag = src.tag, layer = src.layer };
+            dst.m_activeSelf = src.m_activeSelf;
+            map[src] = dst;
+            if (src.transform.GetType() != typeof(Transform)) ReplaceTransform(dst, src.transform.GetType());
+            map[src.transform] = dst.transform;
+            foreach (var c in src.m_components) if (!(c is Transform) && !c.m_destroyed) map[c] = NewComponent(c.GetType(), dst);
+            foreach (var ct in src.transform.m_children)
+            {
+                var child = CloneTree(ct.m_go, map);
+                child.transform.m_parent = dst.transform; dst.transform.m_children.Add(child.transform);
+            }
+            return dst;
+        }
+
+        // ---- lookup ----
+        internal static List<Object> Find(Type type, bool includeInactive, bool firstOnly)
+        {
+            var list = new List<Object>();
+            if (type.IsAssignableFrom(typeof(ScriptableObject)) || typeof(ScriptableObject).IsAssignableFrom(type))
+                foreach (var so in s_scriptables) if (!so.m_destroyed && type.IsInstanceOfType(so)) { list.Add(so); if (firstOnly) return list; }
+            foreach (var go in s_gameObjects)
+            {
+                if (go.m_isAsset || go.m_destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
+                if (type.IsInstanceOfType(go)) { list.Add(go); if (firstOnly) return list; }
+                foreach (var c in go.m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) { list.Add(c); if (firstOnly) return list; }
+            }
+            return list;
+        }
+        internal static Object FindById(int id)
+        {
+            foreach (var so in s_scriptables) if (so.m_id == id) return so;
+            foreach (var go in s_gameObjects)
+            {
+                if (go.m_id == id) return go;
+                foreach (var c in go.m_components) if (c.m_id == id) return c;
+            }
+            return s_others.Find(o => o.m_id == id);
+        }
+        internal static string PathOf(GameObject go) => go.transform.m_parent == null ? "/" + go.name : PathOf(go.transform.m_parent.m_go) + "/" + go.name;
+
+        // ---- whole-world reset ----
+        internal static void Clear()
+        {
+            foreach (var go in s_gameObjects.ToArray()) if (go.transform.m_parent == null) { try { DestroyNow(go); } catch (Exception e) { Debug.LogException(e); } }
+            foreach (var so in s_scriptables.ToArray()) { try { DestroyNow(so); } catch (Exception e) { Debug.LogException(e); } }
+            foreach (var o in s_others) o.m_destroyed = true;
+            s_gameObjects.Clear(); s_behaviours.Clear(); s_scriptables.Clear(); s_others.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
+            s_scenes.Clear(); s_nextScene = 0; s_building = 0;
+            s_activeScene = NewScene("SampleScene", 0).handle;
+        }
+    }
+}
