@@ -1,0 +1,35 @@
+// Stand-in for Unity's UI package: EventSystem keeps the current one and the selected GameObject; BaseInputModule is the base of input modules.
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem s_current;
+        static EventSystem() { StandIn.Engine.Resetting += () => s_current = null; }
+        public static EventSystem current { get => s_current; set => s_current = value; }
+
+        GameObject m_selected;
+        public GameObject currentSelectedGameObject => m_selected;
+        public bool alreadySelecting { get; private set; }
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+
+        // The old selection gets OnDeselect, the new one OnSelect; a call made from those handlers is ignored.
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (alreadySelecting || selected == m_selected)
+                return;
+            alreadySelecting = true;
+            ExecuteEvents.Execute(m_selected, pointer, ExecuteEvents.deselectHandler);
+            m_selected = selected;
+            ExecuteEvents.Execute(m_selected, pointer, ExecuteEvents.selectHandler);
+            alreadySelecting = false;
+        }
+
+        void OnEnable() { if (s_current == null) s_current = this; }
+        void OnDisable() { if (s_current == this) s_current = null; }
+    }
+
+    public abstract class BaseInputModule : UIBehaviour
+    {
+    }
+}
