@@ -80,6 +80,7 @@ namespace StandIn
         public static void Reset()
         {
             World.Clear();
+            Assets.Clear();
             PlayerLoop.s_current = PlayerLoop.GetDefaultPlayerLoop();
             Time.Reset();
             PlayerPrefs.Reset();
