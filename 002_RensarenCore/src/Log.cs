@@ -48,11 +48,15 @@ namespace Rensaren.Core
 		}
 
 		/// <summary>
-		/// The body is empty, so this logs nothing even when the symbol is defined.
+		/// Logs the message in yellow when the check fails (bCheck is false).
 		/// </summary>
 		[Conditional("RENSAREN_DEBUG_LOG")]
 		public static void PutsWarningCheck(bool bCheck, string format)
 		{
+			if (!bCheck)
+			{
+				_PutsColorCode("FFFF00", format, false);
+			}
 		}
 
 

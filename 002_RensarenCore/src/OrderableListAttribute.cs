@@ -2,6 +2,12 @@ using UnityEngine;
 
 namespace Rensaren.Core
 {
+	public abstract class OrderableListAttributeBase : PropertyAttribute
+	{
+		public bool add, remove, draggable, sortable, labels;
+		public string elementNameProperty, elementNameOverride, elementIconPath;
+	}
+
 	/// <summary>
 	/// Every shorter constructor chains to the six-argument one, which is the only place fields are
 	/// assigned.

@@ -18,16 +18,18 @@ namespace Rensaren.Core
             m_sb.Clear();
         }
         /// <summary>
-        /// Both public Puts overloads have empty bodies, so nothing is added to the buffer through
-        /// them.
+        /// Both Puts overloads add a line to the buffer; color is RRGGBBAA, wrapped around the line
+        /// as a rich-text tag.
         /// </summary>
         [Conditional("RENSAREN_DEBUG_SCREENLOG")]
         public static void Puts(string _format, params object[] _args)
         {
+            _Puts(_format, _args);
         }
         [Conditional("RENSAREN_DEBUG_SCREENLOG")]
         public static void Puts(uint color,string _format, params object[] _args)
         {
+            _Puts("<color=#" + color.ToString("X8") + ">" + _format + "</color>", _args);
         }
 
         [Conditional("RENSAREN_DEBUG_SCREENLOG")]
