@@ -1,3 +1,5 @@
+using System;
+using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 using StandIn;
 using UniRx;
@@ -11,8 +13,50 @@ using GF = Rensaren.GameFrame.GameFrame;
 
 namespace Rensaren.Tests.GameFrame
 {
+	class LateReady : CartridgeBase<LateReady>
+	{
+		public override void Entry(GF gameFrame) { }
+		public override void Remove() { }
+	}
+
 	public class CartridgeTests
 	{
+		[Fact]
+		public void AllReadyWaitsForEveryCartridgeAndASecondOfOneTypeIsRefused()
+		{
+			var setting = FrameWorld.Setting();
+			Assert.False(GF.IsAllReady());
+			setting.frameRate = -1;
+			FrameWorld.Boot(false);
+			var late = GF.AddCartridge<LateReady>();
+			Assert.False(GF.IsAllReady());
+			late.SetReady();
+			Assert.True(GF.IsAllReady());
+			Assert.Throws<ArgumentException>(() => GF.AddCartridge<LateReady>());
+			Assert.True(GF.AddCartridge<ForceRenderRate>().IsReady());
+			Assert.Equal(-1, Application.targetFrameRate);
+		}
+
+		[Fact]
+		public void FaderFinishRunsOnceWhenAFadeIsCutShortOrTakesNoTime()
+		{
+			var fader = FrameWorld.Boot().fader;
+			int first = 0, second = 0, third = 0;
+			fader.FadeOutBlack(1f, () => first++);
+			Engine.Frame();
+			fader.FadeOutWhite(0f, () => second++);
+			Assert.Equal((1, 1), (first, second));
+			Assert.Equal(Color.white, fader.FillerColor);
+			Engine.Frame();
+			Assert.Equal((1, 1), (first, second));
+			Assert.False(fader.IsFadeExec());
+			fader.FadeInBlack(1f, () => third++);
+			fader.FadeForceFinish();
+			fader.FadeForceFinish();
+			Engine.Frames(60);
+			Assert.Equal(1, third);
+		}
+
 		[Fact]
 		public void FaderFadesOutAndInOverTimeAndCallsFinishOnce()
 		{

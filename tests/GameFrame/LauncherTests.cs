@@ -54,5 +54,33 @@ namespace Rensaren.Tests.GameFrame
 			Assert.False(a.isSafetyActiveRequest);
 			Assert.Equal(new[] { "b:fixed", "a:fixed", "b:update", "a:update", "b:late", "a:late" }, LogCartridge.Log);
 		}
+
+		[Fact]
+		public void DestroyedLaunchersStopGiveBackTheirSlotAndTheListsCompact()
+		{
+			FrameWorld.Setting().numLauncherWork = 34;
+			FrameWorld.Boot(false);
+			LogCartridge.Log.Clear();
+			var all = new List<Launcher>();
+			for (int i = 0; i < 34; i++) all.Add(Make("l" + i));
+			Make("x");
+			Engine.Frame();
+			Assert.DoesNotContain(LogCartridge.Log, e => e.StartsWith("x:"));
+			UnityEngine.Object.DestroyImmediate(all[0].gameObject);
+			LogCartridge.Log.Clear();
+			Engine.Frame();
+			Assert.Equal(33, LogCartridge.Log.FindAll(e => e.EndsWith(":update")).Count);
+			Assert.DoesNotContain("l0:update", LogCartridge.Log);
+
+			for (int i = 1; i < 33; i++) UnityEngine.Object.DestroyImmediate(all[i].gameObject);
+			Make("n");
+			LogCartridge.Log.Clear();
+			Engine.Frame();
+			Assert.Equal(new[] { "n:init", "n:fixed", "l33:fixed", "n:update", "l33:update", "n:late", "l33:late" }, LogCartridge.Log);
+			all[33].GetComponent<LogCartridge>().enabled = false;
+			LogCartridge.Log.Clear();
+			Engine.Frame();
+			Assert.Equal(new[] { "n:fixed", "n:update", "n:late" }, LogCartridge.Log);
+		}
 	}
 }
