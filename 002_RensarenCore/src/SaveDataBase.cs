@@ -29,6 +29,7 @@ namespace Rensaren.Core
         public virtual void Save()
         {
             var filepathStr = filepath;
+            Directory.CreateDirectory(Path.GetDirectoryName(filepathStr));
             // JsonUtility serializes only the public and [SerializeField] fields of the derived
             // class.
             string   jsonStr = JsonUtility.ToJson(this);
