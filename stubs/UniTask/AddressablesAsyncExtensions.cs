@@ -1,0 +1,22 @@
+// Stand-in for UniTask's Addressables support (Cysharp.Threading.Tasks): lets `await` take an
+// AsyncOperationHandle<T>, giving its Result or throwing its OperationException.
+using System;
+using UnityEngine.ResourceManagement.AsyncOperations;
+
+namespace Cysharp.Threading.Tasks
+{
+	public static class AddressablesAsyncExtensions
+	{
+		public static UniTask<T>.Awaiter GetAwaiter<T>(this AsyncOperationHandle<T> handle)
+		{
+			if (!handle.IsValid()) return new UniTask<T>(handle.Result).GetAwaiter();
+			var promise = new Promise<T>();
+			handle.Completed += h =>
+			{
+				if (h.Status == AsyncOperationStatus.Failed) promise.SetException(h.OperationException ?? new Exception("Addressables operation failed"));
+				else promise.SetResult(h.Result);
+			};
+			return new UniTask<T>(promise).GetAwaiter();
+		}
+	}
+}
