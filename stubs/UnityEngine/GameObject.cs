@@ -125,8 +125,8 @@ namespace UnityEngine
             var m = World.FindMethod(GetType(), methodName);
             return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
         }
-        public void StopCoroutine(Coroutine routine) => World.StopCoroutine(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => World.StopCoroutine(this, null, routine);
+        public void StopCoroutine(Coroutine routine) { if (routine != null) World.StopCoroutine(this, routine, null); }
+        public void StopCoroutine(IEnumerator routine) { if (routine != null) World.StopCoroutine(this, null, routine); }
         public void StopAllCoroutines() => World.StopCoroutine(this, null, null);
         public void Invoke(string methodName, float time) => World.StartCoroutine(this, World.InvokeLater(this, methodName, time, -1f));
         public void InvokeRepeating(string methodName, float time, float repeatRate) => World.StartCoroutine(this, World.InvokeLater(this, methodName, time, repeatRate));
