@@ -24,9 +24,9 @@ namespace Rensaren.Tests.Core
         static GameSave Fresh()
         {
             StandIn.Engine.Reset();
-            var save = new GameSave();
-            if (save.DoesFileExist) save.Delete();
-            return save;
+            var dir = Path.Combine(Application.persistentDataPath, SaveDataBase.DirectoryName);
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            return new GameSave();
         }
 
         [Fact]
