@@ -14,7 +14,7 @@ namespace Rensaren.Tests.GameFrame
 		internal static GFCInput Boot()
 		{
 			Engine.Reset();
-			Engine.Boot(typeof(Rensaren.GameFrame.GameFrame).Assembly);
+			Engine.Boot(typeof(Rensaren.Core.PlayerLoop).Assembly, typeof(Rensaren.GameFrame.GameFrame).Assembly);
 			return GFCInput.Instance;
 		}
 
