@@ -5,7 +5,7 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem s_current;
         static EventSystem() { StandIn.Engine.Resetting += () => s_current = null; }
-        public static EventSystem current { get => s_current; set => s_current = value; }
+        public static EventSystem current => s_current;
 
         GameObject m_selected;
         public GameObject currentSelectedGameObject => m_selected;
