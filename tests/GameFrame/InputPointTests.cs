@@ -31,6 +31,21 @@ namespace Rensaren.Tests.GameFrame
 		}
 
 		[Fact]
+		public void MouseCursorHidesAfterFiveStillSecondsAndShowsOnMove()
+		{
+			var input = InputWorld.Boot();
+			bool? shown = null;
+			input.RegisterMouseCursorVisibilityCallback(visible => shown = visible);
+			InputWorld.Frame(("<Mouse>/position/x", 1));
+			InputWorld.Wait(4.9f);
+			Assert.Null(shown);
+			InputWorld.Wait(0.2f);
+			Assert.False(shown);
+			InputWorld.Frame(("<Mouse>/position/x", 2));
+			Assert.True(shown);
+		}
+
+		[Fact]
 		public void PointFollowsLeftMouseWithoutTouchscreen()
 		{
 			var input = InputWorld.Boot();
