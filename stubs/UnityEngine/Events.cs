@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityEvent and UnityAction (runtime listeners; no persistent calls).
+// Stand-in for UnityEngine.Events: UnityEvent and UnityAction with runtime listeners.
 using System;
 using System.Collections.Generic;
 
@@ -6,50 +6,21 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public abstract class UnityEventBase
     {
-        [NonSerialized] internal List<Delegate> m_calls = new List<Delegate>();
-        protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
-        protected void Remove(Delegate d) => Calls.Remove(d);
+        [NonSerialized] List<Delegate> m_calls;
         internal List<Delegate> Calls => m_calls ?? (m_calls = new List<Delegate>());
-        protected Delegate[] Snapshot() => Calls.ToArray();
-        public void RemoveAllListeners() => Calls.Clear();
-        public int GetPersistentEventCount() => 0;
-        public string GetPersistentMethodName(int index) => "";
     }
     [Serializable] public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (UnityAction d in Snapshot()) d(); }
+        public void AddListener(UnityAction call) => Calls.Add(call);
+        public void Invoke() { foreach (UnityAction d in Calls.ToArray()) d(); }
     }
     [Serializable] public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 a0) { foreach (UnityAction<T0> d in Snapshot()) d(a0); }
-    }
-    [Serializable] public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 a0, T1 a1) { foreach (UnityAction<T0, T1> d in Snapshot()) d(a0, a1); }
-    }
-    [Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-        public void Invoke(T0 a0, T1 a1, T2 a2) { foreach (UnityAction<T0, T1, T2> d in Snapshot()) d(a0, a1, a2); }
-    }
-    [Serializable] public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
-        public void Invoke(T0 a0, T1 a1, T2 a2, T3 a3) { foreach (UnityAction<T0, T1, T2, T3> d in Snapshot()) d(a0, a1, a2, a3); }
+        public void AddListener(UnityAction<T0> call) => Calls.Add(call);
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in Calls.ToArray()) d(arg0); }
     }
 }

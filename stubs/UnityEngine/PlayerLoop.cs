@@ -9,8 +9,6 @@ namespace UnityEngine.LowLevel
         public Type type;
         public PlayerLoopSystem[] subSystemList;
         public UpdateFunction updateDelegate;
-        public IntPtr updateFunction;
-        public IntPtr loopConditionFunction;
         public override string ToString() => type?.Name;
     }
 
@@ -19,6 +17,7 @@ namespace UnityEngine.LowLevel
         internal static PlayerLoopSystem s_current = GetDefaultPlayerLoop();
         public static PlayerLoopSystem GetCurrentPlayerLoop() => Copy(s_current);
         public static void SetPlayerLoop(PlayerLoopSystem loop) => s_current = Copy(loop);
+        // The engine's categories in order; its own systems are recognised by type in StandIn.Engine.
         public static PlayerLoopSystem GetDefaultPlayerLoop()
         {
             PlayerLoopSystem Cat(Type t, params Type[] subs) => new PlayerLoopSystem { type = t, subSystemList = Array.ConvertAll(subs, s => new PlayerLoopSystem { type = s }) };
@@ -26,14 +25,14 @@ namespace UnityEngine.LowLevel
             {
                 subSystemList = new[]
                 {
-                    Cat(typeof(UnityEngine.PlayerLoop.TimeUpdate), typeof(UnityEngine.PlayerLoop.TimeUpdate.WaitForLastPresentationAndUpdateTime)),
-                    Cat(typeof(UnityEngine.PlayerLoop.Initialization), typeof(UnityEngine.PlayerLoop.Initialization.PlayerUpdateTime), typeof(UnityEngine.PlayerLoop.Initialization.SynchronizeInputs)),
-                    Cat(typeof(UnityEngine.PlayerLoop.EarlyUpdate), typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdatePreloading), typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdateInputManager)),
-                    Cat(typeof(UnityEngine.PlayerLoop.FixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunDelayedFixedFrameRate)),
-                    Cat(typeof(UnityEngine.PlayerLoop.PreUpdate), typeof(UnityEngine.PlayerLoop.PreUpdate.PhysicsUpdate), typeof(UnityEngine.PlayerLoop.PreUpdate.NewInputUpdate)),
+                    Cat(typeof(UnityEngine.PlayerLoop.TimeUpdate)),
+                    Cat(typeof(UnityEngine.PlayerLoop.Initialization)),
+                    Cat(typeof(UnityEngine.PlayerLoop.EarlyUpdate)),
+                    Cat(typeof(UnityEngine.PlayerLoop.FixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate)),
+                    Cat(typeof(UnityEngine.PlayerLoop.PreUpdate)),
                     Cat(typeof(UnityEngine.PlayerLoop.Update), typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedStartupFrame), typeof(UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate), typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate)),
                     Cat(typeof(UnityEngine.PlayerLoop.PreLateUpdate), typeof(UnityEngine.PlayerLoop.PreLateUpdate.ScriptRunBehaviourLateUpdate)),
-                    Cat(typeof(UnityEngine.PlayerLoop.PostLateUpdate), typeof(UnityEngine.PlayerLoop.PostLateUpdate.PlayerSendFrameComplete), typeof(UnityEngine.PlayerLoop.PostLateUpdate.FinishFrameRendering)),
+                    Cat(typeof(UnityEngine.PlayerLoop.PostLateUpdate)),
                 }
             };
         }
@@ -47,12 +46,12 @@ namespace UnityEngine.LowLevel
 
 namespace UnityEngine.PlayerLoop
 {
-    public struct TimeUpdate { public struct WaitForLastPresentationAndUpdateTime { } }
-    public struct Initialization { public struct PlayerUpdateTime { } public struct SynchronizeInputs { } }
-    public struct EarlyUpdate { public struct UpdatePreloading { } public struct UpdateInputManager { } }
-    public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } public struct ScriptRunDelayedFixedFrameRate { } }
-    public struct PreUpdate { public struct PhysicsUpdate { } public struct NewInputUpdate { } }
+    public struct TimeUpdate { }
+    public struct Initialization { }
+    public struct EarlyUpdate { }
+    public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
+    public struct PreUpdate { }
     public struct Update { public struct ScriptRunDelayedStartupFrame { } public struct ScriptRunBehaviourUpdate { } public struct ScriptRunDelayedDynamicFrameRate { } }
     public struct PreLateUpdate { public struct ScriptRunBehaviourLateUpdate { } }
-    public struct PostLateUpdate { public struct PlayerSendFrameComplete { } public struct FinishFrameRendering { } }
+    public struct PostLateUpdate { }
 }

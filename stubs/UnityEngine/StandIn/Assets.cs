@@ -50,7 +50,6 @@ namespace StandIn
                     var go = new GameObject(od.TryGetValue("name", out var n) ? (string)n : "GameObject", true);
                     made.Add(go);
                     if (od.TryGetValue("active", out var a) && a is bool ab) go.m_activeSelf = ab;
-                    if (od.TryGetValue("tag", out var tg) && tg is string ts) go.tag = ts;
                     if (od.TryGetValue("id", out var id)) ids[(string)id] = go;
                     if (od.TryGetValue("components", out var cs) && cs is List<object> comps)
                         foreach (Dictionary<string, object> cd in comps)
@@ -106,7 +105,7 @@ namespace StandIn
             if (o != null || t == null) return o;
             Object blank = null;
             if (t == typeof(Sprite)) blank = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-            else if (t == typeof(Texture2D) || t == typeof(Texture)) blank = new Texture2D(4, 4);
+            else if (t == typeof(Texture2D)) blank = new Texture2D(4, 4);
             else if (t == typeof(AudioClip)) blank = new AudioClip();
             if (blank == null) return null;
             blank.name = Path.GetFileName(key);

@@ -51,7 +51,7 @@ namespace StandIn
                     Run(category);
                     CategoryFinished?.Invoke(category.type);
                 }
-            World.RunCoroutines(World.Phase.EndOfFrame);
+            World.RunCoroutines(true);
             World.ProcessDestroyQueue();
         }
 
@@ -64,10 +64,9 @@ namespace StandIn
                 Time.s_inFixed = true;
                 try { World.RunMessage("FixedUpdate"); } finally { Time.s_inFixed = false; }
             }
-            else if (t == typeof(PL.FixedUpdate.ScriptRunDelayedFixedFrameRate)) World.RunCoroutines(World.Phase.Fixed);
             else if (t == typeof(PL.Update.ScriptRunDelayedStartupFrame)) World.RunStarts();
             else if (t == typeof(PL.Update.ScriptRunBehaviourUpdate)) World.RunMessage("Update");
-            else if (t == typeof(PL.Update.ScriptRunDelayedDynamicFrameRate)) World.RunCoroutines(World.Phase.Update);
+            else if (t == typeof(PL.Update.ScriptRunDelayedDynamicFrameRate)) World.RunCoroutines(false);
             else if (t == typeof(PL.PreLateUpdate.ScriptRunBehaviourLateUpdate)) World.RunMessage("LateUpdate");
             if (system.updateDelegate != null)
             {

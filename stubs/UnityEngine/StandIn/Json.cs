@@ -77,16 +77,6 @@ namespace StandIn
             return sb.ToString();
         }
 
-        public static object ToPrimitive(object json, string typeName)
-        {
-            switch (typeName)
-            {
-                case "Int32": return int.Parse(json.ToString(), CultureInfo.InvariantCulture);
-                case "Single": return float.Parse(json.ToString(), CultureInfo.InvariantCulture);
-                default: return json as string ?? json?.ToString();
-            }
-        }
-
         public static string Write(object v, bool pretty = false) { var sb = new StringBuilder(); Write(sb, v, pretty, 0); return sb.ToString(); }
         static void Write(StringBuilder sb, object v, bool pretty, int depth)
         {

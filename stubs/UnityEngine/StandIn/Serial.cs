@@ -68,7 +68,7 @@ namespace StandIn
         static object ValueToTree(object v, Type t, bool byRef, int depth)
         {
             if (depth > MaxDepth) return null;
-            if (typeof(Object).IsAssignableFrom(t)) return new Dictionary<string, object> { { "instanceID", new JsonNumber((Object.IsNull(v as Object) ? 0 : ((Object)v).GetInstanceID()).ToString()) } };
+            if (typeof(Object).IsAssignableFrom(t)) return new Dictionary<string, object> { { "instanceID", new JsonNumber((Object.IsNull(v as Object) ? 0 : ((Object)v).m_id).ToString()) } };
             if (t == typeof(string)) return v ?? "";
             if (t == typeof(bool)) return v;
             if (t == typeof(float) || t == typeof(double)) return v;
@@ -93,12 +93,7 @@ namespace StandIn
         {
             foreach (var f in Fields(obj.GetType()))
             {
-                if (!d.TryGetValue(f.Name, out var j))
-                {
-                    var alias = f.GetCustomAttribute<UnityEngine.Serialization.FormerlySerializedAsAttribute>();
-                    if (alias == null || !d.TryGetValue(alias.oldName, out j)) continue;
-                }
-                f.SetValue(obj, FromTree(j, f.FieldType, f.GetValue(obj), IsRef(f), r, depth + 1));
+                if (d.TryGetValue(f.Name, out var j)) f.SetValue(obj, FromTree(j, f.FieldType, f.GetValue(obj), IsRef(f), r, depth + 1));
             }
             (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }

@@ -16,32 +16,31 @@ namespace StandIn
         internal static readonly List<ScriptableObject> s_scriptables = new List<ScriptableObject>();
         internal static readonly List<Object> s_others = new List<Object>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_destroyQueue = new List<Object>();
         internal static int s_building;
-        static World() { s_activeScene = NewScene("SampleScene", 0).handle; }
+        static World() { s_activeScene = NewScene("SampleScene").handle; }
 
         // ---- scenes ----
-        internal sealed class SceneData { public int handle; public string name, path; public int buildIndex; public bool loaded; }
+        internal sealed class SceneData { public int handle; public string name; }
         internal const int DontDestroyHandle = -1;
         internal static readonly List<SceneData> s_scenes = new List<SceneData>();
         internal static int s_activeScene;
         static int s_nextScene;
-        internal static SceneData NewScene(string name, int buildIndex)
+        internal static SceneData NewScene(string name)
         {
-            var s = new SceneData { handle = ++s_nextScene, name = name, path = "Assets/Scenes/" + name + ".unity", buildIndex = buildIndex, loaded = true };
+            var s = new SceneData { handle = ++s_nextScene, name = name };
             s_scenes.Add(s);
             return s;
         }
-        internal static SceneData GetScene(int handle) => handle == DontDestroyHandle ? new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad", buildIndex = -1, loaded = true } : s_scenes.Find(s => s.handle == handle);
+        internal static SceneData GetScene(int handle) => handle == DontDestroyHandle ? new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad" } : s_scenes.Find(s => s.handle == handle);
         internal static Scene SceneOf(GameObject go) => go.m_isAsset ? default : new Scene(go.transform.root.m_go.m_scene);
         internal static List<GameObject> Roots(int scene) => s_gameObjects.FindAll(g => !g.m_destroyed && !g.m_isAsset && g.transform.m_parent == null && g.m_scene == scene);
-        internal static List<Transform> RootSiblings(Transform t) => Roots(t.m_go.m_scene).ConvertAll(g => g.transform);
         internal static void UnloadScene(int handle)
         {
             foreach (var g in Roots(handle)) DestroyNow(g);
             var s = GetScene(handle);
             if (s == null) return;
-            s.loaded = false; s_scenes.Remove(s);
+            s_scenes.Remove(s);
             if (s_activeScene == handle && s_scenes.Count > 0) s_activeScene = s_scenes[0].handle;
         }
 
@@ -62,8 +61,7 @@ namespace StandIn
             if (t.IsAbstract || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("AddComponent: cannot add " + t); return null; }
             if (typeof(Transform).IsAssignableFrom(t)) return ReplaceTransform(go, t);
             foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
+                if (go.GetComponent(rc.m_Type) == null) AddComponent(go, rc.m_Type);
             var c = NewComponent(t, go);
             if (s_building == 0 && !go.m_isAsset && go.activeInHierarchy) WakeOne(c);
             return c;
@@ -111,7 +109,7 @@ namespace StandIn
         internal static void Sleep(GameObject go)
         {
             foreach (var c in go.m_components.ToArray())
-                if (c is MonoBehaviour mb && mb.m_enabledCalled) { mb.m_enabledCalled = false; StopCoroutine(mb, null, null); Send(mb, "OnDisable"); }
+                if (c is MonoBehaviour mb && mb.m_enabledCalled) { mb.m_enabledCalled = false; StopCoroutine(mb, null); Send(mb, "OnDisable"); }
             foreach (var t in go.transform.m_children.ToArray()) Sleep(t.m_go);
         }
         internal static void SetActive(GameObject go, bool value)
@@ -161,7 +159,6 @@ namespace StandIn
                     if (c.Name == name && c.GetParameters().Length <= 1 && !c.IsGenericMethodDefinition) { m = c; break; }
             return s_methods[key] = m;
         }
-        internal static bool Has(Object o, string name) => FindMethod(o.GetType(), name) != null;
         internal static object Send(Object o, string name, object arg = null)
         {
             var m = FindMethod(o.GetType(), name);
@@ -187,7 +184,7 @@ namespace StandIn
         internal static void RunMessage(string name)
         {
             foreach (var mb in s_behaviours.ToArray())
-                if (mb.m_started && mb.m_enabledCalled && !mb.m_destroyed && Has(mb, name)) Send(mb, name);
+                if (mb.m_started && mb.m_enabledCalled && !mb.m_destroyed) Send(mb, name);
         }
 
         // ---- coroutines ----
@@ -205,10 +202,11 @@ namespace StandIn
             Step(c);
             return c;
         }
-        internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
+        // which: a Coroutine, its IEnumerator, or null for all of the behaviour's coroutines.
+        internal static void StopCoroutine(MonoBehaviour mb, object which)
         {
             foreach (var c in s_coroutines.ToArray())
-                if (c.m_owner == (object)mb && (co == null && routine == null || c == co || c.m_routine == routine)) Finish(c);
+                if (c.m_owner == (object)mb && (which == null || which == c || which == c.m_routine)) Finish(c);
         }
         static void Finish(Coroutine c) { c.m_done = true; s_coroutines.Remove(c); }
         static void Step(Coroutine c)
@@ -233,8 +231,8 @@ namespace StandIn
                 return;
             }
         }
-        internal enum Phase { Fixed, Update, EndOfFrame }
-        internal static void RunCoroutines(Phase phase)
+        // Update pass (endOfFrame false) and end-of-frame pass.
+        internal static void RunCoroutines(bool endOfFrame)
         {
             foreach (var c in s_coroutines.ToArray())
             {
@@ -243,55 +241,23 @@ namespace StandIn
                 bool ready;
                 switch (c.m_wait)
                 {
-                    case WaitForFixedUpdate _: ready = phase == Phase.Fixed; break;
-                    case WaitForEndOfFrame _: ready = phase == Phase.EndOfFrame; break;
-                    case WaitForSeconds _: ready = phase == Phase.Update && Time.time >= c.m_resumeAt; break;
-                    case Coroutine other: ready = phase == Phase.Update && other.m_done; break;
-                    case AsyncOperation op: ready = phase == Phase.Update && op.isDone; break;
-                    default: ready = phase == Phase.Update && c.m_waitFrame < Time.frameCount; break;
+                    case WaitForEndOfFrame _: ready = endOfFrame; break;
+                    case WaitForSeconds _: ready = !endOfFrame && Time.time >= c.m_resumeAt; break;
+                    case Coroutine other: ready = !endOfFrame && other.m_done; break;
+                    default: ready = !endOfFrame && c.m_waitFrame < Time.frameCount; break;
                 }
                 if (ready) Step(c);
             }
         }
-        sealed class InvokeRoutine : IEnumerator
-        {
-            public string method; public float delay, repeat; public MonoBehaviour owner; float next = -1f;
-            public object Current => null;
-            public void Reset() { }
-            public bool MoveNext()
-            {
-                if (next < 0f) next = Time.time + delay;
-                if (Time.time < next) return true;
-                Send(owner, method);
-                if (repeat < 0f) return false;
-                next += Mathf.Max(repeat, 1e-5f); return true;
-            }
-        }
-        internal static IEnumerator InvokeLater(MonoBehaviour mb, string method, float delay, float repeat) => new InvokeRoutine { owner = mb, method = method, delay = delay, repeat = repeat };
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
-        {
-            foreach (var c in s_coroutines.ToArray())
-                if (c.m_owner == (object)mb && c.m_routine is InvokeRoutine r && (method == null || r.method == method)) Finish(c);
-        }
-
         // ---- destruction ----
-        internal static void Destroy(Object o, float t)
-        {
-            if (Object.IsNull(o)) return;
-            o.m_pendingDestroy = true;
-            s_destroyQueue.Add(new KeyValuePair<Object, float>(o, t > 0f ? Time.time + t : -1f));
-        }
+        internal static void Destroy(Object o) { if (!Object.IsNull(o)) s_destroyQueue.Add(o); }
         internal static void ProcessDestroyQueue()
         {
-            for (bool any = true; any;)
+            while (s_destroyQueue.Count > 0)
             {
-                any = false;
-                foreach (var kv in s_destroyQueue.ToArray())
-                {
-                    if (kv.Value > Time.time) continue;
-                    s_destroyQueue.Remove(kv); any = true;
-                    DestroyNow(kv.Key);
-                }
+                var o = s_destroyQueue[0];
+                s_destroyQueue.RemoveAt(0);
+                DestroyNow(o);
             }
         }
         internal static void DestroyNow(Object o)
@@ -331,7 +297,7 @@ namespace StandIn
             {
                 if (mb.m_enabledCalled) { mb.m_enabledCalled = false; Send(mb, "OnDisable"); }
                 if (mb.m_awoken) Send(mb, "OnDestroy");
-                StopCoroutine(mb, null, null);
+                StopCoroutine(mb, null);
                 s_behaviours.Remove(mb);
             }
             c.m_destroyed = true;
@@ -346,14 +312,8 @@ namespace StandIn
         }
 
         // ---- instantiate ----
-        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            var o = Instantiate(original, parent, true);
-            var t = (o as GameObject)?.transform ?? (o as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays)
+        // With a parent, the copy keeps its local values under it.
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject || original is Component)
@@ -367,11 +327,7 @@ namespace StandIn
                     root = CloneTree(srcGo, map);
                     foreach (var kv in map) if (kv.Key is Component c) Serial.CopyFields(c, kv.Value, map);
                     root.name = srcGo.name + "(Clone)";
-                    if (parent != null)
-                    {
-                        if (worldStays) SetParent(root.transform, parent, true);
-                        else { root.transform.m_parent = parent; parent.m_children.Add(root.transform); }
-                    }
+                    if (parent != null) { root.transform.m_parent = parent; parent.m_children.Add(root.transform); }
                 }
                 finally { s_building--; }
                 Wake(root);
@@ -393,7 +349,7 @@ namespace StandIn
         }
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var dst = new GameObject(src.name, false) { tag = src.tag, layer = src.layer };
+            var dst = new GameObject(src.name, false);
             dst.m_activeSelf = src.m_activeSelf;
             map[src] = dst;
             if (src.transform.GetType() != typeof(Transform)) ReplaceTransform(dst, src.transform.GetType());
@@ -408,14 +364,14 @@ namespace StandIn
         }
 
         // ---- lookup ----
-        internal static List<Object> Find(Type type, bool includeInactive, bool firstOnly)
+        internal static List<Object> Find(Type type, bool firstOnly)
         {
             var list = new List<Object>();
             if (type.IsAssignableFrom(typeof(ScriptableObject)) || typeof(ScriptableObject).IsAssignableFrom(type))
                 foreach (var so in s_scriptables) if (!so.m_destroyed && type.IsInstanceOfType(so)) { list.Add(so); if (firstOnly) return list; }
             foreach (var go in s_gameObjects)
             {
-                if (go.m_isAsset || go.m_destroyed || (!includeInactive && !go.activeInHierarchy)) continue;
+                if (go.m_isAsset || go.m_destroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) { list.Add(go); if (firstOnly) return list; }
                 foreach (var c in go.m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) { list.Add(c); if (firstOnly) return list; }
             }
@@ -431,7 +387,6 @@ namespace StandIn
             }
             return s_others.Find(o => o.m_id == id);
         }
-        internal static string PathOf(GameObject go) => go.transform.m_parent == null ? "/" + go.name : PathOf(go.transform.m_parent.m_go) + "/" + go.name;
 
         // ---- whole-world reset ----
         internal static void Clear()
@@ -441,7 +396,7 @@ namespace StandIn
             foreach (var o in s_others) o.m_destroyed = true;
             s_gameObjects.Clear(); s_behaviours.Clear(); s_scriptables.Clear(); s_others.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
             s_scenes.Clear(); s_nextScene = 0; s_building = 0;
-            s_activeScene = NewScene("SampleScene", 0).handle;
+            s_activeScene = NewScene("SampleScene").handle;
         }
     }
 }
