@@ -84,8 +84,9 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1920;
-        public static int height => 1080;
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     public static class SystemInfo

@@ -15,6 +15,7 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
+        public GameObject(string name, params Type[] components) : this(name, false) { foreach (var t in components) AddComponent(t); }
         internal GameObject(string name, bool asset) { m_name = name ?? ""; m_isAsset = asset; World.Register(this); World.NewComponent(typeof(Transform), this); }
 
         public Transform transform => (Transform)m_components[0];
