@@ -46,11 +46,14 @@ namespace StandIn
 
         // ---- creation ----
         internal static void Register(GameObject go) { go.m_scene = s_activeScene; s_gameObjects.Add(go); }
+        static T New<T>(Type t)
+        {
+            try { return (T)Activator.CreateInstance(t, true); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+        }
         internal static Component NewComponent(Type t, GameObject go)
         {
-            Component c;
-            try { c = (Component)Activator.CreateInstance(t, true); }
-            catch (TargetInvocationException e) { throw e.InnerException; }
+            var c = New<Component>(t);
             c.m_go = go; go.m_components.Add(c);
             if (c is MonoBehaviour mb) s_behaviours.Add(mb);
             return c;
@@ -70,7 +73,7 @@ namespace StandIn
         {
             var old = go.transform;
             if (old.GetType() == t || !t.IsSubclassOf(old.GetType())) return old;
-            var n = (Transform)Activator.CreateInstance(t, true);
+            var n = New<Transform>(t);
             n.m_go = go; n.m_parent = old.m_parent; n.m_children.AddRange(old.m_children);
             n.m_LocalPosition = old.m_LocalPosition; n.m_LocalRotation = old.m_LocalRotation; n.m_LocalScale = old.m_LocalScale;
             foreach (var c in n.m_children) c.m_parent = n;
@@ -80,9 +83,7 @@ namespace StandIn
         }
         internal static ScriptableObject CreateScriptable(Type t, bool wake)
         {
-            ScriptableObject so;
-            try { so = (ScriptableObject)Activator.CreateInstance(t, true); }
-            catch (TargetInvocationException e) { throw e.InnerException; }
+            var so = New<ScriptableObject>(t);
             s_scriptables.Add(so);
             if (wake) WakeScriptable(so);
             return so;
@@ -268,12 +269,15 @@ namespace StandIn
                 case GameObject go: DestroyGameObject(go); break;
                 case Transform t: if (t.m_go.m_destroyed) t.m_destroyed = true; else Debug.LogError("Can't destroy Transform component of '" + t.name + "'."); break;
                 case Component c: DestroyComponent(c); break;
-                case ScriptableObject so:
-                    if (so.m_enabledCalled) { so.m_enabledCalled = false; Send(so, "OnDisable"); }
-                    if (so.m_awoken) Send(so, "OnDestroy");
-                    so.m_destroyed = true; s_scriptables.Remove(so); break;
+                case ScriptableObject so: Retire(so); so.m_destroyed = true; s_scriptables.Remove(so); break;
                 default: o.m_destroyed = true; s_others.Remove(o); break;
             }
+        }
+        // OnDisable if enabled, then OnDestroy if it ever awoke.
+        static void Retire(Object o)
+        {
+            if (o.m_enabledCalled) { o.m_enabledCalled = false; Send(o, "OnDisable"); }
+            if (o.m_awoken) Send(o, "OnDestroy");
         }
         static void DestroyGameObject(GameObject go)
         {
@@ -295,8 +299,7 @@ namespace StandIn
             if (c.m_destroyed) return;
             if (c is MonoBehaviour mb)
             {
-                if (mb.m_enabledCalled) { mb.m_enabledCalled = false; Send(mb, "OnDisable"); }
-                if (mb.m_awoken) Send(mb, "OnDestroy");
+                Retire(mb);
                 StopCoroutine(mb, null);
                 s_behaviours.Remove(mb);
             }
