@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Rensaren.Core;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -100,19 +101,10 @@ namespace Rensaren.Tests.Core
         {
             var message = new Message<Id>();
             var got = new List<object>();
-            message.Reciver().Subscribe(new Observer(p => got.Add(p.argObject)));
-            message.Reciver().Subscribe(new Observer(p => got.Add(p.id)));
+            message.Reciver().Subscribe(p => got.Add(p.argObject));
+            message.Reciver().Subscribe(p => got.Add(p.id));
             message.Sender().OnNext(new Message<Id>.Packet(Id.Run, 5));
             Assert.Equal(new object[] { 5, Id.Run }, got);
-        }
-
-        class Observer : IObserver<Message<Id>.Packet>
-        {
-            readonly Action<Message<Id>.Packet> m_next;
-            public Observer(Action<Message<Id>.Packet> next) { m_next = next; }
-            public void OnNext(Message<Id>.Packet value) => m_next(value);
-            public void OnError(Exception error) { }
-            public void OnCompleted() { }
         }
 
         public class SpeedTable : DictionaryScriptableObjectBase<SpeedTable, Speed, Id, IdComparer> { }
