@@ -40,7 +40,8 @@ namespace UnityEngine
         // Files of the run stay beside the binaries, away from the user's home.
         public static string persistentDataPath { get { var p = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData", "persistent"); Directory.CreateDirectory(p); return p; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static void Quit() => World.Broadcast("OnApplicationQuit", null);
+        public static event Action quitting;
+        public static void Quit() { World.Broadcast("OnApplicationQuit", null); quitting?.Invoke(); }
         internal static void Reset() => targetFrameRate = -1;
     }
 

@@ -17,6 +17,7 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
+        public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : World.Roots(m_go.m_scene).IndexOf(m_go);
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) => World.SetParent(this, p, worldPositionStays);
