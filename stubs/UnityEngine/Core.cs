@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json;
 using StandIn;
 
 namespace UnityEngine
@@ -64,23 +65,15 @@ namespace UnityEngine
     // Kept in memory; Save writes them to a file under persistentDataPath, read back on first use.
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> s_prefs;
+        static Dictionary<string, string> s_prefs;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-        static Dictionary<string, object> Prefs
-        {
-            get
-            {
-                if (s_prefs == null)
-                    s_prefs = File.Exists(FilePath) && Json.Parse(File.ReadAllText(FilePath)) is Dictionary<string, object> d ? d : new Dictionary<string, object>();
-                return s_prefs;
-            }
-        }
-        internal static void Reset() => s_prefs = new Dictionary<string, object>();
+        static Dictionary<string, string> Prefs => s_prefs ?? (s_prefs = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>());
+        internal static void Reset() => s_prefs = new Dictionary<string, string>();
         public static void SetString(string key, string value) => Prefs[key] = value ?? "";
-        public static string GetString(string key) => Prefs.TryGetValue(key, out var v) && v is string s ? s : "";
+        public static string GetString(string key) => Prefs.TryGetValue(key, out var v) ? v : "";
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void DeleteKey(string key) => Prefs.Remove(key);
-        public static void Save() => File.WriteAllText(FilePath, Json.Write(Prefs));
+        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs));
     }
 
     public static class Screen

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -19,52 +20,51 @@ namespace StandIn
             if (s_cache.TryGetValue(path, out var hit) && !Object.IsNull(hit)) return hit;
             var file = Path.Combine(Root, path + ".json");
             if (!File.Exists(file)) return null;
-            var d = Json.Parse(File.ReadAllText(file)) as Dictionary<string, object> ?? throw new ArgumentException("asset " + path + ": JSON object expected");
+            var d = Serial.Parse(File.ReadAllText(file)) as JObject ?? throw new ArgumentException("asset " + path + ": JSON object expected");
             var name = Path.GetFileName(path);
-            return d.ContainsKey("objects") ? LoadPrefab(path, name, (List<object>)d["objects"]) : LoadObject(path, name, d);
+            return d["objects"] is JArray objects ? LoadPrefab(path, name, objects) : LoadObject(path, name, d);
         }
 
-        static Object LoadObject(string path, string name, Dictionary<string, object> d)
+        static Object LoadObject(string path, string name, JObject d)
         {
             var type = Type.GetType((string)d["type"], true);
             Object o = typeof(ScriptableObject).IsAssignableFrom(type) ? World.CreateScriptable(type, false) : (Object)Serial.Create(type);
             if (!(o is ScriptableObject)) World.s_others.Add(o);
             o.name = name;
             s_cache[path] = o;
-            if (d.TryGetValue("fields", out var f) && f is Dictionary<string, object> fields) Serial.Populate(o, fields, new Resolver(null));
+            if (d["fields"] is JObject fields) Serial.Populate(o, fields, new Resolver(null));
             if (o is ScriptableObject so) World.WakeScriptable(so);
             return o;
         }
 
-        static Object LoadPrefab(string path, string name, List<object> objects)
+        static Object LoadPrefab(string path, string name, JArray objects)
         {
             var ids = new Dictionary<string, Object>();
-            var fills = new List<KeyValuePair<Object, Dictionary<string, object>>>();
+            var fills = new List<KeyValuePair<Object, JObject>>();
             var made = new List<GameObject>();
             GameObject root = null;
             World.s_building++;
             try
             {
-                foreach (Dictionary<string, object> od in objects)
+                foreach (JObject od in objects)
                 {
-                    var go = new GameObject(od.TryGetValue("name", out var n) ? (string)n : "GameObject", true);
+                    var go = new GameObject((string)od["name"] ?? "GameObject", true);
                     made.Add(go);
-                    if (od.TryGetValue("active", out var a) && a is bool ab) go.m_activeSelf = ab;
-                    if (od.TryGetValue("id", out var id)) ids[(string)id] = go;
-                    if (od.TryGetValue("components", out var cs) && cs is List<object> comps)
-                        foreach (Dictionary<string, object> cd in comps)
+                    if (od["active"]?.Type == JTokenType.Boolean) go.m_activeSelf = (bool)od["active"];
+                    if (od["id"] != null) ids[(string)od["id"]] = go;
+                    if (od["components"] is JArray comps)
+                        foreach (JObject cd in comps)
                         {
                             var ct = Type.GetType((string)cd["type"], true);
                             var c = typeof(Transform).IsAssignableFrom(ct) ? World.AddComponent(go, ct) : World.NewComponent(ct, go);
-                            if (cd.TryGetValue("id", out var cid)) ids[(string)cid] = c;
-                            if (cd.TryGetValue("fields", out var f) && f is Dictionary<string, object> fd) fills.Add(new KeyValuePair<Object, Dictionary<string, object>>(c, fd));
+                            if (cd["id"] != null) ids[(string)cd["id"]] = c;
+                            if (cd["fields"] is JObject fd) fills.Add(new KeyValuePair<Object, JObject>(c, fd));
                         }
                 }
                 for (int i = 0; i < objects.Count; i++)
                 {
-                    var od = (Dictionary<string, object>)objects[i];
                     var go = made[i];
-                    if (od.TryGetValue("parent", out var p) && p is string ps)
+                    if ((string)objects[i]["parent"] is string ps)
                     {
                         var pt = ((GameObject)ids[ps]).transform;
                         go.transform.m_parent = pt; pt.m_children.Add(go.transform);
@@ -84,12 +84,12 @@ namespace StandIn
         {
             readonly Dictionary<string, Object> m_ids;
             public Resolver(Dictionary<string, Object> ids) { m_ids = ids; }
-            public object Resolve(Dictionary<string, object> j, Type t)
+            public object Resolve(JObject j, Type t)
             {
                 Object o = null;
-                if (j.TryGetValue("$ref", out var id) && m_ids != null) m_ids.TryGetValue((string)id, out o);
-                else if (j.TryGetValue("$asset", out var a)) o = Asset((string)a, t);
-                else if (j.TryGetValue("instanceID", out var iid)) o = World.FindById(int.Parse(iid.ToString()));
+                if (j["$ref"] != null && m_ids != null) m_ids.TryGetValue((string)j["$ref"], out o);
+                else if (j["$asset"] != null) o = Asset((string)j["$asset"], t);
+                else if (j["instanceID"] != null) o = World.FindById((int)j["instanceID"]);
                 return Fit(o, t);
             }
         }

@@ -2,15 +2,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 namespace StandIn
 {
-    internal interface IRefResolver { object Resolve(Dictionary<string, object> json, Type type); }
+    internal interface IRefResolver { object Resolve(JObject json, Type type); }
 
     internal static class Serial
     {
@@ -57,39 +58,39 @@ namespace StandIn
                 ? Activator.CreateInstance(t, true) : FormatterServices.GetUninitializedObject(t);
         }
 
-        // ---- to a JSON tree ----
-        public static Dictionary<string, object> ToTree(object obj, int depth = 0)
+        // ---- to a JSON tree (Newtonsoft.Json's JToken) ----
+        public static JToken Parse(string s) => JsonConvert.DeserializeObject<JToken>(s, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+        public static JObject ToTree(object obj, int depth = 0)
         {
             (obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
-            var d = new Dictionary<string, object>();
+            var d = new JObject();
             foreach (var f in Fields(obj.GetType())) d[f.Name] = ValueToTree(f.GetValue(obj), f.FieldType, IsRef(f), depth + 1);
             return d;
         }
-        static object ValueToTree(object v, Type t, bool byRef, int depth)
+        static JToken ValueToTree(object v, Type t, bool byRef, int depth)
         {
-            if (depth > MaxDepth) return null;
-            if (typeof(Object).IsAssignableFrom(t)) return new Dictionary<string, object> { { "instanceID", new JsonNumber((Object.IsNull(v as Object) ? 0 : ((Object)v).m_id).ToString()) } };
-            if (t == typeof(string)) return v ?? "";
-            if (t == typeof(bool)) return v;
-            if (t == typeof(float) || t == typeof(double)) return v;
-            if (t.IsEnum) return new JsonNumber(Convert.ToInt64(v).ToString(CultureInfo.InvariantCulture));
-            if (t.IsPrimitive) return new JsonNumber(Convert.ToString(t == typeof(char) ? (int)(char)v : v, CultureInfo.InvariantCulture));
+            if (depth > MaxDepth) return JValue.CreateNull();
+            if (typeof(Object).IsAssignableFrom(t)) return new JObject { ["instanceID"] = Object.IsNull(v as Object) ? 0 : ((Object)v).m_id };
+            if (t == typeof(string)) return (string)v ?? "";
+            if (t.IsEnum) return Convert.ToInt64(v);
+            if (t == typeof(char)) return (int)(char)v;
+            if (t.IsPrimitive) return new JValue(v);
             if (t.IsArray || IsList(t))
             {
-                var l = new List<object>();
+                var l = new JArray();
                 if (v != null) foreach (var e in (IList)v) l.Add(ValueToTree(e, Elem(t), byRef, depth + 1));
                 return l;
             }
             if (byRef)
             {
-                if (v == null) return null;
+                if (v == null) return JValue.CreateNull();
                 var d = ToTree(v, depth); d["$type"] = v.GetType().FullName + ", " + v.GetType().Assembly.GetName().Name; return d;
             }
             return ToTree(v ?? Create(t), depth);
         }
 
         // ---- from a JSON tree ----
-        public static void Populate(object obj, Dictionary<string, object> d, IRefResolver r, int depth = 0)
+        public static void Populate(object obj, JObject d, IRefResolver r, int depth = 0)
         {
             foreach (var f in Fields(obj.GetType()))
             {
@@ -97,24 +98,14 @@ namespace StandIn
             }
             (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
-        public static object FromTree(object j, Type t, object existing, bool byRef, IRefResolver r, int depth)
+        public static object FromTree(JToken j, Type t, object existing, bool byRef, IRefResolver r, int depth)
         {
             if (depth > MaxDepth) return existing;
-            if (typeof(Object).IsAssignableFrom(t)) return j is Dictionary<string, object> rd && r != null ? r.Resolve(rd, t) : null;
-            if (t == typeof(string)) return j as string ?? j?.ToString();
-            if (t.IsEnum) return j is string es ? Enum.Parse(t, es, true) : Enum.ToObject(t, long.Parse(j.ToString(), CultureInfo.InvariantCulture));
-            if (t == typeof(bool)) return j is bool b ? b : j != null && j.ToString() != "0";
-            if (t.IsPrimitive)
-            {
-                var s = j is bool jb ? (jb ? "1" : "0") : j?.ToString() ?? "0";
-                if (t == typeof(float)) return float.Parse(s, CultureInfo.InvariantCulture);
-                if (t == typeof(double)) return double.Parse(s, CultureInfo.InvariantCulture);
-                if (t == typeof(char)) return (char)int.Parse(s, CultureInfo.InvariantCulture);
-                return s.IndexOfAny(new[] { '.', 'e', 'E' }) >= 0 ? Convert.ChangeType(double.Parse(s, CultureInfo.InvariantCulture), t, CultureInfo.InvariantCulture) : Convert.ChangeType(decimal.Parse(s, CultureInfo.InvariantCulture), t, CultureInfo.InvariantCulture);
-            }
+            if (typeof(Object).IsAssignableFrom(t)) return j is JObject rd && r != null ? r.Resolve(rd, t) : null;
+            if (IsPlain(t)) return j.Type == JTokenType.Null && t.IsValueType ? Activator.CreateInstance(t) : j.ToObject(t);
             if (t.IsArray || IsList(t))
             {
-                var src = j as List<object> ?? new List<object>();
+                var src = j as JArray ?? new JArray();
                 var e = Elem(t);
                 IList list = t.IsArray ? (IList)Array.CreateInstance(e, src.Count) : (IList)Activator.CreateInstance(t);
                 for (int i = 0; i < src.Count; i++)
@@ -124,9 +115,9 @@ namespace StandIn
                 }
                 return list;
             }
-            if (!(j is Dictionary<string, object> d)) return byRef ? null : existing ?? Create(t);
-            var type = t;
-            if (d.TryGetValue("$type", out var tn) && tn is string tns) type = Type.GetType(tns, true);
+            if (!(j is JObject d)) return byRef ? null : existing ?? Create(t);
+            var tn = (string)d["$type"];
+            var type = tn != null ? Type.GetType(tn, true) : t;
             var obj = existing != null && existing.GetType() == type && !t.IsValueType ? existing : Create(type);
             Populate(obj, d, r, depth);
             return obj;
