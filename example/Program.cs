@@ -5,7 +5,8 @@
 //   click path/to/object     the pointer events of a click on that UI object
 //   dump                     print the active objects (paths) and the text they show
 // At the end of input it runs the rest of the frames given as the argument (default 300), then
-// quits as the engine does (OnApplicationQuit). Application.Quit ends it earlier.
+// quits as the engine does (OnApplicationQuit). Application.Quit ends it earlier. It exits with 1 if
+// an error or exception was logged.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -19,7 +20,7 @@ static class Program
 	static int s_limit, s_frame;
 	static bool s_quit, s_ready;
 
-	static void Main(string[] args)
+	static int Main(string[] args)
 	{
 		s_limit = args.Length > 0 ? int.Parse(args[0]) : 300;
 		Application.quitting += () => s_quit = true;
@@ -51,6 +52,7 @@ static class Program
 		Console.WriteLine(s_frame + " frames run");
 		if(!s_quit)
 			Application.Quit();
+		return StandIn.Engine.ErrorCount > 0 ? 1 : 0;
 	}
 
 	static void Ready()

@@ -53,8 +53,8 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
-        public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogException(Exception exception) => Write("[Exception] ", exception);
+        public static void LogError(object message) { Engine.ErrorCount++; Write("[Error] ", message); }
+        public static void LogException(Exception exception) { Engine.ErrorCount++; Write("[Exception] ", exception); }
     }
 
     public static class StackTraceUtility

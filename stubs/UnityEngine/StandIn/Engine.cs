@@ -13,6 +13,7 @@ namespace StandIn
         public static event Action Resetting;
         public static event Action<Type> CategoryStarting;
         public static event Action<Type> CategoryFinished;
+        public static int ErrorCount { get; internal set; }   // errors and exceptions logged (Debug.LogError/LogException) since start or Reset
 
         public static void Boot(params Assembly[] assemblies)
         {
@@ -85,6 +86,7 @@ namespace StandIn
             PlayerPrefs.Reset();
             UnityEngine.Random.Reset();
             Application.Reset();
+            ErrorCount = 0;
             Resetting?.Invoke();
         }
     }
