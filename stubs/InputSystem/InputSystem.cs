@@ -11,9 +11,9 @@ namespace UnityEngine.InputSystem
 	public class InputSettings
 	{
 		public enum UpdateMode { ProcessEventsInDynamicUpdate = 1, ProcessEventsInFixedUpdate, ProcessEventsManually }
-		public UpdateMode updateMode { get; set; } = UpdateMode.ProcessEventsInDynamicUpdate;
-		public float defaultTapTime { get; set; } = 0.2f;
-		public float tapRadius { get; set; } = 5f;
+		public UpdateMode updateMode { get; } = UpdateMode.ProcessEventsInDynamicUpdate;
+		public float defaultTapTime { get; } = 0.2f;
+		public float tapRadius { get; } = 5f;
 	}
 
 	public static class InputSystem

@@ -114,7 +114,6 @@ namespace System.Runtime.CompilerServices
 	[AttributeUsage(AttributeTargets.Struct | AttributeTargets.Class, Inherited = false)]
 	internal sealed class AsyncMethodBuilderAttribute : Attribute
 	{
-		public AsyncMethodBuilderAttribute(Type builderType) { BuilderType = builderType; }
-		public Type BuilderType { get; }
+		public AsyncMethodBuilderAttribute(Type builderType) { }
 	}
 }

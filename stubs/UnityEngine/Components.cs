@@ -25,23 +25,7 @@ namespace UnityEngine
     }
     public class MeshRenderer : Renderer { }
 
-    public sealed class Texture2D : Object
-    {
-        [SerializeField] int m_Width, m_Height;
-        public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        Texture2D() { }
-        public int width => m_Width;
-        public int height => m_Height;
-    }
-    public sealed class Sprite : Object
-    {
-        [SerializeField] Texture2D m_Texture;
-        [SerializeField] Rect m_Rect;
-        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        public Texture2D texture => m_Texture;
-        public Rect rect => m_Rect;
-        public Vector2 pivot => m_Pivot;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot };
-    }
-    public sealed class AudioClip : Object { public float length => 0f; }
+    public sealed class Texture2D : Object { }
+    public sealed class Sprite : Object { }
+    public sealed class AudioClip : Object { }
 }

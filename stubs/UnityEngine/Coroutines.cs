@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's coroutine types (Coroutine, yield instructions, AsyncOperation); StandIn.World steps them each frame.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,7 +8,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_routine;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal int m_waitFrame;
@@ -17,19 +15,5 @@ namespace UnityEngine
         internal bool m_done;
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    // The stand-in's operations are done when returned.
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using StandIn;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -19,8 +18,6 @@ namespace UnityEngine
         internal GameObject(string name, bool asset) { m_name = name ?? ""; m_isAsset = asset; World.Register(this); World.NewComponent(typeof(Transform), this); }
 
         public Transform transform => (Transform)m_components[0];
-        public GameObject gameObject => this;
-        public Scene scene => World.SceneOf(this);
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy { get { for (var t = transform; t != null; t = t.m_parent) if (!t.m_go.m_activeSelf) return false; return !m_destroyed; } }
         public void SetActive(bool value) => World.SetActive(this, value);
@@ -30,10 +27,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) { foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c; return null; }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public T[] GetComponents<T>() => Collect<T>(false, false, false).ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) { var l = Collect<T>(true, false, includeInactive); return l.Count > 0 ? l[0] : default; }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Collect<T>(true, false, includeInactive).ToArray();
-        public T GetComponentInParent<T>(bool includeInactive = false) { var l = Collect<T>(false, true, includeInactive); return l.Count > 0 ? l[0] : default; }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Collect<T>(false, true, includeInactive).ToArray();
 
         List<T> Collect<T>(bool children, bool parents, bool includeInactive)
         {
@@ -60,11 +54,6 @@ namespace UnityEngine
         internal override void SetName(string n) { if (m_go != null) m_go.name = n; else m_name = n; }
         public Component GetComponent(Type type) => m_go.GetComponent(type);
         public T GetComponent<T>() => m_go.GetComponent<T>();
-        public T[] GetComponents<T>() => m_go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_go.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -77,7 +66,5 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) World.StopCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { if (routine != null) World.StopCoroutine(this, routine); }
     }
 }

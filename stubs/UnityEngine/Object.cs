@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Object, ScriptableObject and the engine's null rules (a destroyed object == null).
-using System;
-using System.Collections.Generic;
 using StandIn;
 
 namespace UnityEngine
@@ -22,7 +20,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_destroyed;
         public override int GetHashCode() => m_id;
         public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
@@ -35,7 +32,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)World.Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)World.Instantiate(original, parent);
 
-        public static T FindObjectOfType<T>() where T : Object { var l = World.Find(typeof(T), true); return l.Count > 0 ? (T)l[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object => World.Find(typeof(T), false).ConvertAll(o => (T)o).ToArray();
     }
 

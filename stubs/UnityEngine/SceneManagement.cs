@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
         World.SceneData Data => World.GetScene(m_Handle);
         public string name => Data?.name;
         public bool isLoaded => Data != null;
-        public bool IsValid() => Data != null;
-        public GameObject[] GetRootGameObjects() => World.Roots(m_Handle).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene o) => m_Handle == o.m_Handle;

@@ -13,7 +13,7 @@ namespace UnityEngine
         [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
         [SerializeField] internal Vector3 m_LocalScale = Vector3.one;
 
-        public Transform parent { get => m_parent; set => SetParent(value, true); }
+        public Transform parent => m_parent;
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
@@ -33,9 +33,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
-        public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 position
         {
             get => m_parent == null ? m_LocalPosition : m_parent.TransformPoint(m_LocalPosition);

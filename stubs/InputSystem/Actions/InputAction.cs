@@ -84,7 +84,6 @@ namespace UnityEngine.InputSystem
 			readonly Phase m_Phase;
 			internal CallbackContext(InputAction action, Phase phase) { m_Action = action; m_Phase = phase; }
 			public bool started => m_Phase == Phase.Started;
-			public bool performed => m_Phase == Phase.Performed;
 			public bool canceled => m_Phase == Phase.Canceled;
 			public TValue ReadValue<TValue>() where TValue : struct => m_Action.ReadValue<TValue>();
 		}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input System package: controls hold a value that SetControl sets and that becomes current
-// at the next update, with the previous update's value kept for the this-frame edges.
+// at the next update.
 using System;
 using System.Collections.Generic;
 
@@ -45,11 +45,11 @@ namespace UnityEngine.InputSystem.Controls
 {
 	public class AxisControl : InputControl<float>
 	{
-		internal float pending, value, previous;
+		internal float pending, value;
 		internal AxisControl(string name) : base(name) { }
 		public override float ReadValue() => value;
 		internal override Vector2 Read() => new Vector2(value, 0f);
-		internal override bool Commit() { previous = value; value = pending; return value != previous; }
+		internal override bool Commit() { var old = value; value = pending; return value != old; }
 	}
 
 	public class ButtonControl : AxisControl
@@ -57,8 +57,6 @@ namespace UnityEngine.InputSystem.Controls
 		internal const float PressPoint = 0.5f;
 		internal ButtonControl(string name) : base(name) { }
 		public bool isPressed => value >= PressPoint;
-		public bool wasPressedThisFrame => isPressed && previous < PressPoint;
-		public bool wasReleasedThisFrame => !isPressed && previous >= PressPoint;
 	}
 
 	public class Vector2Control : InputControl<Vector2>

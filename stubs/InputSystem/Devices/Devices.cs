@@ -13,7 +13,6 @@ namespace UnityEngine.InputSystem
 
 	public class Keyboard : InputDevice
 	{
-		public static Keyboard current => InputSystem.Current<Keyboard>();
 		internal Keyboard() : base("Keyboard") { }
 		// Every key name ("space", "enter", "a", "upArrow", ...) is a key, made when first named.
 		internal override InputControl Child(string childName) => base.Child(childName) ?? Add(new ButtonControl(childName));

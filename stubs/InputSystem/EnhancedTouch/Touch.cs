@@ -10,11 +10,11 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.EnhancedTouch
 {
+	// Touches are always followed in the stand-in; enabling changes nothing.
 	public static class EnhancedTouchSupport
 	{
-		public static bool enabled { get; private set; }
-		public static void Enable() => enabled = true;
-		public static void Disable() => enabled = false;
+		public static void Enable() { }
+		public static void Disable() { }
 	}
 
 	// Touches are set on the Touchscreen directly; nothing simulates them from the mouse.

@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current => s_current;
 
         GameObject m_selected;
-        public GameObject currentSelectedGameObject => m_selected;
         public bool alreadySelecting { get; private set; }
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));

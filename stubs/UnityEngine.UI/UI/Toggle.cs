@@ -14,8 +14,6 @@ namespace UnityEngine.UI
         [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public ToggleGroup group { get => m_Group; set { m_Group?.m_toggles.Remove(this); m_Group = value; if (isActiveAndEnabled) value?.m_toggles.Add(this); } }
-
         public bool isOn
         {
             get => m_IsOn;
@@ -56,6 +54,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_AllowSwitchOff;
         internal readonly List<Toggle> m_toggles = new List<Toggle>();
-        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+        public bool allowSwitchOff => m_AllowSwitchOff;
     }
 }

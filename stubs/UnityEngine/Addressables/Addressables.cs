@@ -1,5 +1,5 @@
-// Stand-in for the Addressables package (UnityEngine.AddressableAssets, UnityEngine.ResourceManagement.*): keys read <base>/Addressables/<key>.json;
-// a scene key loads an empty scene; operations are done when returned.
+// Stand-in for the Addressables package (UnityEngine.AddressableAssets, UnityEngine.ResourceManagement.*): catalogs list the keys
+// under <base>/Addressables; a scene key loads an empty scene; operations are done when returned.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,15 +14,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
     internal sealed class Op
     {
-        public object result; public Exception error; public bool released;
+        public object result; public Exception error;
         public AsyncOperationStatus status => error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-    }
-
-    public struct AsyncOperationHandle
-    {
-        internal readonly Op m_op;
-        internal AsyncOperationHandle(Op op) { m_op = op; }
-        public object Result => m_op?.result;
     }
 
     public struct AsyncOperationHandle<TObject>
@@ -33,9 +26,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public AsyncOperationStatus Status => m_op?.status ?? AsyncOperationStatus.None;
         public TObject Result => m_op?.result is TObject t ? t : default;
         public Exception OperationException => m_op?.error;
-        public bool IsValid() => m_op != null && !m_op.released;
+        public bool IsValid() => m_op != null;
         public event Action<AsyncOperationHandle<TObject>> Completed { add { if (m_op != null) value(this); } remove { } }
-        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> h) => new AsyncOperationHandle(h.m_op);
     }
 }
 
@@ -100,17 +92,6 @@ namespace UnityEngine.AddressableAssets
         static AsyncOperationHandle<T> Done<T>(object result, Exception e = null) => new AsyncOperationHandle<T>(new Op { result = result, error = e });
         static string Key(object key) => key is AssetReference r ? r.AssetGUID : key?.ToString();
 
-        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
-        {
-            var k = Key(key);
-            var o = Assets.Fit(Assets.Addressable(k, typeof(TObject)), typeof(TObject));
-            return o == null ? Done<TObject>(null, new Exception("No Addressables asset for key '" + k + "' of type " + typeof(TObject).Name)) : Done<TObject>(o);
-        }
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null)
-        {
-            var h = LoadAssetAsync<GameObject>(key);
-            return h.Status == AsyncOperationStatus.Failed ? h : Done<GameObject>(Object.Instantiate(h.Result, parent));
-        }
         public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
         {
             var k = Key(key);
@@ -122,22 +103,14 @@ namespace UnityEngine.AddressableAssets
             World.UnloadScene(scene.Scene.handle);
             return Done<SceneInstance>(scene);
         }
-        public static void Release(AsyncOperationHandle handle) { if (handle.m_op != null) handle.m_op.released = true; }
-        public static bool ReleaseInstance(GameObject instance) { if (instance == null) return false; Object.Destroy(instance); return true; }
     }
 
     [Serializable]
     public class AssetReference
     {
         [SerializeField] string m_AssetGUID = "";
-        AsyncOperationHandle m_Operation;
         public AssetReference(string guid) { m_AssetGUID = guid; }
         public virtual string AssetGUID => m_AssetGUID;
-        public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() { var h = Addressables.LoadAssetAsync<TObject>(this); m_Operation = h; return h; }
-        public virtual AsyncOperationHandle<SceneInstance> LoadSceneAsync(LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
-        { var h = Addressables.LoadSceneAsync(this, loadMode, activateOnLoad, priority); m_Operation = h; return h; }
-        public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null) => Addressables.InstantiateAsync(this, parent);
-        public virtual void ReleaseAsset() { Addressables.Release(m_Operation); m_Operation = default; }
         public override string ToString() => "[" + m_AssetGUID + "]";
     }
 
@@ -145,6 +118,5 @@ namespace UnityEngine.AddressableAssets
     public class AssetReferenceT<TObject> : AssetReference where TObject : Object
     {
         public AssetReferenceT(string guid) : base(guid) { }
-        public virtual AsyncOperationHandle<TObject> LoadAssetAsync() => LoadAssetAsync<TObject>();
     }
 }

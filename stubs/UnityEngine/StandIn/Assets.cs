@@ -104,8 +104,8 @@ namespace StandIn
             var o = Load("Addressables/" + key);
             if (o != null || t == null) return o;
             Object blank = null;
-            if (t == typeof(Sprite)) blank = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-            else if (t == typeof(Texture2D)) blank = new Texture2D(4, 4);
+            if (t == typeof(Sprite)) blank = new Sprite();
+            else if (t == typeof(Texture2D)) blank = new Texture2D();
             else if (t == typeof(AudioClip)) blank = new AudioClip();
             if (blank == null) return null;
             blank.name = Path.GetFileName(key);

@@ -84,7 +84,6 @@ namespace StandIn
             PlayerLoop.s_current = PlayerLoop.GetDefaultPlayerLoop();
             Time.Reset();
             PlayerPrefs.Reset();
-            UnityEngine.Random.Reset();
             Application.Reset();
             ErrorCount = 0;
             Resetting?.Invoke();

@@ -33,7 +33,6 @@ namespace StandIn
             return s;
         }
         internal static SceneData GetScene(int handle) => handle == DontDestroyHandle ? new SceneData { handle = DontDestroyHandle, name = "DontDestroyOnLoad" } : s_scenes.Find(s => s.handle == handle);
-        internal static Scene SceneOf(GameObject go) => go.m_isAsset ? default : new Scene(go.transform.root.m_go.m_scene);
         internal static List<GameObject> Roots(int scene) => s_gameObjects.FindAll(g => !g.m_destroyed && !g.m_isAsset && g.transform.m_parent == null && g.m_scene == scene);
         internal static void UnloadScene(int handle)
         {
@@ -110,7 +109,7 @@ namespace StandIn
         internal static void Sleep(GameObject go)
         {
             foreach (var c in go.m_components.ToArray())
-                if (c is MonoBehaviour mb && mb.m_enabledCalled) { mb.m_enabledCalled = false; StopCoroutine(mb, null); Send(mb, "OnDisable"); }
+                if (c is MonoBehaviour mb && mb.m_enabledCalled) { mb.m_enabledCalled = false; StopCoroutines(mb); Send(mb, "OnDisable"); }
             foreach (var t in go.transform.m_children.ToArray()) Sleep(t.m_go);
         }
         internal static void SetActive(GameObject go, bool value)
@@ -197,17 +196,16 @@ namespace StandIn
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_owner = mb, m_routine = routine };
+            var c = new Coroutine { m_owner = mb };
             c.m_stack.Push(routine);
             s_coroutines.Add(c);
             Step(c);
             return c;
         }
-        // which: a Coroutine, its IEnumerator, or null for all of the behaviour's coroutines.
-        internal static void StopCoroutine(MonoBehaviour mb, object which)
+        internal static void StopCoroutines(MonoBehaviour mb)
         {
             foreach (var c in s_coroutines.ToArray())
-                if (c.m_owner == (object)mb && (which == null || which == c || which == c.m_routine)) Finish(c);
+                if (c.m_owner == (object)mb) Finish(c);
         }
         static void Finish(Coroutine c) { c.m_done = true; s_coroutines.Remove(c); }
         static void Step(Coroutine c)
@@ -242,7 +240,6 @@ namespace StandIn
                 bool ready;
                 switch (c.m_wait)
                 {
-                    case WaitForEndOfFrame _: ready = endOfFrame; break;
                     case WaitForSeconds _: ready = !endOfFrame && Time.time >= c.m_resumeAt; break;
                     case Coroutine other: ready = !endOfFrame && other.m_done; break;
                     default: ready = !endOfFrame && c.m_waitFrame < Time.frameCount; break;
@@ -300,7 +297,7 @@ namespace StandIn
             if (c is MonoBehaviour mb)
             {
                 Retire(mb);
-                StopCoroutine(mb, null);
+                StopCoroutines(mb);
                 s_behaviours.Remove(mb);
             }
             c.m_destroyed = true;
