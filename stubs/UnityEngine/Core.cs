@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json;
 using StandIn;
 
 namespace UnityEngine
@@ -40,7 +41,8 @@ namespace UnityEngine
         // Files of the run stay beside the binaries, away from the user's home.
         public static string persistentDataPath { get { var p = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData", "persistent"); Directory.CreateDirectory(p); return p; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static void Quit() => World.Broadcast("OnApplicationQuit", null);
+        public static event Action quitting;
+        public static void Quit() { World.Broadcast("OnApplicationQuit", null); quitting?.Invoke(); }
         internal static void Reset() => targetFrameRate = -1;
     }
 
@@ -51,8 +53,8 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
-        public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogException(Exception exception) => Write("[Exception] ", exception);
+        public static void LogError(object message) { Engine.ErrorCount++; Write("[Error] ", message); }
+        public static void LogException(Exception exception) { Engine.ErrorCount++; Write("[Exception] ", exception); }
     }
 
     public static class StackTraceUtility
@@ -63,23 +65,15 @@ namespace UnityEngine
     // Kept in memory; Save writes them to a file under persistentDataPath, read back on first use.
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> s_prefs;
+        static Dictionary<string, string> s_prefs;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-        static Dictionary<string, object> Prefs
-        {
-            get
-            {
-                if (s_prefs == null)
-                    s_prefs = File.Exists(FilePath) && Json.Parse(File.ReadAllText(FilePath)) is Dictionary<string, object> d ? d : new Dictionary<string, object>();
-                return s_prefs;
-            }
-        }
-        internal static void Reset() => s_prefs = new Dictionary<string, object>();
+        static Dictionary<string, string> Prefs => s_prefs ?? (s_prefs = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>());
+        internal static void Reset() => s_prefs = new Dictionary<string, string>();
         public static void SetString(string key, string value) => Prefs[key] = value ?? "";
-        public static string GetString(string key) => Prefs.TryGetValue(key, out var v) && v is string s ? s : "";
+        public static string GetString(string key) => Prefs.TryGetValue(key, out var v) ? v : "";
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void DeleteKey(string key) => Prefs.Remove(key);
-        public static void Save() => File.WriteAllText(FilePath, Json.Write(Prefs));
+        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs));
     }
 
     public static class Screen

@@ -13,10 +13,11 @@ namespace UnityEngine
         [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
         [SerializeField] internal Vector3 m_LocalScale = Vector3.one;
 
-        public Transform parent { get => m_parent; set => SetParent(value, true); }
+        public Transform parent => m_parent;
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
+        public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : World.Roots(m_go.m_scene).IndexOf(m_go);
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) => World.SetParent(this, p, worldPositionStays);
@@ -32,9 +33,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
-        public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 position
         {
             get => m_parent == null ? m_LocalPosition : m_parent.TransformPoint(m_LocalPosition);
