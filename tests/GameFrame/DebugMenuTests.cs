@@ -30,6 +30,17 @@ namespace Rensaren.Tests.GameFrame
 			ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerClickHandler);
 		}
 
+		// Presses or lets go of the object, as the event system does for a held pointer.
+		static void Press(DebugMenu menu, string path, bool down)
+		{
+			var go = menu.transform.Find(path).gameObject;
+			var e = new PointerEventData(EventSystem.current);
+			if (down) ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
+			else ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
+		}
+
+		static void Click(DebugMenu menu, string path) => Click(menu.transform.Find(path).gameObject);
+
 		static DebugMenuNodeBase Child(DebugMenuNodeBase dir, string name) => dir.children.First(c => c.name == name);
 
 		static string PathText(DebugMenu menu) => menu.transform.Find("Menu/Path").GetComponent<TMP_Text>().text;
@@ -37,7 +48,7 @@ namespace Rensaren.Tests.GameFrame
 		// Holds the open button until the menu shows, then shows the directory (if given).
 		static void Open(DebugMenu menu, DebugMenuNodeBase dir = null)
 		{
-			menu.OpenButtonDown();
+			Press(menu, "OpenButton", true);
 			Engine.Frames(Mathf.CeilToInt(0.7f / Time.fixedDeltaTime));
 			if (dir != null) menu.SetActiveNode(dir);
 		}
@@ -46,15 +57,15 @@ namespace Rensaren.Tests.GameFrame
 		public void HoldingTheOpenButtonOpensTheMenu()
 		{
 			var menu = Boot();
-			menu.OpenButtonDown();
+			Press(menu, "OpenButton", true);
 			Engine.Frames(10);
-			menu.OpenButtonUp();
+			Press(menu, "OpenButton", false);
 			Engine.Frames(60);
 			Assert.False(menu.isOpen);
 			Open(menu);
 			Assert.True(menu.isOpen);
 			Assert.Equal("[00] ", PathText(menu));
-			menu.CloseButtonDown();
+			Click(menu, "Menu/CloseButton");
 			Assert.False(menu.isOpen);
 		}
 
@@ -83,14 +94,14 @@ namespace Rensaren.Tests.GameFrame
 			Click(Child(menu.systemNode, "数値調整").gameObject);
 			Assert.Equal("[02] /システム/数値調整", PathText(menu));
 			Assert.True(menu.transform.Find("Menu/BackButton").gameObject.activeSelf);
-			menu.DirectoryBackButtonDown();
+			Click(menu, "Menu/BackButton");
 			Assert.Equal("[01] /システム", PathText(menu));
 			Assert.Equal(menu.systemNode.children.Count, contents.childCount);
 
-			menu.CloseButtonDown();
+			Click(menu, "Menu/CloseButton");
 			Open(menu);
 			Assert.Equal("[01] /システム", PathText(menu));
-			menu.DirectoryBackButtonDown();
+			Click(menu, "Menu/BackButton");
 			Assert.False(menu.transform.Find("Menu/BackButton").gameObject.activeSelf);
 		}
 
