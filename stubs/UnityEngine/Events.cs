@@ -8,6 +8,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
 
@@ -62,15 +64,31 @@ namespace UnityEngine.Events
         [NonSerialized] List<Delegate> m_calls;
         internal List<Delegate> Calls => m_calls ?? (m_calls = new List<Delegate>());
         internal void InvokePersistent(Type[] types, params object[] args) { foreach (var c in m_PersistentCalls.m_Calls.ToArray()) c.Invoke(types, args); }
+        // Removes the runtime listeners; the stored calls stay.
+        public void RemoveAllListeners() => Calls.Clear();
     }
     [Serializable] public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Calls.Add(call);
+        public void RemoveListener(UnityAction call) => Calls.Remove(call);
         public void Invoke() { InvokePersistent(Type.EmptyTypes); foreach (UnityAction d in Calls.ToArray()) d(); }
     }
     [Serializable] public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
         public void Invoke(T0 arg0) { InvokePersistent(new[] { typeof(T0) }, arg0); foreach (UnityAction<T0> d in Calls.ToArray()) d(arg0); }
+    }
+    [Serializable] public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Calls.Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => Calls.Remove(call);
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(new[] { typeof(T0), typeof(T1) }, arg0, arg1); foreach (UnityAction<T0, T1> d in Calls.ToArray()) d(arg0, arg1); }
+    }
+    [Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Calls.Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Calls.Remove(call);
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokePersistent(new[] { typeof(T0), typeof(T1), typeof(T2) }, arg0, arg1, arg2); foreach (UnityAction<T0, T1, T2> d in Calls.ToArray()) d(arg0, arg1, arg2); }
     }
 }

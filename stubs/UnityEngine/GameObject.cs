@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true, m_isAsset;
-        internal int m_scene;
+        internal int m_scene, m_layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -18,6 +18,8 @@ namespace UnityEngine
         internal GameObject(string name, bool asset) { m_name = name ?? ""; m_isAsset = asset; World.Register(this); World.NewComponent(typeof(Transform), this); }
 
         public Transform transform => (Transform)m_components[0];
+        public GameObject gameObject => this;
+        public int layer { get => m_layer; set => m_layer = value; }
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy { get { for (var t = transform; t != null; t = t.m_parent) if (!t.m_go.m_activeSelf) return false; return !m_destroyed; } }
         public void SetActive(bool value) => World.SetActive(this, value);
@@ -27,7 +29,23 @@ namespace UnityEngine
         public Component GetComponent(Type type) { foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c; return null; }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public T[] GetComponents<T>() => Collect<T>(false, false, false).ToArray();
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { var l = Collect<T>(true, false, includeInactive); return l.Count > 0 ? l[0] : default; }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Collect<T>(true, false, includeInactive).ToArray();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Collect<T>(false, true, includeInactive).ToArray();
+        // The first active object of that name; a path ("a/b") also names its parents, and a leading '/' a root.
+        public static GameObject Find(string name)
+        {
+            var parts = name.TrimStart('/').Split('/');
+            foreach (var go in World.s_gameObjects)
+            {
+                if (go.m_isAsset || go.m_destroyed || !go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+                var t = go.transform; bool ok = true;
+                for (int i = parts.Length - 2; ok && i >= 0; i--) { t = t.m_parent; ok = t != null && t.name == parts[i]; }
+                if (ok && (!name.StartsWith("/") || t.m_parent == null)) return go;
+            }
+            return null;
+        }
 
         List<T> Collect<T>(bool children, bool parents, bool includeInactive)
         {
@@ -54,6 +72,11 @@ namespace UnityEngine
         internal override void SetName(string n) { if (m_go != null) m_go.name = n; else m_name = n; }
         public Component GetComponent(Type type) => m_go.GetComponent(type);
         public T GetComponent<T>() => m_go.GetComponent<T>();
+        public T[] GetComponents<T>() => m_go.GetComponents<T>();
+        public bool TryGetComponent<T>(out T component) => m_go.TryGetComponent(out component);
+        public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_go.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component

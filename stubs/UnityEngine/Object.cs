@@ -20,6 +20,7 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && m_destroyed;
         public override int GetHashCode() => m_id;
         public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
@@ -31,7 +32,9 @@ namespace UnityEngine
         public static Object Instantiate(Object original) => World.Instantiate(original, null);
         public static T Instantiate<T>(T original) where T : Object => (T)World.Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)World.Instantiate(original, parent);
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)World.Instantiate(original, parent, instantiateInWorldSpace);
 
+        public static T FindObjectOfType<T>() where T : Object { var l = World.Find(typeof(T), true); return l.Count > 0 ? (T)l[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object => World.Find(typeof(T), false).ConvertAll(o => (T)o).ToArray();
     }
 

@@ -51,6 +51,7 @@ namespace StandIn
                     var go = new GameObject((string)od["name"] ?? "GameObject", true);
                     made.Add(go);
                     if (od["active"]?.Type == JTokenType.Boolean) go.m_activeSelf = (bool)od["active"];
+                    if (od["layer"] != null) go.m_layer = (int)od["layer"];
                     if (od["id"] != null) ids[(string)od["id"]] = go;
                     if (od["components"] is JArray comps)
                         foreach (JObject cd in comps)

@@ -77,6 +77,23 @@ namespace StandIn
             if (system.subSystemList != null) foreach (var s in system.subSystemList) Run(s);
         }
 
+        // Physics finds no contact by itself: a caller raises the engine's trigger message ("OnTriggerEnter", "OnTriggerStay",
+        // "OnTriggerExit") for two touching colliders, and each side's object (and its body's object) gets it with the other collider.
+        public static void RaiseTrigger(string message, Collider collider, Collider other)
+        {
+            if (!Touching(collider, other)) return;
+            World.SendContact(collider, message, other);
+            World.SendContact(other, message, collider);
+        }
+        // The same for "OnCollisionEnter"/"OnCollisionStay"/"OnCollisionExit", with one contact point (normal pointing toward collider's side).
+        public static void RaiseCollision(string message, Collider collider, Collider other, Vector3 point, Vector3 normal)
+        {
+            if (!Touching(collider, other)) return;
+            World.SendContact(collider, message, new Collision { m_Collider = other, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = normal } } });
+            World.SendContact(other, message, new Collision { m_Collider = collider, m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = -normal } } });
+        }
+        static bool Touching(Collider a, Collider b) => a != null && b != null && a.enabled && b.enabled && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy;
+
         public static void Reset()
         {
             World.Clear();
@@ -84,6 +101,7 @@ namespace StandIn
             PlayerLoop.s_current = PlayerLoop.GetDefaultPlayerLoop();
             Time.Reset();
             PlayerPrefs.Reset();
+            UnityEngine.Random.Reset();
             Application.Reset();
             ErrorCount = 0;
             Resetting?.Invoke();

@@ -54,8 +54,21 @@ namespace StandIn
         {
             var c = New<Component>(t);
             c.m_go = go; go.m_components.Add(c);
-            if (c is MonoBehaviour mb) s_behaviours.Add(mb);
+            if (c is MonoBehaviour mb) s_behaviours.Insert(OrderSlot(ExecutionOrder(t)), mb);
             return c;
+        }
+        // Behaviours stay sorted by [DefaultExecutionOrder] (0 without), in creation order within one order.
+        static readonly Dictionary<Type, int> s_orders = new Dictionary<Type, int>();
+        static int ExecutionOrder(Type t)
+        {
+            if (!s_orders.TryGetValue(t, out var o)) s_orders[t] = o = (t.GetCustomAttributes(typeof(DefaultExecutionOrder), true) is object[] a && a.Length > 0) ? ((DefaultExecutionOrder)a[0]).order : 0;
+            return o;
+        }
+        static int OrderSlot(int order)
+        {
+            int i = s_behaviours.Count;
+            while (i > 0 && ExecutionOrder(s_behaviours[i - 1].GetType()) > order) i--;
+            return i;
         }
         internal static Component AddComponent(GameObject go, Type t)
         {
@@ -110,6 +123,7 @@ namespace StandIn
         {
             foreach (var c in go.m_components.ToArray())
                 if (c is MonoBehaviour mb && mb.m_enabledCalled) { mb.m_enabledCalled = false; StopCoroutines(mb); Send(mb, "OnDisable"); }
+                else if (c is Animator a && a.m_Enabled) a.ResetOnDisable();
             foreach (var t in go.transform.m_children.ToArray()) Sleep(t.m_go);
         }
         internal static void SetActive(GameObject go, bool value)
@@ -124,6 +138,7 @@ namespace StandIn
         {
             if (b.m_Enabled == value) return;
             b.m_Enabled = value;
+            if (!value && b is Animator a && b.m_go.activeInHierarchy) a.ResetOnDisable();
             if (!(b is MonoBehaviour mb) || !mb.m_awoken || mb.m_destroyed || !mb.m_go.activeInHierarchy) return;
             if (value && !mb.m_enabledCalled) { mb.m_enabledCalled = true; Send(mb, "OnEnable"); }
             else if (!value && mb.m_enabledCalled) { mb.m_enabledCalled = false; Send(mb, "OnDisable"); }
@@ -149,6 +164,19 @@ namespace StandIn
             if (before) Sleep(t.m_go); else Wake(t.m_go);
         }
 
+        internal static void SetSiblingIndex(Transform t, int index)
+        {
+            if (t.m_parent != null)
+            {
+                var l = t.m_parent.m_children; l.Remove(t);
+                l.Insert(Math.Max(0, Math.Min(index, l.Count)), t);
+                return;
+            }
+            var roots = Roots(t.m_go.m_scene); roots.Remove(t.m_go);
+            s_gameObjects.Remove(t.m_go);
+            if (index < roots.Count) s_gameObjects.Insert(s_gameObjects.IndexOf(roots[Math.Max(0, index)]), t.m_go); else s_gameObjects.Add(t.m_go);
+        }
+
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
         internal static MethodInfo FindMethod(Type type, string name)
         {
@@ -165,6 +193,16 @@ namespace StandIn
             if (m == null) return null;
             try { return m.Invoke(o, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+        }
+        // A contact message goes to every behaviour (enabled or not) on the collider's object and on its body's object.
+        internal static void SendContact(Collider c, string name, object arg)
+        {
+            var targets = new List<GameObject> { c.gameObject };
+            var bodies = c.GetComponentsInParent<Rigidbody>();
+            if (bodies.Length > 0 && bodies[0].gameObject != c.gameObject) targets.Add(bodies[0].gameObject);
+            foreach (var go in targets)
+                foreach (var comp in go.m_components.ToArray())
+                    if (comp is MonoBehaviour mb && !mb.m_destroyed && mb.m_awoken) Send(mb, name, arg);
         }
         internal static void Broadcast(string name, object arg)
         {
@@ -313,7 +351,7 @@ namespace StandIn
 
         // ---- instantiate ----
         // With a parent, the copy keeps its local values under it.
-        internal static Object Instantiate(Object original, Transform parent)
+        internal static Object Instantiate(Object original, Transform parent, bool worldSpace = false)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject || original is Component)
@@ -328,6 +366,12 @@ namespace StandIn
                     foreach (var kv in map) if (kv.Key is Component c) Serial.CopyFields(c, kv.Value, map);
                     root.name = srcGo.name + "(Clone)";
                     if (parent != null) { root.transform.m_parent = parent; parent.m_children.Add(root.transform); }
+                    if (parent != null && worldSpace)
+                    {
+                        var src = srcGo.transform; var ps = parent.lossyScale; var ss = src.lossyScale;
+                        root.transform.position = src.position; root.transform.rotation = src.rotation;
+                        root.transform.m_LocalScale = new Vector3(ss.x / ps.x, ss.y / ps.y, ss.z / ps.z);
+                    }
                 }
                 finally { s_building--; }
                 Wake(root);
@@ -350,7 +394,7 @@ namespace StandIn
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             var dst = new GameObject(src.name, false);
-            dst.m_activeSelf = src.m_activeSelf;
+            dst.m_activeSelf = src.m_activeSelf; dst.m_layer = src.m_layer;
             map[src] = dst;
             if (src.transform.GetType() != typeof(Transform)) ReplaceTransform(dst, src.transform.GetType());
             map[src.transform] = dst.transform;
