@@ -409,7 +409,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
                 // The parent is chosen from the prefab asset's Priority before instantiation. For
                 // example, a priority with value 2 parents the element under the third child of
                 // the CanvasGroup.
-                UXElementPriority ePriority = assetT.Priority;
+                UXElementPriority ePriority = (UXElementPriority)assetT.Priority;
                 return parentArray[(int)ePriority];
             }
         );
