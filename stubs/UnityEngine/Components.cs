@@ -21,11 +21,33 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] bool m_Enabled = true;
+        [SerializeField] Material m_Material;
+        Material m_instance;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        // The renderer's own copy of its material, made on first use.
+        public Material material
+        {
+            get { if (m_instance == null) { m_instance = new Material(m_Material); StandIn.World.s_others.Add(m_instance); } return m_instance; }
+            set { m_Material = value; m_instance = value; }
+        }
     }
     public class MeshRenderer : Renderer { }
 
-    public sealed class Texture2D : Object { }
-    public sealed class Sprite : Object { }
+    // Pixels are not kept: reading the screen and applying change nothing.
+    public sealed class Texture2D : Texture
+    {
+        [SerializeField] int m_Width, m_Height;
+        public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
+        Texture2D() { }
+        public int width => m_Width;
+        public int height => m_Height;
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void Apply() { }
+    }
+    public sealed class Sprite : Object
+    {
+        [SerializeField] Rect m_Rect;
+        public Rect rect => m_Rect;
+    }
     public sealed class AudioClip : Object { }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Time, Application, Debug, PlayerPrefs, Screen, SystemInfo, QualitySettings and StackTraceUtility.
+// Stand-in for UnityEngine's Time, Application, Debug, PlayerPrefs, Screen, SystemInfo, QualitySettings, StackTraceUtility, the legacy
+// Input manager (no axes: the parts read the Input System), KeyCode and UnityEngine.Profiling.Profiler (no profiler attached).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -41,6 +42,9 @@ namespace UnityEngine
         // Files of the run stay beside the binaries, away from the user's home.
         public static string persistentDataPath { get { var p = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInData", "persistent"); Directory.CreateDirectory(p); return p; } }
         public static int targetFrameRate { get; set; } = -1;
+        public static bool isPlaying => true;
+        public static bool runInBackground { get; set; }
+        public static string unityVersion => "StandIn";
         public static event Action quitting;
         public static void Quit() { World.Broadcast("OnApplicationQuit", null); quitting?.Invoke(); }
         internal static void Reset() => targetFrameRate = -1;
@@ -54,6 +58,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
         public static void LogError(object message) { Engine.ErrorCount++; Write("[Error] ", message); }
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) { Engine.ErrorCount++; Write("[Exception] ", exception); }
     }
 
@@ -90,6 +95,7 @@ namespace UnityEngine
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => 0;
         public static string graphicsDeviceName => "Null Device";
+        public static string graphicsDeviceVersion => "Null";
         public static int graphicsMemorySize => 0;
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.Null;
         public static int graphicsShaderLevel => 0;
@@ -101,6 +107,40 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
+    }
+
+    // The legacy input manager has no axes set up (the parts read devices through the Input System).
+    public static class Input
+    {
+        public static float GetAxis(string axisName) => 0f;
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Comma = 44, Minus = 45, Period = 46, Slash = 47,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Colon = 58, Semicolon = 59, At = 64, LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9,
+        CapsLock = 301, ScrollLock, RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Print = 316,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+    }
+}
+
+namespace UnityEngine.Profiling
+{
+    // Samples go nowhere; the allocated memory is the managed heap's size.
+    public static class Profiler
+    {
+        public static void BeginSample(string name) { }
+        public static void EndSample() { }
+        public static long GetTotalAllocatedMemoryLong() => GC.GetTotalMemory(false);
     }
 }
 

@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true, m_isAsset;
         internal int m_scene, m_layer;
+        internal string m_tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }

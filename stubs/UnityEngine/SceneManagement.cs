@@ -14,6 +14,8 @@ namespace UnityEngine.SceneManagement
         World.SceneData Data => World.GetScene(m_Handle);
         public string name => Data?.name;
         public bool isLoaded => Data != null;
+        public bool IsValid() => Data != null;
+        public GameObject[] GetRootGameObjects() => World.Roots(m_Handle).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene o) => m_Handle == o.m_Handle;
@@ -24,6 +26,13 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene(World.s_activeScene);
+        // New objects go to the active scene.
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded || scene.handle == World.DontDestroyHandle) return false;
+            World.s_activeScene = scene.handle;
+            return true;
+        }
 
         internal static Scene Load(string name, LoadSceneMode mode)
         {

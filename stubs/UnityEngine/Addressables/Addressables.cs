@@ -1,5 +1,6 @@
 // Stand-in for the Addressables package (UnityEngine.AddressableAssets, UnityEngine.ResourceManagement.*): catalogs list the keys
-// under <base>/Addressables; a scene key loads an empty scene; operations are done when returned.
+// under <base>/Addressables; a key loads <base>/Addressables/<key>.json, a label every asset file whose "labels" list names it;
+// a scene key loads an empty scene; operations are done when returned; releasing an instantiation's handle destroys the instance.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,8 +15,15 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
     internal sealed class Op
     {
-        public object result; public Exception error;
+        public object result; public Exception error; public bool released;
         public AsyncOperationStatus status => error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
+    }
+
+    public struct AsyncOperationHandle
+    {
+        internal readonly Op m_op;
+        internal AsyncOperationHandle(Op op) { m_op = op; }
+        public bool IsValid() => m_op != null && !m_op.released;
     }
 
     public struct AsyncOperationHandle<TObject>
@@ -26,8 +34,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public AsyncOperationStatus Status => m_op?.status ?? AsyncOperationStatus.None;
         public TObject Result => m_op?.result is TObject t ? t : default;
         public Exception OperationException => m_op?.error;
-        public bool IsValid() => m_op != null;
+        public bool IsValid() => m_op != null && !m_op.released;
+        public System.Threading.Tasks.Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
         public event Action<AsyncOperationHandle<TObject>> Completed { add { if (m_op != null) value(this); } remove { } }
+        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> h) => new AsyncOperationHandle(h.m_op);
     }
 }
 
@@ -37,6 +47,8 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
     {
         internal Scene m_Scene;
         public Scene Scene => m_Scene;
+        // Stand-in scenes are active once loaded.
+        public AsyncOperation ActivateAsync() => new AsyncOperation();
         public bool Equals(SceneInstance o) => m_Scene == o.m_Scene;
         public override bool Equals(object o) => o is SceneInstance s && Equals(s);
         public override int GetHashCode() => m_Scene.GetHashCode();
@@ -75,8 +87,9 @@ namespace UnityEngine.AddressableAssets
             public override string ToString() => LocatorId;
         }
         static readonly List<IResourceLocator> s_locators = new List<IResourceLocator>();
+        static readonly HashSet<GameObject> s_instances = new HashSet<GameObject>();
         static Addressables() { Engine.Resetting += Reset; Reset(); }
-        static void Reset() { s_locators.Clear(); s_locators.Add(new FolderLocator { LocatorId = "AddressablesMainContentCatalog" }); }
+        static void Reset() { s_locators.Clear(); s_locators.Add(new FolderLocator { LocatorId = "AddressablesMainContentCatalog" }); s_instances.Clear(); }
 
         public static IEnumerable<IResourceLocator> ResourceLocators => s_locators;
         public static void ClearResourceLocators() => s_locators.Clear();
@@ -92,6 +105,52 @@ namespace UnityEngine.AddressableAssets
         static AsyncOperationHandle<T> Done<T>(object result, Exception e = null) => new AsyncOperationHandle<T>(new Op { result = result, error = e });
         static string Key(object key) => key is AssetReference r ? r.AssetGUID : key?.ToString();
 
+        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
+        {
+            var k = Key(key);
+            var o = Assets.Fit(Assets.Addressable(k, typeof(TObject)), typeof(TObject));
+            return o == null ? Done<TObject>(null, new Exception("No Addressables asset for key '" + k + "' of type " + typeof(TObject).Name)) : Done<TObject>(o);
+        }
+        // Every asset whose file lists the label (or the one asset of that key), each given to the callback.
+        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback = null)
+        {
+            var list = new List<TObject>();
+            foreach (var k in Assets.Labelled(Key(key)))
+                if (Assets.Fit(Assets.Addressable(k, typeof(TObject)), typeof(TObject)) is TObject t) { list.Add(t); callback?.Invoke(t); }
+            return list.Count == 0 ? Done<IList<TObject>>(null, new Exception("No Addressables assets for key '" + Key(key) + "'")) : Done<IList<TObject>>(list);
+        }
+
+        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true)
+        {
+            var h = LoadAssetAsync<GameObject>(key);
+            if (h.Status == AsyncOperationStatus.Failed) return h;
+            var go = Object.Instantiate(h.Result, parent, instantiateInWorldSpace);
+            s_instances.Add(go);
+            return Done<GameObject>(go);
+        }
+        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true)
+        {
+            var h = InstantiateAsync(key, parent, false, trackHandle);
+            if (h.Status == AsyncOperationStatus.Succeeded) h.Result.transform.SetPositionAndRotation(position, rotation);
+            return h;
+        }
+        // Releasing an instantiation's handle destroys its instance; an asset stays loaded (the stand-in keeps it cached).
+        public static void Release(AsyncOperationHandle handle) => ReleaseOp(handle.m_op);
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) => ReleaseOp(handle.m_op);
+        public static void Release<TObject>(TObject obj) { }
+        static void ReleaseOp(Op op)
+        {
+            if (op == null) return;
+            op.released = true;
+            if (op.result is GameObject go && s_instances.Remove(go)) Object.Destroy(go);
+        }
+        public static bool ReleaseInstance(GameObject instance)
+        {
+            if (instance == null || !s_instances.Remove(instance)) return false;
+            Object.Destroy(instance);
+            return true;
+        }
+
         public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
         {
             var k = Key(key);
@@ -103,6 +162,13 @@ namespace UnityEngine.AddressableAssets
             World.UnloadScene(scene.Scene.handle);
             return Done<SceneInstance>(scene);
         }
+        public static AsyncOperationHandle<SceneInstance> UnloadSceneAsync(AsyncOperationHandle<SceneInstance> handle, bool autoReleaseHandle = true)
+        {
+            var h = UnloadSceneAsync(handle.Result, autoReleaseHandle);
+            if (autoReleaseHandle && handle.m_op != null) handle.m_op.released = true;
+            return h;
+        }
+        public static AsyncOperationHandle<SceneInstance> UnloadScene(AsyncOperationHandle<SceneInstance> handle, bool autoReleaseHandle = true) => UnloadSceneAsync(handle, autoReleaseHandle);
     }
 
     [Serializable]

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -52,6 +53,7 @@ namespace StandIn
                     made.Add(go);
                     if (od["active"]?.Type == JTokenType.Boolean) go.m_activeSelf = (bool)od["active"];
                     if (od["layer"] != null) go.m_layer = (int)od["layer"];
+                    if (od["tag"] != null) go.m_tag = (string)od["tag"];
                     if (od["id"] != null) ids[(string)od["id"]] = go;
                     if (od["components"] is JArray comps)
                         foreach (JObject cd in comps)
@@ -106,12 +108,25 @@ namespace StandIn
             if (o != null || t == null) return o;
             Object blank = null;
             if (t == typeof(Sprite)) blank = new Sprite();
-            else if (t == typeof(Texture2D)) blank = new Texture2D();
+            else if (t == typeof(Texture2D)) blank = new Texture2D(4, 4);
             else if (t == typeof(AudioClip)) blank = new AudioClip();
             if (blank == null) return null;
             blank.name = Path.GetFileName(key);
             World.s_others.Add(blank);
             return s_cache["Addressables/" + key] = blank;
+        }
+        // Addressables keys of the asset files whose top-level "labels" list names the label; a key of a file itself is its own label.
+        internal static List<string> Labelled(string label)
+        {
+            var keys = new List<string>();
+            var dir = Path.Combine(Root, "Addressables");
+            if (label == null || !Directory.Exists(dir)) return keys;
+            if (File.Exists(Path.Combine(dir, label + ".json"))) { keys.Add(label); return keys; }
+            foreach (var f in Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories))
+                if (Serial.Parse(File.ReadAllText(f)) is JObject d && d["labels"] is JArray labels && labels.Any(l => (string)l == label))
+                    keys.Add(f.Substring(dir.Length + 1, f.Length - dir.Length - 6).Replace('\\', '/'));
+            keys.Sort(StringComparer.Ordinal);
+            return keys;
         }
         // An object given for a Component-typed value means that object's component of the type; a component for a GameObject means its object.
         internal static Object Fit(Object o, Type t)

@@ -278,6 +278,7 @@ namespace StandIn
                 bool ready;
                 switch (c.m_wait)
                 {
+                    case WaitForEndOfFrame _: ready = endOfFrame; break;
                     case WaitForSeconds _: ready = !endOfFrame && Time.time >= c.m_resumeAt; break;
                     case Coroutine other: ready = !endOfFrame && other.m_done; break;
                     default: ready = !endOfFrame && c.m_waitFrame < Time.frameCount; break;
@@ -394,7 +395,7 @@ namespace StandIn
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             var dst = new GameObject(src.name, false);
-            dst.m_activeSelf = src.m_activeSelf; dst.m_layer = src.m_layer;
+            dst.m_activeSelf = src.m_activeSelf; dst.m_layer = src.m_layer; dst.m_tag = src.m_tag;
             map[src] = dst;
             if (src.transform.GetType() != typeof(Transform)) ReplaceTransform(dst, src.transform.GetType());
             map[src.transform] = dst.transform;
