@@ -38,7 +38,7 @@ namespace UnityEngine.InputSystem
 			{
 				onBeforeUpdate = null; onAfterUpdate = null; onDeviceChange = null;
 				settings = new InputSettings();
-				devices.Clear(); enabledActions.Clear(); Touch.Clear();
+				devices.Clear(); enabledActions.Clear(); Touch.Clear(); InputActionRebindingExtensions.RebindingOperation.s_Running.Clear();
 			};
 		}
 
@@ -62,6 +62,14 @@ namespace UnityEngine.InputSystem
 
 		internal static InputControl Resolve(string path) => Find(Layout(path, out var rest))?.Find(rest);
 
+		// Whether a binding path names the control or a control above it: "<Keyboard>" matches every key.
+		internal static bool Matches(string path, InputControl control)
+		{
+			var own = control.bindingPath;
+			return string.Equals(own, path, StringComparison.OrdinalIgnoreCase)
+				|| own.StartsWith(path.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase);
+		}
+
 		static InputDevice Find(string layout) => devices.Find(d => string.Equals(d.GetType().Name, layout, StringComparison.OrdinalIgnoreCase));
 
 		static string Layout(string path, out string rest)
@@ -77,6 +85,7 @@ namespace UnityEngine.InputSystem
 			foreach (var device in devices) device.Update();
 			Touch.Update();
 			foreach (var action in enabledActions.ToArray()) action.Evaluate();
+			foreach (var rebinding in InputActionRebindingExtensions.RebindingOperation.s_Running.ToArray()) rebinding.Update();
 			onAfterUpdate?.Invoke();
 		}
 	}

@@ -11,7 +11,9 @@ namespace Cysharp.Threading.Tasks
 {
 	public enum PlayerLoopTiming
 	{
+		FixedUpdate,
 		Update,
+		LastUpdate,
 	}
 
 	internal static class PlayerLoopHelper
@@ -63,6 +65,26 @@ namespace Cysharp.Threading.Tasks
 			if (delayFrameCount < 0) throw new ArgumentOutOfRangeException(nameof(delayFrameCount));
 			int start = Time.frameCount;
 			return Wait(() => Time.frameCount - start >= delayFrameCount, delayTiming, cancellationToken);
+		}
+
+		// Waits for the timing's next run.
+		public static UniTask Yield(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
+			=> Wait(() => true, timing, cancellationToken);
+
+		// The end of the frame: after the frame's last player-loop category.
+		public static UniTask WaitForEndOfFrame(CancellationToken cancellationToken = default)
+			=> Wait(() => true, PlayerLoopTiming.LastUpdate, cancellationToken);
+
+		// Counts time at the timing's runs: scaled game time, or real time when ignoreTimeScale.
+		public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
+			=> Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale, delayTiming, cancellationToken);
+
+		public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
+		{
+			if (delayTimeSpan < TimeSpan.Zero) throw new ArgumentOutOfRangeException(nameof(delayTimeSpan));
+			float seconds = (float)delayTimeSpan.TotalSeconds;
+			float start = ignoreTimeScale ? Time.unscaledTime : Time.time;
+			return Wait(() => (ignoreTimeScale ? Time.unscaledTime : Time.time) - start >= seconds, delayTiming, cancellationToken);
 		}
 
 		// The condition is first checked at the timing's next run, never at the call.

@@ -36,6 +36,12 @@ namespace Cysharp.Threading.Tasks
 
 		public Awaiter GetAwaiter() => new Awaiter(promise);
 
+		public static UniTask CompletedTask => default;
+		public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
+
+		// Starts the async method and lets it run on by itself.
+		public static void Void(Func<UniTaskVoid> asyncAction) => asyncAction().Forget();
+
 		public readonly struct Awaiter : ICriticalNotifyCompletion
 		{
 			readonly Promise promise;
@@ -82,6 +88,54 @@ namespace Cysharp.Threading.Tasks
 
 	public static class UniTaskExtensions
 	{
+		// The task's outcome, or OperationCanceledException as soon as the token is canceled (the task itself runs on).
+		public static UniTask WithCancellation(this UniTask task, CancellationToken cancellationToken)
+		{
+			var awaiter = task.GetAwaiter();
+			if (awaiter.IsCompleted || !cancellationToken.CanBeCanceled) return task;
+			var promise = new Promise();
+			Watch(promise, cancellationToken);
+			awaiter.OnCompleted(() =>
+			{
+				if (promise.IsCompleted) return;
+				try { awaiter.GetResult(); promise.SetResult(); }
+				catch (Exception e) { promise.SetException(e); }
+			});
+			return new UniTask(promise);
+		}
+
+		public static UniTask<T> WithCancellation<T>(this UniTask<T> task, CancellationToken cancellationToken)
+		{
+			var awaiter = task.GetAwaiter();
+			if (awaiter.IsCompleted || !cancellationToken.CanBeCanceled) return task;
+			var promise = new Promise<T>();
+			Watch(promise, cancellationToken);
+			awaiter.OnCompleted(() =>
+			{
+				if (promise.IsCompleted) return;
+				try { promise.SetResult(awaiter.GetResult()); }
+				catch (Exception e) { promise.SetException(e); }
+			});
+			return new UniTask<T>(promise);
+		}
+
+		static void Watch(Promise promise, CancellationToken token)
+		{
+			if (token.IsCancellationRequested) { promise.SetCanceled(token); return; }
+			token.Register(() => { if (!promise.IsCompleted) promise.SetCanceled(token); });
+		}
+
+		public static void Forget<T>(this UniTask<T> task)
+		{
+			var awaiter = task.GetAwaiter();
+			void Observe()
+			{
+				try { awaiter.GetResult(); }
+				catch (Exception e) { UniTaskScheduler.Publish(e); }
+			}
+			if (awaiter.IsCompleted) Observe(); else awaiter.OnCompleted(Observe);
+		}
+
 		// Without a handler, cancellation is dropped and other exceptions are logged, as UniTask does.
 		public static void Forget(this UniTask task, Action<Exception> exceptionHandler = null)
 		{

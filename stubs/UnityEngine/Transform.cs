@@ -47,10 +47,4 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p) { var s = lossyScale; var v = Quaternion.Inverse(rotation) * (p - position); return new Vector3(v.x / s.x, v.y / s.y, v.z / s.z); }
     }
-
-    public sealed class RectTransform : Transform
-    {
-        [SerializeField] internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-    }
 }

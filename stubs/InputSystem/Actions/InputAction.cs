@@ -9,9 +9,24 @@ namespace UnityEngine.InputSystem
 {
 	public enum InputActionType { Value, Button, PassThrough }
 
+	// A binding's path, the override set over it, and the groups (";"-separated) it belongs to. As a mask, a binding
+	// matches another when each of its set parts does (path against the effective path, a group in common).
 	public struct InputBinding
 	{
 		public string path { get; set; }
+		public string overridePath { get; set; }
+		public string groups { get; set; }
+		public string effectivePath => overridePath ?? path;
+
+		internal bool Matches(InputBinding binding)
+		{
+			if (path != null && !string.Equals(path, binding.effectivePath, StringComparison.OrdinalIgnoreCase)) return false;
+			if (groups == null) return true;
+			var theirs = (binding.groups ?? "").Split(';');
+			foreach (var group in groups.Split(';'))
+				if (Array.Exists(theirs, g => string.Equals(g, group, StringComparison.OrdinalIgnoreCase))) return true;
+			return false;
+		}
 	}
 
 	public sealed class InputAction
@@ -25,6 +40,7 @@ namespace UnityEngine.InputSystem
 		public string processors { get; }
 		public InputActionMap actionMap { get; internal set; }
 		public bool enabled { get; private set; }
+		public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings.ToArray());
 		public event Action<CallbackContext> started, performed, canceled;
 
 		public InputAction(string name = null, InputActionType type = default, string binding = null, string processors = null)
@@ -61,7 +77,8 @@ namespace UnityEngine.InputSystem
 			var value = Vector2.zero;
 			foreach (var binding in m_Bindings)
 			{
-				var read = InputSystem.Resolve(binding.path)?.Read() ?? Vector2.zero;
+				if (string.IsNullOrEmpty(binding.effectivePath)) continue;
+				var read = InputSystem.Resolve(binding.effectivePath)?.Read() ?? Vector2.zero;
 				if (read.sqrMagnitude > value.sqrMagnitude) value = read;
 			}
 			if (processors != null && processors.IndexOf("invert", StringComparison.OrdinalIgnoreCase) >= 0) value = -value;
@@ -171,5 +188,14 @@ namespace UnityEngine.InputSystem
 		}
 
 		public static void AddBinding(this InputAction action, string path) => action.m_Bindings.Add(new InputBinding { path = path });
+
+		// Points at one binding of an action (index -1: none).
+		public struct BindingSyntax
+		{
+			readonly InputAction m_Action;
+			readonly int m_BindingIndex;
+			internal BindingSyntax(InputAction action, int bindingIndex) { m_Action = action; m_BindingIndex = bindingIndex; }
+			public InputBinding binding => m_BindingIndex >= 0 ? m_Action.m_Bindings[m_BindingIndex] : default;
+		}
 	}
 }

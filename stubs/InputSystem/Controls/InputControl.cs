@@ -8,11 +8,23 @@ namespace UnityEngine.InputSystem
 	public abstract class InputControl
 	{
 		readonly Dictionary<string, InputControl> m_Children = new Dictionary<string, InputControl>(StringComparer.OrdinalIgnoreCase);
+		InputControl m_Parent;
 		public string name { get; }
 
 		protected InputControl(string name) { this.name = name; }
 
-		internal T Add<T>(T child) where T : InputControl { m_Children[child.name] = child; return child; }
+		internal T Add<T>(T child) where T : InputControl { m_Children[child.name] = child; child.m_Parent = this; return child; }
+
+		// The control's path as a binding names it: "<Keyboard>/a", "<Gamepad>/dpad/up".
+		internal string bindingPath => m_Parent == null ? "<" + name + ">" : m_Parent.bindingPath + "/" + name;
+
+		// This control and all below it.
+		internal IEnumerable<InputControl> Controls()
+		{
+			yield return this;
+			foreach (var child in new List<InputControl>(m_Children.Values))
+				foreach (var c in child.Controls()) yield return c;
+		}
 		internal virtual InputControl Child(string childName) => m_Children.TryGetValue(childName, out var c) ? c : null;
 
 		internal InputControl Find(string path)
@@ -45,11 +57,11 @@ namespace UnityEngine.InputSystem.Controls
 {
 	public class AxisControl : InputControl<float>
 	{
-		internal float pending, value;
+		internal float pending, value, previous;
 		internal AxisControl(string name) : base(name) { }
 		public override float ReadValue() => value;
 		internal override Vector2 Read() => new Vector2(value, 0f);
-		internal override bool Commit() { var old = value; value = pending; return value != old; }
+		internal override bool Commit() { previous = value; value = pending; return value != previous; }
 	}
 
 	public class ButtonControl : AxisControl
@@ -57,6 +69,18 @@ namespace UnityEngine.InputSystem.Controls
 		internal const float PressPoint = 0.5f;
 		internal ButtonControl(string name) : base(name) { }
 		public bool isPressed => value >= PressPoint;
+		internal bool wasPressedThisUpdate => value >= PressPoint && previous < PressPoint;
+	}
+
+	// A keyboard key; its Key is named as its control ("a", "space", "1" is Digit1).
+	public class KeyControl : ButtonControl
+	{
+		internal KeyControl(string name) : base(name)
+		{
+			var keyName = name.Length > 0 && char.IsDigit(name[0]) && !name.Contains(" ") ? "Digit" + name : name;
+			keyCode = Enum.TryParse(keyName, true, out Key key) && !char.IsDigit(keyName[0]) ? key : Key.None;
+		}
+		public Key keyCode { get; }
 	}
 
 	public class Vector2Control : InputControl<Vector2>

@@ -13,9 +13,10 @@ namespace UnityEngine.InputSystem
 
 	public class Keyboard : InputDevice
 	{
+		public static Keyboard current => InputSystem.Current<Keyboard>();
 		internal Keyboard() : base("Keyboard") { }
 		// Every key name ("space", "enter", "a", "upArrow", ...) is a key, made when first named.
-		internal override InputControl Child(string childName) => base.Child(childName) ?? Add(new ButtonControl(childName));
+		internal override InputControl Child(string childName) => base.Child(childName) ?? Add(new KeyControl(childName));
 	}
 
 	public class Mouse : InputDevice

@@ -1,4 +1,6 @@
 // Stand-in for Unity's UI package: EventSystem keeps the current one and the selected GameObject; BaseInputModule is the base of input modules.
+using System.Collections.Generic;
+
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
@@ -9,6 +11,7 @@ namespace UnityEngine.EventSystems
 
         GameObject m_selected;
         public bool alreadySelecting { get; private set; }
+        public GameObject currentSelectedGameObject => m_selected;
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
@@ -24,8 +27,11 @@ namespace UnityEngine.EventSystems
             alreadySelecting = false;
         }
 
-        void OnEnable() { if (s_current == null) s_current = this; }
-        void OnDisable() { if (s_current == this) s_current = null; }
+        // Nothing is drawn, so no raycaster hits anything: the list comes back empty.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+
+        protected override void OnEnable() { if (s_current == null) s_current = this; }
+        protected override void OnDisable() { if (s_current == this) s_current = null; }
     }
 
     public abstract class BaseInputModule : UIBehaviour

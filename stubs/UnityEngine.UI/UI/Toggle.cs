@@ -46,8 +46,8 @@ namespace UnityEngine.UI
 
         public virtual void OnSubmit(BaseEventData eventData) => Flip();
 
-        void OnEnable() { if (m_Group != null && !m_Group.m_toggles.Contains(this)) m_Group.m_toggles.Add(this); }
-        void OnDisable() { m_Group?.m_toggles.Remove(this); }
+        protected override void OnEnable() { base.OnEnable(); if (m_Group != null && !m_Group.m_toggles.Contains(this)) m_Group.m_toggles.Add(this); }
+        protected override void OnDisable() { m_Group?.m_toggles.Remove(this); base.OnDisable(); }
     }
 
     public class ToggleGroup : UIBehaviour

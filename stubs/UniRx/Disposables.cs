@@ -1,0 +1,34 @@
+// Stand-in for UniRx's AddTo (namespace UniRx): ties a subscription's life to a GameObject's.
+using System;
+using UnityEngine;
+using UniRx.Triggers;
+
+namespace UniRx
+{
+	public static class DisposableExtensions
+	{
+		// Disposed when the GameObject is destroyed; a null or destroyed one disposes it at once.
+		public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
+		{
+			if (gameObject == null)
+			{
+				disposable.Dispose();
+				return disposable;
+			}
+			var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
+			if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
+			trigger.AddDisposableOnDestroy(disposable);
+			return disposable;
+		}
+
+		public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable
+		{
+			if (gameObjectComponent == null)
+			{
+				disposable.Dispose();
+				return disposable;
+			}
+			return AddTo(disposable, gameObjectComponent.gameObject);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for Unity's UI package: RawImage, a graphic holding its texture; nothing is drawn.
+namespace UnityEngine.UI
+{
+    public class RawImage : MaskableGraphic
+    {
+    }
+}
