@@ -11,6 +11,8 @@ namespace UnityEngine.EventSystems
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
     public enum MoveDirection { Left, Up, Right, Down, None }
 
@@ -31,6 +33,7 @@ namespace UnityEngine.EventSystems
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
         public MoveDirection moveDir { get; set; }
+        public Vector2 moveVector { get; set; }
     }
 
     // What a raycast hit; the stand-in's raycasts hit nothing, so only empty results exist.
@@ -47,5 +50,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
+        public bool useDragThreshold { get; set; } = true;
     }
 }

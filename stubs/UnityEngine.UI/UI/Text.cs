@@ -3,5 +3,7 @@ namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
+        [SerializeField] protected string m_Text = "";
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
     }
 }
