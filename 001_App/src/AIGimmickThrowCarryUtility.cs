@@ -1,10 +1,8 @@
 using UnityEngine;
 using App.ActorCartridge;
-using App.DataTableAct;
-using App.ActPlaybackState;
+using static App.ActPlaybackState;
 using Rensaren.Core;
 using App;
-using App.DataTableActorType;
 using App.Core;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using Rensaren.Core;
 using App.ActorCartridge;
 using App.Core;
-using App.Load;
 
 /// <summary>
 /// 無何もしないアクタ

@@ -3,13 +3,7 @@ using UnityEngine;
 using Rensaren.Core;
 using App;
 using App.ActorCartridge;
-using App.DataTablePreset;
-using App.DataTableString;
-using App.DataTableAct;
-using App.DataTableSE;
-using App.DataTableVoice;
 using App.Gimmick;
-using App.Load;
 
 /// <summary>
 /// 実行アクターベース

@@ -1,6 +1,6 @@
 using UnityEngine;
 using App.ActorCartridge;
-using App.DataTableAct;
+using static App.DataTableAct;
 using Rensaren.Core;
 
 /// <summary>

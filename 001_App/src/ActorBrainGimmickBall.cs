@@ -1,12 +1,6 @@
 using UnityEngine;
 using App.ActorCartridge;
-using App.LayoutParameterQuaternion;
-using App.LayoutParameterVector3;
-using App.DataTableAct;
-using App.DataTableTranslate;
 using App.AIBuddy;
-using App.DataTableMessage;
-using App.DataTableCollider;
 using Rensaren.Core;
 using App.Gimmick;
 

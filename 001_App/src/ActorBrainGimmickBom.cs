@@ -1,7 +1,6 @@
 using UnityEngine;
 using App;
 using App.ActorCartridge;
-using App.DataTableCollider;
 using Rensaren.Core;
 using App.Gimmick;
 

@@ -1,11 +1,5 @@
 using UnityEngine;
-using App.DataTableAct;
 using App.ActorCartridge;
-using App.DataTablePreset;
-using App.DataTableCamera;
-using App.DataTableMessage;
-using App.DataTableMessageContent;
-using App.AISubstanceData;
 using Rensaren.Core;
 using App.Gimmick;
 

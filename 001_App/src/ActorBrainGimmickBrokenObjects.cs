@@ -1,10 +1,5 @@
 using App;
 using App.ActorCartridge;
-using App.DataTableCollider;
-using App.DataTableSE;
-using App.DataTableAct;
-using App.DataTableVibration;
-using App.DataTableVFX;
 using Rensaren.Core;
 using App.Gimmick;
 

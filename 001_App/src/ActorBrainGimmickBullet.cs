@@ -2,12 +2,6 @@ using UnityEngine;
 using Rensaren.Core;
 using App;
 using App.ActorCartridge;
-using App.DataTableVibration;
-using App.DataTableCollider;
-using App.DataTableActorType;
-using App.DataTableAct;
-using App.DataTableSE;
-using App.DataTableVFX;
 using App.Gimmick;
 
 /// <summary>

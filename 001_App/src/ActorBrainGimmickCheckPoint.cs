@@ -2,23 +2,7 @@ using UnityEngine;
 using Rensaren.Core;
 using App.ActorCartridge;
 using App.Core;
-using App.SystemFlag;
-using App.EnumRelationWithResources;
-using App.DataTablePreset;
-using App.DataTableMessage;
-using App.DataTableMessageContent;
-using App.DataTableBlend;
-using App.DataTableQuestion;
-using App.DataTableString;
-using App.HUD;
-using App.HUD.AutoSaveIconHUD;
-using App.LayoutParameterCheckPoint;
-using App.DataTableAct;
-using App.DataTableMission;
-using App.BackupData;
-using App.BackupData.Mission;
 using App.Gimmick;
-using App.Load;
 
 /// <summary>
 /// チェックポイント用Brain

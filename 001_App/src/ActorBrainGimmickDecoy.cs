@@ -1,23 +1,6 @@
 using UnityEngine;
 using Rensaren.Core;
 using App.ActorCartridge;
-using App.DataTableAbility;
-using App.DataTableCollider;
-using App.AISubstance;
-using App.DataTableActAction;
-using App.DataTableWeapon;
-using App.DataTableWeaponPart;
-using App.DataTableTranslate;
-using App.DataTableTranslateData;
-using App.DataTableExtraAction;
-using App.SystemFlag;
-using App.DataTableUI;
-using App.DataTableActorType;
-using App.DataTableAct;
-using App.DataTableSE;
-using App.DataTableGround;
-using App.DataTableVoice;
-using App.DataTableActionFX;
 using App.Gimmick;
 
 /// <summary>

@@ -2,7 +2,6 @@ using App.ActorCartridge;
 using App.Core;
 using Rensaren.GameFrame;
 using App;
-using App.Load;
 
 /// <summary>
 /// Makes its layout object the spawn or revive point when the layout's message arrives.

@@ -7,7 +7,6 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Rensaren.GameFrame;
 using static App.ActPlaybackEffect;
-using App.LSEvent;
 
 /// <summary>
 /// Base for per-actor effect handlers: keeps one pooled effect slot per registered effect id, so

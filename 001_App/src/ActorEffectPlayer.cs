@@ -1,7 +1,6 @@
 using App;
 using App.ActorCartridge;
 using App.Core;
-using App.DamageProcessing;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 

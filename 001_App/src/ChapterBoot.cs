@@ -6,8 +6,6 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 using UniRx;
 
-using Rensaren.ToolboxAccessories;
-using Rensaren.ToolboxAccessories.ExShared;
 
 
 using Rensaren.GameFrame;
@@ -15,10 +13,8 @@ using Rensaren.GameFrame.Cartridge;
 
 
 
-using Rensaren.BootDataTable;
 
-using Rensaren.ToolData;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 
 using App.Core;
 

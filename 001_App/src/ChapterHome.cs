@@ -12,7 +12,6 @@ using DG.Tweening;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using App.Core;
-using UnityEngine.Experimental.Rendering;
 
 /// <summary>
 /// Home hub scene controller: owns the character controllers, camera, lighting, volume, 2D

@@ -10,11 +10,8 @@ using Rensaren.GameFrame.Cartridge;
 using App;
 using App.Core;
 
-using ChapterDirectionCore;
 
-using Miscellaneous;
 
-using VisualScript;
 
 public sealed class ChapterHomeCharacterController : MenuSceneCharacterController
 {

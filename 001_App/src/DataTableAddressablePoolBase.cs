@@ -1,5 +1,5 @@
 using System;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using UnityEngine;
 
 /// <remarks>

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using App;
 using App.Core;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Random = UnityEngine.Random;
 
 /// <summary>

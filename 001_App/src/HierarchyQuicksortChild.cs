@@ -1,4 +1,3 @@
-using App.UX;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

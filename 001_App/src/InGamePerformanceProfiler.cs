@@ -2,7 +2,6 @@
 using System;
 using TMPro;
 using System.Threading;
-using Unity.Profiling;
 using UnityEngine;
 using System.Linq;
 using System.Diagnostics;

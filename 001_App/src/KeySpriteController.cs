@@ -1,6 +1,6 @@
 using App;
 using App.Core;
-using App.OptionsData;
+using static App.OptionsData;
 
 using Cysharp.Text;
 

@@ -1,7 +1,6 @@
 using System;
 using App;
 using App.ActorCartridge;
-using App.Conf;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using UnityEngine;

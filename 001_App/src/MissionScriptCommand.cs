@@ -5,11 +5,8 @@ using App.ActorCartridge;
 using App.Core;
 using UnityEngine;
 using UnityEngine.AI;
-using App.PSE;
-using Rensaren.ToolData;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
-using Cri;
 using App.AIEnemy;
 using Rensaren.GameFrame.Cartridge;
 

@@ -8,7 +8,7 @@ using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 using UnityEngine;
 
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using UniRx;
 using Unit = UniRx.Unit;
 
@@ -76,7 +76,7 @@ public abstract class PlatformSpecificManager : LauncherCartridgeBase<PlatformSp
         // table data.
         await DoOnAsyncInitialize(_ctoken);
 
-        await Rensaren.ToolData.Table.DataTableExtensions.AwaitDataTableReady();
+        await App.DataTableExtensions.AwaitDataTableReady();
 
         var dt = CartridgeBase<App.Core.DataTable>.Instance;
         m_dlcEntitlementTable = dt.GetTable<App.DataTableDLCEntitlement>();
@@ -96,7 +96,7 @@ public abstract class PlatformSpecificManager : LauncherCartridgeBase<PlatformSp
         // otherwise and never dereferences it.
         if (SupportsPlayGo)
         {
-            await Rensaren.ToolData.Table.DataTableExtensions.AwaitDataTableReady();
+            await App.DataTableExtensions.AwaitDataTableReady();
             m_missionTable          = dt.GetTable<App.DataTableMission>();
         }
 

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UniRx;
 using DG.Tweening;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 
 [AddComponentMenu("App/Launcher/Cartridge/StartPosCollision")]
 class StartPosCollision : LauncherCartridgeBase<StartPosCollision>

@@ -3,7 +3,7 @@ using Cysharp.Text;
 using Cysharp.Threading.Tasks;
 using System.Threading;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Steamworks;
 using UnityEngine;
 

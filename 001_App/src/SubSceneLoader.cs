@@ -1,5 +1,5 @@
 using System;
-using CommonEvents;
+using static CommonEvents;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

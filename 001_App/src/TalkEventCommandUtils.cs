@@ -1,19 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using App.DataTableAct;
-using App.DataTableVoicePer;
-using App.DataTableSESheet;
-using App.DataTableTalkEventBG;
-using App.DataTableTalkEventStill;
-using App.DataTableTalkEventTextCharacter;
-using App.DataTableTalkEventEffect;
-using App.DataTableTalkEventOffice;
-using App.DataTableTalkEventEnvSE;
-using App.DataTableTalkEventTextBlink;
-using App.DataTableTalkEventTextFont;
-using App.DataTableTalkEventPresent;
-using App.DataTableTalkEventTextSync;
-using App.DataTableTalkEventTextTypeSE;
 
 /// <summary>
 /// TalkEventScriptクラスのスクリプトをコンパイルされているのコマンドデータ

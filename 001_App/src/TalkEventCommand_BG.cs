@@ -1,6 +1,4 @@
 using UnityEngine;
-using App.DataTableTalkEventCommand;
-using App.DataTableTalkEventBG;
 
 /// <summary>
 /// BGコマンド

@@ -1,4 +1,3 @@
-using App.DataTableTalkEventCommand;
 
 /// <summary>
 /// 一般のキャラクターで使えるのTalkEventCommandクラスのベースクラス

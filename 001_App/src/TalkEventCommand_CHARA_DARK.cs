@@ -1,4 +1,3 @@
-using App.DataTableTalkEventCommand;
 
 /// <summary>
 /// CHARA_DARKコマンド

@@ -1,5 +1,4 @@
 using UnityEngine;
-using App.DataTableTalkEventCommand;
 
 /// <summary>
 /// CHARA_OFFSETコマンド

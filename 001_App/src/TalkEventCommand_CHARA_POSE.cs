@@ -1,5 +1,3 @@
-using App.DataTableAct;
-using App.DataTableTalkEventCommand;
 
 /// <summary>
 /// CHARA_POSEコマンド

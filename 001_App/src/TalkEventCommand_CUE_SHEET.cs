@@ -1,5 +1,3 @@
-using App.DataTableTalkEventCommand;
-using App.DataTableSESheet;
 
 /// <summary>
 /// CUE_SHEETコマンド

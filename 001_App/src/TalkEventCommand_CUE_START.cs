@@ -1,6 +1,3 @@
-using App.DataTableTalkEventCommand;
-using App.DataTableSESheet;
-using X2Audio;
 using Cysharp.Threading.Tasks;
 
 /// <summary>

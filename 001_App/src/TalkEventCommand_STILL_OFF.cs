@@ -1,5 +1,3 @@
-using App.DataTableTalkEventCommand;
-using App.DataTableTalkEventStill;
 
 /// <summary>
 /// STILL_OFFコマンド

@@ -4,7 +4,6 @@ using App.Core;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
-using Rensaren.GameFrame.Struct;
 using Rensaren.Tool;
 using Rensaren.Tool.DataTable;
 using UnityEngine;

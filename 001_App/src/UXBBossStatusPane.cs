@@ -1,9 +1,7 @@
 using UnityEngine;
-using Rensaren.Component;
 using DG.Tweening;
 using Cysharp.Threading.Tasks;
 using App;
-using Rensaren.ToolData;
 using App.Core;
 using Rensaren.GameFrame;
 

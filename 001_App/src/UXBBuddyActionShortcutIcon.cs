@@ -1,5 +1,4 @@
 using UnityEngine;
-using UXWidget;
 
 /// <summary>
 /// UXBBuddyActionShortcut的状态：buddy action ON/OFF

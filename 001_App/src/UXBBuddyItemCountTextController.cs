@@ -1,4 +1,3 @@
-using Rensaren.ToolData;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using App.Core;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
-using Rensaren.ToolData;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using App;
 using App.Core;
-using App.Core.SoundPlayer;
 using Cysharp.Threading.Tasks;
 using System;
 using System.Collections.Generic;

@@ -1,17 +1,11 @@
 using System;
 using Cysharp.Threading.Tasks;
-using CriMw.CriWare;
 using Rensaren.GameFrame;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
-using App.Utils;
-using App.DataTableBGM;
-using App.DataTableMission;
-using App.DataTableTreasureBox;
-using App.DataTableResultReward;
 
 /// <summary>
 /// 【B】ベルモンドステージのuGUI表示を担当するクラス。

@@ -2,11 +2,9 @@ using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using UnityEngine;
 using UnityEngine.UI;
-using Rensaren.ToolData.Table;
-using App.DataTableMission;
+using Rensaren.Tool.DataTable;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
-using App.Fade;
 
 /// <summary>
 ///  ミッション毎の掛け声演出制御。

@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using UnityEngine;
 using App.Core;
-using App.GameKeyAssignment;
 using Rensaren.GameFrame.Cartridge;
 
 /// <summary>

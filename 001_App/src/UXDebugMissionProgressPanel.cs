@@ -1,6 +1,6 @@
 using App;
 using App.Core;
-using App.DataTableHelpBarDefaultKeyType;
+using static App.DataTableHelpBarDefaultKeyType;
 using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,7 @@ using App.Core;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using App;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.U2D;

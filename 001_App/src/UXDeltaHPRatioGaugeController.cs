@@ -1,5 +1,4 @@
 using System;
-using CommonEvents;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 

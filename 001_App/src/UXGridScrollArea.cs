@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using System;
 using System.Collections.Generic;
 using App.Core;
-using CommonEvents;
+using static CommonEvents;
 
 public class UXGridScrollArea : UXListScrollArea
 {

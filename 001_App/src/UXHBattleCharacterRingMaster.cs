@@ -1,12 +1,8 @@
 using System;
 
-using ToolData.TableData;
 
 using UnityEngine;
 
-using Command;
-using Core;
-using App.Command.UI;
 
 
 

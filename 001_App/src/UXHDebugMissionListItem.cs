@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using App;
 using TMPro;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Cysharp.Threading.Tasks.Triggers;
 using DG.Tweening;
 using UnityEngine.Assertions;

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using App;
 using App.Core;
-using Cute;
 using Cysharp.Threading.Tasks;
 using Rensaren;
 using Rensaren.GameFrame;

@@ -7,8 +7,6 @@ using Rensaren.GameFrame;
 
 using Rensaren.GameFrame.Cartridge;
 
-using Rensaren.GameFrame.RensarenInput;
-using Rensaren.GameFrame.RensarenInput.Utility;
 
 using App;
 using App.Core;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Rensaren.GameFrame;
-using Rensaren.GameFrame.Panels;
 
 using App;
 

@@ -4,7 +4,6 @@ using App;
 using App.Core;
 
 using Rensaren.GameFrame;
-using Rensaren.GameFrame.Panels;
 
 public sealed class UXHSkillBoardDetailSubsectionInProgress : UXHSkillBoardDetailSubsectionBase {
 

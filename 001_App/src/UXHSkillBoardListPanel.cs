@@ -1,7 +1,6 @@
 using App;
 using App.Core;
 using Cysharp.Threading.Tasks;
-using Rensaren.ToolData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

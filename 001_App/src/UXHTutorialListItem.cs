@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Core;
-using Command;
 using App.Core;
-using App.Command.UI;
 
 /// <summary>
 /// A list row that shows either a tutorial category header or a tutorial page title, chosen by the

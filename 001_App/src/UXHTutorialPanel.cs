@@ -6,10 +6,7 @@ using System.Threading;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 
-using Core;
-using Command;
 using App.Core;
-using App.Command.UI;
 
 /// <summary>
 /// Tutorial menu panel: one header row per category, followed by that category's pages in order,

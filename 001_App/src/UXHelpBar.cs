@@ -1,5 +1,5 @@
 using App.Core;
-using App.DataTableHelpBarProfile;
+using static App.DataTableHelpBarProfile;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using System;

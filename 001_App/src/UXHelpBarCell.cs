@@ -1,6 +1,4 @@
 using App.Core;
-using App.DataTableKeySpriteType;
-using App.DataTableText;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 using System;

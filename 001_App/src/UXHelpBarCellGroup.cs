@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 using Object = UnityEngine.Object;
-using App.UX;
 
 /// <summary>
 /// This component is supposed to be attached to the root to master all the inner states and cells.

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using DefaultNamespace;
 
 public abstract class UXJKSModalSelectorOrSliderListItem : UXJKSModalListItem<UXJKSModalSelectorOrSliderListItem.Mode, UXJKSCommonModalContentItemBase>
 {

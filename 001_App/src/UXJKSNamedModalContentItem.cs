@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DefaultNamespace;
 using TMPro;
 
 public class UXJKSNamedModalContentItem : UXJKSCommonModalContentItemBase

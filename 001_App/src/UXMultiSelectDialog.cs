@@ -2,7 +2,6 @@ using System;
 using App;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using Rensaren.ToolData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using System;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Unity.Mathematics;
 using UnityEngine;
 using Object = UnityEngine.Object;

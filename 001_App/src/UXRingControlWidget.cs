@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Unity.Mathematics;
 using UnityEngine;
 

@@ -3,7 +3,7 @@ using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Unity.Mathematics;
 using UnityEngine;
 

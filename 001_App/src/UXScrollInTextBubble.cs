@@ -1,5 +1,5 @@
 using App;
-using CommonEvents;
+using static CommonEvents;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

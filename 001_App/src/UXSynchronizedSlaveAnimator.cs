@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Rensaren.Component;
 using App;
 
 public class UXSynchronizedSlaveAnimator : UXFormattedAnimator

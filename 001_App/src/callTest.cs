@@ -8,7 +8,7 @@ using UnityEngine.AddressableAssets;
 using Unity.Mathematics;
 using UI = UnityEngine.UI;
 using UniRx;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 
 
 public class callTest : LauncherCartridgeBase<callTest>

@@ -1,4 +1,4 @@
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Rensaren.GameFrame;
 using App.Core;
 using Rensaren.Core;

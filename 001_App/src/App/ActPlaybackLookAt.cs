@@ -1,5 +1,5 @@
 using System;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Rensaren.GameFrame;
 using App.Core;
 using Rensaren.Core;

@@ -3,9 +3,6 @@ using App.Core;
 using CriWare;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
-using DG.Tweening.Plugins;
 using Rensaren.Core;
 using Rensaren.GameFrame;
 

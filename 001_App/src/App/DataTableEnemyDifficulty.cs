@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Table;
 using Rensaren.Core;
 using System.Diagnostics;
 using Rensaren.Tool.DataTable;

@@ -4,12 +4,9 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using BurstMode = Unity.Burst.BurstCompileAttribute;
-using ProgramingAssistant.PerformanceAnalyzer;
 using Cysharp.Threading.Tasks;
-using Rensaren.Library;
 using Rensaren.Core;
 using Rensaren.Tool.DataTable;
-using Rensaren.Tool.ResourceAccess;
 namespace App
 {
  /// <summary>

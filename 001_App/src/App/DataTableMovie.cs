@@ -4,9 +4,6 @@ using UnityEngine;
 using Cysharp.Threading.Tasks;
 using Cysharp.Text;
 using Rensaren.Core;
-using Rensaren.GameFrame.AssetResource;
-using Rensaren.GameFrame.Sound;
-using Rensaren.GameFrame.Effect;
 using Rensaren.Tool.DataTable;
 
 namespace App

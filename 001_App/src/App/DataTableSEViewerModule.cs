@@ -2,7 +2,6 @@ using CriWare;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Rensaren.GameFrame;
-using Rensaren.ToolData;
 using System.Collections.Generic;
 using System.Threading;
 using TMPro;

@@ -3,13 +3,7 @@ using System.Runtime.InteropServices       ;
 using System                               ;
 using Cysharp.Text                         ;
 using UnityEngine                          ;
-using Rensaren.Data                         ;
-using Rensaren.Runtime.Frame                ;
-using Rensaren.DataController               ;
-using Rensaren.UI.WidgetController          ;
-using Rensaren.Sound.Cri                    ;
 using Rensaren.Tool.DataTable               ;
-using Rensaren.Tool.ExcelConvert            ;
 using Rensaren.Core                         ;
 using App                                  ;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Rensaren.GameFrame;
 using UniRx;
 using UnityEngine;
-using Rensaren.GameFrame.Util;
 using App.Core;
 
 namespace App

@@ -1,6 +1,5 @@
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
-using Rensaren.GameFrame.Extension;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

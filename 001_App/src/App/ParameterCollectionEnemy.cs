@@ -2,7 +2,7 @@ using System.Diagnostics;
 using App.ActorCartridge;
 using UnityEngine;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 
 namespace App
 {

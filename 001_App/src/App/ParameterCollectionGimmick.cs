@@ -1,7 +1,7 @@
 using App.ActorCartridge;
 using UnityEngine;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 
 namespace App
 {

@@ -1,5 +1,5 @@
 using App.Core;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using System.Collections.Generic;
 using UnityEngine;
 

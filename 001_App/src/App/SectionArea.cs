@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Rensaren.GameFrame;
-using Rensaren.ToolData;
 
 namespace App
 {

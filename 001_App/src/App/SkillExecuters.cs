@@ -1,4 +1,4 @@
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using System.Collections.Generic;
 using UnityEngine;
 

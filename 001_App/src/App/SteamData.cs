@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Rensaren.ToolData;
 using Rensaren.GameFrame;
 
 namespace App

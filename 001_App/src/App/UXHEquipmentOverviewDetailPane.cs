@@ -1,6 +1,5 @@
 using App.Core;
 using UnityEngine;
-using UnityEngine.Diagnostics;
 using UniTask = Cysharp.Threading.Tasks.UniTask;
 
 namespace App

@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Converting;
 
 namespace App
 {

@@ -1,7 +1,6 @@
 using System;
 using App;
 using App.ActorCartridge;
-using Buddy;
 using UnityEngine;
 
 namespace RealTimeCutIn

@@ -2,10 +2,10 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
-using CutinPlayables;
+using App.CutInPlayables;
 using App.Core;
 using App;
-using App.DataTableRealTimeCutInActors;
+using static App.DataTableRealTimeCutInActors;
 
 namespace RealTimeCutIn
 {

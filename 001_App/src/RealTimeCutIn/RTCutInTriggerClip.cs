@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
-using CutinPlayables;
+using App.CutInPlayables;
 using App.Core;
 
 namespace RealTimeCutIn

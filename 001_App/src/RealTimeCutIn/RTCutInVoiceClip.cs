@@ -2,10 +2,9 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
-using CutinPlayables;
+using App.CutInPlayables;
 using App.Core;
 using App;
-using App.DataTableRealTimeCutInActors;
 using System;
 
 namespace RealTimeCutIn

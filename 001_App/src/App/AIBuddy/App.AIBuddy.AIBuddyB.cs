@@ -6,7 +6,7 @@ using UnityEngine.AI;
 using Rensaren.Core;
 using Rensaren.GameFrame.Cartridge;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using App.Core;
 using App.AICore;
 using App.ActorCartridge;

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using App.ActorCartridge;
 using Rensaren.GameFrame;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Debug = UnityEngine.Debug;
 
 namespace App.AICore

@@ -1,5 +1,4 @@
 using App.Core;
-using App.Core.UnityHelper;
 using System;
 using System.Collections.Generic;
 using App.ActorCartridge;

@@ -1,7 +1,6 @@
 namespace App.AIEnemy
 {
 	using Cysharp.Threading.Tasks;
-	using Rensaren.ToolData;
 	using UnityEngine;
 
 	// 盾を持った骸神侍祭
@@ -39,7 +38,7 @@ namespace App.AIEnemy
 		// 頭生成.
 		private async UniTaskVoid CreateHead()
 		{
-			var headActor = await Rensaren.GameFrame.CartridgeBase<App.Core.ActorManager>.Instance.CreateActor(Rensaren.ToolData.DataTableActor.ID.ENEMY_BOSS_0002_B_LV1, false, true);
+			var headActor = await Rensaren.GameFrame.CartridgeBase<App.Core.ActorManager>.Instance.CreateActor(App.DataTableActor.ID.ENEMY_BOSS_0002_B_LV1, false, true);
 			// Assigned before the frame wait so OnRemove can reach the head even if removal
 			// happens while waiting.
 			m_headActor = headActor;

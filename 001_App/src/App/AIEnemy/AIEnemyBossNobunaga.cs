@@ -1,8 +1,4 @@
 using App.AICore;
-using App.BattleCore;
-using App.GraphicCore;
-using App.LevelCore;
-using App.LevelCore.StageCommand;
 using System;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using App.ActorCartridge;
 using App.AICore;
-using App.SubtitleCartridge;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 

@@ -1,9 +1,6 @@
 using App.AICore;
-using App.AIEnemy.BP;
 using App.ActorCartridge;
-using App.ActorCartridge.ActBrain;
 using App.AIEnemy.Utility;
-using AIPackage.Slime;
 using UnityEngine;
 
 

@@ -4,7 +4,6 @@ using System;
 using App.AICore;
 using System.Runtime.CompilerServices;
 using App.AIEnemy.Utility;
-using App.Assist;
 using UnityEngine;
 
 namespace App.AIEnemy

@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Rensaren.GameFrame;
 using Cysharp.Threading.Tasks;
-using DB;
 using App.AICore;
-using Common;
 
 namespace App.ActorCartridge
 {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.Assertions;
-using TableData;
 using UnityEngine.Events;
 using App.Core;
 using Cysharp.Threading.Tasks;
-using App.Rendering;
 using UnityEngine.AddressableAssets;
 using System.Threading;
 using Rensaren.GameFrame;

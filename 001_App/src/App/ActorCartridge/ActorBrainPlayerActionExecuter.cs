@@ -4,7 +4,6 @@ using DataTableBuddyItem = App.DataTableBuddyItem;
 using DataTableSE = App.DataTableSE;
 
 
-using ActPlaybackAssist = App.ActPlaybackAssist;
 using App.AIBuddy;
 using App.Core;
 using Rensaren.GameFrame;

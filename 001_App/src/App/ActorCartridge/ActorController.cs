@@ -2,12 +2,9 @@ using System;
 using UniRx;
 using UnityEngine;
 using Rensaren.Core;
-using Rensaren.Core.Tweening;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
-using App.Resource;
-using App.Extension;
 using Cysharp.Threading.Tasks;
 
 namespace App.ActorCartridge

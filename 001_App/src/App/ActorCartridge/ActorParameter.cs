@@ -1,4 +1,4 @@
-using Actor = App.Setup.Actor;
+using Actor = App.ActorCartridge.Actor;
 
 namespace App.ActorCartridge
 {

@@ -1,10 +1,7 @@
-using App.Platform;
-using CommonEvents;
-using ErrorProcess;
+using static CommonEvents;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
-using Rensaren.GameFrame.Message;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

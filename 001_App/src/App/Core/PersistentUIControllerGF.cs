@@ -1,6 +1,3 @@
-using App.GlobalMissions;
-using App.MainMenu;
-using App.PersistentUI;
 using Cysharp.Text;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;

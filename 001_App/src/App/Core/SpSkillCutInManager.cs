@@ -16,7 +16,6 @@ using RealTimeCutIn;
 using App;
 using App.ActorCartridge;
 using App.SpSkillCutIn;
-using App.UX;
 
 namespace App.Core
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using pce = Rensaren.ComponentLibraryExtension;
 
 namespace App.Core
 {

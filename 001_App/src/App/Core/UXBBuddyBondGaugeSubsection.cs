@@ -1,5 +1,3 @@
-using pcl = Rensaren.ComponentLibrary;
-using pce = Rensaren.ComponentLibraryExtension;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,3 @@
-using pcl = Rensaren.ComponentLibrary;
-using pud = Rensaren.UI.DOTweenEx;
-using pui = Rensaren.UI;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using pcl = Rensaren.ComponentLibrary;
-using pui = Rensaren.UI;
 
 using UnityEngine;
 using UnityEngine.UI;

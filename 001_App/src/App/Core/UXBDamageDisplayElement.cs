@@ -1,4 +1,3 @@
-using Rensaren.ComponentLibrary;
 using UnityEngine;
 
 namespace App.Core

@@ -1,5 +1,4 @@
 using UnityEngine;
-using pce = Rensaren.ComponentLibraryExtension;
 
 namespace App.Core
 {

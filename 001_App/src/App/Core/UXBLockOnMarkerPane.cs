@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using Rensaren.ComponentLibrary;
 using DG.Tweening;
 
 namespace App.Core

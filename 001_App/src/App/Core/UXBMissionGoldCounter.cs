@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Rensaren.ComponentLibrary;
 using DG.Tweening;
-using pce = Rensaren.ComponentLibraryExtension;
 using App.Core;
 
 namespace App.Core

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Rensaren.ComponentLibrary;
-using pce = Rensaren.ComponentLibraryExtension;
 using App.Core;
 
 namespace App.Core

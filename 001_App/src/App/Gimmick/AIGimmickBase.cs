@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Rensaren.Core;
-using Rensaren.Ability;
 using App.AICore;
-using App.ResourceManager;
 using App.ActorCartridge;
 using Rensaren.GameFrame;
 

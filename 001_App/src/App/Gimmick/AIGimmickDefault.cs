@@ -1,9 +1,7 @@
 using UnityEngine;
 using Rensaren.Core;
-using Rensaren.Ability;
 using App.ActorCartridge;
 using App.AICore;
-using App.AllDataTable;
 
 namespace App.Gimmick
 {

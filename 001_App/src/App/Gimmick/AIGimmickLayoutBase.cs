@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using System.Threading;
 using UnityEngine;
 using Rensaren.Core;
-using Rensaren.Ability;
 using App.ActorCartridge;
 using App.Core;
 

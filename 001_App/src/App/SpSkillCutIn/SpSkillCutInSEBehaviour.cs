@@ -1,6 +1,6 @@
 using System;
 using App.Core;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using UnityEngine;
 using UnityEngine.Playables;
 

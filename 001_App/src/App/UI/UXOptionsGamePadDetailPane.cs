@@ -15,7 +15,6 @@ using App.Core;
 
 
 
-using App.Core.UI;
 
 
 

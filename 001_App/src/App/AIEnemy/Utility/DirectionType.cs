@@ -3,7 +3,6 @@ using Unity.Mathematics;
 using UnityEngine;
 using Unity.Burst;
 using App.UI;
-using Unity.Burst.Intrinsics;
 using UnityEngine.AI;
 
 namespace App.AIEnemy.Utility
