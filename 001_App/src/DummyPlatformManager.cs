@@ -6,8 +6,8 @@ using Rensaren.GameFrame.Cartridge;
 
 using App;
 
-using AppConsts.Publishing;
-using AppConsts.Platform;
+using static AppConsts.Publishing;
+using static AppConsts.Platform;
 
 /// <summary>
 /// Development platform layer whose controller layout is fixed, while its other settings come from

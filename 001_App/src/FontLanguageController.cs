@@ -5,7 +5,7 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using App;
 using App.Core;
-using AppConsts.Options;
+using static AppConsts.Options;
 using Rensaren.GameFrame.Cartridge;
 using TMPro;
 

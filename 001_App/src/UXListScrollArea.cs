@@ -5,10 +5,12 @@ using Rensaren.GameFrame.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
+#if false // Duplicate of IUXMuteHandler in CommonInterfaceGenerated.cs, the one the build uses.
 public interface IUXMuteHandler
 {
     bool IsMute { get; set; }
 }
+#endif
 public static class IUXMuteHandlerExtensions
 {
     public static IUXMuteHandler GetIUXMuteHandler( this Selectable _selectable )

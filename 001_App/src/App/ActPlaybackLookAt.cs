@@ -5,7 +5,6 @@ using App.Core;
 using Rensaren.Core;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using static UnityEngine.GraphicsBuffer;
 
 using App.ActorCartridge;
 namespace App
