@@ -346,7 +346,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
     {
         System.Action<bool> initializeAction = _initialize;
         System.Action<float> updateAction = _update;
-        Entry(initializeAction: initializeAction, updateAction: updateAction);
+        Entry(initialize: initializeAction, update: updateAction);
     }
 
     private void _initialize(bool fromPool)
@@ -518,7 +518,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // ゲーム終了
-        if (inputManager.ButtonDown(GFCInput.ButtonType.Special3))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.Button10))
         {
             AdvanceToResult();
             return;
@@ -528,7 +528,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         BuddyType eActiveBuddyType = m_gameManager.activeBuddy;
 
         // Hpテスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.FaceDown))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.Circle))
         {
             // A random value of 0.1 to 0.2 is subtracted. The setter clamps the result, so HP
             // never drops below 0.
@@ -547,7 +547,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
 				);
             }
         }
-        else if (inputManager.ButtonDown(GFCInput.ButtonType.FaceRight))
+        else if (inputManager.ButtonDown(GFCInput.ButtonType.Cross))
         {
             PlayerHPRatio += Random.Range(0.05f, 0.1f);
 
@@ -555,22 +555,22 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // SPテスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.FaceLeft))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.Square))
         {
             PlayerSPRatio -= Random.Range(0.1f, 0.2f);
         }
-        else if (inputManager.ButtonDown(GFCInput.ButtonType.FaceUp))
+        else if (inputManager.ButtonDown(GFCInput.ButtonType.Triangle))
         {
             PlayerSPRatio += Random.Range(0.05f, 0.1f);
         }
 
         // アイテムテスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.Top))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.Triangle))
         {
             m_gameManager.DecrementActiveBuddyItemHeldCount();
         }
 
-        if (inputManager.ButtonDown(GFCInput.ButtonType.DPadDown))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.PadDown))
         {
             m_gameManager.RefillAllBuddyItemSupplies();
         }
@@ -592,7 +592,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         // 攻撃状態ならゲージを消費
         // ゲージメモリ畳んだ分乗算する
         if (BuddyType.NONE != eActiveBuddyType
-        && inputManager.ButtonDown(GFCInput.ButtonType.LeftBumper))
+        && inputManager.ButtonDown(GFCInput.ButtonType.L1))
         {
             float ratio = m_gameManager.BuddyAttackRatioParameter(eActiveBuddyType).ratio;
             // The result is not clamped here, so the ratio can go below zero.
@@ -601,13 +601,13 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // 所持金テスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.DPadUp))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.PadUp))
         {
             AddDeltaGold();
         }
 
         // ステートメント表示テスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.DPadLeft))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.PadLeft))
         {
             if (!m_statementDisplayPane.IsInUse)
             {
@@ -662,7 +662,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // ボスゲージテスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.DPadRight))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.PadRight))
         {
             // Each press toggles the tracked boss between the player and buddy A.
             bool bDamaged = m_bossGroupPane.IsBossTracked(m_worldObjects.player);
@@ -672,7 +672,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // ボスゲージ解除テスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.RightBumper))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.R1))
         {
             m_bossGroupPane.ClearTrackedBosses();
         }
@@ -680,17 +680,17 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         // アクションサブ画面
         if (null != m_buddyActionShortcutPane)
         {
-            if (inputManager.ButtonDown(GFCInput.ButtonType.RightBumper))
+            if (inputManager.ButtonDown(GFCInput.ButtonType.R1))
             {
                 // シフト押しっぱなしで表示できなかった場合フレームまたがり防止で再度表示を試みる
                 m_bBufferedShortcutPress = !m_buddyActionShortcutPane.RequestShow();
             }
-            else if (inputManager.ButtonRelease(GFCInput.ButtonType.RightBumper))
+            else if (inputManager.ButtonRelease(GFCInput.ButtonType.R1))
             {
                 m_buddyActionShortcutPane.RequestCancel();
                 m_bBufferedShortcutPress = false;
             }
-            else if (inputManager.Button(GFCInput.ButtonType.RightBumper))
+            else if (inputManager.Button(GFCInput.ButtonType.R1))
             {
                 if (m_bBufferedShortcutPress)
                 {
@@ -699,19 +699,19 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
 
                 // While RightBumper is held, FaceDown, FaceRight and FaceUp pick A, B and C.
                 // FaceDown and FaceRight also run the HP tests above in the same frame.
-                if (inputManager.ButtonDown(GFCInput.ButtonType.FaceDown))
+                if (inputManager.ButtonDown(GFCInput.ButtonType.Circle))
                 {
                     // スキャン中でない場合A
                     m_buddyActionShortcutPane.RequestBuddyChangeOrAction(BuddyType.A);
                     m_bBufferedShortcutPress = false;
                 }
-                else if (inputManager.ButtonDown(GFCInput.ButtonType.FaceRight))
+                else if (inputManager.ButtonDown(GFCInput.ButtonType.Cross))
                 {
                     // スキャン中でない場合B
                     m_buddyActionShortcutPane.RequestBuddyChangeOrAction(BuddyType.B);
                     m_bBufferedShortcutPress = false;
                 }
-                else if (inputManager.ButtonDown(GFCInput.ButtonType.FaceUp))
+                else if (inputManager.ButtonDown(GFCInput.ButtonType.Triangle))
                 {
                     // スキャン中でない場合C
                     m_buddyActionShortcutPane.RequestBuddyChangeOrAction(BuddyType.C);
@@ -721,13 +721,13 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // 字幕テスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.DPadUp))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.PadUp))
         {
             App.Core.PersistentUIControllerGF.ObjectInstance.SubtitlePane.Show(DataTableVoicedStatement.ID.IYO_BATTLE17_0001, null);
         }
 
         // ロックオンテスト
-        if (inputManager.ButtonDown(GFCInput.ButtonType.LeftBumper))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.L1))
         {
             // 直前にロックオンしてたならロック解除.
             if (IsLockedOn)
@@ -759,7 +759,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // ステージタイトル
-        if (inputManager.ButtonDown(GFCInput.ButtonType.DPadUp))
+        if (inputManager.ButtonDown(GFCInput.ButtonType.PadUp))
         {
             if (!m_uiController.IsPlayingStageTitle)
             {
@@ -768,7 +768,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         // 表情差分テスト
-        if (inputManager.Button(GFCInput.ButtonType.LeftBumper))
+        if (inputManager.Button(GFCInput.ButtonType.L1))
         {
             if (inputManager.ButtonDown(GFCInput.ButtonType.Key_1))
             {

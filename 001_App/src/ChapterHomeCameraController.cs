@@ -638,10 +638,10 @@ public sealed class ChapterHomeCameraController : UXFormattedComponent
 			}
 			else
 			{
-				v2Move = m_input.Axis(GFCInput.AxisType.LStick);
+				v2Move = m_input.Axis(GFCInput.AxisType.LeftAxis);
 			}
 
-			var v2Panning = CanUseInput ? m_input.Axis(GFCInput.AxisType.RStick) : Vector2.zero;
+			var v2Panning = CanUseInput ? m_input.Axis(GFCInput.AxisType.RightAxis) : Vector2.zero;
 
 			// Left stick X drives zoom and Y drives height, both negated. Right stick Y drives
 			// tilt. At full deflection, with a speed of 1 and 0.5 s elapsed, the target moves by

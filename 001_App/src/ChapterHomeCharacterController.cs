@@ -434,7 +434,7 @@ public sealed class ChapterHomeCharacterController : MenuSceneCharacterControlle
 		{
 			// Only the horizontal look axis turns the model. The value is scaled by delta time and
 			// the holder's rotation speed, and negated to set the turn direction.
-			Vector2 vAxis = m_input.Axis(GFCInput.AxisType.Look);
+			Vector2 vAxis = m_input.Axis(GFCInput.AxisType.RightAxis);
 			
 			float fRemapDeltaHorizonalValue = vAxis.x;
 

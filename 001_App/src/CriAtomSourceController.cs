@@ -43,7 +43,7 @@ public sealed class CriAtomSourceController : LauncherCartridgeBase<CriAtomSourc
     /// Completion is polled in the physics update; the home parent is captured at init so
     /// auto-follow can be undone later.
     /// </summary>
-    public override void Register() => Entry(null, _initialize, physicsUpdateAction: _update);
+    public override void Register() => Entry(null, _initialize, fixedUpdate: _update);
     private void _initialize(bool fromPool)
     {
         m_transform = gameObject.transform;

@@ -67,13 +67,13 @@ public class DataTableViewerCommonController : MonoBehaviour
             return;
         }
 
-        if (input.ButtonDown(GFCInput.ButtonType.Button12))
+        if (input.ButtonDown(GFCInput.ButtonType.PadLeft))
         {
             OnIDPrevious();
             return;
         }
 
-        if (input.ButtonDown(GFCInput.ButtonType.Button13))
+        if (input.ButtonDown(GFCInput.ButtonType.PadRight))
         {
             OnIDNext();
             return;

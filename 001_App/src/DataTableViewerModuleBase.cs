@@ -73,52 +73,52 @@ public abstract class DataTableViewerModuleBase : MonoBehaviour
             return;
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.Button10))
+        if (true == input.ButtonDown(GFCInput.ButtonType.PadUp))
         {
             DoOnDpadUpPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.Button11))
+        if (true == input.ButtonDown(GFCInput.ButtonType.PadDown))
         {
             DoOnDpadDownPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonA))
+        if (true == input.ButtonDown(GFCInput.ButtonType.A))
         {
             DoOnAButtonPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonB))
+        if (true == input.ButtonDown(GFCInput.ButtonType.B))
         {
             DoOnBButtonPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonX))
+        if (true == input.ButtonDown(GFCInput.ButtonType.X))
         {
             DoOnXButtonPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonY))
+        if (true == input.ButtonDown(GFCInput.ButtonType.Y))
         {
             DoOnYButtonPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonL1))
+        if (true == input.ButtonDown(GFCInput.ButtonType.L1))
         {
             DoOnLeftShoulderPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonR1))
+        if (true == input.ButtonDown(GFCInput.ButtonType.R1))
         {
             DoOnRightShoulderPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonL2))
+        if (true == input.ButtonDown(GFCInput.ButtonType.L2))
         {
             DoOnLeftTriggerPressed();
         }
 
-        if (true == input.ButtonDown(GFCInput.ButtonType.ButtonR2))
+        if (true == input.ButtonDown(GFCInput.ButtonType.R2))
         {
             DoOnRightTriggerPressed();
         }

@@ -31,7 +31,7 @@ internal class EffectPoolTestDemoController
 		Entry(
 			(_) => _firstTimeInitialize(_),
 			(_) => _initialize(_),
-			updateAction:		(_) => _update(_)
+			update:		(_) => _update(_)
 		);
 	}
 	#endregion
@@ -118,7 +118,7 @@ internal class EffectPoolTestDemoController
 		GFCInput	input				= CartridgeBase<GFCInput>.Instance;
 		if (null == input) return;
 		
-		if (input.ButtonDown(GFCInput.ButtonType.Button3))
+		if (input.ButtonDown(GFCInput.ButtonType.Button03))
 		{
 			// Grows the edit effect by one over the pool's current expected maximum; with the
 			// initial 5, the first press requests 6.
@@ -129,7 +129,7 @@ internal class EffectPoolTestDemoController
 
 			Debug.Log($"Increasing {EditEffectIDName} count to {nCount}...");
 		}
-		else if (input.ButtonDown(GFCInput.ButtonType.Button2))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button02))
 		{
 			// A false result means loading interrupted the clear, so the local queue is kept in
 			// that case.
@@ -145,7 +145,7 @@ internal class EffectPoolTestDemoController
 			else Debug.Log($"{EditEffectIDName} count reset interrupted by loading!");
 		}
 		
-		else if (input.ButtonDown(GFCInput.ButtonType.Button4))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button04))
 		{
 			const int							nCheckOutCount	= 2;
 			
@@ -175,7 +175,7 @@ internal class EffectPoolTestDemoController
 			}
 		}
 		
-		else if (input.ButtonDown(GFCInput.ButtonType.ExtButton3))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button08))
 		{
 			// Recall and fade-out go in checkout order, oldest first, because the queue is first
 			// in, first out.
@@ -190,7 +190,7 @@ internal class EffectPoolTestDemoController
 			m_effectPool.RequestRecallTarget(go);
 		}
 		
-		else if (input.ButtonDown(GFCInput.ButtonType.Up))
+		else if (input.ButtonDown(GFCInput.ButtonType.PadUp))
 		{
 			Debug.Log("Recalling objects...");
 			// Recalling everything returns all queued objects to the pool, so the queue is emptied
@@ -199,7 +199,7 @@ internal class EffectPoolTestDemoController
 			m_checkedOutEditEffectQueue.Clear();
 		}
 		
-		else if (input.ButtonDown(GFCInput.ButtonType.Button1))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button01))
 		{
 			if (DataTableAddressablePoolManager.Instance.Register(m_effectPool))
 			{
@@ -208,7 +208,7 @@ internal class EffectPoolTestDemoController
 			else	Debug.Log("Pool registration failed!");
 		}
 		
-		else if (input.ButtonDown(GFCInput.ButtonType.Button0))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button00))
 		{
 			IDataTableAddressablePool	pool	= DataTableAddressablePoolManager.Instance.GetPool<DataTableAddressablePoolEffect>();
 			if (null != pool)
@@ -218,7 +218,7 @@ internal class EffectPoolTestDemoController
 			else	Debug.Log("Pool retrieval failed!");
 		}
 
-		else if (input.ButtonDown(GFCInput.ButtonType.ExtButton1))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button06))
 		{
 			if (DataTableAddressablePoolManager.Instance.RemovePool<DataTableAddressablePoolEffect>())
 			{
@@ -226,7 +226,7 @@ internal class EffectPoolTestDemoController
 			}
 			else	Debug.Log("Pool (type) removal failed!");
 		}
-		else if (input.ButtonDown(GFCInput.ButtonType.ExtButton2))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button07))
 		{
 			if (DataTableAddressablePoolManager.Instance.RemovePool(m_effectPool))
 			{
@@ -235,7 +235,7 @@ internal class EffectPoolTestDemoController
 			else	Debug.Log("Pool (instance) removal failed!");
 		}
 		
-		else if (input.ButtonDown(GFCInput.ButtonType.Button5))
+		else if (input.ButtonDown(GFCInput.ButtonType.Button05))
 		{
 			// Fade-out dequeues the object, so a faded effect is no longer tracked for recall
 			// here.

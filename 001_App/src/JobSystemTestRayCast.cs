@@ -11,7 +11,7 @@ internal class JobSystemTestRayCast : LauncherCartridgeBase<JobSystemTest> {
     const int kMaxHitCount = 2;
 
     public override void Register() {
-        Entry(initialized: _firstTimeInitialize
+        Entry(firstTimeInitialize: _firstTimeInitialize
             , initialize: _initialize
             , update: _update
         );

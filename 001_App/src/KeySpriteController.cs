@@ -45,19 +45,19 @@ public sealed class KeySpriteController : IDisposable
                     // the OK/Cancel correction can turn a swapped button back into a key type.
                     // Changing a pair here changes which icon is shown after the swap.
                     case DataTableHelpBarDefaultKeyType.ID.ButtonCross:
-                        eButtonType = GFCInput.ButtonType.XButton;
+                        eButtonType = GFCInput.ButtonType.Cross;
                         break;
                     case DataTableHelpBarDefaultKeyType.ID.ButtonCircle:
-                        eButtonType = GFCInput.ButtonType.BButton;
+                        eButtonType = GFCInput.ButtonType.Circle;
                         break;
                     case DataTableHelpBarDefaultKeyType.ID.ButtonSquare:
-                        eButtonType = GFCInput.ButtonType.YButton;
+                        eButtonType = GFCInput.ButtonType.Square;
                         break;
                     case DataTableHelpBarDefaultKeyType.ID.ButtonTriangle:
-                        eButtonType = GFCInput.ButtonType.AButton;
+                        eButtonType = GFCInput.ButtonType.Triangle;
                         break;
                     case DataTableHelpBarDefaultKeyType.ID.ButtonOption:
-                        eButtonType = GFCInput.ButtonType.Start;
+                        eButtonType = GFCInput.ButtonType.Options;
                         break;
                     default:
                         eButtonType = GFCInput.ButtonType.None;

@@ -89,7 +89,7 @@ internal class SelectStageViewStartPoint
     
     private Quaternion RotateCamera()
     {
-        var axis = _GfcInput.Axis(Cartridge.GFCInput.AxisType.RightStick);
+        var axis = _GfcInput.Axis(Cartridge.GFCInput.AxisType.RightAxis);
         // Scales the input to a 60 fps frame, so at 30 fps each frame turns twice as far.
         float delta     =Time.deltaTime * 60f;
         m_xAngle          += axis.x * delta * kYRotWeight;
@@ -106,19 +106,19 @@ internal class SelectStageViewStartPoint
     {
         // Only one direction is applied per frame, with sideways movement taking priority. Strafe
         // moves 1 unit per frame and forward or back moves 2, with no scaling by frame time.
-        if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftStick).x > 0)
+        if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftAxis).x > 0)
         {
             return _startPointCamera.transform.rotation * Vector3.right;
         }
-        else if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftStick).x < 0)
+        else if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftAxis).x < 0)
         {
             return _startPointCamera.transform.rotation * Vector3.left;
         }
-        else if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftStick).y > 0)
+        else if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftAxis).y > 0)
         {
             return _startPointCamera.transform.rotation * Vector3.forward * CameraMoveSpeed;
         }
-        else if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftStick).y < 0)
+        else if (_GfcInput.Axis(Cartridge.GFCInput.AxisType.LeftAxis).y < 0)
         {
             return _startPointCamera.transform.rotation * Vector3.back * CameraMoveSpeed;
         }

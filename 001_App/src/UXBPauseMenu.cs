@@ -208,9 +208,9 @@ public sealed class UXBPauseMenu : UXControllableUpdatePopUpPanel
         panel.m_takePhotoCooldownTimer.RestartExec();
         await UXBPauseMenu.TakeScreenshotAsync(photoModePanel);
       }
-      else if (input.ButtonDown(GFCInput.ButtonType.JoypadRStick))
+      else if (input.ButtonDown(GFCInput.ButtonType.R3))
         await panel.DoEditAsync(photoModePanel);
-      else if (input.ButtonDown(GFCInput.ButtonType.JoypadYButton))
+      else if (input.ButtonDown(GFCInput.ButtonType.Triangle))
         panel.PhotoModeShowUI = !panel.PhotoModeShowUI;
       // Waiting per frame keeps one button press from being read again in the same frame.
       await UniTask.WaitForEndOfFrame();
@@ -415,15 +415,15 @@ public sealed class UXBPauseMenu : UXControllableUpdatePopUpPanel
           this.Close();
           break;
         }
-        if (!instance.ButtonDown(GFCInput.ButtonType.JoypadStart))
+        if (!instance.ButtonDown(GFCInput.ButtonType.START))
           break;
-        instance.buttonBuffer[GFCInput.ButtonTypeToInt(GFCInput.ButtonType.JoypadStart)].Reset();
+        instance.buttonBuffer[GFCInput.ButtonTypeToInt(GFCInput.ButtonType.START)].Reset();
         this.Close();
         break;
       case Mode.PhotoMode:
         // In photo mode only the Y toggle is handled here; all other input is read by
         // PhotoModeTask.
-        if (!instance.ButtonDown(GFCInput.ButtonType.YButton))
+        if (!instance.ButtonDown(GFCInput.ButtonType.Triangle))
           break;
         UXHelpBar helpBar = App.Core.PersistentUIControllerGF.ObjectInstance.HelpBar;
         helpBar.IsVisible = !helpBar.IsVisible;

@@ -1271,7 +1271,7 @@ public abstract class UXBaseOptionsListPanel :
 						gfcInput.EnableControllerForceFeedback(saveDataOptionsData.IsControllerForceFeedbackOn);
 						// Runs after EnableControllerForceFeedback, so turning rumble off means
 						// this test pulse is suppressed, and turning it on makes it play.
-						gfcInput.RequestVibration(GFCInput.VibrationType.ContinuousMax, 0.2f, GFCInput.VibrationPriority.High);
+						gfcInput.RequestVibration(GFCInput.VibrationType.High, 0.2f, GFCInput.VibrationPriority.High);
 					})
 			},
 

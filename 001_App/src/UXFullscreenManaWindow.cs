@@ -137,7 +137,7 @@ public sealed class UXFullscreenManaWindow : UXFullscreenWindowBase
         }
 
         // Skipping is offered only in auto-close mode; otherwise the caller closes the window.
-        if (m_bIsAutoClose && input.ButtonDown(GFCInput.ButtonType.A_Light_A))
+        if (m_bIsAutoClose && input.ButtonDown(GFCInput.ButtonType.A))
         {
             CriMoviePlayer.Pause(true);
 

@@ -226,7 +226,7 @@ public sealed class UXHAlbumFullscreenImageWindow : UXFullscreenImageWindow
             return;
         }
 
-        if (gfcInput.ButtonDown(GFCInput.ButtonType.Custom02))
+        if (gfcInput.ButtonDown(GFCInput.ButtonType.Triangle))
         {
             IsShowingHelpBar = !IsShowingHelpBar;
         }

@@ -211,9 +211,9 @@ public sealed class UXHWeaponStrengthenPopUpPanel : UXFullscreenWindowBase
             return;
         // Up lowers the level count and Down raises it; only one action runs per frame, and Up
         // wins when both are pressed.
-        if (inputCartridge.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Up) && CanReduceLevelDelta)
+        if (inputCartridge.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.PadUp) && CanReduceLevelDelta)
             TryDecrementLevelDelta();
-        else if (inputCartridge.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Down) && CanIncreaseLevelDelta)
+        else if (inputCartridge.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.PadDown) && CanIncreaseLevelDelta)
             TryIncrementLevelDelta();
         else if (inputCartridge.ButtonDown(CartridgeBase<App.Core.PlatformSpecificGF>.Instance.GenericManager.OKButton))
         {

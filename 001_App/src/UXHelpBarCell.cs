@@ -208,7 +208,7 @@ public sealed class UXHelpBarCell : UXFormattedComponent, ICloneListElement
 		}
 	}
 
-	private const GFCInput.ButtonType c_eButtonTypeNONE = GFCInput.ButtonType.NONE;
+	private const GFCInput.ButtonType c_eButtonTypeNONE = GFCInput.ButtonType.None;
 	public static GFCInput.ButtonType ButtonTypeNONE => c_eButtonTypeNONE;
 	public void SetClickableButton(GFCInput.ButtonType _eClickButtonType)
 	{

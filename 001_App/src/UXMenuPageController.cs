@@ -19,9 +19,9 @@ internal class UXMenuPageController
 	{
 		Entry(
 			(_) => _firstTimeInitialize(_),
-			updateAction:			null,
-			fixedUpdateAction:		(_) => _fixedUpdate(_),
-			lateUpdateAction:		null
+			update:			null,
+			fixedUpdate:		(_) => _fixedUpdate(_),
+			lateUpdate:		null
 		);
 	}
 
@@ -45,12 +45,12 @@ internal class UXMenuPageController
 		// rate and the fixed rate differ.
 		if (!input.IsReady()) return;
 		
-		if (input.ButtonDown(GFCInput.ButtonType.Down))
+		if (input.ButtonDown(GFCInput.ButtonType.PadDown))
 		{
 			// Wraps around the two buttons: Down from index 1 returns to 0.
 			TestSelectedMenuButtonIndex					= MathUtils.LoopingIncrement(TestSelectedMenuButtonIndex, TestSelectedMenuButtonCount);
 		}
-		if (input.ButtonDown(GFCInput.ButtonType.Up))
+		if (input.ButtonDown(GFCInput.ButtonType.PadUp))
 		{
 			TestSelectedMenuButtonIndex					= MathUtils.LoopingDecrement(TestSelectedMenuButtonIndex, TestSelectedMenuButtonCount);
 		}

@@ -103,48 +103,48 @@ public class UXRingInputController : UXFormattedComponent
             switch (m_activeCycleMethodArray[i])
             {
                 case CycleMethod.DPadHorizontal:
-                    if (m_input.ButtonDown(GFCInput.ButtonType.DPadLeft))
+                    if (m_input.ButtonDown(GFCInput.ButtonType.PadLeft))
                     {
                         return Action.Regress;
                     }
-                    else if (m_input.ButtonDown(GFCInput.ButtonType.DPadRight))
+                    else if (m_input.ButtonDown(GFCInput.ButtonType.PadRight))
                     {
                         return Action.Advance;
                     }
                     break;
                 case CycleMethod.DPadVertical:
-                    if (m_input.ButtonDown(GFCInput.ButtonType.DPadDown))
+                    if (m_input.ButtonDown(GFCInput.ButtonType.PadDown))
                     {
                         return Action.Regress;
                     }
-                    else if (m_input.ButtonDown(GFCInput.ButtonType.DPadUp))
+                    else if (m_input.ButtonDown(GFCInput.ButtonType.PadUp))
                     {
                         return Action.Advance;
                     }
                     break;
                 case CycleMethod.ShoulderPads:
-                    if (m_input.ButtonDown(GFCInput.ButtonType.LeftShoulder))
+                    if (m_input.ButtonDown(GFCInput.ButtonType.L1))
                     {
                         return Action.Regress;
                     }
-                    else if (m_input.ButtonDown(GFCInput.ButtonType.RightShoulder))
+                    else if (m_input.ButtonDown(GFCInput.ButtonType.R1))
                     {
                         return Action.Advance;
                     }
                     break;
                 case CycleMethod.ShoulderTriggers:
-                    if (m_input.ButtonDown(GFCInput.ButtonType.LeftTrigger))
+                    if (m_input.ButtonDown(GFCInput.ButtonType.L2))
                     {
                         return Action.Regress;
                     }
-                    else if (m_input.ButtonDown(GFCInput.ButtonType.RightTrigger))
+                    else if (m_input.ButtonDown(GFCInput.ButtonType.R2))
                     {
                         return Action.Advance;
                     }
                     break;
                 // The start button only advances, so the ring can only be cycled forward with it.
                 case CycleMethod.StartButton:
-                    if (m_input.ButtonDown(GFCInput.ButtonType.StartButton))
+                    if (m_input.ButtonDown(GFCInput.ButtonType.START))
                     {
                         return Action.Advance;
                     }

@@ -224,7 +224,7 @@ public class UXSlavePanel : UXPanel {
         }
 
         //touchpad input
-        if (CanExecuteTouchPadInput && input.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.TouchPad)) {
+        if (CanExecuteTouchPadInput && input.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.TouchpadClick)) {
             OnTouchPadInputAction();
             return;
         }

@@ -207,10 +207,10 @@ public sealed class UXTMainTitlePanel
 		if(
 			!
 			( 
-				instance.ButtonDown( GFCInput.ButtonType.MoveInputDownPartial )
-			 || instance.ButtonDown( GFCInput.ButtonType.MoveInputUpPartial )
-			 || instance.ButtonDown( GFCInput.ButtonType.MoveInputRightPartial )
-			 || instance.ButtonDown( GFCInput.ButtonType.MoveInputLeftPartial )
+				instance.ButtonDown( GFCInput.ButtonType.PadDown )
+			 || instance.ButtonDown( GFCInput.ButtonType.PadUp )
+			 || instance.ButtonDown( GFCInput.ButtonType.PadRight )
+			 || instance.ButtonDown( GFCInput.ButtonType.PadLeft )
 			)
 		)
 		{

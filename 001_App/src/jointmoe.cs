@@ -12,9 +12,9 @@ public class jointmoe : MonoBehaviour
     }
     void Update()
     {
-        if (GFCInput.Instance.Button(GFCInput.ButtonType.Button1))
+        if (GFCInput.Instance.Button(GFCInput.ButtonType.Button01))
             rb.velocity += Vector3.forward * 0.1f / Time.deltaTime;
-        if (GFCInput.Instance.Button(GFCInput.ButtonType.Button3))
+        if (GFCInput.Instance.Button(GFCInput.ButtonType.Button03))
             rb.velocity += -Vector3.forward * 0.1f / Time.deltaTime;
     }
 }

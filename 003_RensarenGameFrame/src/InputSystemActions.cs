@@ -41,6 +41,12 @@ namespace Rensaren.GameFrame
             main.AddAction("RightAxisX", InputActionType.Value, "<Gamepad>/rightStick/x");
             main.AddAction("RightAxisY", InputActionType.Value, "<Gamepad>/rightStick/y");
             main.AddAction("RightAxisXY", InputActionType.Value, "<Gamepad>/rightStick");
+            Add(main, "AxisRightYPlus", "<Gamepad>/rightStick/up", null);
+            Add(main, "AxisRightYMinus", "<Gamepad>/rightStick/down", null);
+            Add(main, "Key_1", null, "<Keyboard>/1");
+            Add(main, "Key_2", null, "<Keyboard>/2");
+            Add(main, "Key_3", null, "<Keyboard>/3");
+            Add(main, "Key_4", null, "<Keyboard>/4");
             var ui = asset.AddActionMap("UI");
             Add(ui, "Submit", "<Gamepad>/buttonSouth", "<Keyboard>/enter");
             Add(ui, "Cancel", "<Gamepad>/buttonEast", "<Keyboard>/escape");
@@ -52,7 +58,7 @@ namespace Rensaren.GameFrame
         static void Add(InputActionMap map, string name, string padPath, string keyPath, string processors = null)
         {
             var action = map.AddAction(name, InputActionType.Button, padPath, processors: processors);
-            action.AddBinding(keyPath);
+            if (keyPath != null) action.AddBinding(keyPath);
         }
 
         public void Dispose() { UnityEngine.Object.Destroy(asset); }
@@ -103,6 +109,12 @@ namespace Rensaren.GameFrame
             public InputAction @RightAxisX => Get().FindAction("RightAxisX");
             public InputAction @RightAxisY => Get().FindAction("RightAxisY");
             public InputAction @RightAxisXY => Get().FindAction("RightAxisXY");
+            public InputAction @AxisRightYPlus => Get().FindAction("AxisRightYPlus");
+            public InputAction @AxisRightYMinus => Get().FindAction("AxisRightYMinus");
+            public InputAction @Key_1 => Get().FindAction("Key_1");
+            public InputAction @Key_2 => Get().FindAction("Key_2");
+            public InputAction @Key_3 => Get().FindAction("Key_3");
+            public InputAction @Key_4 => Get().FindAction("Key_4");
             public InputActionMap Get() { return m_Wrapper.m_Main; }
             public void Enable() { Get().Enable(); }
             public void Disable() { Get().Disable(); }
@@ -117,7 +129,8 @@ namespace Rensaren.GameFrame
             static void Hook(InputActionMap map, IMainActions i, bool add) => @InputSystemActions.Hook(map, add,
                 i.OnButton00, i.OnButton01, i.OnButton02, i.OnButton03, i.OnButton04, i.OnButton05, i.OnButton06, i.OnButton07,
                 i.OnButton08, i.OnButton09, i.OnButton10, i.OnSystem00, i.OnSystem01, i.OnDigitalPadUp, i.OnDigitalPadDown,
-                i.OnDigitalPadLeft, i.OnDigitalPadRight, i.OnLeftAxisX, i.OnLeftAxisY, i.OnRightAxisX, i.OnRightAxisY, i.OnRightAxisXY);
+                i.OnDigitalPadLeft, i.OnDigitalPadRight, i.OnLeftAxisX, i.OnLeftAxisY, i.OnRightAxisX, i.OnRightAxisY, i.OnRightAxisXY,
+                i.OnAxisRightYPlus, i.OnAxisRightYMinus, i.OnKey_1, i.OnKey_2, i.OnKey_3, i.OnKey_4);
         }
         public MainActions @Main => new MainActions(this);
 
@@ -169,6 +182,12 @@ namespace Rensaren.GameFrame
             void OnRightAxisX(InputAction.CallbackContext context);
             void OnRightAxisY(InputAction.CallbackContext context);
             void OnRightAxisXY(InputAction.CallbackContext context);
+            void OnAxisRightYPlus(InputAction.CallbackContext context);
+            void OnAxisRightYMinus(InputAction.CallbackContext context);
+            void OnKey_1(InputAction.CallbackContext context);
+            void OnKey_2(InputAction.CallbackContext context);
+            void OnKey_3(InputAction.CallbackContext context);
+            void OnKey_4(InputAction.CallbackContext context);
         }
         public interface IUIActions
         {

@@ -207,18 +207,18 @@ namespace App
 				}
 				case DataTableActSystemSwitch.ID.ControllerVibration:
 				{
-					GFCInput.VibrationType type = GFCInput.VibrationType.INFINITY;
+					GFCInput.VibrationType type = GFCInput.VibrationType.Low;
 					// value01 below 1 keeps INFINITY, 1 up to 2 gives M, 2 or more gives L.
 					if(sp.value01 >= 2.0f)
 					{
-						type = GFCInput.VibrationType.L;
+						type = GFCInput.VibrationType.High;
 					}
 					else if(sp.value01 >= 1.0f)
 					{
-						type = GFCInput.VibrationType.M;
+						type = GFCInput.VibrationType.Middle;
 					}
 
-					GFCInput.Instance.RequestVibration(type, sp.value00, GFCInput.VibrationPriority.Normal);
+					GFCInput.Instance.RequestVibration(type, sp.value00, GFCInput.VibrationPriority.Low);
 					break;
 				}
 				case DataTableActSystemSwitch.ID.AddAirActionCounter:

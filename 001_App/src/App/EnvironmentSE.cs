@@ -58,9 +58,9 @@ namespace App
         public override void Register()
         {
             base.Entry(
-                onFirstTimeInitialize: _firstTimeInitialize,
-                onInitialize        : _initialize,
-                onUpdate            : _update
+                firstTimeInitialize: _firstTimeInitialize,
+                initialize          : _initialize,
+                update              : _update
             );
         }
 

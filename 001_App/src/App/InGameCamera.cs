@@ -926,7 +926,7 @@ namespace App
         {
             if (CartridgeBase<GFCInput>.isInstancing == false) { return Vector2.zero; }
 
-            return CartridgeBase<GFCInput>.Instance.Axis(GFCInput.AxisType.RStick);
+            return CartridgeBase<GFCInput>.Instance.Axis(GFCInput.AxisType.RightAxis);
         }
 
         /// <summary>
@@ -953,7 +953,7 @@ namespace App
         {
             if(CartridgeBase<GFCInput>.isInstancing == false) { return Vector2.zero; }
 
-            Vector2 stickHV = CartridgeBase<GFCInput>.Instance.Axis(GFCInput.AxisType.RStick);
+            Vector2 stickHV = CartridgeBase<GFCInput>.Instance.Axis(GFCInput.AxisType.RightAxis);
             Vector2 mouseHV = GFCInput.MouseDelta();
 
             float value = CartridgeBase<SaveDataOrganizer>.Instance.saveData.steamData.MouseTrackballSensitivityNormalized;

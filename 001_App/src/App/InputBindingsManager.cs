@@ -59,8 +59,8 @@ public sealed class InputBindingsManager: IDisposable {
   private InputAction   GetOKCancelInputAction(GFCCartridge.ButtonType _eButtonType) {
     Rensaren.GameFrame.InputSystemActions.UIActions  aGFCUIActions = GFCCartridge.Instance.m_input.UI;
     switch (_eButtonType) {
-    case GFCCartridge.ButtonType.Submit:  return aGFCUIActions.Submit;
-    case GFCCartridge.ButtonType.Cancel:  return aGFCUIActions.Cancel;
+    case GFCCartridge.ButtonType.GFC_BTN_OK:  return aGFCUIActions.Submit;
+    case GFCCartridge.ButtonType.GFC_BTN_CANCEL:  return aGFCUIActions.Cancel;
     default:
       Debug.LogError($"Unsupported eButtonType: {_eButtonType}!");
       return null;
@@ -124,10 +124,10 @@ public sealed class InputBindingsManager: IDisposable {
 
           // Apply the correct InputAction to the appropriate InputSystemUIInputModule slot.
           switch (eButtonType) {
-          case GFCCartridge.ButtonType.Cancel:
+          case GFCCartridge.ButtonType.GFC_BTN_CANCEL:
             aUIInputModule.cancel = InputActionReference.Create(aInputAction);
             break;
-          case GFCCartridge.ButtonType.Submit:
+          case GFCCartridge.ButtonType.GFC_BTN_OK:
             aUIInputModule.submit = InputActionReference.Create(aInputAction);
             break;
           }
@@ -396,8 +396,8 @@ public sealed class InputBindingsManager: IDisposable {
       .ToList();
     m_okCancelDefaultButtonTypeList
       = (new GFCCartridge.ButtonType[] {
-        GFCCartridge.ButtonType.Submit,
-        GFCCartridge.ButtonType.Cancel,
+        GFCCartridge.ButtonType.GFC_BTN_OK,
+        GFCCartridge.ButtonType.GFC_BTN_CANCEL,
         })
       .ToList();
     // The common part of our bindings...

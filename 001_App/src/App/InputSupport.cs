@@ -162,7 +162,7 @@ namespace App
 			// saved may differ from the one just tested.
 			oldMouseWheelvalue = GFCInput.MouseWheel();
 
-			m_bMouseWheelDown = CartridgeBase<GFCInput>.Instance.MouseButtonDown( GFCInput.MouseButtonType.MOUSE_WHEEL );
+			m_bMouseWheelDown = CartridgeBase<GFCInput>.Instance.MouseButtonDown( GFCInput.MouseButtonType.Center );
 
 			for( int i = 0; i < GFCInput.ButtonNum; ++i )
 			{

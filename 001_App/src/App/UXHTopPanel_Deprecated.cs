@@ -155,7 +155,7 @@ namespace App
                 }
 
                 GFCInput cartridgeInput = CartridgeBase<GFCInput>.Instance;
-                return cartridgeInput.Button(GFCInput.ButtonType.NumPad2);
+                return cartridgeInput.Button(GFCInput.ButtonType.PadDown);
             }
         }
     }

@@ -89,6 +89,34 @@ namespace Rensaren.GameFrame.Cartridge
 
         //--------------------------------------------------------
         /**
+         * フィルターを透明な黒に戻してから、黒でフェードする。
+         * @param	time		フェード時間。
+         * @param	onFinish	フェード終了時のハンドラー
+         */
+        public void FadeOutBlackWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false)
+        {
+            // The running fade is finished first, then the filler starts from clear black, so the
+            // fade never blends from a colour an earlier fade left behind.
+            CancelFinish();
+            m_filler.color = new Color(0, 0, 0, 0);
+            FadeOutBlack(time, onFinish, isTimeUnscaled);
+        }
+
+        //--------------------------------------------------------
+        /**
+         * フィルターを透明な白に戻してから、白でフェードする。
+         * @param	time		フェード時間。
+         * @param	onFinish	フェード終了時のハンドラー
+         */
+        public void FadeOutWhiteWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false)
+        {
+            CancelFinish();
+            m_filler.color = new Color(1, 1, 1, 0);
+            FadeOutWhite(time, onFinish, isTimeUnscaled);
+        }
+
+        //--------------------------------------------------------
+        /**
          * 指定したFadeExecuterでフェードを開始する
          */
         public void FadeFromExecuter(FadeExecuterBase executer, System.Action _onFinish = null)

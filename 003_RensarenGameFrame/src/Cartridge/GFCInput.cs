@@ -65,6 +65,11 @@ namespace Rensaren.GameFrame.Cartridge
         public const ButtonType DefaultCancelButton = ButtonType.Button00;
 
         public enum ButtonType : int {
+            /// <summary>
+            /// No button. It has no buffer slot, so it is only stored and compared, never read.
+            /// </summary>
+            None = -1,
+
             Button00 = 0,
             Button01,
             Button02,
@@ -82,6 +87,14 @@ namespace Rensaren.GameFrame.Cartridge
             System00,
             System01,
             Button10,
+            // Right stick pushed up / down, read as buttons.
+            AxisRightYPlus,
+            AxisRightYMinus,
+            // Keyboard number keys 1 to 4.
+            Key_1,
+            Key_2,
+            Key_3,
+            Key_4,
             /// <summary>
             /// Max sizes the button buffer array, so new physical buttons must be added before it
             /// and given a callback that writes their slot.
@@ -114,7 +127,16 @@ namespace Rensaren.GameFrame.Cartridge
             R3              = (2 << kAliasShift) | Button09,
             Options         = (1 << kAliasShift) | System01,
             TouchpadClick   = (1 << kAliasShift) | System00,
+
+            // 決定/キャンセル: the default OK and Cancel buttons, which a platform may swap.
+            GFC_BTN_OK      = (3 << kAliasShift) | Button01,
+            GFC_BTN_CANCEL  = (3 << kAliasShift) | Button00,
         }
+
+        /// <summary>
+        /// Number of physical button slots (the buffer length).
+        /// </summary>
+        public const int ButtonNum = (int)ButtonType.Max;
 
         public enum AxisType {
             DigitalPad = 0,
@@ -251,6 +273,17 @@ namespace Rensaren.GameFrame.Cartridge
         public bool ButtonRelease( ButtonType buttonType )
         {
             return button.buttonBuffer[ButtonTypeToInt(buttonType)].checkStatus(GFCInputButton.ButtonStausRelease);
+        }
+
+        // どれかのボタンを押したらtrue
+        public bool AnyButtonDown()
+        {
+            for( int i = 0; i < ButtonNum; ++i )
+            {
+                if( button.buttonBuffer[i].checkStatus(GFCInputButton.ButtonStausTrigger) )
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -512,6 +545,30 @@ namespace Rensaren.GameFrame.Cartridge
         public void OnButton10(InputAction.CallbackContext context)
         {
             button.buttonBuffer[(int)ButtonType.Button10].UpdateBuffer(context);
+        }
+        public void OnAxisRightYPlus(InputAction.CallbackContext context)
+        {
+            button.buttonBuffer[(int)ButtonType.AxisRightYPlus].UpdateBuffer(context);
+        }
+        public void OnAxisRightYMinus(InputAction.CallbackContext context)
+        {
+            button.buttonBuffer[(int)ButtonType.AxisRightYMinus].UpdateBuffer(context);
+        }
+        public void OnKey_1(InputAction.CallbackContext context)
+        {
+            button.buttonBuffer[(int)ButtonType.Key_1].UpdateBuffer(context);
+        }
+        public void OnKey_2(InputAction.CallbackContext context)
+        {
+            button.buttonBuffer[(int)ButtonType.Key_2].UpdateBuffer(context);
+        }
+        public void OnKey_3(InputAction.CallbackContext context)
+        {
+            button.buttonBuffer[(int)ButtonType.Key_3].UpdateBuffer(context);
+        }
+        public void OnKey_4(InputAction.CallbackContext context)
+        {
+            button.buttonBuffer[(int)ButtonType.Key_4].UpdateBuffer(context);
         }
         public void OnSystem00(InputAction.CallbackContext context)
         {

@@ -759,7 +759,7 @@ namespace App.AIBuddy
 							ai.HandGimmickShootAnimation(destination, 1.0f, Vector3.zero, (destination - ai.boneR_WRIST.position).normalized);
 							
 							// The grip button lets go and starts the throw.
-							if ( ai.playerBrain.input.ButtonDown(GFCInput.ButtonType.R_Gripp) == true )
+							if ( ai.playerBrain.input.ButtonDown(GFCInput.ButtonType.R2) == true )
 							{
 								RequestNextLocalState();
 							}

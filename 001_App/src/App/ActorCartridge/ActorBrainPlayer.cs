@@ -29,11 +29,11 @@ namespace App.ActorCartridge {
 		}
 
 		static readonly GFCInput.ButtonType kBuddyAttackButton = ButtonType.Circle;
-		static readonly GFCInput.ButtonType kBuddyActionButton = ButtonType.Action;
+		static readonly GFCInput.ButtonType kBuddyActionButton = ButtonType.L3;
 		static readonly GFCInput.ButtonType kBuddyActionCancel = ButtonType.Cross;
-		static readonly GFCInput.ButtonType kBuddyActionSelectL = ButtonType.L;
-		static readonly GFCInput.ButtonType kBuddyActionSelectR = ButtonType.R;
-		static readonly GFCInput.ButtonType kButtonDodge = ButtonType.Select;
+		static readonly GFCInput.ButtonType kBuddyActionSelectL = ButtonType.L1;
+		static readonly GFCInput.ButtonType kBuddyActionSelectR = ButtonType.R1;
+		static readonly GFCInput.ButtonType kButtonDodge = ButtonType.SELECT;
 		static readonly float kAnimationFrameWalk = 51f;
 		static readonly float kAnimationFrameRun = 31f;
 		static readonly float kAnimationMoveRatio = kAnimationFrameWalk / kAnimationFrameRun;
@@ -226,7 +226,7 @@ namespace App.ActorCartridge {
 			// play resumes.
 			if (CartridgeBase<TimeKeeper>.Instance.isPause) { return; }
 			if (CartridgeBase<TimeKeeper>.Instance.pauseEnable) {
-				if (CartridgeBase<GFCInput>.Instance.ButtonDown(ButtonType.Start)) {
+				if (CartridgeBase<GFCInput>.Instance.ButtonDown(ButtonType.START)) {
 					CartridgeBase<TimeKeeper>.Instance.isPause = true;
 				}
 			}
@@ -715,13 +715,13 @@ namespace App.ActorCartridge {
 				// 自身のバディ番号
 				var oldBuddy = (int)gm.activeBuddy;
 				int newBuddy = -1;
-				if(m_input.ButtonDown(ButtonType.BuddyA) ) {
+				if(m_input.ButtonDown(ButtonType.Square) ) {
 					newBuddy = (int)BuddyType.A;
 				}
-				else if (m_input.ButtonDown(ButtonType.BuddyB)) {
+				else if (m_input.ButtonDown(ButtonType.Triangle)) {
 					newBuddy = (int)BuddyType.B;
 				}
-				else if (m_input.ButtonDown(ButtonType.BuddyC)) {
+				else if (m_input.ButtonDown(ButtonType.Circle)) {
 					newBuddy = (int)BuddyType.C;
 				}
 				if (newBuddy != -1 && gm.IsBuddyOpen((BuddyType)newBuddy) && oldBuddy != newBuddy && !IsLoadingBuddy()) {
@@ -772,13 +772,13 @@ namespace App.ActorCartridge {
 				// 自身のバディ番号
 				var oldBuddy = (int)gm.activeBuddy;
 				int newBuddy = -1;
-				if(m_input.ButtonDown(ButtonType.BuddyA)) {
+				if(m_input.ButtonDown(ButtonType.Square)) {
 					newBuddy = (int)BuddyType.A;
 				}
-				else if (m_input.ButtonDown(ButtonType.BuddyB)) {
+				else if (m_input.ButtonDown(ButtonType.Triangle)) {
 					newBuddy = (int)BuddyType.B;
 				}
-				else if (m_input.ButtonDown(ButtonType.BuddyC)) {
+				else if (m_input.ButtonDown(ButtonType.Circle)) {
 					newBuddy = (int)BuddyType.C;
 				}
 				if (newBuddy != -1 && gm.IsBuddyOpen((BuddyType)newBuddy)) {
@@ -859,13 +859,13 @@ namespace App.ActorCartridge {
 
 
 			// 入力系
-			var stick1 = m_input.Axis(GFCInput.AxisType.Axis1);
+			var stick1 = m_input.Axis(GFCInput.AxisType.LeftAxis);
 			// The previous stick value is stored before overwriting, so IsRecoverInput can measure
 			// how far the stick moved in one step.
 			m_stickLLast = m_stickL;
 			m_stickL = new Vector3(stick1.x, 0, stick1.y);
 
-			var stick2 = m_input.Axis(GFCInput.AxisType.Axis2);
+			var stick2 = m_input.Axis(GFCInput.AxisType.RightAxis);
 
 			var optionData = CartridgeBase<SaveDataOrganizer>.Instance.saveData.optionsData;
 			if (optionData.IsCameraInvertedHorizontal) {
@@ -926,7 +926,7 @@ namespace App.ActorCartridge {
 			if (Mathf.Abs(m_stickL.y - m_stickLLast.y) > 0.4f) {
 				return true;
 			}
-			for (int i = 0; i < (int)ButtonType.DIR_ADD_X; i++) {
+			for (int i = 0; i < (int)ButtonType.PadUp; i++) {
 				var button = (ButtonType)i;
 				if (m_input.ButtonDown(button)) {
 					return true;
@@ -1103,8 +1103,8 @@ namespace App.ActorCartridge {
 			// ボタン入力
 			var isSpecialSkillCutInReady = (CartridgeBase<SpSkillCutInManager>.Instance.GetState() ==  SpSkillCutInManager.State.Ready);
 
-			var isInput = (m_input.Button(GFCInput.ButtonType.R2) && m_input.Button(GFCInput.ButtonType.Action));
-			if(m_input.Button(GFCInput.ButtonType.Cancel)) {
+			var isInput = (m_input.Button(GFCInput.ButtonType.R2) && m_input.Button(GFCInput.ButtonType.L3));
+			if(m_input.Button(GFCInput.ButtonType.GFC_BTN_CANCEL)) {
 				// Holding Cancel on its own also counts as the special-skill input.
 				isInput |= isConfirm;
 			}

@@ -1399,20 +1399,20 @@ namespace App.ActorCartridge
 			{
 				GFCInput gFCInput			= GFCInput.Instance;
 				
-				GFCInput.VibrationType type	= GFCInput.VibrationType.SMALL;
+				GFCInput.VibrationType type	= GFCInput.VibrationType.Low;
 				// Vibration strength is set by damage as a share of max HP. Above 20% is LARGE,
 				// above 10% MEDIUM, otherwise SMALL. Example: 150 damage against 1000 max HP gives
 				// MEDIUM.
 				if (damageResult.damage > (actor.parameter.actorParameter.hp.max * 0.2f) )
 				{
-					type = GFCInput.VibrationType.LARGE;
+					type = GFCInput.VibrationType.High;
 				}
 				else if (damageResult.damage > (actor.parameter.actorParameter.hp.max * 0.1f) )
 				{
-					type = GFCInput.VibrationType.MEDIUM;
+					type = GFCInput.VibrationType.Middle;
 				}
 
-				gFCInput.RequestVibration(type, 0.2f, GFCInput.VibrationPriority.MEDIUM);
+				gFCInput.RequestVibration(type, 0.2f, GFCInput.VibrationPriority.Middle);
 			}
 		}
 

@@ -12,8 +12,8 @@ namespace App.ActorCartridge
             // イベントの登録
             // 原則変更しないでください
             Entry(
-                onInitialize: _initialize,
-                onUpdate: _update
+                initialize: _initialize,
+                update: _update
             );
         }
 

@@ -140,67 +140,67 @@ namespace Rensaren.GameFrame.DemoInput
             {
                 new InputButtonPack("Button00 \nswitch A\nPS4 ○", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.FaceButtonDown);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button00);
                 }),
                 new InputButtonPack("Button01 \nswitch B\nPS4 ×", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.FaceButtonRight);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button01);
                 }),
                 new InputButtonPack("Button02 \nswitch X\nPS4 △", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.FaceButtonUp);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button02);
                 }),
                 new InputButtonPack("Button03 \nswitch Y\nPS4 □", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.FaceButtonLeft);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button03);
                 }),
                 new InputButtonPack("Button04 \nswitch ZR\nPS4 R1", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.RightShoulder1);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button04);
                 }),
                 new InputButtonPack("Button05 \nswitch ZL\nPS4 L1", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.LeftShoulder1);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button05);
                 }),
                 new InputButtonPack("Button06 \nswitch ZTR\nPS4 R2", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.RightShoulder2);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button06);
                 }),
                 new InputButtonPack("Button07 \nswitch ZTL\nPS4 L2", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.LeftShoulder2);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button07);
                 }),
                 new InputButtonPack("Button08 \nLeftStick", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.LeftStickButton);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button08);
                 }),
                 new InputButtonPack("Button09 \nRightStick", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.RightStickButton);
+                    buttonFunction(ctrl, GFCInput.ButtonType.Button09);
                 }),
                 new InputButtonPack("Pad  Up", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.PadButtonUp);
+                    buttonFunction(ctrl, GFCInput.ButtonType.PadUp);
                 }),
                 new InputButtonPack("PadDown", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.PadButtonDown);
+                    buttonFunction(ctrl, GFCInput.ButtonType.PadDown);
                 }),
                 new InputButtonPack("PadLeft", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.PadButtonLeft);
+                    buttonFunction(ctrl, GFCInput.ButtonType.PadLeft);
                 }),
                 new InputButtonPack("PadRight", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.PadButtonRight);
+                    buttonFunction(ctrl, GFCInput.ButtonType.PadRight);
                 }),
                 new InputButtonPack("System00", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.SystemButton0);
+                    buttonFunction(ctrl, GFCInput.ButtonType.System00);
                 }),
                 new InputButtonPack("System01", ctrl =>
                 {
-                    buttonFunction(ctrl, GFCInput.ButtonType.SystemButton1);
+                    buttonFunction(ctrl, GFCInput.ButtonType.System01);
                 }),
                 new InputButtonPack("Mouse\nLeft", ctrl =>
                 {
@@ -216,7 +216,7 @@ namespace Rensaren.GameFrame.DemoInput
                 }),
                 new InputButtonPack("Mouse\nForward", ctrl =>
                 {
-                    moouseButtonFunction(ctrl, GFCInput.MouseButtonType.Fowerd);
+                    moouseButtonFunction(ctrl, GFCInput.MouseButtonType.Forward);
                 }),
                 new InputButtonPack("Mouse\nBack", ctrl =>
                 {
