@@ -6,8 +6,8 @@ using Rensaren.GameFrame.Cartridge;
 
 using App;
 
-using AppConsts.Publishing;
-using AppConsts.Platform;
+using static AppConsts.Publishing;
+using static AppConsts.Platform;
 
 /// <summary>
 /// Development platform layer whose controller layout is fixed, while its other settings come from
@@ -80,8 +80,8 @@ public sealed class DummyPlatformManager : PlatformSpecificManager
 
     protected override bool SupportsPlayGo { get { return false; } }
 
-    public override GFCInput.ButtonType OKButton { get { return GFCInput.ButtonType.Confirmation_Accept; } }
-    public override GFCInput.ButtonType CancelButton { get { return GFCInput.ButtonType.Confirmation_Cancel; } }
+    public override GFCInput.ButtonType OKButton { get { return GFCInput.ButtonType.Cross; } }
+    public override GFCInput.ButtonType CancelButton { get { return GFCInput.ButtonType.Circle; } }
 
     [SerializeField] private Region m_region;
     public override Region Region { get { return m_region; } }
