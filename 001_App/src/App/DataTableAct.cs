@@ -501,5 +501,12 @@ public partial class DataTableAct :
 			return (int)obj;
 		}
 	}
+	/// <summary>
+	/// This table carries keys only: its rows hold no data, so the pack has no fields.
+	/// </summary>
+	[System.Serializable]
+	public struct DataPack
+	{
+	}
 }
 }

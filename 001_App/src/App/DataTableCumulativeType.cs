@@ -98,5 +98,12 @@ public class DataTableCumulativeType : BaseClass<DataTableCumulativeType, DataTa
 			return (int)obj;
 		}
 	}
+	/// <summary>
+	/// This table carries keys only: its rows hold no data, so the pack has no fields.
+	/// </summary>
+	[System.Serializable]
+	public struct DataPack
+	{
+	}
 }
 }

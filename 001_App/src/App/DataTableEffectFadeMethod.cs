@@ -65,5 +65,12 @@ namespace App
                 // ここまで来たらCSV設定ミスです。そのままではゲームの実行に支障が出る箇所のため、修正依頼を出してください。
             }
         }
+        /// <summary>
+        /// This table carries keys only: its rows hold no data, so the pack has no fields.
+        /// </summary>
+        [System.Serializable]
+        public struct DataPack
+        {
+        }
     }
 }

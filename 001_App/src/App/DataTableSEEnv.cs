@@ -67,5 +67,12 @@ public partial class DataTableSEEnv : Rensaren.Tool.DataTable.BaseClass<DataTabl
             return (int)obj;
         }
     }
+    /// <summary>
+    /// This table carries keys only: its rows hold no data, so the pack has no fields.
+    /// </summary>
+    [System.Serializable]
+    public struct DataPack
+    {
+    }
 }
 }

@@ -54,5 +54,12 @@ public partial class DataTableSEEnvType : Rensaren.Tool.DataTable.BaseClass<Data
             return (int)obj;
         }
     }
+    /// <summary>
+    /// This table carries keys only: its rows hold no data, so the pack has no fields.
+    /// </summary>
+    [System.Serializable]
+    public struct DataPack
+    {
+    }
 }
 }

@@ -73,5 +73,12 @@ public class DataTableStaffRollCommand : BaseClass<DataTableStaffRollCommand, Da
 			return (int)obj;
 		}
 	}
+	/// <summary>
+	/// This table carries keys only: its rows hold no data, so the pack has no fields.
+	/// </summary>
+	[System.Serializable]
+	public struct DataPack
+	{
+	}
 }
 }

@@ -121,5 +121,12 @@ namespace App
 			}
 		}
 
+		/// <summary>
+		/// This table carries keys only: its rows hold no data, so the pack has no fields.
+		/// </summary>
+		[System.Serializable]
+		public struct DataPack
+		{
+		}
 	}
 }

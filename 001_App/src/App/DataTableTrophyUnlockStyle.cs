@@ -67,5 +67,12 @@ namespace App
             Binary = -1051923405,
             Progressive = 1610395444,
         }
+        /// <summary>
+        /// This table carries keys only: its rows hold no data, so the pack has no fields.
+        /// </summary>
+        [System.Serializable]
+        public struct DataPack
+        {
+        }
     }
 }

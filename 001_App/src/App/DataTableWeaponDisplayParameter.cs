@@ -68,6 +68,14 @@ public partial class DataTableWeaponDisplayParameter : BaseClass<DataTableWeapon
 		{
 		}
 	}
+
+	/// <summary>
+	/// This table carries keys only: its rows hold no data, so the pack has no fields.
+	/// </summary>
+	[System.Serializable]
+	public struct DataPack
+	{
+	}
 }
 
 } // namespace App

@@ -62,6 +62,13 @@ namespace App
 			public int GetHashCode( ID obj ) { return (int)obj ; }
 		}
 #region データ構造
+		/// <summary>
+		/// This table carries keys only: its rows hold no data, so the pack has no fields.
+		/// </summary>
+		[System.Serializable]
+		public struct DataPack
+		{
+		}
 #endregion
 	}
 }

@@ -109,5 +109,18 @@ namespace App.Core
 
 			m_isLoadedBuiltinTable = true;
 		}
+
+		/// <summary>
+		/// The loaded table of type T, or null when no table of that type was registered or it
+		/// has not loaded yet.
+		/// </summary>
+		public T GetTable<T>() where T : DataTableScriptableObject
+		{
+			if (m_dictionary.TryGetValue(typeof(T), out var table))
+			{
+				return (T)table;
+			}
+			return null;
+		}
 	}
 }
