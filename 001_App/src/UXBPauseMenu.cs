@@ -137,7 +137,7 @@ public sealed class UXBPauseMenu : UXControllableUpdatePopUpPanel
         case PhotoModeStage.Capture:
           // The capture help bar lists a screenshot button only when the platform can take
           // screenshots directly.
-          this.DynamicHelpBarProfileId = CartridgeBase<App.Core.PlatformSpecificGF>.Instance.GenericManager.DoesPlatformSupportDirectScreenshot ? App.DataTableHelpBarProfile.ID.InGame_PhotoModePanel_Capture_WithScreenshotButton : App.DataTableHelpBarProfile.ID.InGame_PhotoModePanel_Capture_WithoutScreenshotButton;
+          this.DynamicHelpBarProfileId = CartridgeBase<App.Core.PlatformSpecificGF>.Instance.GenericManager.DoesPlatformSupportDirectScreenshot ? App.DataTableHelpBarProfile.ID.InGame_PhotoModePhotography : App.DataTableHelpBarProfile.ID.InGame_PhotoModePhotography_NoDirectScreenshot;
           photoModeEditPanel.Hide(0.0f, false);
           photoModeEditPanel.CameraHelpPane.Show();
           break;

@@ -988,7 +988,7 @@ public abstract class UXBaseOptionsListPanel :
 			case ContentType.ControlsGamePad:
 				DynamicHelpBarProfileID = CartridgeBase<PlatformSpecificGF>.Instance.GenericManager.SupportsMouseAndKeyboard
 					? DataTableHelpBarProfile.ID.Options_SettingList_ControlsKeyboard
-					: DataTableHelpBarProfile.ID.Options_SettingList_ControllerGamePad_NoMouseKeyboard;
+					: DataTableHelpBarProfile.ID.Options_SettingList_ControlsGamePad_Console;
 				break;
 			case ContentType.ControlsKeyboard:
 				DynamicHelpBarProfileID = DataTableHelpBarProfile.ID.Options_SettingList_ControlsKeyboard;

@@ -702,6 +702,7 @@ namespace App
             /// アイテム - N - アーム
             /// </summary>
             ITEM_N_23_GANT_00 = 1969337642,
+            ENEMY_SYSTEM_NULL = -1300856427,
         }
         /// <summary>
         /// 比較用。Gc.Alloc対策用。

@@ -101,7 +101,8 @@ namespace App
    NONE = 1225125243,
    Normal = 640249298,
    Hard = 1629991148,
-   Demonic = 1429946994
+   Demonic = 1429946994,
+   NormalMission = -1637582625,
   }
   
   /// <summary>

@@ -97,7 +97,7 @@ namespace App
 		/// <summary>
 		/// The asset address of the row in the active language, read like GetLocalizedText.
 		/// </summary>
-		public static string GetLocalizedAssetAddress(DataTableLocalizedAsset.ID _eLocalizedAssetID)
+		public static string GetLocalizedAssetAddress(this DataTableLocalizedAsset.ID _eLocalizedAssetID)
 		{
 			ref var data = ref GetTable<DataTableLocalizedAsset>().Data(_eLocalizedAssetID);
 			switch (ActiveLanguage)
@@ -114,7 +114,7 @@ namespace App
 		/// <summary>
 		/// The asset address of the row for the platform's publishing region.
 		/// </summary>
-		public static string GetRegionalAssetAddress(DataTableRegionalAsset.ID _eRegionalAssetID)
+		public static string GetRegionalAssetAddress(this DataTableRegionalAsset.ID _eRegionalAssetID)
 		{
 			ref var data = ref GetTable<DataTableRegionalAsset>().Data(_eRegionalAssetID);
 			switch (ActiveRegion)
@@ -170,6 +170,19 @@ namespace App
 			}
 			var eDLCID = (DataTableDLCEntitlement.ID)GetOverrideBGMSelection(_eIndex).unlockDLCEntitlementID;
 			return (0 == (int)eDLCID) ? DataTableDLCEntitlement.ID.NONE : eDLCID;
+		}
+
+		/// <summary>
+		/// The dialog texts A and B an add-on shows once it is owned, by index.
+		/// </summary>
+		public static DataTableText.ID GetUnlockDialog(this DataTableDLCEntitlement.DataPack _entitlementData, int _nIndex)
+		{
+			switch (_nIndex)
+			{
+				case 0:  return (DataTableText.ID)_entitlementData.unlockDialogATextID;
+				case 1:  return (DataTableText.ID)_entitlementData.unlockDialogBTextID;
+				default: return DataTableText.ID.NONE;
+			}
 		}
 
 		public static DataTableText.ID GetNameTextID(OptionsData.BGMOverrideIndex _eIndex)

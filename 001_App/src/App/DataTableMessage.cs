@@ -1101,6 +1101,8 @@ namespace App
 			/// 救助失敗目を閉じる
 			/// </summary>
 			Mission_Rivive05 = -1289181285,
+			END = -1772392133,
+			NoLoad_EventAssembly = -1739875654,
 		}
 
 		/// <summary>

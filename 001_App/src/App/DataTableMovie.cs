@@ -160,6 +160,7 @@ namespace App
             Tutorial_048 = -54961569,
             Tutorial_049 = -1950455095,
             Tutorial_050 = -344333524,
+            CLELogo = 1711163269,
         }
 
         /// <summary>

@@ -1955,7 +1955,8 @@ namespace App
 			Options_Selection_Controller_Xbox = -1633507814,
 			Options_Selection_Controller_PS4 = -38922449,
 			Options_Selection_Controller_PS5 = -1968625735,
-			Options_Selection_Controller_Switch = 760147932
+			Options_Selection_Controller_Switch = 760147932,
+			UI_NULL = 1284494391,
 		}
 
 	}

@@ -1118,7 +1118,7 @@ namespace App
                 DataTableSkill.ID skillID = idValuePair.Key;
 
                 if (skillID != DataTableSkill.ID.NONE
-                    && skillDataTable.Data(skillID).skillType == (int)DataTableSkill.SkillType.WeaponEquipType)
+                    && skillDataTable.Data(skillID).skillType == (int)DataTableSkillType.ID.EquipChange)
                 {
                     this.equipSkillHashSet.Add(skillID);
                 }
