@@ -29,5 +29,33 @@ namespace Rensaren.Core
                 throw new ArgumentException(string.Format(msg,_args));
             }
         }
+
+        /// <summary>
+        /// A condition the data must always meet; the message is used as written.
+        /// </summary>
+        public static void Assert(bool check, string msg)
+        {
+            if (!check)
+            {
+                throw new Exception(msg);
+            }
+        }
+
+        /// <summary>
+        /// Raises a caught failure again as fatal, with the message in front and the cause kept as
+        /// the inner exception.
+        /// </summary>
+        public static void Fatal(Exception _exception, string msg)
+        {
+            throw new Exception(msg, _exception);
+        }
+
+        /// <summary>
+        /// Logs the exception with its type, message and stack trace.
+        /// </summary>
+        public static void PrintExceptionDetails(this Exception _exception)
+        {
+            UnityEngine.Debug.LogException(_exception);
+        }
     }
 }

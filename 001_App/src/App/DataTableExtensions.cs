@@ -825,6 +825,36 @@ namespace App
 		}
 
 		/// <summary>
+		/// The keyboard key sprite whose input system path names this key: the key's control name
+		/// is its enum name with a lower-case first letter, digits read as the digit alone. NONE
+		/// when the table has no such key.
+		/// </summary>
+		public static DataTableKeySpriteType.ID ToKeySpriteType(this Key _eKey)
+		{
+			string sName = _eKey.ToString();
+			if (sName.StartsWith("Digit"))
+			{
+				sName = sName.Substring("Digit".Length);
+			}
+			else if (0 < sName.Length)
+			{
+				sName = char.ToLowerInvariant(sName[0]) + sName.Substring(1);
+			}
+
+			var table = GetTable<DataTableKeySpriteType>();
+			for (int i = 0; i < table.Count; ++i)
+			{
+				ref var data = ref table.Data(i);
+				if (DataTableInputDeviceType.ID.Keyboard == (DataTableInputDeviceType.ID)data.inputDeviceType
+					&& string.Equals(data.inputSystemPath, sName, StringComparison.OrdinalIgnoreCase))
+				{
+					return table.IndexToID(i);
+				}
+			}
+			return DataTableKeySpriteType.ID.NONE;
+		}
+
+		/// <summary>
 		/// The function a preset gives to a gamepad input.
 		/// </summary>
 		public static DataTableGamePadFunction.ID GetFunctionForInput(this DataTableGamePadPreset.DataPack _presetData, DataTableGamePadInput.ID _eInputID)
