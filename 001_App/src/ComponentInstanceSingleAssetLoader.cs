@@ -151,8 +151,8 @@ public sealed class ComponentInstanceSingleAssetLoader<TAsset> : SingleAssetLoad
         {
             CartridgeBase<PersistentUIControllerGF>.Instance.FontLanguageController.RequestApplyFontOverrideToHierarchySection(
                 m_instance.transform,
-                bIncludeInactiveComponent: false,
-                bApplyAllSubstituteText: false);
+                false,
+                false);
         }
     }
 
