@@ -39,7 +39,7 @@ public static class EnumUtils
     /// <typeparam name="T"></typeparam>
     /// <param name="_nIdx"></param>
     /// <returns></returns>
-    public static T IntCast<T>(int _nIdx) where T : Enum
+    public static T IntCast<T>(this int _nIdx) where T : Enum
     {
         return (T)(object)_nIdx;
     }
