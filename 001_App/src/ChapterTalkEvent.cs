@@ -52,7 +52,7 @@ public sealed class ChapterTalkEvent : MenuSceneController
                 doOnEndSceneAction();
                 GameManager.Instance.TalkEvent.InvokeOverrideOnCompleteAction();
             }
-            PersistentUIControllerGF persistentUIController = PersistentUIControllerGF.ObjectInstance;
+            PersistentUIController persistentUIController = PersistentUIControllerGF.ObjectInstance;
             persistentUIController.StartEnterLoadingSequence(OverrideOnCompleteAction);
         }
         else
