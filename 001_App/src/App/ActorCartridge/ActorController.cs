@@ -2,7 +2,7 @@ using System;
 using UniRx;
 using UnityEngine;
 using Rensaren.Core;
-using Rensaren.Core.Tweening;
+using static Rensaren.Core.Tweening;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
