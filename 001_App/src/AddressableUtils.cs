@@ -214,7 +214,7 @@ public static class AddressableUtils
     /// have a missing component, yet we also do not have a strict type that it 
     /// should be expected to be.
     /// </summary>
-    public static T InstantiatePrefabWithComponent<T>(GameObject _gameObject, Transform _parent = DefaultParent, bool _bInstantiateInWorldSpace = DefaultInstantiateInWorldSpace, bool _bForceInactive = DefaultForceInactive) where T : Component
+    public static T InstantiatePrefabWithComponent<T>(this GameObject _gameObject, Transform _parent = DefaultParent, bool _bInstantiateInWorldSpace = DefaultInstantiateInWorldSpace, bool _bForceInactive = DefaultForceInactive) where T : Component
     {
         if (null == _gameObject)
         {
