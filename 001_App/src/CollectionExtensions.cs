@@ -25,6 +25,17 @@ public static class CollectionExtensions
         return -1;
     }
 
+    /// <summary>
+    /// Sets every element of the array to _value.
+    /// </summary>
+    public static void SetAllValues<T>(this T[] _array, T _value)
+    {
+        for (int n = 0; n < _array.Length; n++)
+        {
+            _array[n] = _value;
+        }
+    }
+
     public static bool IsEmpty<T>(this IReadOnlyCollection<T> _collection)
     {
         return 0 == _collection.Count;

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
+using Rensaren.Core;
 using CutinPlayables;
 using App.Core;
 using App;
