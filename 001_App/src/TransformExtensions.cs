@@ -43,6 +43,14 @@ public static class TransformExtensions
         _transform.SetLocalPositionY(_transform.localPosition.y + _fDeltaY);
     }
 
+    /// <summary>
+    /// Turns the local rotation about y by _fDeltaAngle degrees.
+    /// </summary>
+    public static void DeltaLocalEulerAnglesY(this Transform _transform, float _fDeltaAngle)
+    {
+        _transform.SetLocalEulerAnglesY(_transform.localEulerAngles.y + _fDeltaAngle);
+    }
+
     public static void SetLocalEulerAnglesX(this Transform _transform, float _fAngle)
     {
         Vector3 vLocalEulerAngles = _transform.localEulerAngles;
