@@ -213,12 +213,10 @@ public abstract class MenuSceneController : UXMasterPanel
 
     private async UniTask MenuSceneAsyncInit(CancellationToken _cancellationToken)
     {
-        await UniTask.WaitUntil(() => GFCInput.isInstancing, PlayerLoopTiming.Update, _cancellationToken);
-        m_input = GFCInput.Instance;
-
         if (UseSpeechSystem)
         {
             await PersistentUIControllerGF.AwaitPreLoadAll(_cancellationToken);
+            await UniTask.WaitUntil(() => DataTable.isInstancing, PlayerLoopTiming.Update, _cancellationToken);
             m_voicedStatementTable = DataTable.Instance.GetTable<App.DataTableVoicedStatement>();
         }
 
@@ -307,8 +305,10 @@ public abstract class MenuSceneController : UXMasterPanel
     //  Update
     //
 
-    private GFCInput m_input = null;
-    protected GFCInput Input { get { return m_input; } }
+    /// <summary>
+    /// The game frame's input cartridge (null until it exists).
+    /// </summary>
+    protected GFCInput Input { get { return GFCInput.isInstancing ? GFCInput.Instance : null; } }
 
     protected sealed override void _update(float _fDeltaTime)
     {
@@ -526,7 +526,6 @@ public abstract class MenuSceneController : UXMasterPanel
 
         m_speakingCharacterController = null;
         m_voicedStatementTable = null;
-        m_input = null;
         m_nextChapter = null;
         m_previousChapter = null;
     }
