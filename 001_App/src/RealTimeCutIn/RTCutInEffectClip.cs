@@ -3,6 +3,7 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
 using App.CutInPlayables;
+using Rensaren.Core;
 using App.Core;
 using App;
 using static App.DataTableRealTimeCutInActors;
