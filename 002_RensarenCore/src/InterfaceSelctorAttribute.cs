@@ -10,12 +10,17 @@ namespace Rensaren.Core
     {
         bool m_includeMono;
         /// <summary>
+        /// defaultExtend opens the selected implementation's fields by default in the inspector.
+        /// </summary>
+        bool m_defaultExtend;
+        /// <summary>
         /// includeMono defaults to true, so MonoBehaviour implementations are offered unless false
         /// is passed.
         /// </summary>
-        public InterfaceSelctorAttribute(bool includeMono = true)
+        public InterfaceSelctorAttribute(bool includeMono = true, bool defaultExtend = false)
         {
             m_includeMono = includeMono;
+            m_defaultExtend = defaultExtend;
         }
         public bool IsIncludeMono()
         {

@@ -7,7 +7,7 @@ namespace App
 	/// ギミック攻撃用パラメーター
 	/// </summary>
 	[Serializable]
-	public class ParameterCollectionGimmickAttackWeapon : IGimmickParameter
+	public class ParameterCollectionGimmickAttackWeapon : IGimmickParameter, IActorParameter, IBattleOffenseParameter
 	{
 		[SerializeField] RatioParameter m_hp = new RatioParameter();
 		[SerializeField] RatioParameter m_hpMax = new RatioParameter();

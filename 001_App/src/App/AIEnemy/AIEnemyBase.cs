@@ -44,6 +44,9 @@ namespace App.AIEnemy
             Attack14,
             Attack15,
             Attack16,
+            Attack17,
+            Attack18,
+            Attack19,
             None = -1,
         }
 

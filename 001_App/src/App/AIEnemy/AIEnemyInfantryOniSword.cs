@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using AIInfo = App.AICore.AIBase.info;
 using DataTableEnemyKind = App.ToolData.Table.DataTableEnemyKind;
 using DataTableAct = App.ToolData.Table.DataTableAct;
 using Vector3 = UnityEngine.Vector3;
@@ -131,7 +130,7 @@ namespace App.AIEnemy
                 }
 
                 //# 見つかった瞬間
-                var isFindSearchList = ai.SearchIsWithIn(AIInfo.targetList, 1f);
+                var isFindSearchList = ai.SearchIsWithIn(AIBase.info.targetList, 1f);
                 // The search hit is evaluated before releasing, so a target still in the search
                 // list keeps the enemy engaged even beyond activeRangePlayer.
                 var targetDistanceSqr2 = (ai.targetPosition - ai.myPosition).sqrMagnitude;
@@ -399,7 +398,7 @@ namespace App.AIEnemy
                     ai.secondaryAnimation.aimTarget = null;
                     // While walking home, seeing a target again hands control back to Wait, which
                     // decides whether to engage.
-                    if (ai.SearchIsWithIn(AIInfo.targetList, 1f))
+                    if (ai.SearchIsWithIn(AIBase.info.targetList, 1f))
                     {
                         ai.RequestThinkMode(ThinkMode.Wait);
                     }

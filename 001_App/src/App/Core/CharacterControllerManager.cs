@@ -11,6 +11,7 @@ using Unity.Jobs;
 using Unity.Mathematics;
 using UnityEngine;
 using static Rensaren.Core.RayCast3D;
+using SD.Anim;
 
 namespace App.Core
 {
@@ -827,10 +828,10 @@ namespace App.Core
                         Vector3 sphereOriginPos;
 
                         if (!bGrounded)
-                            sphereOriginPos = item.ccp.bodyInformation.BottomCenter(item.position, characterUp: item.ccp.rbUp);
+                            sphereOriginPos = item.ccp.bodyInformation.BottomCenter(item.position, up: item.ccp.rbUp);
                         else
-                            sphereOriginPos = item.ccp.bodyInformation.OffsettedBottomCenter(item.position, characterUp: item.ccp.rbUp, offset: item.ccp.stepOffset);
-                        Vector3 topSpherePos = item.ccp.bodyInformation.TopCenter(item.position, characterUp: item.ccp.rbUp);
+                            sphereOriginPos = item.ccp.bodyInformation.OffsettedBottomCenter(item.position, up: item.ccp.rbUp, stepOffset: item.ccp.stepOffset);
+                        Vector3 topSpherePos = item.ccp.bodyInformation.TopCenter(item.position, up: item.ccp.rbUp);
 
                         // The cast is lengthened by skinWidth along the motion, so a surface just
                         // past the end of the move is still reported. For example, a 0.2 move
@@ -845,11 +846,11 @@ namespace App.Core
                     {
                         Vector3 sphereOriginPos;
                         if (!bGrounded)
-                            sphereOriginPos = item.ccp.bodyInformation.BottomCenter(item.position, characterUp: item.ccp.rbUp);
+                            sphereOriginPos = item.ccp.bodyInformation.BottomCenter(item.position, up: item.ccp.rbUp);
                         else
-                            sphereOriginPos = item.ccp.bodyInformation.OffsettedBottomCenter(item.position, characterUp: item.ccp.rbUp, offset: item.ccp.stepOffset);
+                            sphereOriginPos = item.ccp.bodyInformation.OffsettedBottomCenter(item.position, up: item.ccp.rbUp, stepOffset: item.ccp.stepOffset);
                         Vector3 bottomSpherePos = sphereOriginPos;
-                        Vector3 topSpherePos = item.ccp.bodyInformation.TopCenter(item.position, characterUp: item.ccp.rbUp);
+                        Vector3 topSpherePos = item.ccp.bodyInformation.TopCenter(item.position, up: item.ccp.rbUp);
                         Vector3 commandDir = item.a_plane_displacement + item.a_plane_displacement.normalized * skinWidth;
                         *c_actorListIndexs = new ActorIndex(newWorkIndex);
                         *c_Commands = new CapsulecastCommand(bottomSpherePos, topSpherePos, item.ccp.bodyInformation.skinRadius, commandDir.normalized, commandDir.magnitude, mask);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace SD.Anim
 {
-    internal static class CustomUtilities
+    public static class CustomUtilities
     {
         /// <summary>
         /// Transforms the vector while ignoring the scale
