@@ -81,7 +81,7 @@ public class UXGridScrollArea : UXListScrollArea
     private RectTransform                       m_scrollRectTransform       = null;
     private RectTransform                       m_contentRectTransform      = null;
 
-    private FloatChangedEvent                   m_onViewableAreaRatioChangedEvent       = new FloatChangedEvent();
+    private CommonEvents.FloatChangedEvent                   m_onViewableAreaRatioChangedEvent       = new CommonEvents.FloatChangedEvent();
 
     private bool                                m_bAllowInput               = true;
     private bool                                m_bIsCreated                = false;
@@ -774,7 +774,7 @@ public class UXGridScrollArea : UXListScrollArea
 
     #region Scroll Bar
 
-    public FloatChangedEvent OnViewableAreaRatioChangedEvent => m_onViewableAreaRatioChangedEvent;
+    public CommonEvents.FloatChangedEvent OnViewableAreaRatioChangedEvent => m_onViewableAreaRatioChangedEvent;
     #endregion
 
     #region Invalidation

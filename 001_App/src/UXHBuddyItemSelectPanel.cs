@@ -632,7 +632,7 @@ public sealed class UXHBuddyItemSelectPanel
 
     if ( eEndpointAction.Back == QueuedAction )
     {
-      ChapterHomeMaster.RequestChangeActivePanelDeferred( UXChapterHomePanel.ePanelID.ChapterHome );
+      ChapterHomeMaster.RequestChangeActivePanelDeferred( ChapterHome.SubPanel.CampTop );
     }
 
     Close();

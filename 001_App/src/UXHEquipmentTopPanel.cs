@@ -286,15 +286,15 @@ public sealed class UXHEquipmentTopPanel :
     {
         // Put the cursor back on the row that opened the panel being returned from; any other
         // previous panel starts on equip weapon. This must come before base.DoOnShowStart.
-        switch ((ChapterHome.ChapterHomePanelID)ChapterHomeMaster.PreviousPanel)
+        switch (ChapterHomeMaster.PreviousPanel)
         {
         default:
             SelectIndexOnShowStart = (int)ListItemType.EquipWeapon;
             break;
-        case ChapterHome.ChapterHomePanelID.ClothesEquip:
+        case ChapterHome.SubPanel.ClothesEquip:
             SelectIndexOnShowStart = (int)ListItemType.EquipClothes;
             break;
-        case ChapterHome.ChapterHomePanelID.WeaponStrengthen:
+        case ChapterHome.SubPanel.WeaponStrengthen:
             SelectIndexOnShowStart = (int)ListItemType.StrengthenWeapon;
             break;
         }
@@ -332,7 +332,7 @@ public sealed class UXHEquipmentTopPanel :
         }
 
         // Greet only on entry from the main menu, not on return from an equipment sub-panel.
-        if (ChapterHome.ChapterHomePanelID.MainMenu == (ChapterHome.ChapterHomePanelID)ChapterHomeMaster.PreviousPanel)
+        if (ChapterHome.SubPanel.CampTop == ChapterHomeMaster.PreviousPanel)
         {
             PlayCharacterAppearanceStatement();
         }
@@ -360,19 +360,19 @@ public sealed class UXHEquipmentTopPanel :
             // Save data is flushed only when leaving the equipment menu, not when moving between
             // its sub-panels.
             CartridgeBase<SaveDataOrganizer>.Instance.RequestFlushLoadedSlotData();
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.ChapterHomePanelID.MainMenu);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.CampTop);
             break;
         case eEndpointAction.ToCharacterViewer:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.ChapterHomePanelID.CharacterViewer);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.CharacterViewer);
             break;
         case eEndpointAction.ToWeaponEquip:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.ChapterHomePanelID.WeaponEquip);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.WeaponEquip);
             break;
         case eEndpointAction.ToClothesEquip:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.ChapterHomePanelID.ClothesEquip);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.ClothesEquip);
             break;
         case eEndpointAction.ToWeaponStrengthen:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.ChapterHomePanelID.WeaponStrengthen);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.WeaponStrengthen);
             break;
         }
 

@@ -92,7 +92,7 @@ public sealed class UXHOptionsLicensePanel : UXSlavePanel {
         QueuedAction = _eQueuedAction;
 
         if (QueuedAction == eEndpointAction.Back) {
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsTop);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsTop);
         }
 
         Close();

@@ -100,7 +100,7 @@ public sealed class UXHOptionsListPanel : UXBaseOptionsListPanel {
         // Back is the only action with a target. The panel change is only queued here and runs in
         // OnCloseCompleted, after the close has finished.
         if (QueuedAction == eEndpointAction.Back) {
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsTop);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsTop);
         }
 
         Close();

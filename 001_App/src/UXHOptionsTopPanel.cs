@@ -275,7 +275,7 @@ public sealed class UXHOptionsTopPanel : UXEnumListPanel<UXHOptionsTopPanel.List
 
         // The entry voice line plays only when arriving from the camp map, not when returning from
         // a sub-panel.
-        if (ChapterHomeMaster.PreviousPanel == ChapterHome.eActivePanel.CampMap) {
+        if (ChapterHomeMaster.PreviousPanel == ChapterHome.SubPanel.CampTop) {
             ChapterHomeMaster.RequestRandomVoicedStatement(m_onEnterVoicedStatementIDList, true, true);
         }
     }
@@ -291,7 +291,7 @@ public sealed class UXHOptionsTopPanel : UXEnumListPanel<UXHOptionsTopPanel.List
             // changes are written out.
             CartridgeBase<SaveDataOrganizer>.Instance.RequestFlushLoadedSlotData();
 
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.CampMap);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.CampTop);
             break;
         }
 
@@ -299,21 +299,21 @@ public sealed class UXHOptionsTopPanel : UXEnumListPanel<UXHOptionsTopPanel.List
             // The chosen item is remembered so the cursor is on it when this panel shows again.
             RequestSelectListItemOnNextActive(ListItem.Game);
 
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsList);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsMonotype);
             break;
         }
 
         case eEndpointAction.Controls: {
             RequestSelectListItemOnNextActive(ListItem.Controls);
 
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsList);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsMonotype);
             break;
         }
 
         case eEndpointAction.License: {
             RequestSelectListItemOnNextActive(ListItem.License);
 
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsLicense);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsLicense);
             break;
         }
         }

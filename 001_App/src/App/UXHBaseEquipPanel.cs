@@ -150,11 +150,11 @@ namespace App
 			switch (QueuedAction)
 			{
 				case eEndpointAction.Back:
-					ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.ePanelID.HomeTop);
+					ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.CampTop);
 					break;
 
 				case eEndpointAction.ToCharacterViewer:
-					ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.ePanelID.CharacterViewer);
+					ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.CharacterViewer);
 					break;
 			}
 

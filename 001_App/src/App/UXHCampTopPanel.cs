@@ -130,19 +130,19 @@ namespace App
             get {
                 int iTargetIndex;
                 switch (ChapterHomeMaster.PreviousPanel) {
-                    case ChapterHome.Panel.Equipment:
+                    case ChapterHome.SubPanel.EquipmentTop:
                         iTargetIndex = MainButtonIndex.Equipment;
                         break;
-                    case ChapterHome.Panel.SkillBoard:
+                    case ChapterHome.SubPanel.SkillBoard:
                         iTargetIndex = MainButtonIndex.SkillBoard;
                         break;
-                    case ChapterHome.Panel.Album:
+                    case ChapterHome.SubPanel.Album:
                         iTargetIndex = MainButtonIndex.Album;
                         break;
-                    case ChapterHome.Panel.Tutorial:
+                    case ChapterHome.SubPanel.Tutorial:
                         iTargetIndex = MainButtonIndex.Tutorial;
                         break;
-                    case ChapterHome.Panel.Option:
+                    case ChapterHome.SubPanel.OptionsTop:
                         iTargetIndex = MainButtonIndex.Options;
                         break;
                     default:
@@ -247,25 +247,25 @@ namespace App
 
             switch (QueuedAction) {
                 case eEndpointAction.MissionSelect:
-                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.Panel.MissionSelect);
+                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.MissionSelect);
                     break;
                 case eEndpointAction.EquipmentTop:
                     // The equipment panel is entered from the camp without a remembered focal
                     // character, so it opens on its default.
                     ChapterHomeMaster.ClearBackupFocalCharacterID();
-                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.Panel.Equipment);
+                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.EquipmentTop);
                     break;
                 case eEndpointAction.SkillBoard:
-                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.Panel.SkillBoard);
+                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.SkillBoard);
                     break;
                 case eEndpointAction.Album:
-                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.Panel.Album);
+                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.Album);
                     break;
                 case eEndpointAction.Tutorial:
-                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.Panel.Tutorial);
+                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.Tutorial);
                     break;
                 case eEndpointAction.Options:
-                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.Panel.Option);
+                    ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsTop);
                     break;
             }
 

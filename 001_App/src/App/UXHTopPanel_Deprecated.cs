@@ -106,7 +106,7 @@ namespace App
                 // AdvanceChapter is never queued by this class, so only cancel leads to a real
                 // transition.
                 case eEndpointAction.AdvanceChapter:
-                    ChapterHomeMaster.RequestChangeActivePanel(ChapterHome.Panel.MissionSelect);
+                    ChapterHomeMaster.RequestChangeActivePanel(ChapterHome.SubPanel.MissionSelect);
                     break;
                 case eEndpointAction.RegressChapter:
                     ChapterHomeMaster.RequestRegressChapter();
