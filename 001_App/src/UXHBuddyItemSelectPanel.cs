@@ -632,7 +632,7 @@ public sealed class UXHBuddyItemSelectPanel
 
     if ( eEndpointAction.Back == QueuedAction )
     {
-      ChapterHomeMaster.RequestChangeActivePanelDeferred( ChapterHome.SubPanel.CampTop );
+      ChapterHomeMaster.RequestChangeActivePanelDeferred( ChapterHome.SubPanel.MissionPreview );
     }
 
     Close();
