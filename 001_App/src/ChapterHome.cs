@@ -13,6 +13,7 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using App.Core;
 using UnityEngine.Experimental.Rendering;
+using App;
 
 /// <summary>
 /// Home hub scene controller: owns the character controllers, camera, lighting, volume, 2D

@@ -10,7 +10,6 @@ using Rensaren.GameFrame.Cartridge;
 using App;
 using App.Core;
 
-using ChapterDirectionCore;
 
 using Miscellaneous;
 

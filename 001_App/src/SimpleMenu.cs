@@ -43,10 +43,10 @@ public class SimpleMenu : MonoBehaviour {
 
     public void Clear()
     {
-        // Setting the parent to null lowers childCount while i rises, so this loop removes only
-        // about half the children.
-        for (int i = 0; i < transform.childCount; ++i) {
-            Transform trans = transform.GetChild (i);
+        // Walks the items from the last one down, since setting the parent to null lowers
+        // childCount.
+        for (int i = list.transform.childCount - 1; i >= 0; --i) {
+            Transform trans = list.transform.GetChild (i);
             trans.parent = null;
             GameObject.Destroy (trans.gameObject);
         }
@@ -86,7 +86,7 @@ public class SimpleMenu : MonoBehaviour {
 
     public bool isCancel()
     {
-        return false;
+        return mState == -1;
     }
 
     public int GetIndex()
@@ -112,9 +112,11 @@ public class SimpleMenu : MonoBehaviour {
         this.SetActive (false);
     }
 
-    void OnCancel()
+    public void OnCancel()
     {
         mState = -1;
+
+        this.SetActive (false);
     }
 
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
-using UXWidget;
+
+using App;
 
 /// <summary>
 /// UXBBuddyActionShortcut的状态：buddy action ON/OFF

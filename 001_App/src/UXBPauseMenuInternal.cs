@@ -66,11 +66,11 @@ public sealed class UXBPauseMenuInternal : UXMutableButtonGroupPanel
     uxMutableValue1.onSubmit.AddListener((UnityAction) (() =>
     {
       // Photo mode needs an initialized post-process volume; otherwise an error is logged and the
-      // menu closes with a different queued action.
+      // menu only closes.
       if (!this.PauseMenuMaster.IsPhotoModeVolumeInitialized)
       {
         UnityEngine.Debug.LogError((object) "Cannot start Photo Mode: IsVolumeInitialized is false!");
-        this.CloseAndQueueEndpointAction(UXBPauseMenuInternal.eEndpointAction.Retry);
+        this.CloseAndQueueEndpointAction(UXBPauseMenuInternal.eEndpointAction.Nothing);
       }
       else
         this.CloseAndQueueEndpointAction(UXBPauseMenuInternal.eEndpointAction.PhotoMode);

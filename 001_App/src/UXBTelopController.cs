@@ -5,6 +5,7 @@ using UnityEngine;
 using App.Core;
 using App.GameKeyAssignment;
 using Rensaren.GameFrame.Cartridge;
+using App;
 
 /// <summary>
 /// 状況毎の掛け声演出制御。

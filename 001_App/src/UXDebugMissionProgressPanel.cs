@@ -91,7 +91,8 @@ public class UXDebugMissionProgressPanel : UXGridScrollListPanel<UXDebugMissionP
 	#endregion // Fields
 	/*-------------------------------------------------------------------------------------------*/
 	#region Parameters
-	public CommonEvents.FloatChangedEvent OnRefreshEnabledDuration => new CommonEvents.FloatChangedEvent();
+	private CommonEvents.FloatChangedEvent m_onRefreshEnabledDuration = new CommonEvents.FloatChangedEvent();
+	public CommonEvents.FloatChangedEvent OnRefreshEnabledDuration => m_onRefreshEnabledDuration;
 
 	private UXDebugSaveDataMasterPanel SaveDataMasterPanel => (UXDebugSaveDataMasterPanel)MasterPanel;
 	#endregion // Parameters

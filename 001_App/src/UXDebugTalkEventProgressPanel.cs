@@ -27,11 +27,12 @@ public class UXDebugTalkEventProgressPanel : UXGridScrollListPanel<UXDebugTalkEv
 	private KeySpriteController m_keySpriteController;
 
 	/// <summary>
-	/// Each get returns a new, empty event, so listeners added to it are never kept.
+	/// The same event on every get, so listeners added to it are kept.
 	/// </summary>
+	private CommonEvents.FloatChangedEvent m_onRefreshEnabledDuration = new CommonEvents.FloatChangedEvent( );
 	public CommonEvents.FloatChangedEvent OnRefreshEnabledDuration
 	{
-		get{ return new CommonEvents.FloatChangedEvent( ); }
+		get{ return m_onRefreshEnabledDuration; }
 	}
 
 	private UXDebugSaveDataMasterPanel SaveDataMasterPanel

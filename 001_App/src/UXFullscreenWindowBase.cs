@@ -4,9 +4,9 @@ using UnityEngine.UI;
 public abstract class UXFullscreenWindowBase : UXControllableUpdatePopUpPanel
 {
     /// <summary>
-    /// Always reads false and ignores writes, so the saves and restores around it have no effect.
+    /// True while the window is up; the value before PopUp is restored when it hides.
     /// </summary>
-    protected bool DummyIsInMouseBlockedSequence { get { return false; } set { } }
+    protected bool DummyIsInMouseBlockedSequence { get; set; }
     private bool m_bBackupIsInMouseBlockedSequence;
     public override void PopUp(Action<object> callback = null)
     {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using TMPro;
+using App;
 
 /// <summary>
 /// One sub-rank of a mission's result in the preview (clear time, money or defeats): its value

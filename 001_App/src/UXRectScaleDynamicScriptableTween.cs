@@ -27,6 +27,11 @@ public class UXRectScaleDynamicScriptableTweenInstanceData : UXBaseScriptableTwe
     /// </summary>
     private Vector2 m_targetSizeDelta = Vector2.zero;
     private RectTransform m_rectTransform = null;
+
+    /// <summary>
+    /// Size delta the rect had when the instance was created; the base state returns to it.
+    /// </summary>
+    private Vector2 m_baseSizeDelta = Vector2.zero;
     
     #endregion
 
@@ -47,6 +52,7 @@ public class UXRectScaleDynamicScriptableTweenInstanceData : UXBaseScriptableTwe
         if (null == Target) return (false);
         
         m_rectTransform = Target.GetComponent<RectTransform>();
+        m_baseSizeDelta = m_rectTransform.sizeDelta;
 
         return (true);
     }
@@ -84,6 +90,7 @@ public class UXRectScaleDynamicScriptableTweenInstanceData : UXBaseScriptableTwe
 
     public override void ReturnToBaseStateInstant()
     {
+        m_rectTransform.sizeDelta = m_baseSizeDelta;
     }
     
     /// <summary>
@@ -98,6 +105,7 @@ public class UXRectScaleDynamicScriptableTweenInstanceData : UXBaseScriptableTwe
     
     public override void GoToOutStateInstant()
     {
+        m_rectTransform.sizeDelta = m_targetSizeDelta;
     }
 
     public override bool IsInOutState => (false);

@@ -56,9 +56,34 @@ public abstract class UXRingControlWidget : UXFormattedComponent
     }
 
     /// <summary>
-    /// Does nothing as written.
+    /// How long a timed highlight lasts before the widget goes back to normal, in unscaled seconds.
+    /// </summary>
+    [SerializeField]
+    private float m_timedHighlightDuration = 0.15f;
+
+    /// <summary>
+    /// Counts timed highlights, so only the latest one returns the widget to normal.
+    /// </summary>
+    private int m_nTimedHighlightRequest = 0;
+
+    /// <summary>
+    /// Highlights the widget for a short time, as feedback for an input that moved the ring.
     /// </summary>
     public void RequestTimedHighlight()
     {
+        RequestHighlight();
+        EndTimedHighlight(++m_nTimedHighlightRequest).Forget();
+    }
+
+    private async UniTask EndTimedHighlight(int _nRequest)
+    {
+        await UniTask.Delay(System.TimeSpan.FromSeconds(m_timedHighlightDuration), true);
+
+        if (_nRequest != m_nTimedHighlightRequest || this == null)
+        {
+            return;
+        }
+
+        RequestNormal();
     }
 }

@@ -81,8 +81,40 @@ public class UXVirtualTextScroller : UXBaseTextScroller
 
     }
 
+    /// <summary>
+    /// Scrolls one character per tick until the end of the text is in view, holds there for the
+    /// pause, then jumps back to the start, where the pause runs again before the next pass.
+    /// </summary>
     protected override void DeltaScrollReturnStyle(float _fDeltaT)
     {
+        if (!NeedsToScroll)
+            return;
+
+        // Holds at either end while the pause task is running.
+        if (m_timedTask.IsRunning)
+            return;
+
+        if (eReturnScrollState.PausedAtEnd == m_eReturnScrollState)
+        {
+            // Back at offset 0, RefreshScrollTextState restarts the pause.
+            m_eReturnScrollState = eReturnScrollState.Scrolling;
+            m_nDisplayStringStartOffset = 0;
+            RefreshScrollTextState();
+            return;
+        }
+
+        if (!m_charAdvanceTimer.DeltaTick(_fDeltaT))
+            return;
+
+        int nLastOffset = Mathf.Max(0, m_nDisplayStringLength - MaxCharCount);
+        m_nDisplayStringStartOffset = Mathf.Min(m_nDisplayStringStartOffset + 1, nLastOffset);
+        RefreshScrollTextState();
+
+        if (m_nDisplayStringStartOffset >= nLastOffset)
+        {
+            m_eReturnScrollState = eReturnScrollState.PausedAtEnd;
+            m_timedTask.RestartExec();
+        }
     }
 
     protected override void RecalculateScrollBasisForText()
