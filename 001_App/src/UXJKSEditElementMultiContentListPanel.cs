@@ -78,9 +78,9 @@ public abstract class UXJKSEditElementMultiContentListPanel<TContentType, TEditE
     public abstract class EditElementDatum : UXTextDatum, IDisposable
     {
         /// <summary>
-        /// Push is the initial value, but every subclass constructor replaces it with its own mode.
+        /// Undefined is the initial value, but every subclass constructor replaces it with its own mode.
         /// </summary>
-        private UXJKSModalSelectorOrSliderListItem.Mode m_eEditMethod = UXJKSModalSelectorOrSliderListItem.Mode.Push;
+        private UXJKSModalSelectorOrSliderListItem.Mode m_eEditMethod = UXJKSModalSelectorOrSliderListItem.Mode.Undefined;
         private float m_fMaximizeSpaceUsageXOffset = 0f;
 
         public UXJKSModalSelectorOrSliderListItem.Mode EditMethod { get { return m_eEditMethod; } }
