@@ -271,10 +271,19 @@ public class EmptyDataSource : ArrayDataSource<UXListDatum>
 }
 
 /// <summary>
-/// Cursor movement over a data source's selectable rows.
+/// Row binding and cursor movement over a data source's selectable rows.
 /// </summary>
 public static class UXListDataSourceExtensions
 {
+    /// <summary>
+    /// Binds a row with no view object: the source's listeners see the row and whether it is the
+    /// selected one, and no item is refreshed.
+    /// </summary>
+    public static void SetData(this IUXListDataSource _dataSource, int _nIdx)
+    {
+        _dataSource.SetData(_nIdx, null);
+    }
+
     /// <summary>
     /// The first selectable row, or 0 when none is.
     /// </summary>
