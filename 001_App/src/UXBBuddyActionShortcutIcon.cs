@@ -1,5 +1,7 @@
 using UnityEngine;
 
+using App;
+
 /// <summary>
 /// UXBBuddyActionShortcut的状态：buddy action ON/OFF
 /// 会根据是buddy还是action切换贴图
