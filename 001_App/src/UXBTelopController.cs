@@ -3,8 +3,8 @@ using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using UnityEngine;
 using App.Core;
-using App.GameKeyAssignment;
 using Rensaren.GameFrame.Cartridge;
+using App;
 
 /// <summary>
 /// 状況毎の掛け声演出制御。

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.UI;
+using App.UI;
 
 public abstract class UXBaseOptionsListPanel :
 	UXJKSEditElementMultiContentListPanel<UXBaseOptionsListPanel.ContentType, UXBaseOptionsListPanel.EditElement>
@@ -988,7 +989,7 @@ public abstract class UXBaseOptionsListPanel :
 			case ContentType.ControlsGamePad:
 				DynamicHelpBarProfileID = CartridgeBase<PlatformSpecificGF>.Instance.GenericManager.SupportsMouseAndKeyboard
 					? DataTableHelpBarProfile.ID.Options_SettingList_ControlsKeyboard
-					: DataTableHelpBarProfile.ID.Options_SettingList_ControllerGamePad_NoMouseKeyboard;
+					: DataTableHelpBarProfile.ID.Options_SettingList_ControlsGamePad_Console;
 				break;
 			case ContentType.ControlsKeyboard:
 				DynamicHelpBarProfileID = DataTableHelpBarProfile.ID.Options_SettingList_ControlsKeyboard;
@@ -1271,7 +1272,7 @@ public abstract class UXBaseOptionsListPanel :
 						gfcInput.EnableControllerForceFeedback(saveDataOptionsData.IsControllerForceFeedbackOn);
 						// Runs after EnableControllerForceFeedback, so turning rumble off means
 						// this test pulse is suppressed, and turning it on makes it play.
-						gfcInput.RequestVibration(GFCInput.VibrationType.ContinuousMax, 0.2f, GFCInput.VibrationPriority.High);
+						gfcInput.RequestVibration(GFCInput.VibrationType.High, 0.2f, GFCInput.VibrationPriority.High);
 					})
 			},
 

@@ -8,8 +8,6 @@ using Rensaren.GameFrame;
 
 using Rensaren.GameFrame.Cartridge;
 
-using Rensaren.GameFrame.RensarenInput;
-using Rensaren.GameFrame.RensarenInput.Utility;
 
 using App;
 using App.Core;
@@ -92,7 +90,7 @@ public sealed class UXHOptionsLicensePanel : UXSlavePanel {
         QueuedAction = _eQueuedAction;
 
         if (QueuedAction == eEndpointAction.Back) {
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsTop);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsTop);
         }
 
         Close();

@@ -476,6 +476,15 @@ public partial class DataTableAct :
 		ADV_POSE08_START = 795016737,
 		CAMP_IDLE_START = 662220610,
 		CAMP_TALK01_START = 1356165693,
+		END = -1772392133,
+		EX_PHASE0000 = 83343302,
+		EX_CASE01 = -327355554,
+		BOARD_ON = -1357003855,
+		BOARD_OFF = 967647225,
+		BOARD_INIT_ON = 1092994675,
+		BOARD_INIT_OFF = 1277789280,
+		MOVE_RUN_L_LOOP = 68939449,
+		MOVE_RUN_R_LOOP = 1036488018,
 	}
 
 
@@ -500,6 +509,13 @@ public partial class DataTableAct :
 		{
 			return (int)obj;
 		}
+	}
+	/// <summary>
+	/// This table carries keys only: its rows hold no data, so the pack has no fields.
+	/// </summary>
+	[System.Serializable]
+	public struct DataPack
+	{
 	}
 }
 }

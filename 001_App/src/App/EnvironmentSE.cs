@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Rensaren.GameFrame;
 using UniRx;
 using UnityEngine;
-using Rensaren.GameFrame.Util;
 using App.Core;
 
 namespace App
@@ -59,9 +58,9 @@ namespace App
         public override void Register()
         {
             base.Entry(
-                onFirstTimeInitialize: _firstTimeInitialize,
-                onInitialize        : _initialize,
-                onUpdate            : _update
+                firstTimeInitialize: _firstTimeInitialize,
+                initialize          : _initialize,
+                update              : _update
             );
         }
 
