@@ -21,6 +21,7 @@ namespace UnityEngine
         [SerializeField] internal int m_DefaultInt;
         [SerializeField] internal bool m_DefaultBool;
         public string name => m_Name;
+        public int nameHash => Animator.StringToHash(m_Name);
         public AnimatorControllerParameterType type => m_Type;
     }
 
@@ -91,6 +92,9 @@ namespace UnityEngine
         public AnimatorControllerParameter[] parameters => m_Controller != null ? (AnimatorControllerParameter[])m_Controller.m_Parameters.Clone() : new AnimatorControllerParameter[0];
         public int layerCount => Layers.Count;
         public Vector3 deltaPosition => Vector3.zero;
+        public Vector3 velocity => Vector3.zero;
+        // Its animation is not played here, so it has the default graph, which does nothing.
+        public Playables.PlayableGraph playableGraph => default;
         public Quaternion deltaRotation => Quaternion.identity;
 
         // The engine's hash of a name (CRC-32 of its UTF-8 bytes); a state's full path is "<layer>.<state>".

@@ -58,6 +58,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
         public static void LogError(object message) { Engine.ErrorCount++; Write("[Error] ", message); }
+        public static void LogError(object message, Object context) => LogError(message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) { Engine.ErrorCount++; Write("[Exception] ", exception); }
     }

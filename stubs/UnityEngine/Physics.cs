@@ -42,6 +42,14 @@ namespace UnityEngine
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
         // The world-space box around the shape (the shape's local box, turned and scaled with the transform).
         internal virtual void LocalBox(out Vector3 center, out Vector3 extents) { center = Vector3.zero; extents = Vector3.zero; }
+        // The nearest point of the shape to the position (the position itself when inside).
+        public Vector3 ClosestPoint(Vector3 position)
+        {
+            var t = transform;
+            var local = t.InverseTransformPoint(position);
+            return t.TransformPoint(LocalClosest(local));
+        }
+        internal virtual Vector3 LocalClosest(Vector3 p) { LocalBox(out var c, out var e); return new Vector3(Mathf.Clamp(p.x, c.x - e.x, c.x + e.x), Mathf.Clamp(p.y, c.y - e.y, c.y + e.y), Mathf.Clamp(p.z, c.z - e.z, c.z + e.z)); }
         public Vector3 ClosestPointOnBounds(Vector3 position)
         {
             LocalBox(out var c, out var e);
@@ -116,6 +124,7 @@ namespace UnityEngine
         public CollisionDetectionMode collisionDetectionMode { get => m_CollisionDetection; set => m_CollisionDetection = value; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public float mass { get => m_Mass; set => m_Mass = value; }
         public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         // A force changes the velocity as the engine's next step would (Force and Acceleration over one fixed step).
@@ -130,6 +139,8 @@ namespace UnityEngine
                 case ForceMode.VelocityChange: velocity += force; break;
             }
         }
+        // Its share in moving the body (nothing turns it: the body is not simulated).
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
     }
 
     public struct ContactPoint

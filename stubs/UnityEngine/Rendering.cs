@@ -29,11 +29,21 @@ namespace UnityEngine
     // A material holds the values set on it (by property id); a copy made for a renderer starts with its source's values.
     public class Material : Object
     {
+        [SerializeField] Shader m_Shader;
         [SerializeField] Color m_Color = Color.white;
         readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
-        public Material(Material source) { if (source != null) { m_Color = source.m_Color; foreach (var kv in source.m_values) m_values[kv.Key] = kv.Value; name = source.name; } }
+        public Material(Material source) { if (source != null) { m_Shader = source.m_Shader; m_Color = source.m_Color; foreach (var kv in source.m_values) m_values[kv.Key] = kv.Value; name = source.name; } }
+        public Material(Shader shader) { m_Shader = shader; }
         Material() { }
+        public Shader shader { get => m_Shader; set => m_Shader = value; }
         public Color color { get => m_Color; set => m_Color = value; }
+        // A plain material takes every property.
+        public bool HasProperty(int nameID) => true;
+        public bool HasProperty(string name) => true;
+        public void SetInt(int nameID, int value) => m_values[nameID] = value;
+        public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
+        public void SetVector(int nameID, Vector4 value) => m_values[nameID] = value;
+        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => m_values[nameID] = value;
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public float GetFloat(int nameID) => m_values.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
@@ -76,9 +86,31 @@ namespace UnityEngine
         public static float flareFadeSpeed { get; set; } = 3f;
     }
 
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    // A perspective camera over the whole screen; it renders nothing.
     public class Camera : Behaviour
     {
         [SerializeField] float m_NearClip = 0.3f, m_FarClip = 1000f, m_FieldOfView = 60f;
+        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
+        public void CopyFrom(Camera other) { m_NearClip = other.m_NearClip; m_FarClip = other.m_FarClip; m_FieldOfView = other.m_FieldOfView; m_ClearFlags = other.m_ClearFlags; transform.position = other.transform.position; transform.rotation = other.transform.rotation; }
+        public void Render() { }
+        // Screen pixels (origin lower left) and depth along the view, from the camera's transform and field of view.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float th = Mathf.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f), aspect = (float)Screen.width / Screen.height;
+            if (v.z == 0f) return new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+            return new Vector3((v.x / (v.z * th * aspect) + 1f) * 0.5f * Screen.width, (v.y / (v.z * th) + 1f) * 0.5f * Screen.height, v.z);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float th = Mathf.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f), aspect = (float)Screen.width / Screen.height;
+            float nx = position.x / Screen.width * 2f - 1f, ny = position.y / Screen.height * 2f - 1f;
+            var v = new Vector3(nx * position.z * th * aspect, ny * position.z * th, position.z);
+            return transform.position + transform.rotation * v;
+        }
         public float nearClipPlane { get => m_NearClip; set => m_NearClip = value; }
         public float farClipPlane { get => m_FarClip; set => m_FarClip = value; }
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
@@ -97,9 +129,39 @@ namespace UnityEngine
             => 2f * (float)Math.Atan(Mathf.Tan(horizontalFieldOfView * Mathf.Deg2Rad * 0.5f) / aspectRatio) * Mathf.Rad2Deg;
     }
 
-    public sealed class ParticleSystem : Component { }
+    // Emits nothing: no particle is ever alive.
+    public sealed class ParticleSystem : Component
+    {
+        [SerializeField] float m_SimulationSpeed = 1f;
+        [SerializeField] bool m_EmissionEnabled = true;
+        public struct MainModule
+        {
+            readonly ParticleSystem m_System;
+            internal MainModule(ParticleSystem s) { m_System = s; }
+            public float simulationSpeed { get => m_System.m_SimulationSpeed; set => m_System.m_SimulationSpeed = value; }
+        }
+        public struct EmissionModule
+        {
+            readonly ParticleSystem m_System;
+            internal EmissionModule(ParticleSystem s) { m_System = s; }
+            public bool enabled { get => m_System.m_EmissionEnabled; set => m_System.m_EmissionEnabled = value; }
+        }
+        public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule(this);
+        public int particleCount => 0;
+        public void Play() { }
+        public void Pause() { }
+    }
 
-    public sealed class TrailRenderer : Renderer { }
+    // Keeps the positions set on it.
+    public sealed class TrailRenderer : Renderer
+    {
+        readonly List<Vector3> m_positions = new List<Vector3>();
+        public int positionCount => m_positions.Count;
+        public Vector3 GetPosition(int index) => m_positions[index];
+        public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
+        public void Clear() => m_positions.Clear();
+    }
 
     public enum CursorLockMode { None, Locked, Confined }
 

@@ -47,6 +47,23 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         public void LookAt(Vector3 worldPosition) { var d = worldPosition - position; if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, Vector3.up); }
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
+        public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
+        // The inverse of localToWorldMatrix: unscale(unrotate(p - position)).
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                var s = lossyScale; var inv = Quaternion.Inverse(rotation);
+                Vector3 cx = inv * Vector3.right, cy = inv * Vector3.up, cz = inv * Vector3.forward;
+                var m = Matrix4x4.identity;
+                m.m00 = cx.x / s.x; m.m01 = cy.x / s.x; m.m02 = cz.x / s.x;
+                m.m10 = cx.y / s.y; m.m11 = cy.y / s.y; m.m12 = cz.y / s.y;
+                m.m20 = cx.z / s.z; m.m21 = cy.z / s.z; m.m22 = cz.z / s.z;
+                var p = position;
+                m.m03 = -(m.m00 * p.x + m.m01 * p.y + m.m02 * p.z); m.m13 = -(m.m10 * p.x + m.m11 * p.y + m.m12 * p.z); m.m23 = -(m.m20 * p.x + m.m21 * p.y + m.m22 * p.z);
+                return m;
+            }
+        }
         public Vector3 position
         {
             get => m_parent == null ? m_LocalPosition : m_parent.TransformPoint(m_LocalPosition);

@@ -15,7 +15,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
     internal sealed class Op
     {
-        public object result; public Exception error; public bool released;
+        public object result; public Exception error; public bool released; public string name;
         public AsyncOperationStatus status => error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
     }
 
@@ -34,6 +34,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public AsyncOperationStatus Status => m_op?.status ?? AsyncOperationStatus.None;
         public TObject Result => m_op?.result is TObject t ? t : default;
         public Exception OperationException => m_op?.error;
+        public string DebugName => m_op?.name;
         public bool IsValid() => m_op != null && !m_op.released;
         public System.Threading.Tasks.Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
         public event Action<AsyncOperationHandle<TObject>> Completed { add { if (m_op != null) value(this); } remove { } }
@@ -109,7 +110,9 @@ namespace UnityEngine.AddressableAssets
         {
             var k = Key(key);
             var o = Assets.Fit(Assets.Addressable(k, typeof(TObject)), typeof(TObject));
-            return o == null ? Done<TObject>(null, new Exception("No Addressables asset for key '" + k + "' of type " + typeof(TObject).Name)) : Done<TObject>(o);
+            var h = o == null ? Done<TObject>(null, new Exception("No Addressables asset for key '" + k + "' of type " + typeof(TObject).Name)) : Done<TObject>(o);
+            h.m_op.name = k;
+            return h;
         }
         // Every asset whose file lists the label (or the one asset of that key), each given to the callback.
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback = null)
@@ -126,7 +129,8 @@ namespace UnityEngine.AddressableAssets
             if (h.Status == AsyncOperationStatus.Failed) return h;
             var go = Object.Instantiate(h.Result, parent, instantiateInWorldSpace);
             s_instances.Add(go);
-            return Done<GameObject>(go);
+            var r = Done<GameObject>(go); r.m_op.name = h.m_op.name;
+            return r;
         }
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true)
         {
@@ -175,8 +179,12 @@ namespace UnityEngine.AddressableAssets
     public class AssetReference
     {
         [SerializeField] string m_AssetGUID = "";
+        [NonSerialized] AsyncOperationHandle m_Operation;
         public AssetReference(string guid) { m_AssetGUID = guid; }
         public virtual string AssetGUID => m_AssetGUID;
+        // Whether the reference's own load is held (loads through Addressables with the reference as key do not count).
+        public bool IsValid() => m_Operation.IsValid();
+        public virtual void ReleaseAsset() { Addressables.Release(m_Operation); m_Operation = default; }
         public override string ToString() => "[" + m_AssetGUID + "]";
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity.Collections (NativeArray in unmanaged memory, Allocator, the job-safety attributes),
-// Unity.Collections.LowLevel.Unsafe (UnsafeUtility.AsRef, GetUnsafePtr) and Unity.Jobs (IJobParallelFor, JobHandle):
+// Unity.Collections.LowLevel.Unsafe (UnsafeUtility.AsRef, GetUnsafePtr) and Unity.Jobs (IJobParallelFor, JobHandle, JobsUtility):
 // a scheduled job runs, on the calling thread, when its handle is completed.
 using System;
 using System.Runtime.InteropServices;
@@ -59,6 +59,15 @@ namespace Unity.Collections.LowLevel.Unsafe
     public static unsafe class NativeArrayUnsafeUtility
     {
         public static void* GetUnsafePtr<T>(this NativeArray<T> nativeArray) where T : struct => nativeArray.m_Buffer;
+    }
+}
+
+namespace Unity.Jobs.LowLevel.Unsafe
+{
+    public static class JobsUtility
+    {
+        // The worker threads a batch is split for (jobs run on the calling thread here; the count only sizes the batches).
+        public static int JobWorkerMaximumCount => Math.Max(1, Environment.ProcessorCount - 1);
     }
 }
 
