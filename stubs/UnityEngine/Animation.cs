@@ -2,7 +2,8 @@
 // StateMachineBehaviour) and AnimationCurve/Keyframe. No clip plays: an Animator holds its parameters and the state that Play
 // (or a transition of its controller) names, and a state reads as finished from the frame after it was entered. Once a frame,
 // before LateUpdate, each enabled Animator takes the state asked for by Play or else the first transition whose conditions hold
-// (a transition with exit time waits for its state to finish), calling its layer's behaviours' OnStateExit and OnStateEnter.
+// (a transition with exit time waits for its state to finish), calling its layer's behaviours' OnStateExit and OnStateEnter,
+// then sends OnAnimatorMove (no root motion) to the scripts beside it.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -184,7 +185,13 @@ namespace UnityEngine
         }
         static void StepAll()
         {
-            foreach (var a in Object.FindObjectsOfType<Animator>()) if (a.isActiveAndEnabled) a.Step();
+            foreach (var a in Object.FindObjectsOfType<Animator>())
+            {
+                if (!a.isActiveAndEnabled) continue;
+                a.Step();
+                // Root motion (none here) goes to the object's scripts that take it.
+                foreach (var c in a.m_go.m_components.ToArray()) if (c is MonoBehaviour mb && mb.isActiveAndEnabled) World.Send(mb, "OnAnimatorMove");
+            }
         }
 
         // Disabling (or deactivating) an animator resets it to its defaults unless it keeps its state.

@@ -169,6 +169,7 @@ namespace UnityEngine
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+        internal static void Reset() { visible = true; lockState = CursorLockMode.None; }
     }
 
     public static class ScreenCapture

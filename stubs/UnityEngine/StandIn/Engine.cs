@@ -102,6 +102,7 @@ namespace StandIn
             Time.Reset();
             PlayerPrefs.Reset();
             UnityEngine.Random.Reset();
+            Cursor.Reset();
             Application.Reset();
             ErrorCount = 0;
             Resetting?.Invoke();
