@@ -111,26 +111,35 @@ namespace UnityEngine
         }
 
         // ---- parameters ----
+        // The layers (with their own copies of the behaviours) once; then the parameters' defaults and each layer's default state.
         void Defaults()
         {
             if (m_layers != null) return;
             m_layers = new List<LayerState>();
-            if (m_Controller == null) { m_layers.Add(new LayerState { name = "Base Layer", weight = 1f }); return; }
-            foreach (var p in m_Controller.m_Parameters)
+            if (m_Controller != null)
+                foreach (var l in m_Controller.m_Layers)
+                    m_layers.Add(new LayerState { name = l.m_Name, behaviours = Array.ConvertAll(l.m_Behaviours, b => b != null ? Instantiate(b) : null) });
+            if (m_layers.Count == 0) m_layers.Add(new LayerState { name = "Base Layer" });
+            ResetState();
+        }
+        void ResetState()
+        {
+            m_floats.Clear(); m_ints.Clear(); m_bools.Clear();
+            if (m_Controller != null)
+                foreach (var p in m_Controller.m_Parameters)
+                {
+                    var h = StringToHash(p.m_Name);
+                    if (p.m_Type == AnimatorControllerParameterType.Float) m_floats[h] = p.m_DefaultFloat;
+                    else if (p.m_Type == AnimatorControllerParameterType.Int) m_ints[h] = p.m_DefaultInt;
+                    else m_bools[h] = p.m_Type == AnimatorControllerParameterType.Bool && p.m_DefaultBool;
+                }
+            for (int i = 0; i < m_layers.Count; i++)
             {
-                var h = StringToHash(p.m_Name);
-                if (p.m_Type == AnimatorControllerParameterType.Float) m_floats[h] = p.m_DefaultFloat;
-                else if (p.m_Type == AnimatorControllerParameterType.Int) m_ints[h] = p.m_DefaultInt;
-                else m_bools[h] = p.m_Type == AnimatorControllerParameterType.Bool && p.m_DefaultBool;
+                var ls = m_layers[i]; var data = m_Controller != null && i < m_Controller.m_Layers.Length ? m_Controller.m_Layers[i] : null;
+                ls.weight = i == 0 ? 1f : data?.m_DefaultWeight ?? 0f;
+                ls.state = null; ls.entered = false; ls.fullPath = ls.shortName = ls.tag = 0;
+                ls.pending = data != null && !string.IsNullOrEmpty(data.m_DefaultState) ? StringToHash(data.m_DefaultState) : (int?)null;
             }
-            for (int i = 0; i < m_Controller.m_Layers.Length; i++)
-            {
-                var l = m_Controller.m_Layers[i];
-                var ls = new LayerState { name = l.m_Name, weight = i == 0 ? 1f : l.m_DefaultWeight, behaviours = Array.ConvertAll(l.m_Behaviours, b => b != null ? Instantiate(b) : null) };
-                if (!string.IsNullOrEmpty(l.m_DefaultState)) ls.pending = StringToHash(l.m_DefaultState);
-                m_layers.Add(ls);
-            }
-            if (m_layers.Count == 0) m_layers.Add(new LayerState { name = "Base Layer", weight = 1f });
         }
         List<LayerState> Layers { get { Defaults(); return m_layers; } }
 
@@ -158,7 +167,15 @@ namespace UnityEngine
 
         // The state (by short name or full path hash) is taken at the animator's next update.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Layers[layer < 0 ? 0 : layer].pending = stateNameHash;
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Layers[layer < 0 ? LayerOf(stateNameHash) : layer].pending = stateNameHash;
+        // Layer -1: the first layer that has the state.
+        int LayerOf(int hash)
+        {
+            if (m_Controller != null)
+                for (int i = 0; i < m_Controller.m_Layers.Length && i < Layers.Count; i++)
+                    if (Array.Exists(m_Controller.m_Layers[i].m_States, st => StringToHash(st.m_Name) == hash || StringToHash(m_Controller.m_Layers[i].m_Name + "." + st.m_Name) == hash)) return i;
+            return 0;
+        }
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer);
         public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateHashName, layer);
         public void StopPlayback() { }
@@ -195,7 +212,7 @@ namespace UnityEngine
         }
 
         // Disabling (or deactivating) an animator resets it to its defaults unless it keeps its state.
-        internal void ResetOnDisable() { if (!m_KeepAnimatorStateOnDisable) { m_layers = null; m_floats.Clear(); m_ints.Clear(); m_bools.Clear(); } }
+        internal void ResetOnDisable() { if (!m_KeepAnimatorStateOnDisable && m_layers != null) ResetState(); }
 
         void Step()
         {
