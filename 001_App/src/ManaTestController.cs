@@ -41,7 +41,7 @@ public class ManaTestController
 		await GameFrame.AllReadyWaitTask().WithCancellation(GameFrame.appCancelToken);
 
 		// Waits until the next Update before reading input and creating the window.
-		await UniTask.DelayFrame(frameCount: 0, PlayerLoopTiming.Update);
+		await UniTask.DelayFrame(delayFrameCount: 0, PlayerLoopTiming.Update);
 
 		m_input						= GameFrame.GetCartridge<GFCInput>();
 

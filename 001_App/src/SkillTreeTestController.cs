@@ -33,7 +33,7 @@ public class SkillTreeTestController
 	{
 		await GameFrame.AllReadyWaitTask().WithCancellation(GameFrame.appCancelToken);
 
-		await UniTask.DelayFrame(frameCount: 0, PlayerLoopTiming.Update);
+		await UniTask.DelayFrame(delayFrameCount: 0, PlayerLoopTiming.Update);
 
 		m_bIsAsyncInit				= true;
 	}

@@ -21,6 +21,20 @@ namespace UnityEngine
             set { var r = AnchorReference(); m_LocalPosition = new Vector3(r.x + value.x, r.y + value.y, m_LocalPosition.z); }
         }
 
+        // The upper right corner relative to the upper right anchor; setting it moves that corner only.
+        public Vector2 offsetMax
+        {
+            get { var p = anchoredPosition; return new Vector2(p.x + m_SizeDelta.x * (1f - m_Pivot.x), p.y + m_SizeDelta.y * (1f - m_Pivot.y)); }
+            set
+            {
+                var old = offsetMax;
+                float dx = value.x - old.x, dy = value.y - old.y;
+                var p = anchoredPosition;
+                m_SizeDelta = new Vector2(m_SizeDelta.x + dx, m_SizeDelta.y + dy);
+                anchoredPosition = new Vector2(p.x + dx * m_Pivot.x, p.y + dy * m_Pivot.y);
+            }
+        }
+
         // The rectangle's size: the anchors' share of the parent's size plus the size delta.
         internal Vector2 Size()
         {

@@ -92,6 +92,29 @@ namespace UnityEngine.InputSystem.Controls
 		internal override Vector2 Read() => ReadValue();
 	}
 
+	// A gamepad stick: its axes, and its four directions as buttons reading the clamped half-axes.
+	public class StickControl : Vector2Control
+	{
+		public ButtonControl up { get; }
+		public ButtonControl down { get; }
+		public ButtonControl left { get; }
+		public ButtonControl right { get; }
+		internal StickControl(string name) : base(name)
+		{
+			up = Add(new HalfAxisControl("up", y, 1f)); down = Add(new HalfAxisControl("down", y, -1f));
+			left = Add(new HalfAxisControl("left", x, -1f)); right = Add(new HalfAxisControl("right", x, 1f));
+		}
+	}
+
+	// Follows its axis (committed before it): the part on its side, 0 to 1.
+	internal sealed class HalfAxisControl : ButtonControl
+	{
+		readonly AxisControl m_Axis;
+		readonly float m_Sign;
+		internal HalfAxisControl(string name, AxisControl axis, float sign) : base(name) { m_Axis = axis; m_Sign = sign; }
+		internal override bool Commit() { pending = Mathf.Clamp01(m_Sign * m_Axis.value); return base.Commit(); }
+	}
+
 	public class DpadControl : InputControl<Vector2>
 	{
 		public ButtonControl up { get; }

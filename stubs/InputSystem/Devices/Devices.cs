@@ -56,7 +56,7 @@ namespace UnityEngine.InputSystem
 		{
 			foreach (var button in "buttonSouth buttonEast buttonWest buttonNorth leftShoulder rightShoulder leftTrigger rightTrigger leftStickPress rightStickPress start select".Split(' '))
 				Add(new ButtonControl(button));
-			Add(new DpadControl("dpad")); Add(new Vector2Control("leftStick")); Add(new Vector2Control("rightStick"));
+			Add(new DpadControl("dpad")); Add(new StickControl("leftStick")); Add(new StickControl("rightStick"));
 		}
 
 		// Rumble is output only: nothing to keep.
