@@ -35,6 +35,12 @@ namespace UnityEngine
             }
         }
 
+        // The rectangle in the object's own space: its lower left corner is the pivot's offset.
+        public Rect rect
+        {
+            get { var size = Size(); return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y); }
+        }
+
         // The rectangle's size: the anchors' share of the parent's size plus the size delta.
         internal Vector2 Size()
         {
