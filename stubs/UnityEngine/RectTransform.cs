@@ -81,3 +81,22 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    // Stand-in for UnityEngine.DrivenTransformProperties and DrivenRectTransformTracker: which RectTransform values a
+    // component drives. The tracker only marks them for the editor, so the stand-in keeps nothing.
+    [System.Flags]
+    public enum DrivenTransformProperties
+    {
+        None = 0,
+        AnchorMinX = 1 << 7, AnchorMinY = 1 << 8, AnchorMaxX = 1 << 9, AnchorMaxY = 1 << 10,
+        Anchors = AnchorMinX | AnchorMinY | AnchorMaxX | AnchorMaxY,
+    }
+
+    public struct DrivenRectTransformTracker
+    {
+        public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties) { }
+        public void Clear() { }
+    }
+}

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UI package: EventSystem keeps the current one and the selected GameObject; BaseInputModule is the base of input modules.
+// Stand-in for Unity's UI package: EventSystem keeps the current one and the selected GameObject, and runs its input
+// module each frame; BaseInputModule is the base of input modules.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -30,11 +31,24 @@ namespace UnityEngine.EventSystems
         // Nothing is drawn, so no raycaster hits anything: the list comes back empty.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
 
+        // Each frame the first enabled input module on the object turns its input into events.
+        void Update()
+        {
+            foreach (var module in GetComponents<BaseInputModule>())
+                if (module.isActiveAndEnabled)
+                {
+                    module.Process();
+                    break;
+                }
+        }
+
         protected override void OnEnable() { if (s_current == null) s_current = this; }
         protected override void OnDisable() { if (s_current == this) s_current = null; }
     }
 
     public abstract class BaseInputModule : UIBehaviour
     {
+        protected EventSystem eventSystem => GetComponent<EventSystem>();
+        public abstract void Process();
     }
 }
