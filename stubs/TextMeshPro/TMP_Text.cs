@@ -16,7 +16,9 @@ namespace TMPro
         [SerializeField] protected bool m_enableAutoSizing;
         [SerializeField] protected bool m_autoSizeTextContainer;
         public virtual string text { get => m_text; set => m_text = value; }
+        [SerializeField] protected Material m_sharedMaterial;
         public TMP_FontAsset font { get => m_fontAsset; set => m_fontAsset = value; }
+        public Material fontSharedMaterial { get => m_sharedMaterial; set => m_sharedMaterial = value; }
         public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public float fontSizeMin { get => m_fontSizeMin; set => m_fontSizeMin = value; }
         public float fontSizeMax { get => m_fontSizeMax; set => m_fontSizeMax = value; }

@@ -51,5 +51,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
         public bool useDragThreshold { get; set; } = true;
+        // The cameras of the canvases hit: none for a screen-space overlay canvas, the only kind the stand-in hits.
+        public Camera pressEventCamera { get; set; }
+        public Camera enterEventCamera { get; set; }
     }
 }

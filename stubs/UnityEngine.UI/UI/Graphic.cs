@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI package: Graphic and MaskableGraphic hold their color; nothing is drawn.
+// Stand-in for Unity's UI package: Graphic and MaskableGraphic hold their color and material; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -8,7 +8,9 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
+        [SerializeField] protected Material m_Material;
         public RectTransform rectTransform => transform as RectTransform;
+        public virtual Material material { get => m_Material; set => m_Material = value; }
     }
 
     public abstract class MaskableGraphic : Graphic

@@ -3,5 +3,7 @@ namespace UnityEngine.UI
 {
     public class RawImage : MaskableGraphic
     {
+        [SerializeField] Texture m_Texture;
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
     }
 }

@@ -22,7 +22,21 @@ namespace UnityEngine
     {
     }
 
+    // Screen points are taken as on screen-space overlay canvases, whose world space is the screen's pixels; a camera
+    // given changes nothing.
     public sealed class RectTransformUtility
     {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var p);
+            var r = rect.rect;
+            return p.x >= r.x && p.x <= r.x + r.width && p.y >= r.y && p.y <= r.y + r.height;
+        }
     }
 }
