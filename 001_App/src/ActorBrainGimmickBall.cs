@@ -3,6 +3,7 @@ using App.ActorCartridge;
 using App.AIBuddy;
 using Rensaren.Core;
 using App.Gimmick;
+using App;
 
 public class ActorBrainGimmickBall : ActorBrainMovePositionGimmick
 {

@@ -19,6 +19,7 @@ using Rensaren.Tool.DataTable;
 using App.Core;
 
 using Object = UnityEngine.Object;
+using App;
 
 
 /// <summary>

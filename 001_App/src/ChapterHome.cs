@@ -12,6 +12,7 @@ using DG.Tweening;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using App.Core;
+using App;
 
 /// <summary>
 /// Home hub scene controller: owns the character controllers, camera, lighting, volume, 2D

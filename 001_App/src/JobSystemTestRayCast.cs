@@ -2,6 +2,7 @@ using Rensaren.GameFrame;
 using Unity.Collections;
 using UnityEngine;
 using C = UnityEngine.Color;
+using App;
 
 internal class JobSystemTestRayCast : LauncherCartridgeBase<JobSystemTest> {
     const int kTestCount = 2;

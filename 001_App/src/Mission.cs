@@ -44,7 +44,7 @@ class Mission
     /// Publishes the mission ID to the game manager before handing off to the mission system.
     /// </summary>
     public static void GoToMission(DataTableMission.ID missionID, DataTableDifficulty.ID difficultyID) {
-        GameFrame.GetCartridge<Core.GameManager>().PlayMissionID = missionID;
+        GameFrame.GetCartridge<App.Core.GameManager>().PlayMissionID = missionID;
         mission.GotoMission((uint)missionID, difficultyID);
     }
 
@@ -62,7 +62,7 @@ class Mission
 
     public static void NextScene()
     {
-        var controller = CartridgeBase<Core.RealTimeCutInSystemManager>.Instance;
+        var controller = CartridgeBase<App.Core.RealTimeCutInSystemManager>.Instance;
         // Stops any running cut-in before leaving the scene.
         controller.Stop();
 

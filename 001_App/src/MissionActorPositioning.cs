@@ -60,7 +60,7 @@ public class MissionActorPositioning : Rensaren.GameFrame.GameFrameBehaviour
 
     public DataTableActor.ID GetActorIDMission(DataTableDifficulty.ID difficulty)
     {
-        var actor = CartridgeBase<Core.DataTable>.Instance.GetTable<DataTableActor>();
+        var actor = CartridgeBase<App.Core.DataTable>.Instance.GetTable<DataTableActor>();
         var actorData = actor.Data(this.actorID);
         return _GetActorIDMission(difficulty, actorData);
     }
@@ -150,7 +150,7 @@ public class MissionActorPositioning : Rensaren.GameFrame.GameFrameBehaviour
             MissionUnitility.RequestActor(this);
             if (actorID == DataTableActor.ID.PLAYER00)
             {
-                var GameManager = CartridgeBase<Core.GameManager>.Instance;
+                var GameManager = CartridgeBase<App.Core.GameManager>.Instance;
                 // On a fresh start this point becomes the spawn and marks the spawn as the start
                 // point; on respawn it only takes over while the spawn is still the start point,
                 // so a checkpoint spawn is kept.
@@ -177,7 +177,7 @@ public class MissionActorPositioning : Rensaren.GameFrame.GameFrameBehaviour
     // 新たに出現させるアクターを作成する
     public async UniTask<Actor> CreateActor(bool active = true)
     {
-        var DataTableDifficulty = CartridgeBase<Core.GameManager>.Instance.MissionDifficult;
+        var DataTableDifficulty = CartridgeBase<App.Core.GameManager>.Instance.MissionDifficult;
         var _actorID = this.GetActorIDMission(DataTableDifficulty);
         var actor = await MissionUnitility.CreateActor(_actorID, this, active);
         if(actor == null){
@@ -206,7 +206,7 @@ public class MissionActorPositioning : Rensaren.GameFrame.GameFrameBehaviour
     /// </summary>
     public static bool CheckGravityActor( DataTableActor.ID actorID )
     {
-        var actorData = CartridgeBase<Core.DataTable>.Instance.GetTable<DataTableActor>();
+        var actorData = CartridgeBase<App.Core.DataTable>.Instance.GetTable<DataTableActor>();
 
         return true;
     }

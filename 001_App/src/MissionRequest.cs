@@ -35,12 +35,12 @@ class MissionRequest
         /// </summary>
         public void SetIndex(int _missionIndex)
         {
-                var dataTable = GameFrame.GetCartridge<Core.DataTable>();
+                var dataTable = GameFrame.GetCartridge<App.Core.DataTable>();
                 var run_time_data = dataTable.GetTable<DataTableMission>();
                 this.missionID = run_time_data.IndexToID(_missionIndex);
 
                 // 通知
-                var gameManager = GameFrame.GetCartridge<Core.GameManager>();
+                var gameManager = GameFrame.GetCartridge<App.Core.GameManager>();
                 gameManager.PlayMissionID = this.missionID;
         }
 

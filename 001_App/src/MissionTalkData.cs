@@ -34,7 +34,7 @@ public class MissionTalkData
     /// </summary>
     public bool Update()
     {
-        var controller = CartridgeBase<Core.BattleUIManager>.Instance.statementDisplayPane;
+        var controller = CartridgeBase<App.Core.BattleUIManager>.Instance.statementDisplayPane;
         if ( this.cursor < 0)
         {
             if ( controller.IsInUse == true )
@@ -69,7 +69,7 @@ public class MissionTalkData
 
     private bool PlayVoice()
     {
-        var controller = CartridgeBase<Core.BattleUIManager>.Instance.statementDisplayPane;
+        var controller = CartridgeBase<App.Core.BattleUIManager>.Instance.statementDisplayPane;
         Debug.Log($"ボイス再生 {this.id[this.cursor]}");
         return controller.RequestStatement( this.id[this.cursor] );
     }

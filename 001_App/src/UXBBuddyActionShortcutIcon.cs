@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 
 /// <summary>
 /// UXBBuddyActionShortcut的状态：buddy action ON/OFF

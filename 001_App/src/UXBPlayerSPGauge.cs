@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 
 /// <summary>
 /// プレイヤーSPゲージ関連制御

@@ -1,5 +1,6 @@
 using Rensaren.GameFrame;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// リザルト画面で使用する、Buddy一人分の仲良し度を表示するUXクラス.

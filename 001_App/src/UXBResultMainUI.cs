@@ -2,6 +2,7 @@ using System.Threading;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
+using App;
 
 /// <summary>
 /// 戦闘ステージのリザルトUIです

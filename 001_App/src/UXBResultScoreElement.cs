@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Cysharp.Threading.Tasks;
 using UnityEngine.Events;
+using App;
 
 public class UXBResultScoreElement : UXFormattedAnimator
 {

@@ -4,6 +4,7 @@ using Rensaren.GameFrame;
 using UnityEngine;
 using App.Core;
 using Rensaren.GameFrame.Cartridge;
+using App;
 
 /// <summary>
 /// 状況毎の掛け声演出制御。

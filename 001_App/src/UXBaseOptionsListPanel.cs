@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.UI;
+using App.UI;
 
 public abstract class UXBaseOptionsListPanel :
 	UXJKSEditElementMultiContentListPanel<UXBaseOptionsListPanel.ContentType, UXBaseOptionsListPanel.EditElement>

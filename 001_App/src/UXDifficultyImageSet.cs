@@ -8,6 +8,7 @@ using DataTableLocalizedAsset = App.DataTableLocalizedAsset;
 
 using UnityEngine;
 using UnityEngine.UI;
+using App;
 
 /// <summary>
 /// Shows difficulty icons, one image per difficulty table index, with sprites loaded by localized

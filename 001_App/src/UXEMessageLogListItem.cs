@@ -1,5 +1,6 @@
 using static TalkEventExecutionController;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// One log row: speaker name and colour, statement text, face image and the voice to replay when

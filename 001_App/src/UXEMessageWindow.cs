@@ -1,5 +1,6 @@
 using static TalkEventExecutionController;
 using UnityEngine;
+using App;
 
 public sealed class UXEMessageWindow : UXFormattedComponent {
 	[SerializeField]

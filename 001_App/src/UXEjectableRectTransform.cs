@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using DG.Tweening;
+using App;
 
 /// <summary>
 /// ドロップダウン式のUI

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Rensaren.GameFrame.Cartridge;
+using App;
 
 /// <summary>
 /// Full-screen colour fader; only one fade runs at a time and a new one ends the running one.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using App;
 
 public class UXFullscreenImageWindow : UXFullscreenWindowBase
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 
 /// <summary>
 /// Background image that shows its effect objects only while the sprite created with it is

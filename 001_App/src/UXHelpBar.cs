@@ -5,6 +5,7 @@ using Rensaren.GameFrame;
 using System;
 using System.Threading;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// A help bar that explains in the bottom-right corner key bindings specific to the current context.

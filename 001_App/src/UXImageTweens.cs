@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 
 /// <summary>
 ///  Base class for images whose active state is cached and toggled by a tween controller.

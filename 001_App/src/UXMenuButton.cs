@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using App;
 
 /// <summary>
 /// Menu button whose shader colour and scrolling UV offset ease toward a locked or selected look.

@@ -6,6 +6,7 @@ using Rensaren.Tool.DataTable;
 using Unity.Mathematics;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using App;
 
 
 public sealed class UXPointerReactableColorTint : UXPointerReactableBase

@@ -1,3 +1,4 @@
+using App;
 /// <summary>
 /// Shows an icon, an optional belt and a localized title sprite. They are loaded from the
 /// serialized table ID or handed in through SetSpritesManual.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 
 /// <summary>
 /// Groups sprite-state images; element 0 of the array is treated as the lowest digit by subclasses.

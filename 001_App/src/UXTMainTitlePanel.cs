@@ -7,6 +7,7 @@ using UnityEngine;
 using App.Core;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
+using App;
 
 /// <summary>
 /// Title screen panel under the ChapterTitle master. It shows the localized title art and texts,

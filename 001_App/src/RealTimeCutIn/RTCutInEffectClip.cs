@@ -99,7 +99,7 @@ namespace RealTimeCutIn
             if (controller == null)
                 return;
 
-            ActorCartridge.Actor    actor = controller.Actors.GetActor(this.parameter.targetActorId);
+            App.ActorCartridge.Actor    actor = controller.Actors.GetActor(this.parameter.targetActorId);
             GameObject              go = CartridgeBase<EffectPlayer>.Instance.Play(this.parameter.effParam.id);
             if (go == null)
                 return;

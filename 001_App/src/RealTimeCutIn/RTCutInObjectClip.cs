@@ -114,7 +114,7 @@ namespace RealTimeCutIn
             if (controller == null)
                 return;
 
-            ActorCartridge.Actor    actor = controller.Actors.GetActor(this.parameter.targetActorId);
+            App.ActorCartridge.Actor    actor = controller.Actors.GetActor(this.parameter.targetActorId);
             Transform               parent = CartridgeBase<WorldObjects>.Instance.cutinRoot.transform;
             if (actor != null)
             {

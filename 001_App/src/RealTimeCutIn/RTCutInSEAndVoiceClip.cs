@@ -70,7 +70,7 @@ namespace RealTimeCutIn
             if (controller == null)
                 return;
 
-            ActorCartridge.Actor    actor = controller.Actors.GetActor(this.parameter.targetActorId);
+            App.ActorCartridge.Actor    actor = controller.Actors.GetActor(this.parameter.targetActorId);
             Transform               parent = CartridgeBase<WorldObjects>.Instance.cutinRoot.transform;
             if (actor != null)
             {
@@ -104,7 +104,7 @@ namespace RealTimeCutIn
         /// <summary>
         /// Overridable so subclasses can pass extra playback data, as the voice clip does.
         /// </summary>
-        virtual protected CriAtomSourceController PlaySE(ActorCartridge.Actor actor)
+        virtual protected CriAtomSourceController PlaySE(App.ActorCartridge.Actor actor)
         {
             return CartridgeBase<SoundPlayerGF>.Instance.PlaySEFromTableID(this.parameter.seId, Vector3.zero, false, null, App.DataTableSESelectorLabel.ID.NONE, null);
         }

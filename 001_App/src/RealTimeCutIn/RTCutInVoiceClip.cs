@@ -15,7 +15,7 @@ namespace RealTimeCutIn
     [System.Serializable]
     public class RTCutInVoiceBehaviour : RTCutInSEBehaviour
     {
-        override protected CriAtomSourceController PlaySE(ActorCartridge.Actor actor)
+        override protected CriAtomSourceController PlaySE(App.ActorCartridge.Actor actor)
         {
             // Dereferences actor unguarded, so a voice clip needs an actor that GetActor resolves.
             LipSyncController   lipSyacController = actor.GetComponentInChildren<LipSyncController>();

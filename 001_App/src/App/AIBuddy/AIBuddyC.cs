@@ -218,7 +218,7 @@ namespace App.AIBuddy {
             private Vector3 targetGoal      = Vector3.zero;
             private Vector3 cameraThrowPos  = Vector3.zero;
             private InGameCamera inGameCamera;
-            private ActorBrainPlayer m_plBrain;
+            private ActorCartridge.ActorBrainPlayer m_plBrain;
             private Transform liftTrans;
 
             public override void OnEntry(Action<App.AICore.IThinkBase> entryCallback) {

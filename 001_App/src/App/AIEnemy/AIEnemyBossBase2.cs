@@ -696,7 +696,7 @@ namespace App.AIEnemy
             private void ForceEvacuated()
             {
                 // 強制的な緊急回避
-                if (ai.actor.actPlayback.isState(App.ActorCartridge.ActPlaybackState.State.ActTypeAir))
+                if (ai.actor.actPlayback.isState(App.ActPlaybackState.State.ActTypeAir))
                 {
                     ai.RequestThinkModeForceEvacuated(modeEvacuateTypeAir);
                 }
