@@ -13,7 +13,7 @@ namespace App.ActorCartridge
     public class ActorEffect : ActorCartridgeBase<ActorBrain>
     {
         [HeaderAttribute("アクターエフェクトインターフェイスを選択してください")]
-        [InterfaceSelctor(defaultExtend: true)]
+        [InterfaceSelctor(includeMono: true)]
         [SerializeReference]
         private IActorEffect m_actorEffect = new ActorEffectDefault();
         /// <summary>
