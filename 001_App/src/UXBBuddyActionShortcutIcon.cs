@@ -1,6 +1,8 @@
 using UnityEngine;
 using App;
 
+using App;
+
 /// <summary>
 /// UXBBuddyActionShortcut的状态：buddy action ON/OFF
 /// 会根据是buddy还是action切换贴图
