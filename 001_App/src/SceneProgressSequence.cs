@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using App;
 
 /// <summary>
 /// One queued step of scene flow. AdvanceScene sets whatever state the next scene reads, then

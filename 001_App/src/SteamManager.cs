@@ -6,6 +6,7 @@ using Rensaren.GameFrame;
 using Rensaren.Tool.DataTable;
 using Steamworks;
 using UnityEngine;
+using App;
 
 public sealed class SteamManager : PlatformSpecificManager
 {

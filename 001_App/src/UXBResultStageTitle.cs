@@ -1,6 +1,7 @@
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// リザルトステージ内のタイトル表示

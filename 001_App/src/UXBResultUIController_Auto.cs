@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using App;
 
 /// <summary>
 /// Drives the post-mission result sequence through Animator states; each state entry triggers

@@ -6,6 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
+using App;
 
 /// <summary>
 /// 【B】ベルモンドステージのuGUI表示を担当するクラス。

@@ -5,7 +5,6 @@ using App;
 using Rensaren.Tool.DataTable;
 using UnityEngine;
 using UnityEngine.Assertions;
-using UnityEngine.U2D;
 using System.Collections.Generic;
 using System;
 using Rensaren.GameFrame;

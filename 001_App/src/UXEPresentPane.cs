@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 
 public sealed class UXEPresentPane : UXPlayOnOffAnimatorAutoDisable {
 	[SerializeField]

@@ -2,6 +2,7 @@ using Cysharp.Text;
 using System;
 using TMPro;
 using UnityEngine;
+using App;
 
 
 /// <summary>

@@ -12,6 +12,7 @@ using PlayerLoopTiming = Cysharp.Threading.Tasks.PlayerLoopTiming;
 using UniTask = Cysharp.Threading.Tasks.UniTask;
 using GFCInput = Rensaren.GameFrame.Cartridge.GFCInput;
 using App.Core;
+using App;
 
 public sealed class UXFullscreenManaWindow : UXFullscreenWindowBase
 {

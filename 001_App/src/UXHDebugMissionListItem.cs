@@ -9,7 +9,6 @@ using Rensaren.Tool.DataTable;
 using Cysharp.Threading.Tasks.Triggers;
 using DG.Tweening;
 using UnityEngine.Assertions;
-using UnityEngine.U2D;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
 

@@ -7,7 +7,6 @@ using Rensaren.GameFrame;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using UnityEngine.U2D;
 using System;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Rensaren.GameFrame;
+using App;
 
 public sealed class UXHEquipmentDetailWeaponCommonGroupSection : UXHEquipmentDetailSectionBase
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using App.Core;
+using App;
 
 /// <summary>
 /// A list row that shows either a tutorial category header or a tutorial page title, chosen by the

@@ -7,6 +7,7 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 
 using App.Core;
+using App;
 
 /// <summary>
 /// Tutorial menu panel: one header row per category, followed by that category's pages in order,

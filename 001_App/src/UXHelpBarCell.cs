@@ -4,6 +4,7 @@ using Rensaren.GameFrame.Cartridge;
 using System;
 using TMPro;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// A single "entry" listing a function a bound control performs and its bound control.

@@ -4,6 +4,7 @@ using Rensaren.GameFrame.UI;
 
 using UnityEngine;
 using UnityEngine.UI;
+using App;
 
 #if false // Duplicate of IUXMuteHandler in CommonInterfaceGenerated.cs, the one the build uses.
 public interface IUXMuteHandler

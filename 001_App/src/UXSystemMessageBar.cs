@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using TMPro;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// システムメッセージを表示するテキストバー。

@@ -1,6 +1,7 @@
 using UnityEngine;
 using App.Core;
 using Rensaren.GameFrame;
+using App;
 
 public class UXTSaveDataSelectListItem
 : UXListItem

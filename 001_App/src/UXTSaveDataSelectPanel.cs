@@ -1,3 +1,4 @@
+using App;
 /// <summary>
 /// Lists the three fixed save slots under the chapter title master. Confirm loads a used slot or
 /// starts a new game, triangle deletes, and cancel goes back. Every exit is queued as an endpoint

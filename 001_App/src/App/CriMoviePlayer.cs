@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Cysharp.Threading.Tasks;
 using CriWare;
+using CriMana = CriWare.CriMana;
 using Cysharp.Text;
 using Rensaren.Core;
 using Rensaren.GameFrame;
