@@ -95,6 +95,31 @@ namespace App
 		}
 
 		/// <summary>
+		/// A text ID held as a plain int in another table's row.
+		/// </summary>
+		public static string GetLocalizedText(this int _nTextID)
+		{
+			return ((DataTableText.ID)_nTextID).GetLocalizedText();
+		}
+
+		/// <summary>
+		/// A voiced statement's line in the active language, read like GetLocalizedText.
+		/// </summary>
+		public static string GetLocalizedText(this DataTableVoicedStatement.ID _eStatementID)
+		{
+			ref var data = ref GetTable<DataTableVoicedStatement>().Data(_eStatementID);
+			switch (ActiveLanguage)
+			{
+				case AppConsts.Options.Language.English:            return data.textENG;
+				case AppConsts.Options.Language.ChineseTraditional: return data.textCHT;
+				case AppConsts.Options.Language.ChineseSimplified:  return data.textCHS;
+				case AppConsts.Options.Language.Korean:             return data.textKOR;
+				case AppConsts.Options.Language.Japanese:
+				default:                                            return data.textJPN;
+			}
+		}
+
+		/// <summary>
 		/// The asset address of the row in the active language, read like GetLocalizedText.
 		/// </summary>
 		public static string GetLocalizedAssetAddress(this DataTableLocalizedAsset.ID _eLocalizedAssetID)
