@@ -7,8 +7,6 @@ using Rensaren.GameFrame;
 
 using Rensaren.GameFrame.Cartridge;
 
-using Rensaren.GameFrame.RensarenInput;
-using Rensaren.GameFrame.RensarenInput.Utility;
 
 using App;
 using App.Core;
@@ -100,7 +98,7 @@ public sealed class UXHOptionsListPanel : UXBaseOptionsListPanel {
         // Back is the only action with a target. The panel change is only queued here and runs in
         // OnCloseCompleted, after the close has finished.
         if (QueuedAction == eEndpointAction.Back) {
-            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.eActivePanel.OptionsTop);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.OptionsTop);
         }
 
         Close();

@@ -1,10 +1,11 @@
 using App.Core;
-using App.DataTableHelpBarProfile;
+using static App.DataTableHelpBarProfile;
 using Cysharp.Threading.Tasks;
 using Rensaren.GameFrame;
 using System;
 using System.Threading;
 using UnityEngine;
+using App;
 
 /// <summary>
 /// A help bar that explains in the bottom-right corner key bindings specific to the current context.

@@ -1,11 +1,10 @@
 using System;
-using Rensaren.ToolData.Table;
+using Rensaren.Tool.DataTable;
 using Rensaren.GameFrame;
 using App.Core;
 using Rensaren.Core;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using static UnityEngine.GraphicsBuffer;
 
 using App.ActorCartridge;
 namespace App

@@ -2,10 +2,11 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
-using CutinPlayables;
+using App.CutInPlayables;
+using Rensaren.Core;
 using App.Core;
 using App;
-using App.DataTableRealTimeCutInActors;
+using static App.DataTableRealTimeCutInActors;
 
 namespace RealTimeCutIn
 {
