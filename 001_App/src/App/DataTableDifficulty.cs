@@ -4,12 +4,9 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using BurstMode = Unity.Burst.BurstCompileAttribute;
-using ProgramingAssistant.PerformanceAnalyzer;
 using Cysharp.Threading.Tasks;
 using Rensaren.Core;
-using Rensaren.Library;
 using Rensaren.Tool.DataTable;
-using Rensaren.Tool.ResourceAccess;
 namespace App
 {
  /// <summary>
@@ -101,7 +98,8 @@ namespace App
    NONE = 1225125243,
    Normal = 640249298,
    Hard = 1629991148,
-   Demonic = 1429946994
+   Demonic = 1429946994,
+   NormalMission = -1637582625,
   }
   
   /// <summary>

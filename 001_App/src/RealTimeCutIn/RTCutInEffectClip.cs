@@ -3,10 +3,10 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Rensaren.GameFrame;
 using Rensaren.Core;
-using CutinPlayables;
+using App.CutInPlayables;
 using App.Core;
 using App;
-using App.DataTableRealTimeCutInActors;
+using static App.DataTableRealTimeCutInActors;
 
 namespace RealTimeCutIn
 {
