@@ -149,7 +149,7 @@ public static class MathUtils
     /// <summary>
     /// The next index in _nMin.._nMax (both included), wrapping from _nMax to _nMin.
     /// </summary>
-    public static int LoopingIncrement(this int _nValue, int _nMin, int _nMax)
+    public static int LoopingIncrement(int _nValue, int _nMin, int _nMax)
     {
         return (_nValue >= _nMax) ? _nMin : (_nValue + 1);
     }
@@ -157,7 +157,7 @@ public static class MathUtils
     /// <summary>
     /// The previous index in _nMin.._nMax (both included), wrapping from _nMin to _nMax.
     /// </summary>
-    public static int LoopingDecrement(this int _nValue, int _nMin, int _nMax)
+    public static int LoopingDecrement(int _nValue, int _nMin, int _nMax)
     {
         return (_nValue <= _nMin) ? _nMax : (_nValue - 1);
     }
