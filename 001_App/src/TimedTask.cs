@@ -8,12 +8,13 @@ using UnityEngine.Events;
 /// A timer that runs on the frames through UniTask. Each Update of a run adds the frame's time,
 /// reports the progress (0 to 1) through OnRefreshTimerProgressEvent and, once the duration is
 /// reached, fires OnCompleteEvent. By default it counts unscaled time, so it keeps running while
-/// the time scale is 0 (a paused game); pass false to count scaled time.
+/// the time scale is 0 (a paused game, or a talk event entered from a paused mission); pass true
+/// to count scaled time.
 /// </summary>
 public class TimedTask : IDisposable
 {
     private float m_fDuration;
-    private readonly bool m_bIgnoreTimeScale;
+    private readonly bool m_bUseScaledTime;
     private float m_fElapsedTime = 0f;
 
     private readonly CancellableTask m_cancellableTask;
@@ -21,10 +22,10 @@ public class TimedTask : IDisposable
     private readonly UnityEvent m_onCompleteEvent = new UnityEvent();
     private readonly CommonEvents.FloatChangedEvent m_onRefreshTimerProgressEvent = new CommonEvents.FloatChangedEvent();
 
-    public TimedTask(float _fDuration, bool _bIgnoreTimeScale = true)
+    public TimedTask(float _fDuration, bool _bUseScaledTime = false)
     {
         m_fDuration = _fDuration;
-        m_bIgnoreTimeScale = _bIgnoreTimeScale;
+        m_bUseScaledTime = _bUseScaledTime;
         m_cancellableTask = new CancellableTask(ExecTimer);
     }
 
@@ -109,7 +110,7 @@ public class TimedTask : IDisposable
 
     private bool DeltaTick()
     {
-        m_fElapsedTime += m_bIgnoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+        m_fElapsedTime += m_bUseScaledTime ? Time.deltaTime : Time.unscaledDeltaTime;
         if (m_fElapsedTime >= m_fDuration)
         {
             return true;
