@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Rensaren.Core
 {
     /// <summary>
-    /// Vector3 helpers.
+    /// Vector3 helpers, beside FloatExtensions (RensarenCore) for floats.
     /// </summary>
     public static class Vector3Extensions
     {
@@ -16,6 +16,15 @@ namespace Rensaren.Core
             return new Vector3(UnityEngine.Random.Range(_vMin.x, _vMax.x),
                                UnityEngine.Random.Range(_vMin.y, _vMax.y),
                                UnityEngine.Random.Range(_vMin.z, _vMax.z));
+        }
+
+        /// <summary>
+        /// FloatExtensions.ExApplyDrag on each component: the vector shrinks by the share drag
+        /// takes over deltaTime.
+        /// </summary>
+        public static Vector3 ExApplyDrag(this Vector3 v, float drag, float deltaTime)
+        {
+            return v - v * drag / (1f - drag * deltaTime);
         }
     }
 }
