@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +27,45 @@ public static class CollectionExtensions
     }
 
     /// <summary>
+    /// Calls _action on each element in order.
+    /// </summary>
+    public static void ForEach<T>(this T[] _array, Action<T> _action)
+    {
+        Array.ForEach(_array, _action);
+    }
+
+    /// <summary>
+    /// A new array of _nLength elements copied from _nStartIndex.
+    /// </summary>
+    public static T[] SubArray<T>(this T[] _array, int _nStartIndex, int _nLength)
+    {
+        T[] subArray = new T[_nLength];
+        Array.Copy(_array, _nStartIndex, subArray, 0, _nLength);
+        return subArray;
+    }
+
+    /// <summary>
+    /// A new array without the elements equal to _value; the array itself is left as it is.
+    /// </summary>
+    public static T[] Remove<T>(this T[] _array, T _value)
+    {
+        if (null == _array)
+        {
+            return null;
+        }
+        EqualityComparer<T> comparer = EqualityComparer<T>.Default;
+        List<T> keptList = new List<T>(_array.Length);
+        foreach (T element in _array)
+        {
+            if (!comparer.Equals(element, _value))
+            {
+                keptList.Add(element);
+            }
+        }
+        return keptList.ToArray();
+    }
+
+    /// <summary>
     /// Sets every element of the array to _value.
     /// </summary>
     public static void SetAllValues<T>(this T[] _array, T _value)
@@ -46,7 +86,7 @@ public static class CollectionExtensions
     /// </summary>
     public static T PickRandom<T>(this List<T> _list)
     {
-        return _list[Random.Range(0, _list.Count)];
+        return _list[UnityEngine.Random.Range(0, _list.Count)];
     }
 
     /// <summary>
