@@ -393,18 +393,25 @@ public abstract class MenuSceneController : UXMasterPanel
                                              bool bIsPredefinedStoryAudibleStatement = false,
                                              bool bIsExternalAudibleStatement = false)
     {
+        RequestVoicedStatementInternal(SelectRandomVoicedStatement(_statementIDList), _bIgnoreTemporaryMute, _bPlayAnimation, bIsPredefinedStoryAudibleStatement, bIsExternalAudibleStatement);
+    }
+
+    /// <summary>
+    /// Speaks the statement as RequestRandomVoicedStatement speaks the one it picks.
+    /// </summary>
+    public void RequestVoicedStatement(App.DataTableVoicedStatement.ID _eStatementID, bool _bIgnoreTemporaryMute = false, bool _bPlayAnimation = true)
+    {
+        RequestVoicedStatementInternal(_eStatementID, _bIgnoreTemporaryMute, _bPlayAnimation, false, false);
+    }
+
+    private void RequestVoicedStatementInternal(App.DataTableVoicedStatement.ID _eStatementID, bool _bIgnoreTemporaryMute, bool _bPlayAnimation, bool _bIsPredefinedStory, bool _bIsExternal)
+    {
         if (!UseSpeechSystem)
         {
-            Debug.LogError("RequestRandomVoicedStatement called in a scene without the speech system!");
+            Debug.LogError("A voiced statement was requested in a scene without the speech system!");
             return;
         }
-        if (m_bIsChangingScene)
-        {
-            return;
-        }
-
-        var eStatementID = SelectRandomVoicedStatement(_statementIDList);
-        if (App.DataTableVoicedStatement.ID.NONE == eStatementID)
+        if (m_bIsChangingScene || App.DataTableVoicedStatement.ID.NONE == _eStatementID)
         {
             return;
         }
@@ -413,15 +420,15 @@ public abstract class MenuSceneController : UXMasterPanel
         {
             if (_bIgnoreTemporaryMute)
             {
-                m_ePendingStatementID = eStatementID;
+                m_ePendingStatementID = _eStatementID;
                 m_bPendingStatementPlayAnimation = _bPlayAnimation;
-                m_bPendingStatementIsPredefinedStory = bIsPredefinedStoryAudibleStatement;
-                m_bPendingStatementIsExternal = bIsExternalAudibleStatement;
+                m_bPendingStatementIsPredefinedStory = _bIsPredefinedStory;
+                m_bPendingStatementIsExternal = _bIsExternal;
             }
             return;
         }
 
-        PlayVoicedStatement(eStatementID, _bPlayAnimation, bIsPredefinedStoryAudibleStatement, bIsExternalAudibleStatement);
+        PlayVoicedStatement(_eStatementID, _bPlayAnimation, _bIsPredefinedStory, _bIsExternal);
     }
 
     private bool IsSpeechTemporarilyMuted
