@@ -1,7 +1,7 @@
 using App;
 using App.ActorCartridge;
 using App.Core;
-using App.DamageProcessing;
+using static App.DamageProcessing;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 
