@@ -1,4 +1,5 @@
 using UnityEngine;
+using App;
 using App.ActorCartridge;
 using App.LayoutParameterQuaternion;
 using App.LayoutParameterVector3;

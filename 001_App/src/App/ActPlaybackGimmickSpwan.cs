@@ -171,7 +171,7 @@ namespace App
 
                 if (gimmickActor.actPlayback != null)
                 {
-                    gimmickActor.actPlayback.RequestAct(id: gp.initializeActID, true);
+                    gimmickActor.actPlayback.RequestAct(gp.initializeActID, true);
                 }
             }
             else
@@ -211,7 +211,7 @@ namespace App
                 {
                     if (gimmickActor.actPlayback != null)
                     {
-                        gimmickActor.actPlayback.RequestAct(id: gp.initializeActID, true);
+                        gimmickActor.actPlayback.RequestAct(gp.initializeActID, true);
                     }
                 }
             }

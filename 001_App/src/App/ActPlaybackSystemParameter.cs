@@ -21,13 +21,13 @@ namespace App {
 		/// <summary>
 		/// 基本演出パラメータをセット
 		/// </summary>
-		/// <param name="_start">開始位置</param>
-		/// <param name="_end">終了位置</param>
-		/// <param name="_trackIndex">トラック番号</param>
-		public void SetData(double _start, double _end, int _trackIndex) {
-			this.start = _start;
-			this.end = _end;
-			this.trackIndex = _trackIndex;
+		/// <param name="start">開始位置</param>
+		/// <param name="end">終了位置</param>
+		/// <param name="trackIndex">トラック番号</param>
+		public void SetData(double start, double end, int trackIndex) {
+			this.start = start;
+			this.end = end;
+			this.trackIndex = trackIndex;
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using App.Core;
+using Rensaren.GameFrame;
 using Rensaren.Core;
 using UnityEngine;
 

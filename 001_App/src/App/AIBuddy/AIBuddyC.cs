@@ -21,11 +21,10 @@ namespace App.AIBuddy {
                 out hitResult,
                 _v3Start,
                 radius:         0.2f,
-                direction:      _v3Dir,
-                maxDistance:    throwLength,
+                castDirection:  _v3Dir,
+                castLength:     throwLength,
                 layerMask:      (1 << (int)App.Core.Define.Layer.SolidObject) + (1 << (int)App.Core.Define.Layer.PhysicsObject) + (1 << (int)App.Core.Define.Layer.Interact),
-                frontCastInterval: 0.0f,
-                debugDraw:      true
+                minmumDistance: 0.0f
             );
             // This shared work array is filled by the SphereCast above and must be read before any
             // other cast reuses it.
@@ -64,7 +63,7 @@ namespace App.AIBuddy {
             // and callers must not read it.
             if ( minHitDistanceIndex == -1 ) { return false; }
 
-            hitResult.setInfo(ref hitInfomations[minHitDistanceIndex], _v3Dir);
+            hitResult.setInfo(in hitInfomations[minHitDistanceIndex], _v3Dir);
             return true;
         }
 

@@ -394,6 +394,25 @@ namespace App.AICore
         }
 
         /// <summary>
+        /// ゴールを地面に合わせてから探索する：isRaycast ならゴールの offset 上から下へ地面を探し、
+        /// 当たった所をゴールにする（当たらなければそのまま）。radius は再探索の距離。
+        /// </summary>
+        protected bool NavMeshSearch(Vector3 startPosition, Vector3 goalPosition, float radius, float offset, bool isRaycast)
+        {
+            if (isRaycast && offset > 0.0f)
+            {
+                Rensaren.Core.RayCast3D.HitInfo hitInfo;
+                Rensaren.Core.RayCast3D.Raycast(out hitInfo, goalPosition + Vector3.up * offset, Vector3.down * (offset * 2.0f), CharacterControllerManager.kGroundLayerMaskBit);
+                if (hitInfo.isHit)
+                {
+                    goalPosition = hitInfo.point;
+                }
+            }
+
+            return NavMeshSearch(startPosition, goalPosition, radius);
+        }
+
+        /// <summary>
         /// Returns -1 when off the NavMesh or the path is partial or invalid, 0 while the path is
         /// still pending, and 1 when the path is complete.
         /// </summary>

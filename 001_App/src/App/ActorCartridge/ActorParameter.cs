@@ -23,8 +23,8 @@ namespace App.ActorCartridge
             // イベントの登録
             // 原則変更しないでください
             Entry(
-                onFixedUpdate: _fixedUpdate,
-                onInitialize: _initialize
+                fixedUpdate: _fixedUpdate,
+                initialize: _initialize
             );
         }
 

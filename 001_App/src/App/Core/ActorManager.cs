@@ -97,7 +97,7 @@ namespace App.Core
 
         public void RemoveActorAll(bool isSystemRemove = false)
         {
-            DataTableActor.ID[] actor_ids = m_activeList.dictionaryKeys;
+            DataTableActor.ID[] actor_ids = System.Linq.Enumerable.ToArray(m_activeList.dictionaryKeys);
 
             foreach (var actor_id in actor_ids)
             {
@@ -121,7 +121,7 @@ namespace App.Core
 
         public void RemoveActorWorldObjectType(DataTableWorldObject.ID type, bool isSystemRemove = false)
         {
-            DataTableActor.ID[] actor_ids = m_activeList.dictionaryKeys;
+            DataTableActor.ID[] actor_ids = System.Linq.Enumerable.ToArray(m_activeList.dictionaryKeys);
 
             foreach (var actor_id in actor_ids)
             {
@@ -432,7 +432,7 @@ namespace App.Core
 
         public void DeleteCacheAll()
         {
-            DataTableActor.ID[] actor_ids = m_cacheList.dictionaryKeys;
+            DataTableActor.ID[] actor_ids = System.Linq.Enumerable.ToArray(m_cacheList.dictionaryKeys);
 
             foreach (var actor_id in actor_ids)
             {

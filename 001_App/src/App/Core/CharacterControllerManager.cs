@@ -481,7 +481,7 @@ namespace App.Core
                 // turn the hit distance back into real travel.
                 float skinWidth = item.ccp.bodyInformation.height / 2f + 0.01f;
                 HitInfo newHitInfo = new HitInfo();
-                newHitInfo.setInfoWithHitState(ref hit, commandDir);
+                newHitInfo.setInfoWithHitState(in hit, commandDir);
 
                 CollisionInfo collisionInfo;
                 item.ccp.UpdateCollisionInfo(out collisionInfo, item.position, in newHitInfo, commandDir, skinWidth, mask);
@@ -628,7 +628,7 @@ namespace App.Core
                     float skinWidth = item.ccp.stepOffset + 0.01f;
                     Vector3 commandDir = command.direction * command.distance;
                     HitInfo newHitInfo = new HitInfo();
-                    newHitInfo.setInfoWithHitState(ref hit, commandDir);
+                    newHitInfo.setInfoWithHitState(in hit, commandDir);
 
 
                     CollisionInfo collisionInfo;
@@ -729,7 +729,7 @@ namespace App.Core
 
                     Vector3 commandDir = command.direction * command.distance;
                     HitInfo newHitInfo = new HitInfo();
-                    newHitInfo.setInfoWithHitState(ref hit, commandDir);
+                    newHitInfo.setInfoWithHitState(in hit, commandDir);
 
 
                     CollisionInfo collisionInfo;
@@ -879,7 +879,7 @@ namespace App.Core
 
                         Vector3 commandDir = command.direction * command.distance;
                         HitInfo newHitInfo = new HitInfo();
-                        newHitInfo.setInfoWithHitState(ref hit, commandDir);
+                        newHitInfo.setInfoWithHitState(in hit, commandDir);
 
                         CollisionInfo collisionInfo;
                         item.ccp.UpdateCollisionInfo(out collisionInfo, item.position, in newHitInfo, commandDir, skinWidth, mask);
@@ -935,7 +935,7 @@ namespace App.Core
 
                         Vector3 commandDir = command.direction * command.distance;
                         HitInfo newHitInfo = new HitInfo();
-                        newHitInfo.setInfoWithHitState(ref hit, commandDir);
+                        newHitInfo.setInfoWithHitState(in hit, commandDir);
 
                         CollisionInfo collisionInfo;
                         item.ccp.UpdateCollisionInfo(out collisionInfo, item.position, in newHitInfo, commandDir, skinWidth, mask);
