@@ -4,9 +4,6 @@ using UnityEngine;
 using Cysharp.Threading.Tasks;
 using Cysharp.Text;
 using Rensaren.Core;
-using Rensaren.GameFrame.AssetResource;
-using Rensaren.GameFrame.Sound;
-using Rensaren.GameFrame.Effect;
 using Rensaren.Tool.DataTable;
 
 namespace App
@@ -160,6 +157,7 @@ namespace App
             Tutorial_048 = -54961569,
             Tutorial_049 = -1950455095,
             Tutorial_050 = -344333524,
+            CLELogo = 1711163269,
         }
 
         /// <summary>

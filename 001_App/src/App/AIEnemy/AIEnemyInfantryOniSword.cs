@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using DataTableEnemyKind = App.ToolData.Table.DataTableEnemyKind;
-using DataTableAct = App.ToolData.Table.DataTableAct;
+using DataTableEnemyKind = App.DataTableEnemyKind;
+using DataTableAct = App.DataTableAct;
 using Vector3 = UnityEngine.Vector3;
 using App.ActorCartridge;
 using App.AICore;
