@@ -79,7 +79,7 @@ public class AIGimmickThrowCarryUtility
 
         var actPos = actor.transform.position;
 
-        Vector3 throwPos = AIBuddy.AIBuddyC.CalcGimmickThrowPosition(actor);
+        Vector3 throwPos = App.AIBuddy.AIBuddyC.CalcGimmickThrowPosition(actor);
         var dist = (throwPos - actor.transform.position).magnitude;
         // The distance is clamped to 15, but the firing direction below is computed from throwPos,
         // so the clamped value does not affect the launch.

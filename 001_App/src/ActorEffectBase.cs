@@ -294,7 +294,7 @@ public abstract class ActorEffectBase : IActorEffect
     /// アクター効果情報
     /// </summary>
     protected DataTableActorEffect.DataPack actorEffectData => m_actorEffectData;
-    private DataTableActorEffect.DataPack m_actorEffectData = null;
+    private DataTableActorEffect.DataPack m_actorEffectData = default;
 
     public virtual async UniTask FirstInitializeTask(Actor actor)
     {

@@ -133,6 +133,14 @@ namespace App
 			public DataTableAct.ID hitShiftAct;
 			public HitEffectAttackType hitEffectAttackType;
 			/// <summary>
+			/// ヒットエフェクトの Z 回転（攻撃者の向き基準、999 はランダム）
+			/// </summary>
+			public float effectAngle;
+			/// <summary>
+			/// ヒットエフェクトの X 回転
+			/// </summary>
+			public float effectXAngle;
+			/// <summary>
 			/// バディに当たるとバディが退場する
 			/// </summary>
 			public bool buddyWarp;
@@ -166,6 +174,8 @@ namespace App
 				this.parryTime = 0.0f;
 				this.hitShiftAct = DataTableAct.ID.NONE;
 				this.hitEffectAttackType = HitEffectAttackType.Slash;
+				this.effectAngle = 0.0f;
+				this.effectXAngle = 0.0f;
 				this.buddyWarp = false;
 				this.knockBackType = DamageProcessing.KnockBackType.Normal;
 				this.knockBackLength = 0.0f;

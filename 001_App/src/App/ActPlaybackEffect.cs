@@ -140,7 +140,7 @@ namespace App
                 var rot = Quaternion.Euler(param.boneEulerAngle.x, param.boneEulerAngle.y, param.boneEulerAngle.z);
                 var off = param.boneOffsetPosition;
                 var sca = param.scale;
-                ec.SetNodeOffsetRTS(bone, localRot: rot, localPos: off, localScale: sca);
+                ec.SetNodeOffsetRTS(bone, nodeOffsetRotaion: rot, nodeOffsetPosition: off, Scale: sca);
             }
 
             // SetParent keeps the world pose by default, so the effect stays where the bone placed

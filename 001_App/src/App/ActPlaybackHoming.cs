@@ -20,7 +20,8 @@ namespace App
             public enum TargetMode
             {
                 TargetPlayer,   // @note プレイヤーを追跡 デフォルト設定の仕様.
-                TargetEnemy     // @note 最寄の敵を追跡.
+                TargetEnemy,    // @note 最寄の敵を追跡.
+                Target          // @note 持ち主の敵AIのターゲットを追跡.
             };
             public enum HomingMode
             {

@@ -82,7 +82,7 @@ namespace App
 					return;
 				}
 
-				CriAtomSourceController handle = SoundPlayerGF.Instance.PlaySEFromTableID(current.id, this.actor.transform.position, isLoop:false);
+				CriAtomSourceController handle = SoundPlayerGF.Instance.PlaySEFromTableID(current.id, this.actor.transform.position, _bOverrideLoop: false);
 				if (handle == null)
 				{
 					return;

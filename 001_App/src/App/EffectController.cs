@@ -163,7 +163,7 @@ namespace App
             }
         }
 
-        public void SetRemoveAction(System.Action removeAction, System.Action removeCancelAction)
+        public void SetRemoveAction(System.Action removeAction, System.Action removeCancelAction = null)
         {
             this.m_removeAction = removeAction;
             this.m_removeCancelAction = removeCancelAction;

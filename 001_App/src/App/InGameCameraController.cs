@@ -72,9 +72,9 @@ namespace App
                 {
                     var a = keys[i - 1];
                     var b = keys[i];
-                    float t = Mathf.InverseLerp(a.time, b.time, time);
+                    float t = b.time > a.time ? Mathf.Clamp01((time - a.time) / (b.time - a.time)) : 1f;
                     return new CameraControllerAnimPack(time,
-                        Mathf.LerpAngle(a.yaw, b.yaw, t),
+                        Mathf.Lerp(a.yaw, b.yaw, t),
                         Mathf.Lerp(a.pitch, b.pitch, t),
                         Mathf.Lerp(a.distance, b.distance, t),
                         Mathf.Lerp(a.atHeight, b.atHeight, t));
@@ -299,7 +299,9 @@ namespace App
             if (toTarget.sqrMagnitude > 0.0001f)
             {
                 float yaw = Mathf.Atan2(toTarget.x, toTarget.z) * Mathf.Rad2Deg;
-                m_yaw = Mathf.LerpAngle(m_yaw, yaw, Mathf.Clamp01(kFollowSpeed * deltaTime));
+                // 近い回りで回す
+                float delta = Mathf.Repeat(yaw - m_yaw + 180.0f, 360.0f) - 180.0f;
+                m_yaw += delta * Mathf.Clamp01(kFollowSpeed * deltaTime);
             }
             m_pitch = Mathf.Lerp(m_pitch, kDefaultPitch, Mathf.Clamp01(kFollowSpeed * deltaTime));
 

@@ -394,12 +394,12 @@ namespace App.AICore
         }
 
         /// <summary>
-        /// ゴールを地面に合わせてから探索する：isRaycast ならゴールの offset 上から下へ地面を探し、
+        /// ゴールを地面に合わせてから探索する：ゴールの offset 上から下へ地面を探し、
         /// 当たった所をゴールにする（当たらなければそのまま）。radius は再探索の距離。
         /// </summary>
-        protected bool NavMeshSearch(Vector3 startPosition, Vector3 goalPosition, float radius, float offset, bool isRaycast)
+        protected bool NavMeshSearchRaycast(Vector3 startPosition, Vector3 goalPosition, float radius, float offset)
         {
-            if (isRaycast && offset > 0.0f)
+            if (offset > 0.0f)
             {
                 Rensaren.Core.RayCast3D.HitInfo hitInfo;
                 Rensaren.Core.RayCast3D.Raycast(out hitInfo, goalPosition + Vector3.up * offset, Vector3.down * (offset * 2.0f), CharacterControllerManager.kGroundLayerMaskBit);
@@ -586,7 +586,7 @@ namespace App.AICore
             return navMeshCornerNum <= 2;
         }
 
-        protected void NavMeshSearchEnable(bool enable)
+        protected void NavMeshSearchEnable(bool enable = true)
         {
             if (enable)
             {

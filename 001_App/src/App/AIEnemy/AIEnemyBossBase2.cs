@@ -696,7 +696,7 @@ namespace App.AIEnemy
             private void ForceEvacuated()
             {
                 // 強制的な緊急回避
-                if (ai.actor.actPlayback.isState(App.ActorCartridge.ActPlaybackState.State.ActTypeAir))
+                if (ai.actor.actPlayback.isState(App.ActPlaybackState.State.ActTypeAir))
                 {
                     ai.RequestThinkModeForceEvacuated(modeEvacuateTypeAir);
                 }
@@ -1051,7 +1051,7 @@ namespace App.AIEnemy
                 {
                     // Depends on Attack1…AttackN being consecutive enum values: index 2 gives
                     // Attack3.
-                    return ThinkMode.Attack1 + index;
+                    return ThinkMode.Attack01 + index;
                 }
             }
             return App.AICore.ThinkMode.None;

@@ -695,7 +695,7 @@ namespace App.AIEnemy
 				var actor = await ActPlaybackGimmickSpwan.Create(ai.actor, spawnData.Param);
 				if (actor.actPlayback != null)
 				{
-					actor.actPlayback.RequestAct(DataTableAct.ID.IDLE, forceRestart: true);
+					actor.actPlayback.RequestAct(DataTableAct.ID.IDLE, force: true);
 				}
 				// The spear joins the launch queue only after its brain is ready and, if needed,
 				// one frame after playback starts. Launch events that arrive before that find an
@@ -1391,7 +1391,7 @@ namespace App.AIEnemy
 			protected override bool UpdateMove(float deltaTime)
 			{
 				// 停止
-				if (dirType == Utility.DirectionType.Stop)
+				if (dirType == Utility.DirectionType.Wait)
 				{
 					if (moveStep.Step < 1f)
 					{

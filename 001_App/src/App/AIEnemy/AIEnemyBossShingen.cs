@@ -70,7 +70,7 @@ namespace App.AIEnemy
 				}
 				// None is returned when neither the forward nor the right projection passes the
 				// threshold.
-				return	DirectionType.None;
+				return	DirectionType.Wait;
 			}
 		}
 
@@ -512,7 +512,7 @@ namespace App.AIEnemy
 
 				switch( ShingenAI.LatestRangeGroup )
 				{
-				case AIRangeGroup.A1:
+				case AIRangeGroup.Short:
 					//	範囲内でスタン解除していた
 					if( ai.actor.parameter.isConditionRecoveredStun
 					||	ai.actor.parameter.isConditionRecoveredIce )
@@ -523,7 +523,7 @@ namespace App.AIEnemy
 
 					switch( ShingenAI.DirectionToPlayer )
 					{
-					case DirectionType.None:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;
+					case DirectionType.Wait:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;
 					case DirectionType.Forward:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;//	正面攻撃
 					case DirectionType.Back:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;//	背面攻撃
 					// At close range, a player on either side always gets Attack04, whatever the
@@ -534,8 +534,8 @@ namespace App.AIEnemy
 					break;
 				// A2 and A3 use the lottery result directly. Other groups request nothing, so the
 				// boss keeps standing.
-				case AIRangeGroup.A2:
-				case AIRangeGroup.A3:
+				case AIRangeGroup.Middle:
+				case AIRangeGroup.Long:
 					ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );
 					break;
 				}

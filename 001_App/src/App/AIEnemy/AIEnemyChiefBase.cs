@@ -367,7 +367,7 @@ namespace App.AIEnemy
                 actor.actPlayback.setState(true, ActPlaybackState.State.Idle_Shift);
                 actor.actPlayback.setState(true, ActPlaybackState.State.Attack_Shift);
                 // 自動召喚敵は、ガードの思考にうつるよう命令
-                ((enemyAi.thinkModeActiveInstance as AIEnemyInfantryBase.ThinkInfantryEntrance).NextThinkMode = ThinkMode.Attack08);
+                (enemyAi.thinkModeActiveInstance as AIEnemyInfantryBase.ThinkInfantryEntrance).NextThinkMode = ThinkMode.Attack08;
             }
         }
         protected void summonUpdate(float deltaTime)

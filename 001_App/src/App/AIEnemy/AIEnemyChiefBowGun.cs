@@ -708,7 +708,7 @@ namespace App.AIEnemy
 			}
 			protected override bool UpdateMove(float deltaTime)
 			{
-				if (dirType == DirectionType.None)
+				if (dirType == DirectionType.Wait)
 				{
 					if (moveStep.Step < 1.0F)
 					{

@@ -600,7 +600,7 @@ namespace App.AIEnemy {
             }
             protected override bool UpdateMove(float deltaTime) {
                 // 移動方向が無しなら終了
-                if (dirType == App.AIEnemy.Utility.DirectionType.None) {
+                if (dirType == App.AIEnemy.Utility.DirectionType.Wait) {
                     // 位置を変えず、視線を向けるのみ
                     if (moveStep.Step < 1.0f) {
                         float step = moveStep.UpdateMoveStep(deltaTime);

@@ -550,7 +550,7 @@ namespace App.AIEnemy
 
             protected override bool UpdateMove(float deltaTime)
             {
-                if (DirectionType.None == dirType)
+                if (DirectionType.Wait == dirType)
                 {
                     // 処理なし
                     if (moveStep.Step < 1)

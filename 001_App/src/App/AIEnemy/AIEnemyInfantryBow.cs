@@ -507,7 +507,7 @@ namespace App.AIEnemy
 			{
 				// 移動方向の指定は「前方，後方」or「左右」の二軸のいずれか
 				// ターゲットが移動方向と垂直方向にいる場合，このことに違反するので，運動方向の逆方向への移行が行われるようにする必要がある
-				if (dirType == App.AIEnemy.Utility.DirectionType.None)
+				if (dirType == App.AIEnemy.Utility.DirectionType.Wait)
 				{
 					if (moveStep.Step < 1.0f)
 					{

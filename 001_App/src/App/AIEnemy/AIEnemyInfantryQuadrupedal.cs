@@ -288,7 +288,7 @@ namespace App.AIEnemy
 						this.moveDirectionPow = Vector3.right;
 						break;
 					default:
-					case Utility.DirectionType.None:
+					case Utility.DirectionType.Wait:
 						moveDirectionPow = Vector3.zero;
 						break;
 				}
@@ -297,7 +297,7 @@ namespace App.AIEnemy
 			protected override bool UpdateMove(float deltaTime)
 			{
 				// その場待機中
-				if (this.dirType == Utility.DirectionType.None)
+				if (this.dirType == Utility.DirectionType.Wait)
 				{
 					if (moveStep.Step < 1)
 					{

@@ -199,7 +199,7 @@ namespace App.AIEnemy
                         {
                             // With no range group the enemy holds its ground in Confront for a
                             // behaviour-specific time. Otherwise it traces closer first.
-                            if (rangeGroup == AIRangeGroup.None)
+                            if (rangeGroup == AIRangeGroup.Short)
                             {
                                 float actTime = RangeParameterBehaviorTime(behavior, rangeGroup);
                                 // behavior is captured by the lambda after any MoveSide
@@ -219,7 +219,7 @@ namespace App.AIEnemy
                     {
                         if (isIdleShift)
                         {
-                            if (rangeGroup == AIRangeGroup.None)
+                            if (rangeGroup == AIRangeGroup.Short)
                             {
                                 float actTime = RangeParameterBehaviorTime(behavior, rangeGroup);
                                 RequestThinkMode(App.AICore.ThinkMode.Confront, (think) =>
@@ -642,7 +642,7 @@ namespace App.AIEnemy
 
             protected override bool UpdateMove(float deltaTime)
             {
-                if (dirType == App.AIEnemy.Utility.DirectionType.None)
+                if (dirType == App.AIEnemy.Utility.DirectionType.Wait)
                 {
                     // With no direction, the act parameter is eased toward zero until the step
                     // reaches 1.

@@ -426,7 +426,7 @@ namespace App.AIEnemy
                                         ai.RequestThinkMode(ThinkMode.Wait);
                                     }
                                 }
-                                else if (ai.NavMeshSearchIsSearchComplete() == NavMeshComponents.SearchState.NotFound)
+                                else if (ai.NavMeshSearchIsSearchComplete() == -1)
                                 {
                                     ai.RequestThinkMode(ThinkMode.Wait);
                                 }

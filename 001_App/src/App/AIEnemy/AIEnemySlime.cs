@@ -575,7 +575,7 @@ namespace App.AIEnemy
             protected override bool UpdateMove(float deltaTime)
             {
                 // Actの入力数値作成
-                if (dirType == Utility.DirectionType.None)
+                if (dirType == Utility.DirectionType.Wait)
                 {
                     // 停止の時
                     if (moveStep.Step < 1f)

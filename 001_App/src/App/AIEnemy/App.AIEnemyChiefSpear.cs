@@ -183,7 +183,7 @@ namespace App.AIEnemy
                     ai.secondaryAnimation.aimTarget = targetActor.transform;
                 }
 
-                isSetSearch = ai.NavMeshSearch(ai.myPosition, targetPos, radius: 0.2f, offset: 1.4f, isRaycast: true);
+                isSetSearch = ai.NavMeshSearchRaycast(ai.myPosition, targetPos, radius: 0.2f, offset: 1.4f);
                 if (isSetSearch && ai.NavMeshSearchNextPosition(out Vector3 nextPos))
                 {
                     var vec = Vector3.ProjectOnPlane(nextPos - ai.myPosition, Vector3.up);
@@ -368,7 +368,7 @@ namespace App.AIEnemy
                 // recomputed every frame, so the target moves with the actor.
                 targetPos = ai.myPosition + ai.myRight * moveDirectionPow.x + ai.myForward * moveDirectionPow.z;
 
-                isSetSearch = ai.NavMeshSearch(ai.myPosition, targetPos, radius: 0.2f, offset: 1.0f, isRaycast: true);
+                isSetSearch = ai.NavMeshSearchRaycast(ai.myPosition, targetPos, radius: 0.2f, offset: 1.0f);
 
                 // NavMesh経路から向かう位置を求める
                 if (isSetSearch && ai.NavMeshSearchNextPosition(out Vector3 nextPos))

@@ -258,7 +258,7 @@ namespace App.ActorCartridge
             m_actRequestArg = argParameter;
         }
 
-        public bool RequestActWithPriority(DataTableAct.ID actID, ActRequestPriority priority, bool force)
+        public bool RequestActWithPriority(DataTableAct.ID actID, ActRequestPriority priority, bool force = false)
         {
             // Equal priority overwrites, so the latest of same-priority requests wins within a
             // step.
@@ -493,7 +493,7 @@ namespace App.ActorCartridge
 
         public bool isState(ActPlaybackState.State state)
         {
-            return m_state.isStateFlag(state);
+            return ActPlaybackState.isStateFlag(m_state, state);
         }
 
         public void setState(bool onoff, ActPlaybackState.State state)

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
 using App.Core;
+using Rensaren.GameFrame;
 namespace App.ActorCartridge
 {
     /// <summary>

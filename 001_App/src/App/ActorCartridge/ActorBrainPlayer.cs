@@ -1021,6 +1021,10 @@ namespace App.ActorCartridge {
 		/// </summary>
 		public Vector2 stickRWeight => m_stickRWeight; 
 		public float stickLCameraAxisDirectionPower => m_stickLCameraAxisDirectionPower;
+		/// <summary>
+		/// スティックを倒したとみなす強さ
+		/// </summary>
+		public float stickLCameraAxisDirectionThreshold => kStickInputThreshold;
 		public InputSupport input => m_input;
 		public Actor actor => m_actor;
 		/// <summary>

@@ -261,7 +261,7 @@ namespace App.ActorCartridge {
 				// 行動実行
 				if (brain.input.ButtonRelease(kBuddyActionButton)) {
 					// 攻撃
-					gm.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_RequestBuddyAction, 0, guide.transform.position, target:guide.hitActor));
+					gm.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_RequestBuddyAction, 0, guide.transform.position, argReference0:guide.hitActor));
 					BattleUIManager.Instance.buddyActionTriggerPane.CanExecuteBuddyAction = false;
 					BattleUIManager.Instance.buddyActionTriggerPane.IsBuddyActionMode = false;
 					brain.SetInBuddyAction(false);

@@ -524,7 +524,7 @@ namespace App.ActorCartridge
         }
 
         /// <summary>
-        /// 乗っている物理で動く床に体重をかける
+        /// 乗っている物理で動く床に体重をかける（接触点は回転をかけないので使わない）
         /// </summary>
         public void ApplyWeight(Vector3 contactPoint)
         {
@@ -534,8 +534,7 @@ namespace App.ActorCartridge
                 return;
             }
 
-            float mass = m_rb.mass > 0f ? m_rb.mass : m_bodyInformation.mass;
-            ground.AddForceAtPosition(Physics.gravity * (mass * m_weightRatio), contactPoint);
+            ground.AddForce(Physics.gravity * (m_bodyInformation.mass * m_weightRatio));
         }
     }
 }

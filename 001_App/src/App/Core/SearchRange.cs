@@ -71,6 +71,24 @@ namespace App.Core
         }
 
         /// <summary>
+        /// 上下を角度で決めるコンストラクタ：上下の限界は距離 assessPolarR での高さにする
+        /// </summary>
+        /// <param name="position">始点</param>
+        /// <param name="forward">ベクトル</param>
+        /// <param name="fov">半角</param>
+        /// <param name="assessPolarPhiMin">下の角度（度）</param>
+        /// <param name="assessPolarPhiMax">上の角度（度）</param>
+        /// <param name="assessPolarR">距離</param>
+        /// <param name="minimumSearchLengthIgnore">これより近いものは探さない</param>
+        public SearchRange(Vector3 position, Vector3 forward, float fov, float assessPolarPhiMin, float assessPolarPhiMax, float assessPolarR, float minimumSearchLengthIgnore, bool polar = true)
+            : this(position, forward, fov,
+                  assessPolarR * Mathf.Tan(assessPolarPhiMin * Mathf.Deg2Rad),
+                  assessPolarR * Mathf.Tan(assessPolarPhiMax * Mathf.Deg2Rad),
+                  assessPolarR, minimumSearchLengthIgnore)
+        {
+        }
+
+        /// <summary>
         /// ターゲットの検索実行
         /// </summary>
         /// <param name="targetActorList">検索対象一覧</param>

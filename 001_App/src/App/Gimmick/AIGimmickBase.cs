@@ -79,7 +79,7 @@ namespace App.Gimmick
 			var state = AIGimmickThrowCarryUtility.IsEndCarry(actor);
 			switch (state)
 			{
-				case AIGimmickThrowCarryUtility.EndCarryState.CONTINUE:
+				case AIGimmickThrowCarryUtility.EndCarryState.CARRY:
 					break;
 				case AIGimmickThrowCarryUtility.EndCarryState.DROP:
 					actor.actPlayback.RequestAct(DataTableAct.ID.EX_DROP);
@@ -91,7 +91,7 @@ namespace App.Gimmick
 
 			// Any end state (drop or put) restores the scale and upright rotation before the next
 			// act starts.
-			if (state != AIGimmickThrowCarryUtility.EndCarryState.CONTINUE)
+			if (state != AIGimmickThrowCarryUtility.EndCarryState.CARRY)
 			{
 				// 持ち上げ状態終了時サイズ戻す
 				actor.transform.localScale = Vector3.one;

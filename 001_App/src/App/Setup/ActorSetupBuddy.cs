@@ -18,8 +18,8 @@ namespace App.Setup
 
         readonly Dictionary<DataTableActor.ID, BuddyType> m_dictionary = new Dictionary<DataTableActor.ID, BuddyType>
         {
-            { DataTableActor.ID.BUDDY_A  , BuddyType.ELENA    },
-            { DataTableActor.ID.BUDDY_B  , BuddyType.CASPERT    },
+            { DataTableActor.ID.BUDDY_A  , BuddyType.A    },
+            { DataTableActor.ID.BUDDY_B  , BuddyType.B    },
         };
 
         Actor m_weaponActorR;
