@@ -46,7 +46,7 @@ namespace App
 
             // An ID that is not a defined enum member cannot be looked up in the table, so it is
             // reset before any Data() call is made.
-            if (!App.EnumUtils.IsDefined<DataTableWeapon.ID>(m_activeWeaponID))
+            if (!EnumUtils.IsDefined<DataTableWeapon.ID>(m_activeWeaponID))
             {
                 ResetActiveWeaponID(_eBCType);
                 isNecessery = true;
@@ -65,7 +65,7 @@ namespace App
 
             // The outfit is checked on its own after the weapon, so both may be reset in one call
             // and the method still returns true.
-            if (!App.EnumUtils.IsDefined<DataTableClothes.ID>(m_activeClothesID))
+            if (!EnumUtils.IsDefined<DataTableClothes.ID>(m_activeClothesID))
             {
                 ResetActiveClothesID(_eBCType);
                 isNecessery = true;

@@ -92,7 +92,7 @@ namespace RealTimeCutIn {
             if (actor != null) {
                 var go = new GameObject("LipSyncController");
                 var controller = go.AddComponent<LipSyncController>();
-                controller.CharacterSecondaryAnimation = (object)actor.secondaryAnimation as App.SecondaryAnimation_char;
+                controller.CharacterSecondaryAnimation = (object)actor.secondaryAnimation as SecondaryAnimation_char;
                 controller.Create();
                 while (!controller.IsCreated) {
                     await UniTask.DelayFrame(1);

@@ -70,7 +70,7 @@ namespace App.AIEnemy
 				}
 				// None is returned when neither the forward nor the right projection passes the
 				// threshold.
-				return	DirectionType.Wait;
+				return	DirectionType.None;
 			}
 		}
 
@@ -523,7 +523,7 @@ namespace App.AIEnemy
 
 					switch( ShingenAI.DirectionToPlayer )
 					{
-					case DirectionType.Wait:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;
+					case DirectionType.None:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;
 					case DirectionType.Forward:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;//	正面攻撃
 					case DirectionType.Back:	ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );					break;//	背面攻撃
 					// At close range, a player on either side always gets Attack04, whatever the

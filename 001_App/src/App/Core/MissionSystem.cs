@@ -206,7 +206,7 @@ namespace App.Core
                         PersistentUIControllerGF.ObjectInstance.IsScreenBorderActive = true;
                         SoundPlayerGF.Instance.StopAllBGM();
                         ChapterHome.EntryState = hasExperiencedGameOver
-                            ? ChapterHome.EntryStateId.GameOver
+                            ? ChapterHome.EntryStateId.ReturnFromMissionFailure
                             : ChapterHome.EntryStateId.Default;
                         CartridgeBase<SceneOrganizer>.Instance.RequestChapterSceneFromName("ChapterHome");
                     }
@@ -1078,11 +1078,11 @@ namespace App.Core
                 isWait = true;
                 CartridgeBase<RealTimeCutInSystemManager>.Instance.PlayResult(
                     missionInfo.Id,
-                    onExit: () =>
+                    _onFinish: () =>
                     {
                         isWait = false;
                     },
-                    onPlay: () =>
+                    _onPause: () =>
                     {
                         // 見えてからS.E再開（勝利ボイスの位置）
                         isWait = false;
