@@ -145,7 +145,8 @@ public class ActorBrainGimmickBullet : AIGimmickLayoutBase
 
     private bool OnDamageGimmickEnter(Actor actor, AttackCollider attack)
     {
-        return false;
+        // 当たる相手のグループ以外からの攻撃は受けない
+        return !this.isHitTargetActor(attack.actor.actorType);
     }
 
     protected override void OnRemoveActor(Actor actor, bool isSystemRemove)

@@ -36,6 +36,9 @@ class ChapterInGame : LauncherCartridgeBase<ChapterInGame>
         await GameFrame.AllReadyWaitTask().WithCancellation(GameFrame.appCancelToken);
 
         await UniTask.DelayFrame(0, PlayerLoopTiming.Update, CancellationToken.None);
+
+        // ミッションのアクターがそろったらカメラを置く
+        CameraInitialize();
     }
 
     void CameraInitialize()
@@ -47,6 +50,14 @@ class ChapterInGame : LauncherCartridgeBase<ChapterInGame>
         {
             if (player != null)
             {
+                // カメラをプレイヤーの後ろから戦闘カメラの距離で見る位置に置く
+                InGameCamera inGameCamera = cameraActor.GetComponent<InGameCamera>();
+                if (inGameCamera != null)
+                {
+                    Vector3 at = player.transform.position + Vector3.up * Constants.kCameraDefaultAtYOffset;
+                    Vector3 position = at - player.transform.forward * inGameCamera.BattleCameraDistance;
+                    inGameCamera.ResetCamera(position, at);
+                }
             }
         }
     }

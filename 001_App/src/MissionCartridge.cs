@@ -59,6 +59,9 @@ class MissionHeader : LauncherCartridgeBase<MissionHeader>
             gameManager.MissionPointPosition2 = pointPosition2;
             gameManager.MissionPointPosition3 = pointPosition3;
         }
+
+        // 初回の初期化が終わったので、初期化待ちを解く
+        m_overFirstTime = true;
     }
 
     private void _initialize(bool a)
@@ -133,6 +136,9 @@ public class MissionNavMeshSurface : LauncherCartridgeBase<MissionNavMeshSurface
         {
             MissionUnitility.EntryNavmesh(this);
         }
+
+        // 初回の初期化が終わったので、初期化待ちを解く
+        m_overFirstTime = true;
     }
 
     private void _initialize(bool a)

@@ -669,6 +669,12 @@ public partial class    MissionScript
         Actor  enemy       = command.CommandActor( 0 );
         int child       = command.CommandParamInt( 1 );
 
+        // 召喚できる敵（ボス・隊長）に、指定したウェーブの召喚を頼む
+        if ( enemy != null && enemy.brain != null && enemy.brain.brainClass is IAIEnemySummon summoner )
+        {
+            summoner.RequestSummon( child );
+        }
+
         command.Next();
     }
 

@@ -317,8 +317,8 @@ namespace App
 
 			if (isGimmick)
 			{
-				// ギミックのリアクションはギミック側のアクトに任せる
-				result.actID = DataTableAct.ID.NONE;
+				// ギミックは壊れるときだけ死亡アクト、それ以外のリアクションはギミック側のアクトに任せる
+				result.actID = result.bDead ? DataTableAct.ID.DEAD_F : DataTableAct.ID.NONE;
 				return;
 			}
 

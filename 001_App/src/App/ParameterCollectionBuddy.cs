@@ -84,7 +84,8 @@ namespace App
         // */
         void IBuddyParameter.Initialize(in DataTableActorParameter.DataPack data)
         {
-            
+            // バディだけの値（デバッグ用）を初期値に戻す
+            buddyDummy = 0.0f;
         }
 
         public RatioParameter hp { get { return m_hp; } }
@@ -127,6 +128,8 @@ namespace App
 		[Conditional("APP_DEBUG")]
         public void Puts()
 		{
+			// デバッグ：バディの戦闘パラメータを出力
+			UnityEngine.Debug.Log($"[Buddy {(actor != null ? actor.actorID.ToString() : "-")}] hp:{m_hp.t}/{m_hp.max} attack:{m_attack} physics:{m_attackPhysics} stun:{m_attackStun} fire:{m_attackFire} ice:{m_attackIce} electric:{m_attackElectric}");
         }
 
 		#region IBattleDefenseParameter

@@ -939,6 +939,8 @@ namespace App.Core
                     {
                         CartridgeBase<BattleUIManager>.Instance.battleController.SkipPlayingStageTitle();
                         isWait = false;
+                        // タイトルを飛ばしたら開始のカットインも飛ばす
+                        isSkip = true;
                         break;
                     }
                     // ループ再生リソース対策
@@ -955,7 +957,7 @@ namespace App.Core
                     CartridgeBase<WorldObjects>.Instance.camera.SetActive(true);
                 }
 
-                // isSkip is never set, so the mission-start cut-in always plays.
+                // Skipping the stage title also skips the mission-start cut-in.
                 if (isSkip == false)
                 {
                     isWait = true;
