@@ -48,7 +48,7 @@ namespace App
 
         private GameObject _gameObject;
 
-        [SerializeField, ReadOnly]
+        [SerializeField, InspectorReadOnly]
         public float playerLength;
 
         private CriAtomSourceController mController;

@@ -8,10 +8,10 @@ namespace App.ConvertStage
 {
 	public class AreaInactiveObjectList : GameFrameBehaviour
 	{
-		[ReadOnly, SerializeField]
+		[InspectorReadOnly, SerializeField]
 		List<GameObject> inactiveObjects = new List<GameObject>();
 
-		[ReadOnly, SerializeField]
+		[InspectorReadOnly, SerializeField]
 		Scene scene;
 		public void SetScene(Scene _scene) => scene = _scene;
 

@@ -1357,19 +1357,19 @@ namespace App.Core
 					{
 						case DataTableActor.ID.BUDDY_A:
 						{
-							desiredId = DataTableSpSkillCutIn.ID.KokuaSpCutIn;
+							desiredId = DataTableSpSkillCutIn.ID.SPSKILLCUTIN_A;
 						} break;
 						case DataTableActor.ID.BUDDY_B:
 						{
-							desiredId = DataTableSpSkillCutIn.ID.MacSpCutIn;
+							desiredId = DataTableSpSkillCutIn.ID.SPSKILLCUTIN_B;
 						} break;
 						case DataTableActor.ID.BUDDY_C:
 						{
-							desiredId = DataTableSpSkillCutIn.ID.SilverSpCutIn;
+							desiredId = DataTableSpSkillCutIn.ID.SPSKILLCUTIN_C;
 						} break;
 						default:
 						{
-							desiredId = DataTableSpSkillCutIn.ID.KasaneSpCutIn;
+							desiredId = DataTableSpSkillCutIn.ID.SPSKILLCUTIN_C;
 						} break;
 					}
 					var dataPack = DataTable.Instance.GetTable<DataTableSpSkillCutIn>().Data(desiredId);
