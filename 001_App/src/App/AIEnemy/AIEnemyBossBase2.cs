@@ -1051,7 +1051,7 @@ namespace App.AIEnemy
                 {
                     // Depends on Attack1…AttackN being consecutive enum values: index 2 gives
                     // Attack3.
-                    return ThinkMode.Attack1 + index;
+                    return ThinkMode.Attack01 + index;
                 }
             }
             return App.AICore.ThinkMode.None;
