@@ -40,9 +40,9 @@ public class UXAutocloseDialog : UXSubmitCancelDialog
 
     protected virtual void OnPositive(UXEventButton _button = null)
     {
-        // Ignores presses while disabled, before the dialog reaches Open, or when autoclosing,
+        // Ignores presses while disabled, before the dialog is showing, or when autoclosing,
         // where the player has no input to give.
-        if (!enabled || State < eState.Open || IsAutoclose)
+        if (!enabled || State < eState.Showing || IsAutoclose)
         {
             return;
         }

@@ -7,6 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
+using App;
 using App.Utils;
 using App.DataTableBGM;
 using App.DataTableMission;

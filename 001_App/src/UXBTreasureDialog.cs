@@ -1,5 +1,6 @@
 using System;
 using App;
+using Cysharp.Threading.Tasks;
 using App.Core;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;

@@ -52,7 +52,7 @@ public abstract class UXEnumListPanel<TListItem> : UXGridScrollListPanel<UXEnumL
 
         public override void Apply(UXListItem _target)
         {
-            UXNamedListItem namedListItem = _target as UXNamedListItem;
+            UXJKSCommonListItem namedListItem = _target as UXJKSCommonListItem;
             if (null == namedListItem) return;
             namedListItem.Index = DynamicIndex;
             // The text is looked up again each time Apply runs, so it follows the current

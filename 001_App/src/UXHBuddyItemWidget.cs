@@ -49,7 +49,7 @@ public class UXHBuddyItemWidget : UXFormattedComponent
         // This lookup runs even for NONE; its result is only read when the ID is not NONE.
         DataTableBuddyItem.DataPack buddyItemData = m_dataTableBuddyItem.Data(m_eCachedBuddyItemID);
 
-        m_text.DataTableTextID = bIsNull ? DataTableText.ID.UI_NULL : buddyItemData.name;
+        m_text.DataTableTextID = bIsNull ? DataTableText.ID.UI_NULL : (DataTableText.ID)buddyItemData.name;
 
         m_spriteImage.IsActive = !bIsNull;
 

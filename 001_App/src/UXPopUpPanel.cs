@@ -71,7 +71,7 @@ public class UXPopUpPanel : UXBaseDialog {
         StealSelectionFocus();
 
         if (HasHelpBarProfileId) {
-            App.Core.PersistentUIController persistentUIController = App.Core.PersistentUIControllerGF.ObjectInstance;
+            PersistentUIController persistentUIController = App.Core.PersistentUIControllerGF.ObjectInstance;
             // If a help bar is already showing, this profile is pushed as an interrupt so DoOnHide
             // can revert to the previous one; otherwise the bar is simply shown.
             if (persistentUIController.IsHelpBarVisible) {
@@ -105,7 +105,7 @@ public class UXPopUpPanel : UXBaseDialog {
         // showed.
         IsShowingHelpBar = m_bBackupWasShowingHelpBarOnPopUp;
 
-        App.Core.PersistentUIController persistentUIController = App.Core.PersistentUIControllerGF.ObjectInstance;
+        PersistentUIController persistentUIController = App.Core.PersistentUIControllerGF.ObjectInstance;
         // The interrupt is reverted only once the help bar is loaded.
         if (persistentUIController.IsHelpBarLoaded) {
             persistentUIController.HelpBar.RevertInterruptHelpBarProfileID();
