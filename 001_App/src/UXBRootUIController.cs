@@ -1,6 +1,5 @@
 using System;
 using Cysharp.Threading.Tasks;
-using CriMw.CriWare;
 using Rensaren.GameFrame;
 using UnityEngine;
 using UnityEngine.Events;
@@ -8,11 +7,6 @@ using UnityEngine.UI;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
 using App;
-using App.Utils;
-using App.DataTableBGM;
-using App.DataTableMission;
-using App.DataTableTreasureBox;
-using App.DataTableResultReward;
 
 /// <summary>
 /// 【B】ベルモンドステージのuGUI表示を担当するクラス。
