@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Rensaren.Tool.DataTable;
 using Rensaren.GameFrame.Cartridge;
 using App.Core;
+using App;
 
 /// <summary>
 ///  ミッション毎の掛け声演出制御。
