@@ -54,6 +54,7 @@ namespace UnityEngine
     {
         static void Write(string kind, object message) => Console.WriteLine(kind + (message?.ToString() ?? "Null"));
         public static void Log(object message) => Write("", message);
+        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));

@@ -293,8 +293,23 @@ namespace UnityEngine
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
         public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
+        public Vector2 size => new Vector2(m_Width, m_Height);
         public Vector2 min => new Vector2(m_XMin, m_YMin);
         public Vector2 max => new Vector2(m_XMin + m_Width, m_YMin + m_Height);
+        public bool Contains(Vector2 point) => point.x >= min.x && point.x < max.x && point.y >= min.y && point.y < max.y;
+        // With allowInverse, a rectangle of negative width or height counts as the same area turned the right way.
+        public bool Overlaps(Rect other, bool allowInverse)
+        {
+            Rect a = this, b = other;
+            if (allowInverse) { a = Upright(a); b = Upright(b); }
+            return b.max.x > a.min.x && b.min.x < a.max.x && b.max.y > a.min.y && b.min.y < a.max.y;
+        }
+        static Rect Upright(Rect r)
+        {
+            if (r.m_Width < 0f) { r.m_XMin += r.m_Width; r.m_Width = -r.m_Width; }
+            if (r.m_Height < 0f) { r.m_YMin += r.m_Height; r.m_Height = -r.m_Height; }
+            return r;
+        }
         public bool Equals(Rect o) => x == o.x && y == o.y && width == o.width && height == o.height;
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
