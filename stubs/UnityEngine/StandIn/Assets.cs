@@ -26,15 +26,33 @@ namespace StandIn
             return d["objects"] is JArray objects ? LoadPrefab(path, name, objects) : LoadObject(path, name, d);
         }
 
+        // An object, and the sub-assets its file may carry ("subAssets": [{"id", "type", "name", "fields"}]), which {"$ref": id} in
+        // any of their fields points at; all are filled before any wakes.
         static Object LoadObject(string path, string name, JObject d)
         {
-            var type = Type.GetType((string)d["type"], true);
+            var o = NewObject(Type.GetType((string)d["type"], true), name);
+            s_cache[path] = o;
+            var ids = new Dictionary<string, Object>();
+            var fills = new List<KeyValuePair<Object, JObject>>();
+            if (d["fields"] is JObject fields) fills.Add(new KeyValuePair<Object, JObject>(o, fields));
+            if (d["subAssets"] is JArray subs)
+                foreach (JObject sd in subs)
+                {
+                    var sub = NewObject(Type.GetType((string)sd["type"], true), (string)sd["name"] ?? (string)sd["id"] ?? "");
+                    if (sd["id"] != null) ids[(string)sd["id"]] = sub;
+                    if (sd["fields"] is JObject sf) fills.Add(new KeyValuePair<Object, JObject>(sub, sf));
+                }
+            var r = new Resolver(ids.Count > 0 ? ids : null);
+            foreach (var kv in fills) Serial.Populate(kv.Key, kv.Value, r);
+            foreach (var sub in ids.Values) if (sub is ScriptableObject sso) World.WakeScriptable(sso);
+            if (o is ScriptableObject so) World.WakeScriptable(so);
+            return o;
+        }
+        static Object NewObject(Type type, string name)
+        {
             Object o = typeof(ScriptableObject).IsAssignableFrom(type) ? World.CreateScriptable(type, false) : (Object)Serial.Create(type);
             if (!(o is ScriptableObject)) World.s_others.Add(o);
             o.name = name;
-            s_cache[path] = o;
-            if (d["fields"] is JObject fields) Serial.Populate(o, fields, new Resolver(null));
-            if (o is ScriptableObject so) World.WakeScriptable(so);
             return o;
         }
 
