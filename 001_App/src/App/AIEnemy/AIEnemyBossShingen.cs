@@ -512,7 +512,7 @@ namespace App.AIEnemy
 
 				switch( ShingenAI.LatestRangeGroup )
 				{
-				case AIRangeGroup.A1:
+				case AIRangeGroup.Short:
 					//	範囲内でスタン解除していた
 					if( ai.actor.parameter.isConditionRecoveredStun
 					||	ai.actor.parameter.isConditionRecoveredIce )
@@ -534,8 +534,8 @@ namespace App.AIEnemy
 					break;
 				// A2 and A3 use the lottery result directly. Other groups request nothing, so the
 				// boss keeps standing.
-				case AIRangeGroup.A2:
-				case AIRangeGroup.A3:
+				case AIRangeGroup.Middle:
+				case AIRangeGroup.Long:
 					ShingenAI.RequestThinkMode( behavior, ShingenAI.LatestRangeGroup );
 					break;
 				}
