@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's math types (Mathf, Vector2, Vector3, Vector4, Quaternion, Matrix4x4, Color, Rect, Random).
+// Stand-in for UnityEngine's math types (Mathf, Vector2, Vector3, Vector4, Quaternion, Matrix4x4, Color, ColorUtility, Rect, Random).
 using System;
 using System.Globalization;
 
@@ -319,6 +319,31 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+    }
+
+    public static class ColorUtility
+    {
+        static readonly System.Collections.Generic.Dictionary<string, string> s_named = new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "red", "FF0000" }, { "cyan", "00FFFF" }, { "blue", "0000FF" }, { "darkblue", "0000A0" }, { "lightblue", "ADD8E6" }, { "purple", "800080" },
+            { "yellow", "FFFF00" }, { "lime", "00FF00" }, { "fuchsia", "FF00FF" }, { "white", "FFFFFF" }, { "silver", "C0C0C0" }, { "grey", "808080" },
+            { "black", "000000" }, { "orange", "FFA500" }, { "brown", "A52A2A" }, { "maroon", "800000" }, { "green", "008000" }, { "olive", "808000" },
+            { "navy", "000080" }, { "teal", "008080" }, { "aqua", "00FFFF" }, { "magenta", "FF00FF" },
+        };
+        // "#RGB", "#RRGGBB", "#RGBA", "#RRGGBBAA" or an HTML color name.
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0, 0, 0, 1);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            string hex;
+            if (htmlString[0] == '#') hex = htmlString.Substring(1);
+            else if (!s_named.TryGetValue(htmlString.ToLowerInvariant(), out hex)) return false;
+            if (hex.Length == 3 || hex.Length == 4) { var sb = new System.Text.StringBuilder(); foreach (var ch in hex) sb.Append(ch).Append(ch); hex = sb.ToString(); }
+            if (hex.Length == 6) hex += "FF";
+            if (hex.Length != 8 || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v)) return false;
+            color = new Color((v >> 24) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
+            return true;
+        }
     }
 
     // Seeded the same at each start (and at StandIn.Engine.Reset), so runs repeat.

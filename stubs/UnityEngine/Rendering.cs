@@ -133,12 +133,14 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         [SerializeField] float m_SimulationSpeed = 1f;
+        [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] bool m_EmissionEnabled = true;
         public struct MainModule
         {
             readonly ParticleSystem m_System;
             internal MainModule(ParticleSystem s) { m_System = s; }
             public float simulationSpeed { get => m_System.m_SimulationSpeed; set => m_System.m_SimulationSpeed = value; }
+            public bool playOnAwake { get => m_System.m_PlayOnAwake; set => m_System.m_PlayOnAwake = value; }
         }
         public struct EmissionModule
         {
