@@ -1,8 +1,10 @@
 using UnityEngine;
+using App;
 using App.ActorCartridge;
 using App.AIBuddy;
 using Rensaren.Core;
 using App.Gimmick;
+using App;
 
 public class ActorBrainGimmickBall : ActorBrainMovePositionGimmick
 {

@@ -1,6 +1,7 @@
 using App;
 using App.ActorCartridge;
 using App.Core;
+using static App.DamageProcessing;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 

@@ -206,7 +206,7 @@ namespace App.Core
                         PersistentUIControllerGF.ObjectInstance.IsScreenBorderActive = true;
                         SoundPlayerGF.Instance.StopAllBGM();
                         ChapterHome.EntryState = hasExperiencedGameOver
-                            ? ChapterHome.EntryStateId.GameOver
+                            ? ChapterHome.EntryStateId.ReturnFromMissionFailure
                             : ChapterHome.EntryStateId.Default;
                         CartridgeBase<SceneOrganizer>.Instance.RequestChapterSceneFromName("ChapterHome");
                     }
@@ -939,6 +939,8 @@ namespace App.Core
                     {
                         CartridgeBase<BattleUIManager>.Instance.battleController.SkipPlayingStageTitle();
                         isWait = false;
+                        // タイトルを飛ばしたら開始のカットインも飛ばす
+                        isSkip = true;
                         break;
                     }
                     // ループ再生リソース対策
@@ -955,7 +957,7 @@ namespace App.Core
                     CartridgeBase<WorldObjects>.Instance.camera.SetActive(true);
                 }
 
-                // isSkip is never set, so the mission-start cut-in always plays.
+                // Skipping the stage title also skips the mission-start cut-in.
                 if (isSkip == false)
                 {
                     isWait = true;
@@ -1078,11 +1080,11 @@ namespace App.Core
                 isWait = true;
                 CartridgeBase<RealTimeCutInSystemManager>.Instance.PlayResult(
                     missionInfo.Id,
-                    onExit: () =>
+                    _onFinish: () =>
                     {
                         isWait = false;
                     },
-                    onPlay: () =>
+                    _onPause: () =>
                     {
                         // 見えてからS.E再開（勝利ボイスの位置）
                         isWait = false;
