@@ -187,7 +187,8 @@ namespace UnityEngine.InputSystem
 			return action;
 		}
 
-		public static void AddBinding(this InputAction action, string path) => action.m_Bindings.Add(new InputBinding { path = path });
+		// groups: the ";"-separated binding groups (control schemes) the binding belongs to; name it (groups: ...).
+		public static void AddBinding(this InputAction action, string path, string groups = null) => action.m_Bindings.Add(new InputBinding { path = path, groups = groups });
 
 		// Points at one binding of an action (index -1: none).
 		public struct BindingSyntax
