@@ -180,9 +180,10 @@ namespace UnityEngine.InputSystem
 			return map;
 		}
 
-		public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null, string processors = null)
+		public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null, string processors = null, string groups = null)
 		{
-			var action = new InputAction(name, type, binding, processors) { actionMap = map };
+			var action = new InputAction(name, type, null, processors) { actionMap = map };
+			if (binding != null) action.AddBinding(binding, groups);
 			map.m_Actions.Add(action);
 			return action;
 		}
