@@ -108,7 +108,7 @@ public sealed class UXTSaveDataSelectPanel : UXJKSCommonListPanel<UXTSaveDataSel
             ),
             DataTableExtensions.GetLocalizedText(App.DataTableText.ID.General_Yes),
             DataTableExtensions.GetLocalizedText(App.DataTableText.ID.General_No),
-            doDefaultSelectNegative: false,
+            _bInitSelectPositive: true,
             (object eConfirmSelection) => {
                 UXSubmitCancelDialog.eSelection eCheckAddOnConfirmSelection = (UXSubmitCancelDialog.eSelection)eConfirmSelection;
 
@@ -248,7 +248,7 @@ public sealed class UXTSaveDataSelectPanel : UXJKSCommonListPanel<UXTSaveDataSel
                 string.Format(DataTableExtensions.GetLocalizedText(App.DataTableText.ID.SaveDataSelect_NewGameCheckDialog)),
                 DataTableExtensions.GetLocalizedText(App.DataTableText.ID.General_Yes),
                 DataTableExtensions.GetLocalizedText(App.DataTableText.ID.General_No),
-                doDefaultSelectNegative: true,
+                _bInitSelectPositive: false,
                 (object eConfirmSelection) => {
                     UXSubmitCancelDialog.eSelection eCheckAddOnConfirmSelection = (UXSubmitCancelDialog.eSelection)eConfirmSelection;
                     switch (eCheckAddOnConfirmSelection)

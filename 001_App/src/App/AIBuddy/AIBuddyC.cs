@@ -2,6 +2,7 @@ namespace App.AIBuddy {
     using Cysharp.Text;
     using System;
     using UnityEngine;
+    using App.ActorCartridge;
 
     using ActionID    = App.DataTableAct.ID;
     using AIBase      = App.AICore.AIBase;
@@ -217,7 +218,7 @@ namespace App.AIBuddy {
             private Vector3 targetGoal      = Vector3.zero;
             private Vector3 cameraThrowPos  = Vector3.zero;
             private InGameCamera inGameCamera;
-            private ActorCartridge.ActorBrainPlayer m_plBrain;
+            private ActorBrainPlayer m_plBrain;
             private Transform liftTrans;
 
             public override void OnEntry(Action<App.AICore.IThinkBase> entryCallback) {

@@ -417,7 +417,7 @@ namespace App.ActorCartridge
             var playerBasic = App.Core.SaveDataOrganizer.Instance.saveData.playerBasic;
 
             // 切り替えているバディを取得
-            App.Setup.Actor masterBuddy = null;
+            App.ActorCartridge.Actor masterBuddy = null;
             var worldObjects = App.Core.WorldObjects.Instance;
             // The duration and masterBuddy come from GameManager's active buddy, while the charge
             // reset, attack gauge and sound below follow the buddyType argument.

@@ -1,3 +1,4 @@
+using Cysharp.Threading.Tasks;
 namespace App.ActorCartridge
 {
     [System.Serializable]
