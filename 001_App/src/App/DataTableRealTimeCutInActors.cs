@@ -46,7 +46,7 @@ namespace App
 			ENEMY_BOSS_0001_A_LV1 = 541227877,// lround(CRC32.ComputeWithCheck(@"ENEMY_BOSS_0001_A_LV1"))
 			ENEMY_BOSS_0003_A_LV1 = -1210226100,// lround(CRC32.ComputeWithCheck(@"ENEMY_BOSS_0003_A_LV1"))
 			ENEMY_BOSS_0004_A_LV1 = 1920619714,// lround(CRC32.ComputeWithCheck(@"ENEMY_BOSS_0004_A_LV1"))
-			Max = -1522834327,
+			Max = -1522834327,// lround(CRC32.ComputeWithCheck(@"Max"))
 		}
 
 		public class EnumCompare : IEqualityComparer<ID>

@@ -99,7 +99,7 @@ namespace RealTimeCutIn
                 }
             }
             // With no actor, Max is used rather than NONE, so OnBehaviourPlay still enters Play.
-            parameter.TargetActorId = targetActor ? targetActor.actorID : DataTableRealTimeCutInActors.ID.Max;
+            parameter.TargetActorId = targetActor ? (DataTableRealTimeCutInActors.ID)targetActor.actorID : DataTableRealTimeCutInActors.ID.Max;
             // IDLE remains when the chosen list is empty.
             parameter.AnimatorStateId = AnimatorStateIDRealTimeCutIn.IDLE;
             
