@@ -402,8 +402,8 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
         var parentArray = await ParentArray;
         var (commonBase, handle) = await AddressableUtils.LoadAndInstantiatePrefabWithComponent<T, UXCommonBase>(
             _sAddress,
-            parentTransform: null,
-            worldPositionStays: false,
+            null,
+            false,
             assetT =>
             {
                 // The parent is chosen from the prefab asset's Priority before instantiation. For
