@@ -181,7 +181,7 @@ namespace App.Core
             
             // Pass a null position so the player uses its own default placement; the overload
             // below passes an explicit world position instead.
-            return player.PlaySEFromTableID(_eTableId, _vPosOverride: null, _bOverrideLoop, _fOverridePitch, _eSelectorLabelID, _lipSyncController);
+            return player.PlaySEFromTableID(_eTableId, _vPos: null, _bOverrideLoop, _fOverridePitch, _eSelectorLabelID, _lipSyncController);
         }
         
         public CriAtomSourceController PlaySEFromTableID(
@@ -195,7 +195,7 @@ namespace App.Core
             if (CannotPlay) return null;
             if (!EnableSERequests) return null;
             
-            return player.PlaySEFromTableID(_eTableId, _vPosOverride: _vPos, _bOverrideLoop, _fOverridePitch, _eSelectorLabelID, _lipSyncController);
+            return player.PlaySEFromTableID(_eTableId, _vPos: _vPos, _bOverrideLoop, _fOverridePitch, _eSelectorLabelID, _lipSyncController);
         }
 
         public void StopSEFromTableID(DataTableSE.ID _eTableId)
