@@ -449,6 +449,11 @@ namespace App
         private float m_yaw = 0.0f;
         private float m_pitch = 0.0f;
 
+        /// <summary>
+        /// デバッグメニューでデバッグカメラにしているか
+        /// </summary>
+        public static bool IsDebugCamera { get; set; } = false;
+
         public override bool isWallCare => false;
 
         public override void InitializeSwitch(IInGameCameraController activeCamera, in Vector3 init_position, in Vector3 init_at, bool nextCameraMerge)
