@@ -142,7 +142,7 @@ namespace App.AIEnemy
         /// <summary>
         /// 脅威対応ダメージ補正を取得する
         /// </summary>
-        public override float ThreatLevelDamageMagnification => GetThreatLevelParam(0);
+        public override float ThreatLevelDamageMagnification => layoutParameter != null ? GetThreatLevelParam(0) : base.ThreatLevelDamageMagnification;
 
         /// <summary>
         /// 脅威対応パラメーターを取得する（脅威レベルの変更で上書き更新される）
