@@ -2,7 +2,8 @@
 // StateMachineBehaviour) and AnimationCurve/Keyframe. No clip plays: an Animator holds its parameters and the state that Play
 // (or a transition of its controller) names, and a state reads as finished from the frame after it was entered. Once a frame,
 // before LateUpdate, each enabled Animator takes the state asked for by Play or else the first transition whose conditions hold
-// (a transition with exit time waits for its state to finish), calling its layer's behaviours' OnStateExit and OnStateEnter.
+// (a transition with exit time waits for its state to finish), calling its layer's behaviours' OnStateExit and OnStateEnter,
+// then sends OnAnimatorMove (no root motion) to the scripts beside it.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -21,6 +22,7 @@ namespace UnityEngine
         [SerializeField] internal int m_DefaultInt;
         [SerializeField] internal bool m_DefaultBool;
         public string name => m_Name;
+        public int nameHash => Animator.StringToHash(m_Name);
         public AnimatorControllerParameterType type => m_Type;
     }
 
@@ -91,6 +93,9 @@ namespace UnityEngine
         public AnimatorControllerParameter[] parameters => m_Controller != null ? (AnimatorControllerParameter[])m_Controller.m_Parameters.Clone() : new AnimatorControllerParameter[0];
         public int layerCount => Layers.Count;
         public Vector3 deltaPosition => Vector3.zero;
+        public Vector3 velocity => Vector3.zero;
+        // Its animation is not played here, so it has the default graph, which does nothing.
+        public Playables.PlayableGraph playableGraph => default;
         public Quaternion deltaRotation => Quaternion.identity;
 
         // The engine's hash of a name (CRC-32 of its UTF-8 bytes); a state's full path is "<layer>.<state>".
@@ -106,26 +111,35 @@ namespace UnityEngine
         }
 
         // ---- parameters ----
+        // The layers (with their own copies of the behaviours) once; then the parameters' defaults and each layer's default state.
         void Defaults()
         {
             if (m_layers != null) return;
             m_layers = new List<LayerState>();
-            if (m_Controller == null) { m_layers.Add(new LayerState { name = "Base Layer", weight = 1f }); return; }
-            foreach (var p in m_Controller.m_Parameters)
+            if (m_Controller != null)
+                foreach (var l in m_Controller.m_Layers)
+                    m_layers.Add(new LayerState { name = l.m_Name, behaviours = Array.ConvertAll(l.m_Behaviours, b => b != null ? Instantiate(b) : null) });
+            if (m_layers.Count == 0) m_layers.Add(new LayerState { name = "Base Layer" });
+            ResetState();
+        }
+        void ResetState()
+        {
+            m_floats.Clear(); m_ints.Clear(); m_bools.Clear();
+            if (m_Controller != null)
+                foreach (var p in m_Controller.m_Parameters)
+                {
+                    var h = StringToHash(p.m_Name);
+                    if (p.m_Type == AnimatorControllerParameterType.Float) m_floats[h] = p.m_DefaultFloat;
+                    else if (p.m_Type == AnimatorControllerParameterType.Int) m_ints[h] = p.m_DefaultInt;
+                    else m_bools[h] = p.m_Type == AnimatorControllerParameterType.Bool && p.m_DefaultBool;
+                }
+            for (int i = 0; i < m_layers.Count; i++)
             {
-                var h = StringToHash(p.m_Name);
-                if (p.m_Type == AnimatorControllerParameterType.Float) m_floats[h] = p.m_DefaultFloat;
-                else if (p.m_Type == AnimatorControllerParameterType.Int) m_ints[h] = p.m_DefaultInt;
-                else m_bools[h] = p.m_Type == AnimatorControllerParameterType.Bool && p.m_DefaultBool;
+                var ls = m_layers[i]; var data = m_Controller != null && i < m_Controller.m_Layers.Length ? m_Controller.m_Layers[i] : null;
+                ls.weight = i == 0 ? 1f : data?.m_DefaultWeight ?? 0f;
+                ls.state = null; ls.entered = false; ls.fullPath = ls.shortName = ls.tag = 0;
+                ls.pending = data != null && !string.IsNullOrEmpty(data.m_DefaultState) ? StringToHash(data.m_DefaultState) : (int?)null;
             }
-            for (int i = 0; i < m_Controller.m_Layers.Length; i++)
-            {
-                var l = m_Controller.m_Layers[i];
-                var ls = new LayerState { name = l.m_Name, weight = i == 0 ? 1f : l.m_DefaultWeight, behaviours = Array.ConvertAll(l.m_Behaviours, b => b != null ? Instantiate(b) : null) };
-                if (!string.IsNullOrEmpty(l.m_DefaultState)) ls.pending = StringToHash(l.m_DefaultState);
-                m_layers.Add(ls);
-            }
-            if (m_layers.Count == 0) m_layers.Add(new LayerState { name = "Base Layer", weight = 1f });
         }
         List<LayerState> Layers { get { Defaults(); return m_layers; } }
 
@@ -153,7 +167,15 @@ namespace UnityEngine
 
         // The state (by short name or full path hash) is taken at the animator's next update.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Layers[layer < 0 ? 0 : layer].pending = stateNameHash;
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Layers[layer < 0 ? LayerOf(stateNameHash) : layer].pending = stateNameHash;
+        // Layer -1: the first layer that has the state.
+        int LayerOf(int hash)
+        {
+            if (m_Controller != null)
+                for (int i = 0; i < m_Controller.m_Layers.Length && i < Layers.Count; i++)
+                    if (Array.Exists(m_Controller.m_Layers[i].m_States, st => StringToHash(st.m_Name) == hash || StringToHash(m_Controller.m_Layers[i].m_Name + "." + st.m_Name) == hash)) return i;
+            return 0;
+        }
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer);
         public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateHashName, layer);
         public void StopPlayback() { }
@@ -180,11 +202,17 @@ namespace UnityEngine
         }
         static void StepAll()
         {
-            foreach (var a in Object.FindObjectsOfType<Animator>()) if (a.isActiveAndEnabled) a.Step();
+            foreach (var a in Object.FindObjectsOfType<Animator>())
+            {
+                if (!a.isActiveAndEnabled) continue;
+                a.Step();
+                // Root motion (none here) goes to the object's scripts that take it.
+                foreach (var c in a.m_go.m_components.ToArray()) if (c is MonoBehaviour mb && mb.isActiveAndEnabled) World.Send(mb, "OnAnimatorMove");
+            }
         }
 
         // Disabling (or deactivating) an animator resets it to its defaults unless it keeps its state.
-        internal void ResetOnDisable() { if (!m_KeepAnimatorStateOnDisable) { m_layers = null; m_floats.Clear(); m_ints.Clear(); m_bools.Clear(); } }
+        internal void ResetOnDisable() { if (!m_KeepAnimatorStateOnDisable && m_layers != null) ResetState(); }
 
         void Step()
         {

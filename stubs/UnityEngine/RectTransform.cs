@@ -21,6 +21,26 @@ namespace UnityEngine
             set { var r = AnchorReference(); m_LocalPosition = new Vector3(r.x + value.x, r.y + value.y, m_LocalPosition.z); }
         }
 
+        // The upper right corner relative to the upper right anchor; setting it moves that corner only.
+        public Vector2 offsetMax
+        {
+            get { var p = anchoredPosition; return new Vector2(p.x + m_SizeDelta.x * (1f - m_Pivot.x), p.y + m_SizeDelta.y * (1f - m_Pivot.y)); }
+            set
+            {
+                var old = offsetMax;
+                float dx = value.x - old.x, dy = value.y - old.y;
+                var p = anchoredPosition;
+                m_SizeDelta = new Vector2(m_SizeDelta.x + dx, m_SizeDelta.y + dy);
+                anchoredPosition = new Vector2(p.x + dx * m_Pivot.x, p.y + dy * m_Pivot.y);
+            }
+        }
+
+        // The rectangle in the object's own space: its lower left corner is the pivot's offset.
+        public Rect rect
+        {
+            get { var size = Size(); return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y); }
+        }
+
         // The rectangle's size: the anchors' share of the parent's size plus the size delta.
         internal Vector2 Size()
         {
@@ -59,5 +79,24 @@ namespace UnityEngine
             fourCornersArray[2] = TransformPoint(new Vector3(x1, y1, 0f));
             fourCornersArray[3] = TransformPoint(new Vector3(x1, y0, 0f));
         }
+    }
+}
+
+namespace UnityEngine
+{
+    // Stand-in for UnityEngine.DrivenTransformProperties and DrivenRectTransformTracker: which RectTransform values a
+    // component drives. The tracker only marks them for the editor, so the stand-in keeps nothing.
+    [System.Flags]
+    public enum DrivenTransformProperties
+    {
+        None = 0,
+        AnchorMinX = 1 << 7, AnchorMinY = 1 << 8, AnchorMaxX = 1 << 9, AnchorMaxY = 1 << 10,
+        Anchors = AnchorMinX | AnchorMinY | AnchorMaxX | AnchorMaxY,
+    }
+
+    public struct DrivenRectTransformTracker
+    {
+        public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties) { }
+        public void Clear() { }
     }
 }
