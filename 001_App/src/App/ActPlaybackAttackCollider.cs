@@ -32,12 +32,12 @@ namespace App
 
 		/// <summary>
 		/// 攻撃グループ：同じアクトの同じグループのコライダーは、1 体に 1 回だけ当たる
-		/// OutGroup はコライダー単体で判定する
+		/// OutGroup（既定値）はコライダー単体で判定する
 		/// </summary>
 		public enum Group
 		{
-			OutGroup = -1,
-			Group00 = 0,
+			OutGroup = 0,
+			Group00,
 			Group01,
 			Group02,
 			Group03,
