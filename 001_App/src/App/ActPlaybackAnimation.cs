@@ -63,7 +63,7 @@ namespace App
 
 		protected override void OnEvent(in Parameter current, int dataIndex)
 		{
-			if (current.stateID == AnimatorStateID.NONE)
+			if (current.stateID == AnimatorStateID.NONE || current.stateID == 0)
 			{
 				return;
 			}
