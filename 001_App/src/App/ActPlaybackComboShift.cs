@@ -178,7 +178,7 @@ namespace App
 
 		protected override void OnEvent(in Parameter current, int dataIndex)
 		{
-			if (current.combo.actionID == DataTableAct.ID.NONE)
+			if (current.combo.actionID == DataTableAct.ID.NONE || current.combo.actionID == 0)
 			{
 				return;
 			}
