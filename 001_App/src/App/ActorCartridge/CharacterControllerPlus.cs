@@ -375,7 +375,8 @@ namespace App.ActorCartridge
             Vector3 up = rbUp;
 
             collisionInfo.collision = true;
-            collisionInfo.displacement = direction * (hitInfo.distance - skinWidth);
+            // 始点で重なっている当たり（距離 0）は動かさない
+            collisionInfo.displacement = hitInfo.distance > 0f ? direction * (hitInfo.distance - skinWidth) : Vector3.zero;
             collisionInfo.contactSlopeAngle = Vector3.Angle(up, hitInfo.normal);
 
             UpdateEdgeInfo(ref collisionInfo, up, layerMask);
