@@ -4,7 +4,6 @@ using Cysharp.Threading.Tasks;
 using App.Core;
 using Rensaren.GameFrame;
 using Rensaren.GameFrame.Cartridge;
-using TMPro;
 using UnityEngine;
 
 /// <summary>
@@ -15,7 +14,7 @@ using UnityEngine;
 public sealed class UXBTreasureDialog : UXBaseDialog
 {
 	[SerializeField]
-	private TextMeshProUGUI m_nameText;
+	private UXFormattedText m_nameText;
 
 	/// <summary>
 	/// Buddy item icon; hidden for a still.
@@ -100,6 +99,7 @@ public sealed class UXBTreasureDialog : UXBaseDialog
 	{
 		base.OnCreate();
 
+		m_nameText.Create();
 		m_iconImage.Create();
 	}
 
@@ -111,7 +111,11 @@ public sealed class UXBTreasureDialog : UXBaseDialog
 			m_iconImage = null;
 		}
 
-		m_nameText = null;
+		if (null != m_nameText)
+		{
+			m_nameText.Dispose();
+			m_nameText = null;
+		}
 
 		base.DoDispose();
 	}

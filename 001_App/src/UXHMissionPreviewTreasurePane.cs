@@ -1,7 +1,6 @@
 using App;
 using App.Core;
 using Rensaren.GameFrame;
-using TMPro;
 using UnityEngine;
 
 /// <summary>
@@ -24,7 +23,7 @@ public class UXHMissionPreviewTreasurePane : UXFormattedComponent
     /// Shows "found/total"; may be left empty.
     /// </summary>
     [SerializeField]
-    private TextMeshProUGUI m_countText;
+    private UXFormattedText m_countText;
 
     private const string c_sCountFormat = "{0}/{1}";
 
@@ -43,6 +42,11 @@ public class UXHMissionPreviewTreasurePane : UXFormattedComponent
         base.OnCreate();
 
         m_treasureBoxData = CartridgeBase<SaveDataOrganizer>.Instance.saveData.treasureBoxData;
+
+        if (null != m_countText)
+        {
+            m_countText.Create();
+        }
     }
 
     private static int[] GetTreasureBoxArray(ref DataTableMission.DataPack _missionDatum, DataTableDifficulty.ID _eDifficultyID)
@@ -89,7 +93,7 @@ public class UXHMissionPreviewTreasurePane : UXFormattedComponent
 
         if (null != m_countText)
         {
-            m_countText.SetTextBasic(string.Format(c_sCountFormat, nFoundCount, nTotalCount));
+            m_countText.SetTextFormatted(c_sCountFormat, nFoundCount, nTotalCount);
         }
     }
 
@@ -98,8 +102,13 @@ public class UXHMissionPreviewTreasurePane : UXFormattedComponent
         base.DoDispose();
 
         m_treasureBoxData = null;
+        if (null != m_countText)
+        {
+            m_countText.Dispose();
+            m_countText = null;
+        }
+
         m_slotArray = null;
         m_foundMarkArray = null;
-        m_countText = null;
     }
 }

@@ -44,7 +44,7 @@ public class UXJKSCommonListItem : UXListItem
 		if (null == m_nameText) {
 			return;
 		}
-		m_nameText.SetTextBasic(_sName);
+		m_nameText.text = _sName;
 	}
 
 	/// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 
 /// <summary>
 /// A named modal content item that also shows a value text.
@@ -7,17 +6,27 @@ using TMPro;
 public class UXJKSValueModalContentItem : UXJKSSelectableModalContentItem
 {
 	[SerializeField]
-	TextMeshProUGUI m_valueText;
+	UXFormattedText m_valueText;
 
-	protected TextMeshProUGUI ValueText  {
+	protected UXFormattedText ValueText  {
 		get {
 			return m_valueText;
 		}
 	}
 
+	protected override void OnCreate()
+	{
+		base.OnCreate();
+
+		m_valueText.Create();
+	}
+
 	protected override void DoDispose()
 	{
-		m_valueText = null;
+		if (null != m_valueText) {
+			m_valueText.Dispose();
+			m_valueText = null;
+		}
 		base.DoDispose();
 	}
 }

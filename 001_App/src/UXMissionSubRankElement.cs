@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 using App;
 
 /// <summary>
@@ -10,7 +9,7 @@ using App;
 public class UXMissionSubRankElement : UXFormattedComponent
 {
     [SerializeField]
-    private TextMeshProUGUI m_valueText;
+    private UXFormattedText m_valueText;
 
     [SerializeField]
     private UXFormattedImage m_subRankImage;
@@ -27,7 +26,7 @@ public class UXMissionSubRankElement : UXFormattedComponent
     [SerializeField]
     private GameObject m_clearedParent;
 
-    public TextMeshProUGUI ValueText
+    public UXFormattedText ValueText
     {
         get { return m_valueText; }
     }
@@ -62,6 +61,7 @@ public class UXMissionSubRankElement : UXFormattedComponent
     {
         base.OnCreate();
 
+        m_valueText.Create();
         m_subRankImage.Create();
     }
 
@@ -75,7 +75,12 @@ public class UXMissionSubRankElement : UXFormattedComponent
             m_subRankImage = null;
         }
 
-        m_valueText = null;
+        if (null != m_valueText)
+        {
+            m_valueText.Dispose();
+            m_valueText = null;
+        }
+
         m_notClearedParent = null;
         m_clearedParent = null;
     }

@@ -79,7 +79,7 @@ public class UXRectScaleDynamicScriptableTweenInstanceData : UXBaseScriptableTwe
         UXRectScaleDynamicScriptableTween scriptTween = (ScaleDynamicScriptableTween);
         
         return (DOTween.To(()  => (m_rectTransform.sizeDelta),
-                           x   => (m_rectTransform.sizeDelta = x),
+                           x   => m_rectTransform.sizeDelta = x,
                            (m_targetSizeDelta), 
                            (scriptTween.Duration)));   
     }

@@ -89,7 +89,7 @@ public class UXTranslateScriptableTweenInstanceData : UXBaseScriptableTweenInsta
         float fDurationRatio = ((fDistanceFrom / fDistanceTotal) * (translateScriptableTween.Duration));
         
         return (DOTween.To(()  => (Target.localPosition), 
-                           x   => (Target.localPosition = x), 
+                           x   => Target.localPosition = x, 
                            vTarget_LocalPosition, 
                            fDurationRatio)); 
     }

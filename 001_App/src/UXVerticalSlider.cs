@@ -62,7 +62,7 @@ public class UXVerticalSlider : UXScalableHandleSlider
             KillScrollTweener();
             
             m_scrollTweener = (DOTween.To(()  => (this.value), 
-                              (x) => (this.value = x), 
+                              (x) => this.value = x, 
                               (value), 
                               (m_scrollStepDuration))).SetUpdate(true);
             m_fEndValue = (value);
