@@ -78,6 +78,20 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
     }
 
     /// <summary>
+    /// A tab with no opened mission (the sub missions before any is opened) keeps the current list.
+    /// </summary>
+    protected override void OnTabChanged(int _nTabIdx)
+    {
+        List<ListDatum> rowData = GetContentTypeRowData(_nTabIdx);
+        if (null == rowData || 0 == rowData.Count)
+        {
+            return;
+        }
+
+        base.OnTabChanged(_nTabIdx);
+    }
+
+    /// <summary>
     /// Switches to the focal mission's tab and puts the cursor on it.
     /// </summary>
     private void SelectFocalMission()
