@@ -24,8 +24,9 @@ static class Program
 	{
 		s_limit = args.Length > 0 ? int.Parse(args[0]) : 300;
 		Application.quitting += () => s_quit = true;
-		var parts = new[] { "RensarenCore", "RensarenGameFrame", "RensarenToolDataTable" };
+		var parts = new[] { "RensarenCore", "RensarenGameFrame", "RensarenToolDataTable", "App" };
 		Console.WriteLine("boot: " + string.Join(", ", parts));
+		GameSetting();
 		StandIn.Engine.Boot(parts.Select(Assembly.Load).ToArray());
 		Ready();
 		string line;
@@ -53,6 +54,17 @@ static class Program
 		if(!s_quit)
 			Application.Quit();
 		return StandIn.Engine.ErrorCount > 0 ? 1 : 0;
+	}
+
+	// The engine loads the game's own GameFrame setting (App's cartridges and chapters); this one output
+	// folder also holds 003's default under the same name, so the game's is put in its place.
+	static void GameSetting()
+	{
+		var setting = Resources.Load<Rensaren.GameFrame.RensarenGameFrameSetting>("RensarenGameFrameSetting");
+		var game = Resources.Load<Rensaren.GameFrame.RensarenGameFrameSetting>("App/RensarenGameFrameSetting");
+		setting.chapterScenes = game.chapterScenes;
+		setting.firstCartridges = game.firstCartridges;
+		setting.cartridges = game.cartridges;
 	}
 
 	static void Ready()

@@ -94,7 +94,7 @@ namespace Rensaren.GameFrame
 
 		/// <summary>
 		/// Once every cartridge is ready the result is latched, so later cartridges are not checked
-		/// until ResetReady is called.
+		/// until ResetReady is called or another cartridge is added.
 		/// </summary>
 		public bool IsReady()
 		{
@@ -129,6 +129,8 @@ namespace Rensaren.GameFrame
 			if(dictionary.ContainsKey(t) == false) {
 				var go = cartridgeObject;
 				dictionary.Add(t, go);
+				// A cartridge added after the slot latched ready must be waited for as well.
+				m_isReady = false;
 				go.Entry(m_gameFrame);
 				return go;
 			}
