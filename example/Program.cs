@@ -28,7 +28,7 @@ static class Program
 		Console.WriteLine("boot: " + string.Join(", ", parts));
 		GameSetting();
 		StandIn.Engine.Boot(parts.Select(Assembly.Load).ToArray());
-		Ready();
+		// Not asked before the first frame: the setting's cartridges are only added in GameFrame's Start.
 		string line;
 		while(s_frame < s_limit && !s_quit && (line = Console.ReadLine()) != null) {
 			var w = line.Trim().Split(new[] { ' ' }, 2);
