@@ -3,7 +3,8 @@
 // playable. A clip plays (OnBehaviourPlay) while the timeline's time is within [start, start + duration), is paused (OnBehaviourPause)
 // outside, and its time is the timeline's less its start. Each track is an output: its mixer and playing clips get ProcessFrame with
 // the object the director binds to the track.
-// The asset's JSON form: TimelineAsset { m_Tracks: [track assets] }, a track { m_Clips: [{ m_Start, m_Duration, m_Asset }] }.
+// The asset's JSON form: TimelineAsset { m_Tracks: [track assets] }, a track { m_Clips: [{ m_Start, m_Duration, m_Asset }] }; the tracks
+// and clip assets are the timeline file's sub-assets ({"$ref": id}) or files of their own ({"$asset": path}); a track's name is its stream name.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Playables;
