@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine physics (Physics, RaycastHit, LayerMask, colliders, Rigidbody, Collision, the batched cast commands) and Gizmos:
-// plain, queries never hit and bodies are not simulated; colliders and bodies hold their values. Trigger and collision messages are
-// delivered when a caller raises them (StandIn.Engine.RaiseTrigger / RaiseCollision).
+// queries never hit and nothing collides; at the physics step (after FixedUpdate) each non-kinematic body falls with gravity, slows with
+// its drag and moves by its velocity (constraints hold). Trigger and collision messages are delivered when a caller raises them
+// (StandIn.Engine.RaiseTrigger / RaiseCollision).
 using System;
 using Unity.Collections;
 using Unity.Jobs;
@@ -107,7 +108,7 @@ namespace UnityEngine
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
-    // Holds its values; nothing simulates it. Its position and rotation are its transform's.
+    // Its position and rotation are its transform's; the physics step moves it (no contact stops it).
     public class Rigidbody : Component
     {
         [SerializeField] float m_Mass = 1f, m_Drag, m_AngularDrag = 0.05f;
@@ -125,6 +126,25 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public float mass { get => m_Mass; set => m_Mass = value; }
+        internal void Step(float dt)
+        {
+            if (m_IsKinematic || dt <= 0f) return;
+            var v = velocity;
+            if (m_UseGravity) v += Physics.gravity * dt;
+            v *= Mathf.Clamp01(1f - m_Drag * dt);
+            var c = m_Constraints;
+            if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+            if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+            if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+            velocity = v;
+            transform.position += v * dt;
+            var w = angularVelocity * Mathf.Clamp01(1f - m_AngularDrag * dt);
+            if ((c & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
+            if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
+            if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
+            angularVelocity = w;
+            if (w.sqrMagnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * transform.rotation;
+        }
         public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         // A force changes the velocity as the engine's next step would (Force and Acceleration over one fixed step).
@@ -139,7 +159,7 @@ namespace UnityEngine
                 case ForceMode.VelocityChange: velocity += force; break;
             }
         }
-        // Its share in moving the body (nothing turns it: the body is not simulated).
+        // Its share in moving the body (no torque: the stand-in keeps no inertia).
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
     }
 
@@ -191,6 +211,12 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        // One physics step of dt seconds for every non-kinematic body of an active object.
+        internal static void Step(float dt)
+        {
+            foreach (var o in Object.FindObjectsOfType<Rigidbody>()) o.Step(dt);
+        }
         internal static JobHandle NoHits(NativeArray<RaycastHit> results, JobHandle dependsOn)
             => IJobParallelForExtensions.Schedule(new NoHitJob { results = results }, results.Length, 1, dependsOn);
         struct NoHitJob : IJobParallelFor { public NativeArray<RaycastHit> results; public void Execute(int i) => results[i] = default; }

@@ -28,7 +28,7 @@ namespace UnityEngine.LowLevel
                     Cat(typeof(UnityEngine.PlayerLoop.TimeUpdate)),
                     Cat(typeof(UnityEngine.PlayerLoop.Initialization)),
                     Cat(typeof(UnityEngine.PlayerLoop.EarlyUpdate)),
-                    Cat(typeof(UnityEngine.PlayerLoop.FixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate)),
+                    Cat(typeof(UnityEngine.PlayerLoop.FixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate), typeof(UnityEngine.PlayerLoop.FixedUpdate.PhysicsFixedUpdate)),
                     Cat(typeof(UnityEngine.PlayerLoop.PreUpdate)),
                     Cat(typeof(UnityEngine.PlayerLoop.Update), typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedStartupFrame), typeof(UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate), typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate)),
                     Cat(typeof(UnityEngine.PlayerLoop.PreLateUpdate), typeof(UnityEngine.PlayerLoop.PreLateUpdate.ScriptRunBehaviourLateUpdate)),
@@ -49,7 +49,7 @@ namespace UnityEngine.PlayerLoop
     public struct TimeUpdate { }
     public struct Initialization { }
     public struct EarlyUpdate { }
-    public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
+    public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } public struct PhysicsFixedUpdate { } }
     public struct PreUpdate { }
     public struct Update { public struct ScriptRunDelayedStartupFrame { } public struct ScriptRunBehaviourUpdate { } public struct ScriptRunDelayedDynamicFrameRate { } }
     public struct PreLateUpdate { public struct ScriptRunBehaviourLateUpdate { } }

@@ -65,6 +65,7 @@ namespace StandIn
                 Time.s_inFixed = true;
                 try { World.RunMessage("FixedUpdate"); } finally { Time.s_inFixed = false; }
             }
+            else if (t == typeof(PL.FixedUpdate.PhysicsFixedUpdate)) Physics.Step(Time.fixedDeltaTime * Time.timeScale);
             else if (t == typeof(PL.Update.ScriptRunDelayedStartupFrame)) World.RunStarts();
             else if (t == typeof(PL.Update.ScriptRunBehaviourUpdate)) World.RunMessage("Update");
             else if (t == typeof(PL.Update.ScriptRunDelayedDynamicFrameRate)) World.RunCoroutines(false);
