@@ -62,7 +62,7 @@ class ActionTestUIManager : LauncherCartridgeBase<ActionTestUIManager>
         await App.Core.BattleUIManager.Instance.CraeteUI();
 
         // READY
-        for (var type = App.BuddyType.Normal; type < App.BuddyType.Max; ++type)
+        for (var type = App.BuddyType.A; type < App.BuddyType.NONE; ++type)
         {
             // Caches each buddy type from Normal up to but not including Max, without creating
             // actors. These loads are not awaited.

@@ -21,7 +21,7 @@ namespace RealTimeCutIn
             // Index matches CutInType; slot 0 is Default and has no address.
             string[] addrs = new string[] { null, "REALTIMECUTIN_TL_DATA_BATTLE", "REALTIMECUTIN_TL_DATA_MISSIONSTART", "REALTIMECUTIN_TL_DATA_RESULT" };
 
-            timelines[(int)CutInType.Default] = null;
+            timelines[(int)CutInType.None] = null;
 
             // Loads one at a time, waiting frames until each is ready; if one never loads, this
             // never finishes.

@@ -449,7 +449,7 @@ namespace Rensaren.GameFrame.Cartridge
                 set { CartridgeBase<Fader>.Instance.m_filler.color = value;}
             }
 
-            public FadeExecuterFixedFilterBase(float time, System.Action onFinish, bool isTimeUnscaled) : base(time, onFinish, isTimeUnscaled)
+            public FadeExecuterFixedFilterBase(float time, System.Action onFinish = null, bool isTimeUnscaled = false) : base(time, onFinish, isTimeUnscaled)
             {
             }
         }
