@@ -3,6 +3,7 @@ using App.Core;
 using UniRx;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
+using App.ActorCartridge;
 
 /// <summary>
 /// Test launcher that waits for the world and player, hooks up the scene volume and battle UI,

@@ -41,6 +41,38 @@ public class UXFader : UXFormattedImage, IFader
 	}
 
 	/// <summary>
+	/// The WithReset variants finish the running fade, then start the filler from the fade's
+	/// opposite end (opaque for a fade-in, clear for a fade-out) in the fade's colour.
+	/// </summary>
+	public void FadeInBlackWithReset(float time, Action onFinish = null, bool isTimeUnscaled = false)
+	{
+		CancelFinish();
+		Image.color = new Color(0, 0, 0, 1);
+		FadeInBlack(time, onFinish, isTimeUnscaled);
+	}
+
+	public void FadeInWhiteWithReset(float time, Action onFinish = null, bool isTimeUnscaled = false)
+	{
+		CancelFinish();
+		Image.color = new Color(1, 1, 1, 1);
+		FadeInWhite(time, onFinish, isTimeUnscaled);
+	}
+
+	public void FadeOutBlackWithReset(float time, Action onFinish = null, bool isTimeUnscaled = false)
+	{
+		CancelFinish();
+		Image.color = new Color(0, 0, 0, 0);
+		FadeOutBlack(time, onFinish, isTimeUnscaled);
+	}
+
+	public void FadeOutWhiteWithReset(float time, Action onFinish = null, bool isTimeUnscaled = false)
+	{
+		CancelFinish();
+		Image.color = new Color(1, 1, 1, 0);
+		FadeOutWhite(time, onFinish, isTimeUnscaled);
+	}
+
+	/// <summary>
 	/// The running fade is finished first, so its finish callback fires before the new fade starts.
 	/// </summary>
 	public void FadeFromExecuter(Rensaren.GameFrame.Cartridge.Fader.FadeExecuterBase executer, Action _onFinish = null)

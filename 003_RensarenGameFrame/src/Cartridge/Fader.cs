@@ -89,6 +89,33 @@ namespace Rensaren.GameFrame.Cartridge
 
         //--------------------------------------------------------
         /**
+         * フィルターを不透明な黒に戻してから、黒でフェードインする。
+         * @param	time		フェード時間。
+         * @param	onFinish	フェード終了時のハンドラー
+         */
+        public void FadeInBlackWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false)
+        {
+            // The running fade is finished first, then the filler starts from opaque black.
+            CancelFinish();
+            m_filler.color = new Color(0, 0, 0, 1);
+            FadeInBlack(time, onFinish, isTimeUnscaled);
+        }
+
+        //--------------------------------------------------------
+        /**
+         * フィルターを不透明な白に戻してから、白でフェードインする。
+         * @param	time		フェード時間。
+         * @param	onFinish	フェード終了時のハンドラー
+         */
+        public void FadeInWhiteWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false)
+        {
+            CancelFinish();
+            m_filler.color = new Color(1, 1, 1, 1);
+            FadeInWhite(time, onFinish, isTimeUnscaled);
+        }
+
+        //--------------------------------------------------------
+        /**
          * フィルターを透明な黒に戻してから、黒でフェードする。
          * @param	time		フェード時間。
          * @param	onFinish	フェード終了時のハンドラー

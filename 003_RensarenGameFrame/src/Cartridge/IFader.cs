@@ -13,6 +13,14 @@ namespace Rensaren.GameFrame.Cartridge
         void FadeInWhite(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
         void FadeOutBlack(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
         void FadeOutWhite(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
+        /// <summary>
+        /// The WithReset variants first end any fade in progress and set the filler to the start
+        /// of the fade (opaque for a fade in, clear for a fade out) in the fade's colour.
+        /// </summary>
+        void FadeInBlackWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
+        void FadeInWhiteWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
+        void FadeOutBlackWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
+        void FadeOutWhiteWithReset(float time, System.Action onFinish = null, bool isTimeUnscaled = false);
         void FadeFromExecuter(Fader.FadeExecuterBase executer, System.Action _onFinish = null);
         bool IsFadeExec();
         /// <summary>
