@@ -63,7 +63,7 @@ public class ManaTestController
 
 		if (Input.AnyButtonDown() || Input.MouseButtonDown(GFCInput.MouseButtonType.Left))
 		{
-			m_manaWindow.PopUpForMana(App.DataTableMovie.ID.CLELogo, (dialogSelectIdx) => {}, isSkippable: true, popUpDelayTime: 1.0f);
+			m_manaWindow.PopUpForMana(App.DataTableMovie.ID.CLELogo, (dialogSelectIdx) => {}, _bIsAutoClose: true);
 		}
 	}
 	#endregion

@@ -18,7 +18,7 @@ public sealed class UXTSaveDataSelectPanel : UXJKSCommonListPanel<UXTSaveDataSel
     public async Cysharp.Threading.Tasks.UniTask RequestRelocalize(System.Threading.CancellationToken _cancellationToken)
     {
         App.Core.PersistentUIControllerGF.Instance.FontLanguageController.RequestApplyFontOverrideToHierarchySection(
-            transform, doAllowFontLongTermCaching: false, doBreadthFirstOrder: true);
+            transform, _bIsInternalCall: false, _bForceRelocalizeForDefaultLanguageIfLoaded: true);
 
         await ChapterTitleMaster.ScreenTitlePanel.RequestRelocalize(_cancellationToken);
 
