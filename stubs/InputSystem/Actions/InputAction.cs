@@ -180,14 +180,16 @@ namespace UnityEngine.InputSystem
 			return map;
 		}
 
-		public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null, string processors = null)
+		public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null, string processors = null, string groups = null)
 		{
-			var action = new InputAction(name, type, binding, processors) { actionMap = map };
+			var action = new InputAction(name, type, null, processors) { actionMap = map };
+			if (binding != null) action.AddBinding(binding, groups);
 			map.m_Actions.Add(action);
 			return action;
 		}
 
-		public static void AddBinding(this InputAction action, string path) => action.m_Bindings.Add(new InputBinding { path = path });
+		// groups: the ";"-separated binding groups (control schemes) the binding belongs to; name it (groups: ...).
+		public static void AddBinding(this InputAction action, string path, string groups = null) => action.m_Bindings.Add(new InputBinding { path = path, groups = groups });
 
 		// Points at one binding of an action (index -1: none).
 		public struct BindingSyntax
