@@ -18,7 +18,7 @@ namespace App.SpSkillCutIn
 		{
 			// 口パク用コンポーネントを探す
 			LipSyncController lipsync = (actor != null) ? actor.GetComponentInChildren<LipSyncController>() : null;
-			return SoundPlayerGF.Instance.PlaySEFromTableID(this.parameter.id, lipSyncController: lipsync);
+			return SoundPlayerGF.Instance.PlaySEFromTableID(this.parameter.id, _lipSyncController: lipsync);
 		}
 	}
 }
