@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's math types (Mathf, Vector2, Vector3, Vector4, Quaternion, Matrix4x4, Color, Rect, Random).
+// Stand-in for UnityEngine's math types (Mathf, Vector2, Vector3, Vector4, Quaternion, Matrix4x4, Color, ColorUtility, Rect, Random).
 using System;
 using System.Globalization;
 
@@ -98,6 +98,11 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+        public float this[int index]
+        {
+            get { switch (index) { case 0: return x; case 1: return y; case 2: return z; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+            set { switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+        }
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
@@ -293,12 +298,52 @@ namespace UnityEngine
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
         public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
+        public Vector2 size => new Vector2(m_Width, m_Height);
         public Vector2 min => new Vector2(m_XMin, m_YMin);
         public Vector2 max => new Vector2(m_XMin + m_Width, m_YMin + m_Height);
+        public bool Contains(Vector2 point) => point.x >= min.x && point.x < max.x && point.y >= min.y && point.y < max.y;
+        // With allowInverse, a rectangle of negative width or height counts as the same area turned the right way.
+        public bool Overlaps(Rect other, bool allowInverse)
+        {
+            Rect a = this, b = other;
+            if (allowInverse) { a = Upright(a); b = Upright(b); }
+            return b.max.x > a.min.x && b.min.x < a.max.x && b.max.y > a.min.y && b.min.y < a.max.y;
+        }
+        static Rect Upright(Rect r)
+        {
+            if (r.m_Width < 0f) { r.m_XMin += r.m_Width; r.m_Width = -r.m_Width; }
+            if (r.m_Height < 0f) { r.m_YMin += r.m_Height; r.m_Height = -r.m_Height; }
+            return r;
+        }
         public bool Equals(Rect o) => x == o.x && y == o.y && width == o.width && height == o.height;
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+    }
+
+    public static class ColorUtility
+    {
+        static readonly System.Collections.Generic.Dictionary<string, string> s_named = new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "red", "FF0000" }, { "cyan", "00FFFF" }, { "blue", "0000FF" }, { "darkblue", "0000A0" }, { "lightblue", "ADD8E6" }, { "purple", "800080" },
+            { "yellow", "FFFF00" }, { "lime", "00FF00" }, { "fuchsia", "FF00FF" }, { "white", "FFFFFF" }, { "silver", "C0C0C0" }, { "grey", "808080" },
+            { "black", "000000" }, { "orange", "FFA500" }, { "brown", "A52A2A" }, { "maroon", "800000" }, { "green", "008000" }, { "olive", "808000" },
+            { "navy", "000080" }, { "teal", "008080" }, { "aqua", "00FFFF" }, { "magenta", "FF00FF" },
+        };
+        // "#RGB", "#RRGGBB", "#RGBA", "#RRGGBBAA" or an HTML color name.
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0, 0, 0, 1);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            string hex;
+            if (htmlString[0] == '#') hex = htmlString.Substring(1);
+            else if (!s_named.TryGetValue(htmlString.ToLowerInvariant(), out hex)) return false;
+            if (hex.Length == 3 || hex.Length == 4) { var sb = new System.Text.StringBuilder(); foreach (var ch in hex) sb.Append(ch).Append(ch); hex = sb.ToString(); }
+            if (hex.Length == 6) hex += "FF";
+            if (hex.Length != 8 || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v)) return false;
+            color = new Color((v >> 24) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
+            return true;
+        }
     }
 
     // Seeded the same at each start (and at StandIn.Engine.Reset), so runs repeat.
