@@ -63,7 +63,11 @@ public class UXJKSSelectorModalContentItem : UXJKSArrowShiftableValueModalConten
 		if (null != m_datum.SelectorOnSelectedAction) {
 			m_datum.SelectorOnSelectedAction.Invoke(a__nValue);
 		}
-		m_datum.BackupValueIndex = a__nPosition;
+		// A saved datum reads its position back from what the action stored; any other keeps the
+		// position here.
+		if (a__nPosition != m_datum.BackupValueIndex) {
+			m_datum.BackupValueIndex = a__nPosition;
+		}
 
 		RefreshValueText(a__nPosition);
 	}
