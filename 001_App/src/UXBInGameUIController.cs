@@ -88,11 +88,6 @@ public sealed class UXBInGameUIController : UXFormattedComponent, IUXKeySpriteRe
 		m_buddyItemPane?.RequestKeySpriteRefresh();
 	}
 
-	public void SetActive(bool _bIsActive)
-	{
-		gameObject.SetActive(_bIsActive);
-	}
-
 	protected override bool RunCreateOnAwake => false;
 
 	public void Create(GameManager _gameManager, WorldObjects _worldObjects)
