@@ -27,7 +27,7 @@ class ActionTestUIManager : LauncherCartridgeBase<ActionTestUIManager>
 
         if (bWithCreate)
         {
-            var actor = await App.Core.ActorManager.Instance.CreateActor(actorID, fromCache: false);
+            var actor = await App.Core.ActorManager.Instance.CreateActor(actorID);
             actor.safetyActive = true;
         }
     }

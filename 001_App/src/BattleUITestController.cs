@@ -32,7 +32,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
     [SerializeField]
     private bool m_buddyCUnlocked = true;
 
-    private bool[] m_isBuddyUnlockedArray = new bool[BuddyDefine.BuddyNum];
+    private bool[] m_isBuddyUnlockedArray = new bool[Constants.BuddyMax];
 
     [SerializeField]
     private bool m_buddyAActionAvailable = true;
@@ -191,14 +191,14 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         {
             if (_bSearchForward)
             {
-                eOpenBuddyType = (BuddyType)MathUtils.LoopingIncrement((int)eOpenBuddyType, BuddyDefine.BuddyNum);
+                eOpenBuddyType = (BuddyType)MathUtils.LoopingIncrement((int)eOpenBuddyType, Constants.BuddyMax);
             }
             else
             {
-                eOpenBuddyType = (BuddyType)MathUtils.LoopingDecrement((int)eOpenBuddyType, BuddyDefine.BuddyNum);
+                eOpenBuddyType = (BuddyType)MathUtils.LoopingDecrement((int)eOpenBuddyType, Constants.BuddyMax);
             }
             nSearchCount++;
-        } while (!m_isBuddyUnlockedArray[(int)eOpenBuddyType] && (nSearchCount < 2*BuddyDefine.BuddyNum));
+        } while (!m_isBuddyUnlockedArray[(int)eOpenBuddyType] && (nSearchCount < 2*Constants.BuddyMax));
         // If the cap was reached without finding an unlocked buddy, the starting buddy is kept
         // rather than selecting a locked one.
         if (!m_isBuddyUnlockedArray[(int)eOpenBuddyType])
@@ -389,7 +389,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         //      バディ状態初期化
         ReinitBuddyState();
         //          バディ攻撃度初期化
-        for (int i = 0; i < BuddyDefine.BuddyNum; ++i)
+        for (int i = 0; i < Constants.BuddyMax; ++i)
         {
             var ratioParameter = m_gameManager.BuddyAttackRatioParameter((BuddyType)i);
             ratioParameter.Initialize(BuddyTensionMax);
@@ -441,7 +441,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         // The count is reset here, but the second loop below adds to it again. With three buddies
         // unlocked, the final count is 6.
         m_nUnlockedBuddyCount = 0;
-        for (int i = 0; i < BuddyDefine.BuddyNum; ++i)
+        for (int i = 0; i < Constants.BuddyMax; ++i)
         {
             m_gameManager.SetBuddyOpen((BuddyType)i, m_isBuddyUnlockedArray[i]);
             if (m_isBuddyUnlockedArray[i])
@@ -453,7 +453,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         // 所要バディの設定.
         // どれかのバディがアンロックされているかどうか
         bool bHasUnlockedBuddy = false;
-        for (int i = 0; i < BuddyDefine.BuddyNum; ++i)
+        for (int i = 0; i < Constants.BuddyMax; ++i)
         {
             if (m_isBuddyUnlockedArray[i])
             {
@@ -470,7 +470,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
             // 明示指定がロックされてるなら別の.
             if (!m_isBuddyUnlockedArray[(int)activeBuddyType])
             {
-                for (int i = 0; i < BuddyDefine.BuddyNum; ++i)
+                for (int i = 0; i < Constants.BuddyMax; ++i)
                 {
                     if (m_isBuddyUnlockedArray[i])
                     {
@@ -486,7 +486,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         m_gameManager.activeBuddy = activeBuddyType;
-        for (int i = 0; i < BuddyDefine.BuddyNum; ++i)
+        for (int i = 0; i < Constants.BuddyMax; ++i)
         {
             m_gameManager.SetBuddyOpen((BuddyType)i, m_isBuddyUnlockedArray[i]);
             if (m_isBuddyUnlockedArray[i])
@@ -576,7 +576,7 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
         }
 
         //  奥義ゲージ充填
-        for (int i = 0; i < BuddyDefine.BuddyNum; ++i)
+        for (int i = 0; i < Constants.BuddyMax; ++i)
         {
             // 攻撃状態でない限り回復
             // 比率管理になったので乗算ですねん.

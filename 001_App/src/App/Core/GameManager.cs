@@ -674,6 +674,11 @@ namespace App.Core
             {
                 return (int)(CartridgeBase<SaveDataOrganizer>.Instance.saveData.cumulativeInformation.NumberOfDefeats - numberOfDefeatsBeforeMission);
             }
+            set
+            {
+                // Moves the snapshot so that the defeats in this mission read as the value set.
+                numberOfDefeatsBeforeMission = CartridgeBase<SaveDataOrganizer>.Instance.saveData.cumulativeInformation.NumberOfDefeats - value;
+            }
         }
 
         /// <summary>
@@ -869,7 +874,7 @@ namespace App.Core
 
                 // Clear dialogs are flagged only for the first campaign clear on Normal or Hard.
                 // Other difficulties set nothing.
-                if( false == CartridgeBase<SaveDataOrganizer>.Instance.saveData.missionProgress.CalcIsCampaignClearedOnDifficulty( MissionProgress.ConvertDifficulty( _eDifficultyID ) ) )
+                if( false == CartridgeBase<SaveDataOrganizer>.Instance.saveData.missionProgress.CalcIsCampaignClearedOnDifficulty( MissionProgress.ConvertDifficulty( _eDifficultyID ), false ) )
                 {
                     switch( _eDifficultyID )
                     {
