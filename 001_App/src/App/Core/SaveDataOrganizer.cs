@@ -4,12 +4,12 @@ using Rensaren.GameFrame.Cartridge;
 namespace App.Core {
     public class SaveDataOrganizer : CartridgeBase<SaveDataOrganizer> {
         /// <summary>
-        /// Always false, so the integrity check and input UI update in LoadSlotData always run for
-        /// a current save.
+        /// True while the action test scene (the one whose launcher is ActionTestUIManager) is
+        /// loaded; the integrity check and input UI update in LoadSlotData are skipped there.
         /// </summary>
         public static bool IsActionTestScene {
             get {
-                return false;
+                return null != UnityEngine.Object.FindObjectOfType<ActionTestUIManager>();
             }
         }
 
