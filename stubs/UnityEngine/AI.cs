@@ -30,7 +30,7 @@ namespace UnityEngine.AI
         public bool isOnNavMesh => false;
         public bool pathPending => false;
         public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathInvalid;
-        public NavMeshPath path { get => new NavMeshPath(); set { } }
+        public NavMeshPath path => new NavMeshPath();
         public bool isStopped { get; set; }
         public bool updatePosition { get => m_UpdatePosition; set => m_UpdatePosition = value; }
         public bool updateRotation { get => m_UpdateRotation; set => m_UpdateRotation = value; }

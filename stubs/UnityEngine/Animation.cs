@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Animator and its family (RuntimeAnimatorController, AnimatorControllerParameter, AnimatorStateInfo,
-// StateMachineBehaviour) and AnimationCurve/Keyframe. No clip plays: an Animator holds its parameters and the state that Play
+// StateMachineBehaviour) and AnimationCurve. No clip plays: an Animator holds its parameters and the state that Play
 // (or a transition of its controller) names, and a state reads as finished from the frame after it was entered. Once a frame,
 // before LateUpdate, each enabled Animator takes the state asked for by Play or else the first transition whose conditions hold
 // (a transition with exit time waits for its state to finish), calling its layer's behaviours' OnStateExit and OnStateEnter,
@@ -58,12 +58,9 @@ namespace UnityEngine
         internal int m_FullPath, m_Name, m_Tag;
         internal float m_NormalizedTime;
         public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_Name;
-        public int tagHash => m_Tag;
         public float normalizedTime => m_NormalizedTime;
         public float length => 0f;
         public bool IsName(string name) { var h = Animator.StringToHash(name); return h == m_FullPath || h == m_Name; }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
     }
 
     public class Animator : Behaviour
@@ -92,7 +89,6 @@ namespace UnityEngine
         }
         public AnimatorControllerParameter[] parameters => m_Controller != null ? (AnimatorControllerParameter[])m_Controller.m_Parameters.Clone() : new AnimatorControllerParameter[0];
         public int layerCount => Layers.Count;
-        public Vector3 deltaPosition => Vector3.zero;
         public Vector3 velocity => Vector3.zero;
         // Its animation is not played here, so it has the default graph, which does nothing.
         public Playables.PlayableGraph playableGraph => default;
@@ -147,12 +143,9 @@ namespace UnityEngine
         public float GetFloat(int id) { Defaults(); return m_floats.TryGetValue(id, out var v) ? v : 0f; }
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) { Defaults(); m_floats[id] = value; }
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) { Defaults(); return m_ints.TryGetValue(id, out var v) ? v : 0; }
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) { Defaults(); m_ints[id] = value; }
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) { Defaults(); return m_bools.TryGetValue(id, out var v) && v; }
+        internal bool GetBool(int id) { Defaults(); return m_bools.TryGetValue(id, out var v) && v; }
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) { Defaults(); m_bools[id] = value; }
         public void SetTrigger(string name) => SetBool(name, true);
@@ -162,7 +155,6 @@ namespace UnityEngine
 
         // ---- layers and states ----
         public int GetLayerIndex(string layerName) => Layers.FindIndex(l => l.name == layerName);
-        public float GetLayerWeight(int layerIndex) => Layers[layerIndex].weight;
         public void SetLayerWeight(int layerIndex, float weight) => Layers[layerIndex].weight = weight;
 
         // The state (by short name or full path hash) is taken at the animator's next update.
@@ -282,15 +274,16 @@ namespace UnityEngine
         }
     }
 
+    // A key of a curve: its time, value and the slopes coming in and going out.
     [Serializable]
-    public struct Keyframe
+    internal struct Keyframe
     {
         [SerializeField] float m_Time, m_Value, m_InTangent, m_OutTangent;
-        public Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
-        public float time => m_Time;
-        public float value => m_Value;
-        public float inTangent => m_InTangent;
-        public float outTangent => m_OutTangent;
+        internal Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
+        internal float time => m_Time;
+        internal float value => m_Value;
+        internal float inTangent => m_InTangent;
+        internal float outTangent => m_OutTangent;
     }
 
     // Hermite curve through its keys; before the first and after the last key it holds their values.
@@ -298,7 +291,8 @@ namespace UnityEngine
     public class AnimationCurve
     {
         [SerializeField] Keyframe[] m_Keys = new Keyframe[0];
-        public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
+        internal AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
+        AnimationCurve() { }
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             var slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
