@@ -11,7 +11,7 @@ using StandIn;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+    internal enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
     [Serializable]
     public class AnimatorControllerParameter
@@ -23,13 +23,12 @@ namespace UnityEngine
         [SerializeField] internal bool m_DefaultBool;
         public string name => m_Name;
         public int nameHash => Animator.StringToHash(m_Name);
-        public AnimatorControllerParameterType type => m_Type;
     }
 
     // The controller asset: its parameters and layers, each layer a default state, its states and the behaviours of its state machine.
     public class RuntimeAnimatorController : Object
     {
-        public enum ConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+        internal enum ConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
         [Serializable] internal class Condition { [SerializeField] internal string m_Parameter = ""; [SerializeField] internal ConditionMode m_Mode = ConditionMode.If; [SerializeField] internal float m_Threshold; }
         [Serializable] internal class Transition { [SerializeField] internal string m_Destination = ""; [SerializeField] internal bool m_HasExitTime; [SerializeField] internal Condition[] m_Conditions = new Condition[0]; }
         [Serializable] internal class State { [SerializeField] internal string m_Name = ""; [SerializeField] internal string m_Tag = ""; [SerializeField] internal Transition[] m_Transitions = new Transition[0]; }

@@ -196,9 +196,8 @@ namespace UnityEngine
     }
     public struct CapsulecastCommand
     {
-        public Vector3 point1 { get; set; }
-        public Vector3 point2 { get; set; }
-        public float radius { get; set; }
+        internal Vector3 point1, point2;
+        internal float radius;
         public Vector3 direction { get; set; }
         public float distance { get; set; }
         public int layerMask { get; set; }
