@@ -21,6 +21,8 @@ namespace UnityEngine
         public Transform transform => (Transform)m_components[0];
         public GameObject gameObject => this;
         public int layer { get => m_layer; set => m_layer = value; }
+        // Tests building a scene tag its camera "MainCamera" (Camera.main), as a scene file would.
+        public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy { get { for (var t = transform; t != null; t = t.m_parent) if (!t.m_go.m_activeSelf) return false; return !m_destroyed; } }
         public void SetActive(bool value) => World.SetActive(this, value);
