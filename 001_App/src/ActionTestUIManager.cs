@@ -3,6 +3,7 @@ using App.Core;
 using UniRx;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
+using App.ActorCartridge;
 
 /// <summary>
 /// Test launcher that waits for the world and player, hooks up the scene volume and battle UI,
@@ -26,7 +27,7 @@ class ActionTestUIManager : LauncherCartridgeBase<ActionTestUIManager>
 
         if (bWithCreate)
         {
-            var actor = await App.Core.ActorManager.Instance.CreateActor(actorID, fromCache: false);
+            var actor = await App.Core.ActorManager.Instance.CreateActor(actorID);
             actor.safetyActive = true;
         }
     }
@@ -62,7 +63,7 @@ class ActionTestUIManager : LauncherCartridgeBase<ActionTestUIManager>
         await App.Core.BattleUIManager.Instance.CraeteUI();
 
         // READY
-        for (var type = App.BuddyType.Normal; type < App.BuddyType.Max; ++type)
+        for (var type = App.BuddyType.A; type < App.BuddyType.NONE; ++type)
         {
             // Caches each buddy type from Normal up to but not including Max, without creating
             // actors. These loads are not awaited.
