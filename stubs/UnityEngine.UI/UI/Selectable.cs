@@ -83,7 +83,6 @@ namespace UnityEngine.UI
         {
             s_Selectables.Remove(this);
             isPointerInside = isPointerDown = hasSelection = false;
-            DoStateTransition(currentSelectionState, true);
             base.OnDisable();
         }
 
