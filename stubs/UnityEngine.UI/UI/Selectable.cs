@@ -42,7 +42,7 @@ namespace UnityEngine.UI
                 m_Interactable = value;
                 if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
                     EventSystem.current.SetSelectedGameObject(null);
-                EvaluateAndTransitionToSelectionState();
+                DoStateTransition(currentSelectionState, false);
             }
         }
         public virtual bool IsInteractable() => m_Interactable;
@@ -64,7 +64,7 @@ namespace UnityEngine.UI
 
         void EvaluateAndTransitionToSelectionState()
         {
-            if (!IsActive())
+            if (!IsActive() || !IsInteractable())
                 return;
             DoStateTransition(currentSelectionState, false);
         }
