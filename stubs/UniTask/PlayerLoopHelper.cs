@@ -14,6 +14,7 @@ namespace Cysharp.Threading.Tasks
 		FixedUpdate,
 		Update,
 		LastUpdate,
+		LastPostLateUpdate,
 	}
 
 	internal static class PlayerLoopHelper
@@ -73,7 +74,7 @@ namespace Cysharp.Threading.Tasks
 
 		// The end of the frame: after the frame's last player-loop category.
 		public static UniTask WaitForEndOfFrame(CancellationToken cancellationToken = default)
-			=> Wait(() => true, PlayerLoopTiming.LastUpdate, cancellationToken);
+			=> Wait(() => true, PlayerLoopTiming.LastPostLateUpdate, cancellationToken);
 
 		// Counts time at the timing's runs: scaled game time, or real time when ignoreTimeScale.
 		public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
