@@ -11,7 +11,8 @@ public static class AppConsts
         /// <summary>
         /// Game languages. Values run 0..4 in the order of the localized tables' columns (JPN, ENG,
         /// CHT, CHS, KOR); the save data clamps into that range and the title's language ring uses
-        /// the value as its index. Select marks a language not chosen yet.
+        /// the value as its index. Select marks a language not chosen yet; it is no language and has
+        /// no LanguageData (the title's ring leaves it out).
         /// </summary>
         public enum Language
         {

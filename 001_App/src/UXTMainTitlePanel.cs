@@ -445,7 +445,7 @@ public sealed class UXTMainTitlePanel
 			m_chapterTitle = _chapterTitle;
 			m_panel = _panel;
 			
-			AppConsts.Options.Language[] languageArray = EnumUtils.GetValues< AppConsts.Options.Language >();
+			AppConsts.Options.Language[] languageArray = EnumUtils.GetValues< AppConsts.Options.Language >().Where( eLanguage => AppConsts.Options.Language.Select != eLanguage ).ToArray();
 			UXLanguageRingMasterDatum[] ringDataArray = new UXLanguageRingMasterDatum[ languageArray.Length ];
 			
 			for( int i = 0; i < ringDataArray.Length; ++ i )
