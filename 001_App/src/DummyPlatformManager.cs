@@ -80,8 +80,8 @@ public sealed class DummyPlatformManager : PlatformSpecificManager
 
     protected override bool SupportsPlayGo { get { return false; } }
 
-    public override GFCInput.ButtonType OKButton { get { return GFCInput.ButtonType.Cross; } }
-    public override GFCInput.ButtonType CancelButton { get { return GFCInput.ButtonType.Circle; } }
+    public override GFCInput.ButtonType OKButton { get { return GFCInput.DefaultOKButton; } }
+    public override GFCInput.ButtonType CancelButton { get { return GFCInput.DefaultCancelButton; } }
 
     [SerializeField] private Region m_region;
     public override Region Region { get { return m_region; } }

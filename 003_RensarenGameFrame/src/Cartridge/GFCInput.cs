@@ -65,11 +65,6 @@ namespace Rensaren.GameFrame.Cartridge
         public const ButtonType DefaultCancelButton = ButtonType.Button00;
 
         public enum ButtonType : int {
-            /// <summary>
-            /// No button. It has no buffer slot, so it is only stored and compared, never read.
-            /// </summary>
-            None = -1,
-
             Button00 = 0,
             Button01,
             Button02,
@@ -128,9 +123,16 @@ namespace Rensaren.GameFrame.Cartridge
             Options         = (1 << kAliasShift) | System01,
             TouchpadClick   = (1 << kAliasShift) | System00,
 
-            // 決定/キャンセル: the default OK and Cancel buttons, which a platform may swap.
-            GFC_BTN_OK      = (3 << kAliasShift) | Button01,
-            GFC_BTN_CANCEL  = (3 << kAliasShift) | Button00,
+            // 決定/キャンセル: the slots of the default OK and Cancel buttons, which a platform may
+            // swap. Untagged, so they keep their value through ButtonTypeToInt.
+            GFC_BTN_OK      = Button01,
+            GFC_BTN_CANCEL  = Button00,
+
+            /// <summary>
+            /// No button: all low bits set, so ButtonTypeToInt keeps it None. It has no buffer
+            /// slot, so it is only stored and compared, never read.
+            /// </summary>
+            None            = kAliasShiftMask,
         }
 
         /// <summary>
