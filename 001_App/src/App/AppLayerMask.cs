@@ -31,7 +31,7 @@ namespace App
             /// <summary>
             /// プレイヤーだけに当たる
             /// </summary>
-            ForceToPlayer = 16,
+            ForceToPlayer = 20,
         }
     }
 }

@@ -1,0 +1,81 @@
+using App;
+using App.ActorCartridge;
+using App.Core;
+using Cysharp.Threading.Tasks;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using GF = Rensaren.GameFrame.GameFrame;
+
+namespace Rensaren.Tests.App
+{
+	// Job 4 (damage): actors made by ActorManager from their table rows and prefabs; the engine's trigger
+	// message raised as on contact.
+	public class BattleDamageTests
+	{
+		internal static Actor Create(DataTableActor.ID id, Vector3 position)
+		{
+			Actor made = null;
+			UniTask.Void(async () => made = await ActorManager.Instance.CreateActor(id, false, position, Quaternion.identity, true));
+			for (int i = 0; i < 60 && made == null; i++)
+				Engine.Frame();
+			Assert.NotNull(made);
+			made.SetActive(true);
+			Engine.Frames(5);
+			return made;
+		}
+
+		[Fact]
+		public void AnEnemyIsMadeWithItsDifficultyRow()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 2));
+			Assert.True(enemy.parameter.isReady);
+			Assert.Equal(30f, enemy.parameter.actorParameter.hp.t);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void ThePlayersAttackColliderTouchingAnEnemyTakesHpWithHitStopKnockbackGoldAndBuddyGauge()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var player = Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1));
+			Assert.Same(player, WorldObjects.Instance.player);
+			var save = SaveDataOrganizer.Instance.saveData;
+			float gaugeBefore = save.playerData.buddyAAttack.t + save.playerData.buddyBAttack.t + save.playerData.buddyCAttack.t;
+
+			// the attack act's collider track puts out its collider at its frame
+			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
+			AttackCollider collider = null;
+			for (int i = 0; i < 10 && collider == null; i++) {
+				Engine.Frame();
+				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
+					if (c.actor == player) collider = c;
+			}
+			Assert.NotNull(collider);
+
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());
+			// 10 x 1.5 (the collider's attack ratio) from 30
+			Assert.Equal(15f, enemy.parameter.actorParameter.hp.t, 3);
+			Assert.True(save.playerData.buddyAAttack.t + save.playerData.buddyBAttack.t + save.playerData.buddyCAttack.t > gaugeBefore);
+			bool stopped = false;
+			for (int i = 0; i < 4; i++) {
+				Engine.Frame();
+				stopped |= Time.timeScale == 0f;
+			}
+			Assert.True(stopped);
+			Assert.Equal(DataTableAct.ID.DMG_GROUND_1F, enemy.actPlayback.activeActID);
+			Engine.Frames(10);
+			Assert.True(enemy.transform.position.z > 1.05f);
+
+			// the same collider within its interval does not hit again
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());
+			Assert.Equal(15f, enemy.parameter.actorParameter.hp.t, 3);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}
