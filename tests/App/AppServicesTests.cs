@@ -30,7 +30,17 @@ namespace Rensaren.Tests.App
 		}
 	}
 
-	public class AppDataTableTests
+	// Leaves no save data behind for the tests that run next.
+	public abstract class AppServicesTestBase : System.IDisposable
+	{
+		public void Dispose()
+		{
+			if (Directory.Exists(AppServices.SaveFolder))
+				Directory.Delete(AppServices.SaveFolder, true);
+		}
+	}
+
+	public class AppDataTableTests : AppServicesTestBase
 	{
 		[Fact]
 		public void TablesAnswerRowsByIdAndTextFollowsTheActiveLanguage()
@@ -46,6 +56,63 @@ namespace Rensaren.Tests.App
 			Assert.Equal("No", ((int)DataTableText.ID.General_No).GetLocalizedText());
 			GameManager.Instance.ActiveLanguage = Language.Korean;
 			Assert.Equal("예", DataTableText.ID.General_Yes.GetLocalizedText());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+	public class AppSaveDataTests : AppServicesTestBase
+	{
+		[Fact]
+		public void ASlotStartsFromDefaultsAndLoadsBackInANewRunWithTheCommonData()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			Assert.Null(org.CheckSaveDataInSlot(1));
+			org.LoadSlotData(1);
+			Assert.True(org.IsSlotDataLoaded);
+			Assert.Equal(SaveDataInfo.kDevelopVersion, org.saveData.info.developVersion);
+			Assert.Equal(OptionsData.VolumeDefaultAbsolute, org.saveData.optionsData.SEVolumeAbsolute);
+			Assert.Equal(0, org.saveData.playerBasic.money);
+			org.saveData.optionsData.SEVolumeAbsolute = 40;
+			org.saveData.optionsData.BGMVolumeAbsolute = 150;	// kept within 0..100
+			org.saveData.playerBasic.money = 1234;
+			org.RequestFlushLoadedSlotData();
+			org.UnloadSlotData();
+			Assert.False(org.IsSlotDataLoaded);
+			GameManager.Instance.ActiveLanguage = Language.English;
+			org.HasPlayedBefore = true;
+			org.RequestFlushCommonData();
+
+			AppServices.Restart();
+			org = SaveDataOrganizer.Instance;
+			Assert.Equal(Language.English, org.ActiveLanguage);
+			Assert.True(org.HasPlayedBefore);
+			Assert.Equal(1234, org.CheckSaveDataInSlot(1).playerBasic.money);
+			Assert.Null(org.CheckSaveDataInSlot(2));
+			org.LoadSlotData(1);
+			Assert.Equal(40, org.saveData.optionsData.SEVolumeAbsolute);
+			Assert.Equal(100, org.saveData.optionsData.BGMVolumeAbsolute);
+			Assert.Equal(1234, org.saveData.playerBasic.money);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void ASlotOfAnotherDevelopVersionIsResetAndSaved()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(2);
+			org.saveData.playerBasic.money = 500;
+			org.saveData.info.developVersion = SaveDataInfo.kDevelopVersion - 1;
+			org.UnloadSlotData();
+
+			AppServices.Restart();
+			org = SaveDataOrganizer.Instance;
+			Assert.Equal(500, org.CheckSaveDataInSlot(2).playerBasic.money);
+			org.LoadSlotData(2);
+			Assert.Equal(0, org.saveData.playerBasic.money);
+			var onDisk = org.CheckSaveDataInSlot(2);
+			Assert.Equal(SaveDataInfo.kDevelopVersion, onDisk.info.developVersion);
+			Assert.Equal(0, onDisk.playerBasic.money);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
