@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using App;
 using App.Core;
 using StandIn;
@@ -113,6 +115,119 @@ namespace Rensaren.Tests.App
 			var onDisk = org.CheckSaveDataInSlot(2);
 			Assert.Equal(SaveDataInfo.kDevelopVersion, onDisk.info.developVersion);
 			Assert.Equal(0, onDisk.playerBasic.money);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+	public class AppGameManagerTests : AppServicesTestBase
+	{
+		[Fact]
+		public void MoneyEquipmentAndBuddyItemsChangeAndAreSavedWithTheSlot()
+		{
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var gm = GameManager.Instance;
+			int heard = -1;
+			gm.MoneyChangedEvent.AddListener(v => heard = v);
+			gm.Money = 20000000;	// capped
+			Assert.Equal(10000000, heard);
+			gm.Money = 2500;
+			Assert.Equal(2500, heard);
+			gm.SetBattleCharacterActiveWeapon(BattleCharacterType.Tsumugi, DataTableWeapon.ID.MetumanoKen);
+			gm.AddClothes(DataTableClothes.ID.Tsumugi_Swimsuit_1);
+			gm.SetBattleCharacterActiveClothes(BattleCharacterType.Tsumugi, DataTableClothes.ID.Tsumugi_Swimsuit_1);
+
+			// Buddy items: a slot refills to the item's use count, and a chest's gain never goes past it.
+			gm.RefillAllBuddyItemSupplies();
+			Assert.Equal(1, gm.GetBuddyItemHeldCount(0));
+			gm.DecrementActiveBuddyItemHeldCount();
+			Assert.False(gm.HasActiveBuddyItemSupplies);
+			gm.ApplyBuddyItemGainFromTreasureChest(DataTableBuddyItem.ID.TimeBomb);
+			gm.ApplyBuddyItemGainFromTreasureChest(DataTableBuddyItem.ID.TimeBomb);
+			Assert.Equal(1, gm.GetBuddyItemHeldCount(0));
+			// An item not owned (no use count) may be equipped now, but the next load takes it off.
+			gm.SetEquippedBuddyItem(1, DataTableBuddyItem.ID.Bomb);
+			SaveDataOrganizer.Instance.UnloadSlotData();
+
+			AppServices.Restart();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			gm = GameManager.Instance;
+			Assert.Equal(2500, gm.Money);
+			Assert.Equal(DataTableWeapon.ID.MetumanoKen, gm.GetBattleCharacterActiveWeapon(BattleCharacterType.Tsumugi));
+			Assert.Contains(DataTableClothes.ID.Tsumugi_Swimsuit_1, gm.GetUnlockedClothesIDs());
+			Assert.Equal(DataTableClothes.ID.Tsumugi_Swimsuit_1, gm.GetBattleCharacterActiveClothes(BattleCharacterType.Tsumugi));
+			Assert.Equal(DataTableBuddyItem.ID.TimeBomb, gm.GetEquippedBuddyItem(0));
+			Assert.Equal(DataTableBuddyItem.ID.NONE, gm.GetEquippedBuddyItem(1));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void SentMessagesReachEveryReceiver()
+		{
+			AppServices.BootFresh();
+			var a = new System.Collections.Generic.List<GameManagerMessage.Packet>();
+			var b = new System.Collections.Generic.List<GameManagerMessage.Packet>();
+			using (GameManager.Instance.Reciver().Subscribe(new Observer(a.Add)))
+			using (GameManager.Instance.Reciver().Subscribe(new Observer(b.Add)))
+				GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.System_Pause, 7));
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.System_Pause, 8));
+			Assert.Single(a);
+			Assert.Equal(7, b[0].argInt);
+			Assert.Equal(DataTableMessage.ID.System_Pause, a[0].id);
+			Assert.Single(b);
+		}
+
+		sealed class Observer : System.IObserver<GameManagerMessage.Packet>
+		{
+			readonly System.Action<GameManagerMessage.Packet> m_next;
+			internal Observer(System.Action<GameManagerMessage.Packet> next) { m_next = next; }
+			public void OnNext(GameManagerMessage.Packet value) => m_next(value);
+			public void OnError(System.Exception error) => throw error;
+			public void OnCompleted() { }
+		}
+
+		// The steps GameManager has queued, read from its sequence (which has no reader of its own).
+		static string Chain()
+		{
+			const BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
+			var sequence = typeof(GameManager).GetField("m_sceneProgressSequence", f).GetValue(GameManager.Instance);
+			var queue = (System.Collections.IEnumerable)typeof(SceneProgressSequence).GetField("m_progressQueue", f).GetValue(sequence);
+			return string.Join(" ", queue.Cast<SceneProgressDatum>().Select(d => {
+				switch (d) {
+				case TalkEventSceneProgressDatum t: return "talk:" + t.GetType().GetField("m_eTalkEventID", f).GetValue(t);
+				case MissionSceneProgressDatum m: return "mission:" + m.GetType().GetField("m_eMissionID", f).GetValue(m);
+				case StaffRollSceneProgressDatum r: return "staffroll";
+				case ChapterHomeSceneProgressDatum h: return "home";
+				default: return d.GetType().Name;
+				}
+			}));
+		}
+
+		[Fact]
+		public void AMissionsSequenceHoldsItsTalksTheStaffRollOnTheLastFirstClearAndHome()
+		{
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var gm = GameManager.Instance;
+			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
+			gm.CreateMissionSceneProgressSequence(DataTableMission.ID.MISSION_0001, DataTableDifficulty.ID.Normal);
+			Assert.Equal("talk:Main00A talk:Main01A mission:MISSION_0001 talk:Main01B home", Chain());
+			Assert.True(gm.IsInSceneProgressSequence);
+
+			ChapterHome.ShowNormalGameClearDialogs = false;
+			gm.CreateMissionSceneProgressSequence(DataTableMission.ID.MISSION_0027, DataTableDifficulty.ID.Normal);
+			Assert.Equal("talk:Main27A mission:MISSION_0027 talk:Main27C staffroll talk:Main28A home", Chain());
+			Assert.True(ChapterHome.ShowNormalGameClearDialogs);
+
+			// A watched pre-mission talk is left out when the caller skips watched talks.
+			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main27A);
+			gm.CreateMissionSceneProgressSequence(DataTableMission.ID.MISSION_0027, DataTableDifficulty.ID.Normal, true);
+			Assert.Equal("mission:MISSION_0027 talk:Main27C staffroll talk:Main28A home", Chain());
+
+			// Once cleared, a mission is played alone.
+			progress.EnableMissionFlag(DataTableMission.ID.MISSION_0027, MissionProgress.GetMissionFlagConformDifficulty(DataTableDifficulty.ID.Normal), true);
+			gm.CreateMissionSceneProgressSequence(DataTableMission.ID.MISSION_0027, DataTableDifficulty.ID.Normal);
+			Assert.Equal("mission:MISSION_0027 home", Chain());
+			ChapterHome.ShowNormalGameClearDialogs = false;
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
