@@ -231,4 +231,69 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppTimeKeeperTests : AppServicesTestBase
+	{
+		[Fact]
+		public void PauseStopsGameTimeAndTellsTheReceivers()
+		{
+			AppServices.BootFresh();
+			var keeper = TimeKeeper.Instance;
+			var pauses = new System.Collections.Generic.List<int>();
+			GameManager.Instance.Reciver().Subscribe(new Observer(p => { if (p.id == DataTableMessage.ID.System_Pause) pauses.Add(p.argInt); }));
+			keeper.pauseEnable = true;
+			keeper.isPause = true;
+			float t = Time.time;
+			Engine.Frames(10);
+			Assert.Equal(t, Time.time);
+			keeper.isPause = false;
+			Engine.Frames(10);
+			Assert.True(Time.time > t);
+			Assert.Equal(new[] { 1, 0 }, pauses);
+			// A pause set by a sequence stops time without a message.
+			keeper.isSequencePause = true;
+			Assert.Equal(0f, Time.timeScale);
+			keeper.isSequencePause = false;
+			Assert.Equal(2, pauses.Count);
+		}
+
+		[Fact]
+		public void HitStopAndSlowMotionLastTheirFramesAndEnd()
+		{
+			AppServices.BootFresh();
+			var keeper = TimeKeeper.Instance;
+			keeper.pauseEnable = true;
+			keeper.RequestHitStopByFrame(6);
+			var scales = new System.Collections.Generic.List<float>();
+			for (int i = 0; i < 10; i++) { Engine.Frame(); scales.Add(Time.timeScale); }
+			Assert.Equal(1f, scales[0]);	// the hit frame itself still runs
+			Assert.InRange(scales.Count(s => s == 0f), 5, 6);
+			Assert.Equal(1f, scales[9]);
+
+			keeper.RequestTimeScaleEffectByFrame(30, 0.25f);
+			Engine.Frame();
+			Assert.Equal(0.25f, Time.timeScale);
+			Engine.Frames(28);
+			Assert.Equal(0.25f, Time.timeScale);
+			Engine.Frames(3);
+			Assert.True(Time.timeScale > 0.25f && Time.timeScale < 1f);	// recovering, not snapped back
+			Engine.Frames(40);
+			Assert.Equal(1f, Time.timeScale);
+
+			// While pausing is disabled (outside a mission) game time runs at full speed.
+			keeper.RequestHitStopByFrame(6, 0);
+			keeper.pauseEnable = false;
+			Engine.Frames(2);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		sealed class Observer : System.IObserver<GameManagerMessage.Packet>
+		{
+			readonly System.Action<GameManagerMessage.Packet> m_next;
+			internal Observer(System.Action<GameManagerMessage.Packet> next) { m_next = next; }
+			public void OnNext(GameManagerMessage.Packet value) => m_next(value);
+			public void OnError(System.Exception error) => throw error;
+			public void OnCompleted() { }
+		}
+	}
 }
