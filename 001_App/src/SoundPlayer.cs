@@ -1040,14 +1040,14 @@ internal class SoundPlayer : Rensaren.GameFrame.LauncherCartridgeBase<SoundPlaye
 		m_seAscPoolParent = seParentGO.transform;
 		m_seAscPoolParent.SetParent(this.transform);
 
-		m_seAscPool = new CachedObjectList<CriAtomSourceController>( c_sAscPrefabAddress, m_seAscPoolParent, c_nSEAscPoolSize );
+		m_seAscPool = new CachedObjectList<CriAtomSourceController>( c_sAscPrefabAddress, m_seAscPoolParent, c_nSEAscPoolSize, _bIsMasterPool: true );
 
 		// just for keeping instantiated BGMs a little organized in the editor
 		var bgmParentGO = new GameObject("BGMPoolParent");
 		m_bgmAscPoolParent = bgmParentGO.transform;
 		m_bgmAscPoolParent.SetParent(this.transform);
 
-		m_bgmAscPool = new CachedObjectList<CriAtomSourceController>( c_sAscPrefabAddress, m_bgmAscPoolParent, c_nBGMAscPoolSize );
+		m_bgmAscPool = new CachedObjectList<CriAtomSourceController>( c_sAscPrefabAddress, m_bgmAscPoolParent, c_nBGMAscPoolSize, _bIsMasterPool: true );
 
 		// wait for DataTable
 		await UniTask.WaitUntil(() => App.Core.DataTable.isInstancing);

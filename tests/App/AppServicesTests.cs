@@ -296,4 +296,51 @@ namespace Rensaren.Tests.App
 			public void OnCompleted() { }
 		}
 	}
+	public class AppSoundTests : AppServicesTestBase
+	{
+		[Fact]
+		public void CuesComeFromTheTablesVolumesFromTheOptionsAndASecondBgmReplacesTheFirst()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(0);
+			org.saveData.optionsData.SEVolumeAbsolute = 50;
+			org.saveData.optionsData.BGMVolumeAbsolute = 40;
+			var sound = SoundPlayerGF.Instance;
+
+			var se = sound.PlaySEFromTableID(DataTableSE.ID.SE_HIT_SMALL);
+			Assert.Equal("SE_BATTLE", se.CueSheet);
+			Assert.Equal(3, se.CueId);
+			Assert.Equal(0.5f, se.DynamicVolume);
+			Assert.True(sound.IsPlayingSEFromTableID(DataTableSE.ID.SE_HIT_SMALL));
+			SoundPlayerGF.EnableSERequests = false;
+			Assert.Null(sound.PlaySEFromTableID(DataTableSE.ID.SE_HIT_SMALL));
+			SoundPlayerGF.EnableSERequests = true;
+			Engine.Frames(3);	// a cue with no sound ends at once; its source goes back to the pool
+			Assert.False(sound.IsPlayingSEFromTableID(DataTableSE.ID.SE_HIT_SMALL));
+			for (int i = 0; i < 40; i++) {	// more than the pool's 32 sources, each recalled when it ends
+				Assert.NotNull(sound.PlaySEFromTableID(DataTableSE.ID.SE_HIT_SMALL));
+				Engine.Frames(2);
+			}
+
+			var menu = sound.PlayBGMFromTableID(DataTableBGM.ID.BGMMENU);
+			Assert.Equal("BGM", menu.CueSheet);
+			Assert.Equal(1, menu.CueId);
+			Assert.Equal(0.4f, menu.DynamicVolume, 3);
+			org.saveData.optionsData.BGMVolumeAbsolute = 80;
+			sound.RequestReflectSystemVolume();
+			Assert.Equal(0.8f, menu.DynamicVolume, 3);
+			Engine.Frames(10);
+			Assert.True(sound.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMMENU));	// a loop plays on
+
+			sound.RequestFadeMostRecentlyStartedBGMIntoNextBGM(0.5f, DataTableBGM.ID.BGMOPENING);
+			Assert.True(sound.IsFadeOutNextBGM());
+			Engine.Frames(60);
+			Assert.False(sound.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMMENU));
+			Assert.True(sound.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMOPENING));
+			Assert.Equal(DataTableBGM.ID.BGMOPENING, sound.MostRecentlyStartedBGMID);
+			Assert.Equal(0.8f, sound.GetBGMDynamicVolume(DataTableBGM.ID.BGMOPENING), 3);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
