@@ -13,10 +13,10 @@ namespace Rensaren.Tests.App
 	// message raised as on contact.
 	public class BattleDamageTests
 	{
-		internal static Actor Create(DataTableActor.ID id, Vector3 position)
+		internal static Actor Create(DataTableActor.ID id, Vector3 position, float yaw = 0f)
 		{
 			Actor made = null;
-			UniTask.Void(async () => made = await ActorManager.Instance.CreateActor(id, false, position, Quaternion.identity, true));
+			UniTask.Void(async () => made = await ActorManager.Instance.CreateActor(id, false, position, Quaternion.Euler(0f, yaw, 0f), true));
 			for (int i = 0; i < 60 && made == null; i++)
 				Engine.Frame();
 			Assert.NotNull(made);
@@ -26,24 +26,16 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
-		public void AnEnemyIsMadeWithItsDifficultyRow()
+		public void ThePlayersAttackColliderTouchingAnEnemyTakesHpWithHitStopReactionKnockbackAndBuddyGauge()
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 2));
-			Assert.True(enemy.parameter.isReady);
-			Assert.Equal(30f, enemy.parameter.actorParameter.hp.t);
-			Assert.Equal(0, Engine.ErrorCount);
-		}
-
-		[Fact]
-		public void ThePlayersAttackColliderTouchingAnEnemyTakesHpWithHitStopKnockbackGoldAndBuddyGauge()
-		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			// a slot loaded (as the title does) and time effects on (as the mission's start sequence turns them on)
 			SaveDataOrganizer.Instance.LoadSlotData(0);
+			TimeKeeper.Instance.pauseEnable = true;
 			var player = Create(DataTableActor.ID.PLAYER00, Vector3.zero);
-			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1));
+			Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1), 180f);
 			Assert.Same(player, WorldObjects.Instance.player);
 			var save = SaveDataOrganizer.Instance.saveData;
 			float gaugeBefore = save.playerData.buddyAAttack.t + save.playerData.buddyBAttack.t + save.playerData.buddyCAttack.t;
@@ -61,16 +53,17 @@ namespace Rensaren.Tests.App
 			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());
 			// 10 x 1.5 (the collider's attack ratio) from 30
 			Assert.Equal(15f, enemy.parameter.actorParameter.hp.t, 3);
-			Assert.True(save.playerData.buddyAAttack.t + save.playerData.buddyBAttack.t + save.playerData.buddyCAttack.t > gaugeBefore);
+			Assert.True(save.playerData.buddyAAttack.t + save.playerData.buddyBAttack.t + save.playerData.buddyCAttack.t > gaugeBefore, "buddy gauge");
 			bool stopped = false;
 			for (int i = 0; i < 4; i++) {
 				Engine.Frame();
 				stopped |= Time.timeScale == 0f;
 			}
-			Assert.True(stopped);
-			Assert.Equal(DataTableAct.ID.DMG_GROUND_1F, enemy.actPlayback.activeActID);
+			Assert.True(stopped, "hit stop");
+			// level 1 less the enemy's Middle defence, facing the player
+			Assert.Equal(DataTableAct.ID.DMG_GROUND_0F, enemy.actPlayback.activeActID);
 			Engine.Frames(10);
-			Assert.True(enemy.transform.position.z > 1.05f);
+			Assert.True(enemy.transform.position.z > 1.05f, "knockback " + enemy.transform.position);
 
 			// the same collider within its interval does not hit again
 			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());

@@ -29,7 +29,7 @@ namespace App
 
 		[SerializeField] private RatioParameter m_hp;					// 現在のHP
 		[SerializeField] private RatioParameter m_hpMax;				// 最大HP（０でSE再生有無行う）
-		private RatioParameter m_hpRecoverTimer;		// HP回復タイマー
+		private RatioParameter m_hpRecoverTimer = new RatioParameter();		// HP回復タイマー
 
 
         [SerializeField] private RecoveryParameter m_avoid;				// 回避値
@@ -48,9 +48,9 @@ namespace App
         const int kSkillWorkMax = 16;
 
         //専用武器スキル
-        Dictionary<int, List<DataTableSkill.ID>> m_weaponSkill;
+        Dictionary<int, List<DataTableSkill.ID>> m_weaponSkill = new Dictionary<int, List<DataTableSkill.ID>> { { 1, new List<DataTableSkill.ID>() }, { 2, new List<DataTableSkill.ID>() } };
         //超必殺パターン
-        Dictionary<int, List<DataTableSkill.ID>> m_specialSkill;
+        Dictionary<int, List<DataTableSkill.ID>> m_specialSkill = new Dictionary<int, List<DataTableSkill.ID>> { { 11, new List<DataTableSkill.ID>() }, { 12, new List<DataTableSkill.ID>() }, { 13, new List<DataTableSkill.ID>() }, { 21, new List<DataTableSkill.ID>() }, { 22, new List<DataTableSkill.ID>() }, { 23, new List<DataTableSkill.ID>() }, { 31, new List<DataTableSkill.ID>() }, { 32, new List<DataTableSkill.ID>() }, { 33, new List<DataTableSkill.ID>() } };
 
         public bool isWetZone { get; set; } = false; //水場ゾーンにいるか
 
