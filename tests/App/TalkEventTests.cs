@@ -1,0 +1,196 @@
+using System;
+using System.Reflection;
+using App.Core;
+using StandIn;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using GF = Rensaren.GameFrame.GameFrame;
+
+namespace Rensaren.Tests.App
+{
+	// The scene of a talk event, as the engine builds it from the scene file: the chapter launcher, its
+	// execution controller with the camera, the character holders, the fixed camera positions, the fader,
+	// the background and still images, and the message window UI (the project's prefab TALKEVENT_UI).
+	static class TalkEventScene
+	{
+		internal static void Set(object target, string field, object value)
+		{
+			for (var t = target.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		// An inactive object with a Launcher (as every scene object holding the game's components has).
+		internal static GameObject Object(string name, Transform parent)
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			if (parent != null) go.transform.SetParent(parent, false);
+			go.AddComponent<Rensaren.GameFrame.Launcher>();
+			return go;
+		}
+
+		static T Image<T>(string name, Transform parent) where T : Component
+		{
+			var go = Object(name, parent);
+			go.AddComponent<Image>();
+			return go.AddComponent<T>();
+		}
+
+		static Transform[] Positions(string name, Transform parent, int count, bool holders)
+		{
+			var positions = new Transform[count];
+			for (int i = 0; i < count; i++)
+			{
+				var go = Object(name + i, parent);
+				if (holders) go.AddComponent<TalkEventCharacterHolder>();
+				go.SetActive(true);
+				positions[i] = go.transform;
+			}
+			return positions;
+		}
+
+		// Builds the scene under one root and activates it; returns the launcher.
+		internal static ChapterTalkEvent Build()
+		{
+			var root = Object("TalkEvent", null);
+			var chapter = root.AddComponent<ChapterTalkEvent>();
+
+			var controller = Object("ExecutionController", root.transform).AddComponent<TalkEventExecutionController>();
+			Set(chapter, "m_executionController", controller);
+
+			var cameraRoot = Object("Cameras", root.transform);
+			var mainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+			mainCamera.transform.SetParent(cameraRoot.transform, false);
+			var fadeCamera = new GameObject("FadeCamera").AddComponent<Camera>();
+			fadeCamera.transform.SetParent(cameraRoot.transform, false);
+			var fadeImage = Object("FadeCameraImage", cameraRoot.transform);
+			var rawImage = fadeImage.AddComponent<RawImage>();
+			fadeImage.AddComponent<AspectRatioFitter>();
+			fadeImage.AddComponent<UXJKSStandardAspectRatioFitter>();
+			fadeImage.SetActive(true);
+			var lightSets = new GameObject("LightSets").transform;
+			lightSets.SetParent(cameraRoot.transform, false);
+			var cameraController = cameraRoot.AddComponent<TalkEventCameraController>();
+			Set(cameraController, "m_mainCamera", mainCamera);
+			Set(cameraController, "m_fadeCamera", fadeCamera);
+			Set(cameraController, "m_fadeCameraRawImage", rawImage);
+			Set(cameraController, "m_lightSetParent", lightSets);
+			cameraRoot.SetActive(true);
+
+			var holderRoot = Object("CharacterHolders", root.transform);
+			var holders = holderRoot.AddComponent<TalkEventCharacterHolderParent>();
+			Set(holders, "m_positionArray", Positions("Holder", holderRoot.transform, (int)TalkEventCharacterHolderParent.Position.Count, true));
+			holderRoot.SetActive(true);
+
+			var fixedRoot = Object("FixedCameraPositions", root.transform);
+			var fixedPositions = fixedRoot.AddComponent<TalkEventFixedCameraPositionParent>();
+			Set(fixedPositions, "m_positionArray", Positions("Fixed", fixedRoot.transform, TalkEventFixedCameraPositionParent.PositionCount, false));
+			fixedRoot.SetActive(true);
+
+			var fader = Image<UXFader>("Fader", root.transform);
+			var bg = Image<global::App.UXFormattedImage>("BG", root.transform);
+			var still = Image<global::App.UXFormattedImage>("Still", root.transform);
+			foreach (var c in new Component[] { fader, bg, still }) c.gameObject.SetActive(true);
+
+			var ui = (GameObject)UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("TALKEVENT_UI").Result, root.transform);
+			Set(controller, "m_uiController", ui.GetComponent<UXEUIController>());
+			Set(controller, "m_cameraController", cameraController);
+			Set(controller, "m_characterHolderParent", holders);
+			Set(controller, "m_fixedCameraPositionParent", fixedPositions);
+			Set(controller, "m_fader", fader);
+			Set(controller, "m_bgImage", bg);
+			Set(controller, "m_stillImage", still);
+			controller.gameObject.SetActive(true);
+
+			root.SetActive(true);
+			return chapter;
+		}
+
+		internal static bool Until(Func<bool> done, int limit)
+		{
+			for (int i = 0; i < limit; i++)
+			{
+				if (done()) return true;
+				Engine.Frame();
+			}
+			return done();
+		}
+
+		internal static void Press(string control)
+		{
+			InputSystem.SetControl(control, 1);
+			Engine.Frame();
+			InputSystem.SetControl(control, 0);
+			Engine.Frame();
+		}
+
+		// Boots the game and starts a scene progress sequence of this talk event followed by the home
+		// chapter; returns once the talk event's (empty) scene is the active one.
+		internal static void StartSequence(global::App.DataTableTalkEvent.ID eventID)
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			Engine.Frames(10);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			GameManager.Instance.CreateAndInitiateSceneProgressSequence(null,
+				new TalkEventSceneProgressDatum(eventID), new ChapterHomeSceneProgressDatum(default(ChapterHome.EntryStateId)));
+			Assert.True(Until(() => SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600));
+		}
+	}
+
+	public class TalkEventTests
+	{
+		static T Get<T>(object o, string field)
+		{
+			for (var t = o.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+				if (f != null) return (T)f.GetValue(o);
+			}
+			throw new MissingFieldException(o.GetType().Name, field);
+		}
+
+		[Fact]
+		public void TalkEventRunsItsScriptInOrderAndTheSequenceGoesOn()
+		{
+			var eventID = global::App.DataTableTalkEvent.ID.Main00A;
+			TalkEventScene.StartSequence(eventID);
+			var chapter = TalkEventScene.Build();
+			var controller = Get<TalkEventExecutionController>(chapter, "m_executionController");
+			var ui = Get<UXEUIController>(controller, "m_uiController");
+			var window = ui.MainMessageWindow;
+			var sound = SoundPlayerGF.Instance;
+
+			// Loaded by the event table's address, marked watched, compiled; the statement comes up.
+			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600));
+			Assert.True(SaveDataOrganizer.Instance.saveData.talkEventProgress.IsTalkEventWatched(eventID));
+			Assert.True(Get<global::App.UXFormattedImage>(controller, "m_stillImage").gameObject.activeSelf);
+			Assert.Equal(global::App.DataTableBGM.ID.BGMOPENING, sound.MostRecentlyStartedBGMID);
+			Assert.Equal("Awaken.", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text);
+			Assert.Equal("Voice of Heaven", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_nameText"), "m_text").text);
+
+			// The statement waits for the player: no log yet after many frames.
+			TalkEventScene.Until(() => false, 120);
+			Assert.False(ui.MessageLog.HasAnyLoggedMessages);
+			Assert.True(ui.IsMainMessageWindowActive);
+
+			// The advance input moves on to the next statement (after the wait) and logs the first.
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => "The time has come." == Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text, 300));
+			Assert.True(ui.MessageLog.HasAnyLoggedMessages);
+
+			// Autoplay moves on by itself: the script ends and the sequence goes on to the home chapter.
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(controller.IsAutoplay);
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 900));
+		}
+	}
+}
