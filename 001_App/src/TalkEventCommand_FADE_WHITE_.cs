@@ -61,6 +61,8 @@ public abstract class TalkEventCommandFaderUsageBase : TalkEventCommandBase
 
     public override void StartExecution() { this.FadeImplementation( UsedFader, Duration ); }
 
+    protected override bool DoesExecutionBlock { get { return true; } }
+
     protected override bool IsExecutionComplete { get { return ! UsedFader.IsFadeExec(); } }
 }
 

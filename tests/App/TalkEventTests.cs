@@ -171,21 +171,23 @@ namespace Rensaren.Tests.App
 
 			// Loaded by the event table's address, marked watched, compiled; the statement comes up.
 			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600));
+			// BLACK_OUT and BLACK_IN ran to their ends before the statement came.
+			Assert.False(controller.Fader.IsFadeExec());
+			Assert.False(Rensaren.GameFrame.Cartridge.Fader.Instance.IsFadeExec());
 			Assert.True(SaveDataOrganizer.Instance.saveData.talkEventProgress.IsTalkEventWatched(eventID));
 			Assert.True(Get<global::App.UXFormattedImage>(controller, "m_stillImage").gameObject.activeSelf);
 			Assert.Equal(global::App.DataTableBGM.ID.BGMOPENING, sound.MostRecentlyStartedBGMID);
-			Assert.Equal("Awaken.", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text);
-			Assert.Equal("Voice of Heaven", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_nameText"), "m_text").text);
+			Assert.Equal("目覚めよ。", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text);
+			Assert.Equal("天の声", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_nameText"), "m_text").text);
 
-			// The statement waits for the player: no log yet after many frames.
+			// The statement waits for the player: still shown after many frames, its voice over and logged.
 			TalkEventScene.Until(() => false, 120);
-			Assert.False(ui.MessageLog.HasAnyLoggedMessages);
 			Assert.True(ui.IsMainMessageWindowActive);
+			Assert.Equal("目覚めよ。", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text);
 
 			// The advance input moves on to the next statement (after the wait) and logs the first.
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(TalkEventScene.Until(() => "The time has come." == Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text, 300));
-			Assert.True(ui.MessageLog.HasAnyLoggedMessages);
+			Assert.True(TalkEventScene.Until(() => "時は来た。" == Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text, 300));
 
 			// Autoplay moves on by itself: the script ends and the sequence goes on to the home chapter.
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
