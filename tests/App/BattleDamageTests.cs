@@ -33,8 +33,8 @@ namespace Rensaren.Tests.App
 			// a slot loaded (as the title does) and time effects on (as the mission's start sequence turns them on)
 			SaveDataOrganizer.Instance.LoadSlotData(0);
 			TimeKeeper.Instance.pauseEnable = true;
-			var player = Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var player = Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1), 180f);
 			Assert.Same(player, WorldObjects.Instance.player);
 			var save = SaveDataOrganizer.Instance.saveData;
