@@ -12,7 +12,7 @@ namespace Rensaren.Tests.App
 	public class PlayerControlTests
 	{
 		[Fact]
-		public void TheLeftStickTurnsThePlayerAndStartsItsMoveAct()
+		public void TheLeftStickTurnsThePlayerIntoItsMoveActAndSquareAttacksAndChainsACombo()
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
@@ -27,6 +27,22 @@ namespace Rensaren.Tests.App
 			Engine.Frames(30);
 			Assert.Equal(DataTableAct.ID.MOVE, player.actPlayback.activeActID);
 			Assert.True(Vector3.Dot(player.transform.forward, Vector3.right) > 0.9f, "faces " + player.transform.forward);
+
+			// Square starts the first attack; Square again while its combo shift is open chains the next
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Engine.Frames(5);
+			InputSystem.SetControl("<Gamepad>/buttonWest", 1f);
+			Engine.Frame();
+			InputSystem.SetControl("<Gamepad>/buttonWest", 0f);
+			Engine.Frames(2);
+			Assert.Equal(DataTableAct.ID.ATTACK_LOW_00, player.actPlayback.activeActID);
+			Engine.Frames(6);
+			Assert.Equal(DataTableAct.ID.ATTACK_LOW_00, player.actPlayback.activeActID);
+			InputSystem.SetControl("<Gamepad>/buttonWest", 1f);
+			Engine.Frames(2);
+			InputSystem.SetControl("<Gamepad>/buttonWest", 0f);
+			Engine.Frames(2);
+			Assert.Equal(DataTableAct.ID.ATTACK_LOW_01, player.actPlayback.activeActID);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
