@@ -1,5 +1,7 @@
 // The class Unity's Input System generates from the project's input actions asset, which did not ship with the
 // code: maps Main (what GFCInput reads) and UI (what 001_App reads), with plain keyboard and gamepad bindings.
+// Bindings carry the asset's binding groups, which 001_App's rebinding masks by: gamepad "PcMacWithoutKeyboard",
+// keyboard and mouse "PCMac", and the UI's OK/Cancel gamepad bindings also "OKCancel".
 // Button slots follow GFCInput.ButtonType's aliases: Button00 = A/Circle (east), Button01 = B/Cross (south), ...
 using System;
 using System.Collections;
@@ -36,11 +38,11 @@ namespace Rensaren.GameFrame
             Add(main, "DigitalPadDown", "<Gamepad>/dpad/down", "<Keyboard>/downArrow", "invert");
             Add(main, "DigitalPadLeft", "<Gamepad>/dpad/left", "<Keyboard>/leftArrow", "invert");
             Add(main, "DigitalPadRight", "<Gamepad>/dpad/right", "<Keyboard>/rightArrow");
-            main.AddAction("LeftAxisX", InputActionType.Value, "<Gamepad>/leftStick/x");
-            main.AddAction("LeftAxisY", InputActionType.Value, "<Gamepad>/leftStick/y");
-            main.AddAction("RightAxisX", InputActionType.Value, "<Gamepad>/rightStick/x");
-            main.AddAction("RightAxisY", InputActionType.Value, "<Gamepad>/rightStick/y");
-            main.AddAction("RightAxisXY", InputActionType.Value, "<Gamepad>/rightStick");
+            main.AddAction("LeftAxisX", InputActionType.Value, "<Gamepad>/leftStick/x", groups: GamePadGroup);
+            main.AddAction("LeftAxisY", InputActionType.Value, "<Gamepad>/leftStick/y", groups: GamePadGroup);
+            main.AddAction("RightAxisX", InputActionType.Value, "<Gamepad>/rightStick/x", groups: GamePadGroup);
+            main.AddAction("RightAxisY", InputActionType.Value, "<Gamepad>/rightStick/y", groups: GamePadGroup);
+            main.AddAction("RightAxisXY", InputActionType.Value, "<Gamepad>/rightStick", groups: GamePadGroup);
             Add(main, "AxisRightYPlus", "<Gamepad>/rightStick/up", null);
             Add(main, "AxisRightYMinus", "<Gamepad>/rightStick/down", null);
             Add(main, "Key_1", null, "<Keyboard>/1");
@@ -48,17 +50,19 @@ namespace Rensaren.GameFrame
             Add(main, "Key_3", null, "<Keyboard>/3");
             Add(main, "Key_4", null, "<Keyboard>/4");
             var ui = asset.AddActionMap("UI");
-            Add(ui, "Submit", "<Gamepad>/buttonSouth", "<Keyboard>/enter");
-            Add(ui, "Cancel", "<Gamepad>/buttonEast", "<Keyboard>/escape");
+            Add(ui, "Submit", "<Gamepad>/buttonSouth", "<Keyboard>/enter", padGroups: GamePadGroup + ";" + OKCancelGroup);
+            Add(ui, "Cancel", "<Gamepad>/buttonEast", "<Keyboard>/escape", padGroups: GamePadGroup + ";" + OKCancelGroup);
 
             m_Main = asset.FindActionMap("Main", throwIfNotFound: true);
             m_UI = asset.FindActionMap("UI", throwIfNotFound: true);
         }
 
-        static void Add(InputActionMap map, string name, string padPath, string keyPath, string processors = null)
+        const string GamePadGroup = "PcMacWithoutKeyboard", KeyboardMouseGroup = "PCMac", OKCancelGroup = "OKCancel";
+
+        static void Add(InputActionMap map, string name, string padPath, string keyPath, string processors = null, string padGroups = GamePadGroup)
         {
-            var action = map.AddAction(name, InputActionType.Button, padPath, processors: processors);
-            if (keyPath != null) action.AddBinding(keyPath);
+            var action = map.AddAction(name, InputActionType.Button, padPath, processors: processors, groups: padGroups);
+            if (keyPath != null) action.AddBinding(keyPath, groups: KeyboardMouseGroup);
         }
 
         public void Dispose() { UnityEngine.Object.Destroy(asset); }
