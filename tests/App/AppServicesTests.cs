@@ -343,4 +343,38 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppEffectTests : AppServicesTestBase
+	{
+		[Fact]
+		public void AnEffectComesFromItsPoolAndGoesBackAfterItsTime()
+		{
+			AppWorld.Boot();
+			if (Directory.Exists(AppServices.SaveFolder))
+				Directory.Delete(AppServices.SaveFolder, true);
+			var effects = (EffectPlayer)null;
+			for (int i = 0; i < 600 && (i == 0 || !GF.IsAllReady()); i++) {
+				Engine.Frame();
+				effects = EffectPlayer.Instance;
+				// Ready before its pool is: nothing to play yet, and no fault either.
+				if (effects != null && effects.IsReady() && !effects.IsReadyToPlay())
+					Assert.Null(effects.Play(DataTableEffect.ID.EFF_STEP_GRAY));
+			}
+			for (int i = 0; i < 600 && !effects.IsReadyToPlay(); i++)
+				Engine.Frame();
+
+			// The pool hands out a waiting (inactive) object, which the caller shows.
+			var first = effects.Play(DataTableEffect.ID.EFF_STEP_GRAY);
+			Assert.False(first.activeSelf);
+			Assert.Null(effects.Play(DataTableEffect.ID.EFF_STEP_GRAY));	// the pool holds one
+			first.SetActive(true);
+			Assert.NotNull(first.GetComponent<PooledEffectController>());
+			Engine.Frames(20);	// 1/3 s of the 1/2 s
+			Assert.True(first.activeInHierarchy);
+			Engine.Frames(20);
+			Assert.False(first.activeInHierarchy);
+			Assert.Same(first, effects.Play(DataTableEffect.ID.EFF_STEP_GRAY));	// the pool's one object, back again
+			Assert.Null(effects.Play(DataTableEffect.ID.NONE));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }

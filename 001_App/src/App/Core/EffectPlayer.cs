@@ -104,7 +104,7 @@ namespace App.Core
 		public GameObject Play(DataTableEffect.ID effid)
 		{
 			// Returns null until ready; callers must handle a null result.
-			if (false == base.IsReady()){ return null; }
+			if (false == IsReadyToPlay()){ return null; }
 
 			if (DataTableEffect.ID.NONE == effid)
 			{
