@@ -377,4 +377,41 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppPlatformTests : AppServicesTestBase
+	{
+		[Fact]
+		public void SteamSignedOutOwnsNoDlcAndTrophiesAndScreenshotsLandInTheSaveFolder()
+		{
+			AppServices.BootFresh();
+			AppSteamManager.CreateInstance();	// as ChapterBoot does; Steam is not signed in
+			Engine.Frame();
+			Assert.True(AppSteamManager.IsInstancedAndFullyInitialized());
+			var manager = PlatformSpecificGF.Instance.GenericManager;
+			Assert.IsType<SteamManager>(manager);
+			Assert.True(manager.IsSetUp);
+			Assert.True(PlatformSpecificGF.IsDLCEntitlementStateKnown);
+			Assert.False(manager.HasDLCEntitlement(DataTableDLCEntitlement.ID.SwimsuitSet_Tsumugi));
+			Assert.True(manager.HasDLCEntitlement(DataTableDLCEntitlement.ID.NONE));	// content that needs no DLC
+
+			var common = SaveDataOrganizer.Instance.CommonSaveData;
+			manager.AdvanceTrophy(DataTableTrophy.ID.DefeatXEnemiesLow, 99);
+			Assert.False(common.IsBackupTrophyReceived(DataTableTrophy.ID.DefeatXEnemiesLow));
+			manager.AdvanceTrophy(DataTableTrophy.ID.DefeatXEnemiesLow, 100);
+			manager.AdvanceTrophy(DataTableTrophy.ID.ClearCampaignNormal);
+			Assert.True(common.IsBackupTrophyReceived(DataTableTrophy.ID.DefeatXEnemiesLow));
+
+			manager.TakeScreenshot();
+			manager.TakeScreenshot();	// a second press in the same frame is dropped
+			Engine.Frames(2);
+			var shots = Directory.GetFiles(AppServices.SaveFolder, "*.png");
+			Assert.Single(shots);
+			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shots[0]).Take(4));
+
+			AppServices.Restart();
+			common = SaveDataOrganizer.Instance.CommonSaveData;
+			Assert.True(common.IsBackupTrophyReceived(DataTableTrophy.ID.DefeatXEnemiesLow));
+			Assert.True(common.IsBackupTrophyReceived(DataTableTrophy.ID.ClearCampaignNormal));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
