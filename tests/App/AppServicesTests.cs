@@ -414,4 +414,39 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppPersistentUITests : AppServicesTestBase
+	{
+		static void Press(string path)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 1);
+			Engine.Frame();
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 0);
+			Engine.Frame();
+		}
+
+		[Fact]
+		public void AConfirmDialogAnswersOkAndCancel()
+		{
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			var answers = new System.Collections.Generic.List<object>();
+
+			ui.ShowConfirm("Quit?", "Yes", "No", false, answers.Add);
+			Engine.Frames(60);
+			Assert.True(ui.IsConfirmOpen);
+			Assert.True(ui.IsAnyDialogOpen);
+			Press("<Gamepad>/buttonEast");	// cancel
+			Engine.Frames(60);
+			Assert.False(ui.IsConfirmOpen);
+
+			ui.ShowConfirm("Quit?", "Yes", "No", true, answers.Add);	// the positive button selected first
+			Engine.Frames(60);
+			Press("<Gamepad>/buttonSouth");	// submit
+			Engine.Frames(60);
+			Assert.Equal(new object[] { UXSubmitCancelDialog.eSelection.Negative, UXSubmitCancelDialog.eSelection.Positive }, answers);
+			Assert.False(ui.IsAnyDialogOpen);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
