@@ -448,5 +448,73 @@ namespace Rensaren.Tests.App
 			Assert.False(ui.IsAnyDialogOpen);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// The texts of the help bar's shown cells, in order.
+		static string HelpBarCells(PersistentUIController ui)
+		{
+			return string.Join(" ", ui.HelpBar.GetComponentsInChildren<UXHelpBarCell>()
+				.Where(c => c.gameObject.activeSelf)
+				.Select(c => c.transform.Find("ExplanationText").GetComponent<TMPro.TextMeshProUGUI>().text));
+		}
+
+		[Fact]
+		public void TheHelpBarShowsAProfilesCellsAndADialogsWhileItIsOpen()
+		{
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			ui.ShowHelpBar(DataTableHelpBarProfile.ID.Title_SaveDataSelect);
+			Assert.True(ui.IsHelpBarVisible);
+			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
+
+			ui.ShowConfirm("Delete?", "Yes", "No");
+			Engine.Frames(60);
+			Assert.Equal("はい いいえ", HelpBarCells(ui));
+			Press("<Gamepad>/buttonEast");
+			Engine.Frames(60);
+			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
+
+			ui.IgnoreHelpBarRequests = true;
+			Assert.Null(ui.ShowHelpBar(DataTableHelpBarProfile.ID.UI_General_YesNoDialog));
+			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheLoadingScreenComesOnAndGoesOff()
+		{
+			AppServices.BootFresh();
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			bool entered = false, exited = false;
+			ui.StartEnterLoadingSequence(() => entered = true);
+			Assert.True(ui.IsInLoadingSequence);
+			for (int i = 0; i < 300 && !entered; i++) Engine.Frame();
+			Assert.True(entered);
+			Assert.True(ui.IsLoadingScreenActive);
+
+			ui.StartExitLoadingSequence(() => exited = true, true);
+			for (int i = 0; i < 300 && !exited; i++) Engine.Frame();
+			Assert.True(exited);
+			Engine.Frames(120);
+			Assert.False(ui.IsLoadingScreenActive);
+			Assert.False(ui.IsInLoadingSequence);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TextsTakeTheFontOfTheLanguageChosen()
+		{
+			AppServices.BootFresh();
+			var messageText = PersistentUIControllerGF.Instance.PersistentUIController.Confirm.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true)[0];
+			Assert.Equal("JPN_TypeA", messageText.font.name);	// Japanese keeps the fonts the UI is made with
+			GameManager.Instance.ActiveLanguage = Language.Korean;
+			SaveDataOrganizer.Instance.RequestFlushCommonData();
+
+			AppServices.Restart();
+			messageText = PersistentUIControllerGF.Instance.PersistentUIController.Confirm.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true)[0];
+			Assert.Equal("KOR_TypeA", messageText.font.name);
+			Assert.Equal("KOR_TypeA_Default", messageText.fontSharedMaterial.name);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
