@@ -5,4 +5,6 @@ using Cysharp.Threading.Tasks;
 /// </summary>
 public sealed class TalkEventCommand_CUE_END : TalkEventCommandBase
 {
+    // Releases the sound sheets CUE_START loaded.
+    public override void StartExecution() { App.Core.SoundPlayerGF.Instance.RequestUnloadSESheets(ExecutionController.CueSheetIDArray); }
 }

@@ -524,6 +524,11 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
 
     private DataTableTalkEventPresent.ID m_ePresentID = DataTableTalkEventPresent.ID.NONE;
 
+    private readonly List<DataTableSESheet.ID> m_cueSheetIDList = new List<DataTableSESheet.ID>();
+
+    /// <summary>The sound sheets the script's CUE_SHEET rows name, loaded from START to END.</summary>
+    public DataTableSESheet.ID[] CueSheetIDArray => m_cueSheetIDList.ToArray();
+
     #endregion
 
     //===========================================================
@@ -560,6 +565,7 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
         foreach (var command in commandList)
         {
             if (command is TalkEventCommand_PRESENT presentCommand) { m_ePresentID = presentCommand.PresentID; }
+            if (command is TalkEventCommand_CUE_SHEET cueSheetCommand) { m_cueSheetIDList.Add(cueSheetCommand.SheetID); }
         }
 
         ScriptCommandUtils.InitializeCommandList(commandList);

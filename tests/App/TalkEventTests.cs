@@ -7,6 +7,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 using Xunit;
 using GF = Rensaren.GameFrame.GameFrame;
 
@@ -169,6 +170,12 @@ namespace Rensaren.Tests.App
 			var window = ui.MainMessageWindow;
 			var sound = SoundPlayerGF.Instance;
 
+			// START holds the script until the sound sheet the script's CUE_SHEET names is in; then the background.
+			var bgImage = Get<global::App.UXFormattedImage>(controller, "m_bgImage").GetComponent<Image>();
+			Assert.True(TalkEventScene.Until(() => null != bgImage.sprite, 600));
+			Assert.Equal("BG_000", bgImage.sprite.name);
+			Assert.True(sound.AreSESheetsLoaded(global::App.DataTableSESheet.ID.SE_TALK));
+
 			// Loaded by the event table's address, marked watched, compiled; the statement comes up.
 			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600));
 			// BLACK_OUT and BLACK_IN ran to their ends before the statement came.
@@ -193,6 +200,7 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
 			Assert.True(controller.IsAutoplay);
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 900));
+			Assert.False(sound.AreSESheetsLoaded(global::App.DataTableSESheet.ID.SE_TALK));
 		}
 	}
 }
