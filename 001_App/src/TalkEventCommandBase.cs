@@ -94,7 +94,7 @@ public abstract class TalkEventCommandBase : ScriptCommandGenericBase<TalkEventC
                     // The allowed range runs from 0 up to
                     // TalkEventFixedCameraPositionParent.PositionCount. Changing the number of
                     // fixed camera positions changes which values pass.
-                    return CompileInt(_sRawValue, out _sErrorContent, 0, TalkEventFixedCameraPositionParent.PositionCount);
+                    return CompileInt(_sRawValue, out _sErrorContent, 0, TalkEventFixedCameraPositionParent.PositionCount - 1);
                 }
             case TalkEventCommandBase.ParameterType.FloatDefaultMaxPercentage:
                 {

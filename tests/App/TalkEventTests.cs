@@ -204,3 +204,43 @@ namespace Rensaren.Tests.App
 		}
 	}
 }
+
+namespace Rensaren.Tests.App
+{
+	public class TalkEventScriptCheckTests
+	{
+		// A script as its asset holds it: command name, then parameters A.. (the rest empty).
+		static TalkEventTable Script(params string[][] rows)
+		{
+			var table = ScriptableObject.CreateInstance<TalkEventTable>();
+			var array = new TalkEventTable.Row[rows.Length];
+			for (int i = 0; i < rows.Length; i++)
+			{
+				var p = new string[8];
+				for (int j = 0; j < 8; j++) p[j] = j < rows[i].Length ? rows[i][j] : "";
+				array[i] = new TalkEventTable.Row(Rensaren.Core.CRC32.ComputeIntWithCheck(p[0]), p[1], p[2], p[3], p[4], p[5], p[6], p[7]);
+			}
+			TalkEventScene.Set(table, "m_rowArray", array);
+			return table;
+		}
+
+		static string[] R(params string[] cells) => cells;
+
+		[Fact]
+		public void AScriptWithAnErrorIsRefused()
+		{
+			// The same commands in a right order compile.
+			Assert.NotNull(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("START"), R("CHARA", "Tsumugi"), R("CHARA_POS", "Tsumugi", "Zero_C"), R("CAMERA_FIX", "2"), R("END"))));
+			// No START.
+			Assert.Null(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("CHARA", "Tsumugi"), R("CHARA_POS", "Tsumugi", "Zero_C"), R("END"))));
+			// A character placed before CHARA shows it.
+			Assert.Null(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("START"), R("CHARA_POS", "Tsumugi", "Zero_C"), R("CHARA", "Tsumugi"), R("END"))));
+			// A fixed camera position past the three there are (0, 1, 2).
+			Assert.Null(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("START"), R("CAMERA_FIX", "3"), R("END"))));
+		}
+	}
+}
