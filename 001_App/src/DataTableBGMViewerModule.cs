@@ -26,7 +26,7 @@ public sealed class DataTableBGMViewerModule : DataTableViewerModuleGeneric<Data
         se.PlayBGMFromTableID(CurrentID);
     }
 
-    protected override void OnSelectIndex(int _nIdx) { }
+    protected override void OnSelectIndex(int _nIdx) { CurrentID = (DataTableBGM.ID)Table.GetKeyFromIndex(_nIdx); }
 
     public void OnReplay()
     {

@@ -146,7 +146,12 @@ public class DataTableViewerCommonController : MonoBehaviour
 
     bool FindTable()
     {
-        return false;
+        // The module names its table by type; the DataTable cartridge holds the loaded tables by type.
+        var tableType = typeof(DataTable).Assembly.GetType(TableName);
+        m_current = (null == tableType) ? null : (DataTableScriptableObject)typeof(DataTable).GetMethod(nameof(DataTable.GetTable)).MakeGenericMethod(tableType).Invoke(m_dataTable, null);
+        m_nIDCount = (null == m_current) ? 0 : m_current.GetDataCount();
+        m_TableName.text = TableName;
+        return null != m_current;
     }
 
     void UpdateTableDataText()
