@@ -7,6 +7,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 using Xunit;
 using GF = Rensaren.GameFrame.GameFrame;
 
@@ -169,6 +170,12 @@ namespace Rensaren.Tests.App
 			var window = ui.MainMessageWindow;
 			var sound = SoundPlayerGF.Instance;
 
+			// START holds the script until the sound sheet the script's CUE_SHEET names is in; then the background.
+			var bgImage = Get<global::App.UXFormattedImage>(controller, "m_bgImage").GetComponent<Image>();
+			Assert.True(TalkEventScene.Until(() => null != bgImage.sprite, 600));
+			Assert.Equal("BG_000", bgImage.sprite.name);
+			Assert.True(sound.AreSESheetsLoaded(global::App.DataTableSESheet.ID.SE_TALK));
+
 			// Loaded by the event table's address, marked watched, compiled; the statement comes up.
 			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600));
 			// BLACK_OUT and BLACK_IN ran to their ends before the statement came.
@@ -193,6 +200,47 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
 			Assert.True(controller.IsAutoplay);
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 900));
+			Assert.False(sound.AreSESheetsLoaded(global::App.DataTableSESheet.ID.SE_TALK));
+		}
+	}
+}
+
+namespace Rensaren.Tests.App
+{
+	public class TalkEventScriptCheckTests
+	{
+		// A script as its asset holds it: command name, then parameters A.. (the rest empty).
+		static TalkEventTable Script(params string[][] rows)
+		{
+			var table = ScriptableObject.CreateInstance<TalkEventTable>();
+			var array = new TalkEventTable.Row[rows.Length];
+			for (int i = 0; i < rows.Length; i++)
+			{
+				var p = new string[8];
+				for (int j = 0; j < 8; j++) p[j] = j < rows[i].Length ? rows[i][j] : "";
+				array[i] = new TalkEventTable.Row(Rensaren.Core.CRC32.ComputeIntWithCheck(p[0]), p[1], p[2], p[3], p[4], p[5], p[6], p[7]);
+			}
+			TalkEventScene.Set(table, "m_rowArray", array);
+			return table;
+		}
+
+		static string[] R(params string[] cells) => cells;
+
+		[Fact]
+		public void AScriptWithAnErrorIsRefused()
+		{
+			// The same commands in a right order compile.
+			Assert.NotNull(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("START"), R("CHARA", "Tsumugi"), R("CHARA_POS", "Tsumugi", "Zero_C"), R("CAMERA_FIX", "2"), R("END"))));
+			// No START.
+			Assert.Null(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("CHARA", "Tsumugi"), R("CHARA_POS", "Tsumugi", "Zero_C"), R("END"))));
+			// A character placed before CHARA shows it.
+			Assert.Null(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("START"), R("CHARA_POS", "Tsumugi", "Zero_C"), R("CHARA", "Tsumugi"), R("END"))));
+			// A fixed camera position past the three there are (0, 1, 2).
+			Assert.Null(TalkEventCommandUtils.CompileTalkEventTable(Script(
+				R("START"), R("CAMERA_FIX", "3"), R("END"))));
 		}
 	}
 }
