@@ -517,4 +517,53 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppInputBindingTests : AppServicesTestBase
+	{
+		static bool Pressed(string path, Rensaren.GameFrame.Cartridge.GFCInput.ButtonType button)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 1);
+			Engine.Frame();
+			bool down = Rensaren.GameFrame.Cartridge.GFCInput.Instance.ButtonDown(button);
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 0);
+			Engine.Frame();
+			return down;
+		}
+
+		[Fact]
+		public void AKeyboardRebindingChangesWhatGfcInputReadsInAMissionAndIsKept()
+		{
+			const Rensaren.GameFrame.Cartridge.GFCInput.ButtonType jump = Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Button01;
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var gm = GameManager.Instance;
+			var bindings = gm.InputBindingsManager;
+			for (int i = 0; i < 10 && !bindings.IsInitialized; i++) Engine.Frame();
+			Assert.True(bindings.IsInitialized);
+
+			// Menus read their own keys, missions the player's.
+			Assert.True(Pressed("<Keyboard>/enter", jump));
+			Assert.False(Pressed("<Keyboard>/space", jump));
+			gm.UseInMissionInputBindings = true;
+			Assert.True(Pressed("<Keyboard>/space", jump));
+
+			bindings.SetKeyboardFunctionInput(DataTableKeyboardFunction.ID.Jump, DataTableKeySpriteType.ID.K_Key);
+			gm.RequestReapplyInputBindings();
+			Assert.True(Pressed("<Keyboard>/k", jump));
+			Assert.False(Pressed("<Keyboard>/space", jump));
+			// A key another function has is swapped: that function takes the key given up.
+			bindings.SetKeyboardFunctionInput(DataTableKeyboardFunction.ID.Ninjutsu, DataTableKeySpriteType.ID.K_Key);
+			Assert.Equal(DataTableKeySpriteType.ID.L_Key, bindings.GetInMissionKeyboardFunctionInput(DataTableKeyboardFunction.ID.Jump));
+			gm.UseInMissionInputBindings = false;
+			Assert.True(Pressed("<Keyboard>/enter", jump));
+			SaveDataOrganizer.Instance.UnloadSlotData();
+
+			AppServices.Restart();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			Engine.Frames(2);
+			GameManager.Instance.UseInMissionInputBindings = true;
+			Assert.True(Pressed("<Keyboard>/l", jump));
+			Assert.Equal(DataTableKeySpriteType.ID.K_Key, GameManager.Instance.InputBindingsManager.GetInMissionKeyboardFunctionInput(DataTableKeyboardFunction.ID.Ninjutsu));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
