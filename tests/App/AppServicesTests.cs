@@ -566,4 +566,76 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppSceneProgressTests : AppServicesTestBase
+	{
+		static void AdvanceAndWait(GameManager gm)
+		{
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			gm.AdvanceSceneProgress(null);
+			for (int i = 0; i < 300 && ui.IsInLoadingSequence; i++) Engine.Frame();
+			Engine.Frames(2);	// the chapter requested is switched to on the next update
+			ui.StartExitLoadingSequence(null, true);	// as the chapter arriving does
+			for (int i = 0; i < 300 && ui.IsInLoadingSequence; i++) Engine.Frame();
+		}
+
+		[Fact]
+		public void ASequenceRunsItsStepsInOrderBehindTheLoadingScreen()
+		{
+			AppServices.BootFresh();
+			var gm = GameManager.Instance;
+			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
+			gm.CreateSceneProgressSequence(
+				new ChapterTitleSceneProgressDatum(ChapterTitle.EntryStateId.StartFromActivityGameIntent),
+				new ChapterHomeSceneProgressDatum(ChapterHome.EntryStateId.ReturnFromMissionFailure));
+			Assert.True(gm.IsInSceneProgressSequence);
+
+			AdvanceAndWait(gm);
+			Assert.Equal("ChapterTitle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal(ChapterTitle.EntryStateId.StartFromActivityGameIntent, ChapterTitle.EntryState);
+			Assert.Equal(ChapterHome.EntryStateId.Default, ChapterHome.EntryState);
+			Assert.True(gm.IsInSceneProgressSequence);
+
+			AdvanceAndWait(gm);
+			Assert.Equal("ChapterHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal(ChapterHome.EntryStateId.ReturnFromMissionFailure, ChapterHome.EntryState);
+			Assert.False(gm.IsInSceneProgressSequence);
+			Assert.Equal(0, Engine.ErrorCount);
+
+			gm.AdvanceSceneProgress(null);	// nothing left: refused and logged
+			Assert.Equal(1, Engine.ErrorCount);
+			Assert.False(PersistentUIControllerGF.Instance.PersistentUIController.IsInLoadingSequence);
+			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
+			ChapterTitle.EntryState = ChapterTitle.EntryStateId.Default;
+		}
+
+		[Fact]
+		public void ASubSceneLoadsOnceAndIsUnloadedForTheNext()
+		{
+			AppServices.BootFresh();
+			var loader = new SubSceneLoader();
+			int completed = 0;
+			loader.OnLoadCompleteEvent.AddListener(() => completed++);
+			Assert.True(loader.RequestLoadScene("CampMap_A"));
+			Assert.True(loader.IsLoading);
+			for (int i = 0; i < 60 && loader.IsLoading; i++) Engine.Frame();
+			var first = loader.GetScene().Value;
+			Assert.True(first.isLoaded);
+			Assert.Equal("CampMap_A", first.name);
+			Assert.True(loader.RequestLoadScene("CampMap_A"));	// already there: no second load
+			Assert.False(loader.IsLoading);
+
+			Assert.True(loader.RequestLoadScene("CampMap_B", true));
+			Assert.False(loader.RequestLoadScene("CampMap_C"));	// refused while loading
+			for (int i = 0; i < 60 && loader.IsLoading; i++) Engine.Frame();
+			Assert.False(first.isLoaded);
+			Assert.Equal("CampMap_B", loader.GetScene().Value.name);
+			Assert.Equal(2, completed);
+			Assert.Equal(1, Engine.ErrorCount);	// the refused request
+
+			var second = loader.GetScene().Value;
+			loader.Dispose();
+			Engine.Frames(2);
+			Assert.False(second.isLoaded);
+		}
+	}
 }
