@@ -638,4 +638,40 @@ namespace Rensaren.Tests.App
 			Assert.False(second.isLoaded);
 		}
 	}
+	public class AppBootToTitleTests : AppServicesTestBase
+	{
+		[Fact]
+		public void ChapterBootFadesItsSplashWaitsForTheServicesAndGoesToTheLogos()
+		{
+			if (Directory.Exists(AppServices.SaveFolder))
+				Directory.Delete(AppServices.SaveFolder, true);
+			AppWorld.Boot();
+			Engine.Frame();
+			// The boot scene as the engine builds it from the scene file.
+			var root = TalkEventScene.Object("ChapterBoot", null);
+			var splash = TalkEventScene.Object("Splash", root.transform);
+			splash.AddComponent<UnityEngine.UI.Image>();
+			var fader = splash.AddComponent<UXSplashImageFader>();
+			var boot = root.AddComponent(typeof(GameManager).Assembly.GetType("ChapterBoot", true));
+			TalkEventScene.Set(boot, "m_splashImageFader", fader);
+			TalkEventScene.Set(boot, "m_NextChapter", new UnityEngine.AddressableAssets.AssetReference("ChapterLogos"));
+			splash.SetActive(true);
+			root.SetActive(true);
+
+			Engine.Frames(60);	// fading in
+			var image = splash.GetComponent<UnityEngine.UI.Image>();
+			Assert.True(image.color.a > 0f);
+			Assert.True(AppSteamManager.IsInstancedAndFullyInitialized());	// Steam answered: not signed in
+			Assert.NotEqual("ChapterLogos", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+			int frames = 0;
+			while (frames < 900 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "ChapterLogos") { Engine.Frame(); frames++; }
+			Assert.Equal("ChapterLogos", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(frames > 120);	// the splash's 3 s in and 1 s out came first
+			Assert.Equal(0f, image.color.a, 2);
+			Assert.True(GF.IsAllReady());
+			Assert.True(PersistentUIControllerGF.Instance.PersistentUIController.IsLoadingScreenActive);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
