@@ -673,5 +673,49 @@ namespace Rensaren.Tests.App
 			Assert.True(PersistentUIControllerGF.Instance.PersistentUIController.IsLoadingScreenActive);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void ChapterLogosPlaysTheRegionsLogosSetsTheFirstLanguageAndGoesToTheTitle()
+		{
+			AppServices.BootFresh();
+			AppSteamManager.CreateInstance();
+			Engine.Frame();
+			Assert.False(SaveDataOrganizer.Instance.HasPlayedBefore);
+			// The logo scene as the engine builds it from the scene file.
+			var root = TalkEventScene.Object("ChapterLogos", null);
+			root.AddComponent<RectTransform>();
+			var window = TalkEventScene.Object("ManaWindow", root.transform);
+			window.AddComponent<RectTransform>();
+			var movieObject = TalkEventScene.Object("Movie", window.transform);
+			movieObject.AddComponent<RectTransform>();
+			movieObject.AddComponent<UnityEngine.UI.AspectRatioFitter>();
+			var fitter = movieObject.AddComponent<UXJKSStandardAspectRatioFitter>();
+			var movie = movieObject.AddComponent<UnityEngine.UI.RawImage>();
+			movieObject.SetActive(true);
+			var mana = window.AddComponent<UXFullscreenManaWindow>();
+			TalkEventScene.Set(mana, "m_aspectRatioFitter", fitter);
+			TalkEventScene.Set(mana, "m_targetGraphic", movie);
+			var logos = root.AddComponent<ChapterLogos>();
+			TalkEventScene.Set(logos, "m_manaWindow", mana);
+			TalkEventScene.Set(logos, "m_nextChapter", new UnityEngine.AddressableAssets.AssetReference("ChapterTitle"));
+			window.SetActive(true);
+			root.SetActive(true);
+
+			Engine.Frames(30);
+			var slideshow = root.GetComponentInChildren<UXLogoSlideshowController>(true);
+			Assert.NotNull(slideshow);
+			Assert.StartsWith("RUNTIMEUI_LOGOSLIDESHOW_WESTERNINTERNATIONAL", slideshow.gameObject.name);	// Steam's builds show no warning logo
+			Assert.True(slideshow.IsPlaying);
+			// A first run takes the platform's language (Steam's client language; English when it has none) and keeps it.
+			Assert.True(SaveDataOrganizer.Instance.HasPlayedBefore);
+			Assert.Equal(Language.English, SaveDataOrganizer.Instance.ActiveLanguage);
+
+			int frames = 0;
+			while (frames < 900 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "ChapterTitle") { Engine.Frame(); frames++; }
+			Assert.Equal("ChapterTitle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(frames > 4 * 60);	// the rest of the 6 s slideshow played out first
+			Assert.False(slideshow.IsPlaying);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
