@@ -38,6 +38,9 @@ public sealed class TalkEventDebugMenuController
 		);
 	}
 
+	// The scene moves on by the progress sequence the chosen entry queued, as the chapters do.
+	protected override bool			HasNextChapter					{ get { return CartridgeBase<GameManager>.Instance.IsInSceneProgressSequence; } }
+
 	protected override void			DoAdvanceChapter()
 	{
 		CartridgeBase<GameManager>
