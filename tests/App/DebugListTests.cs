@@ -46,5 +46,29 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600));
 			Assert.Equal(global::App.DataTableTalkEvent.ID.Main00A, GameManager.Instance.TalkEvent.PlayID);
 		}
+			[Fact]
+		public void TheStaffRollListShowsEveryStaffRollAndPlaysTheChosenOne()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			Engine.Frames(10);
+
+			var root = TalkEventScene.Object("StaffRollDebugMenu", null);
+			root.AddComponent<Canvas>();
+			root.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+			var menu = root.AddComponent<StaffRollDebugMenuController>();
+			var panel = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("DEBUG_STAFFROLLSELECTPANEL").Result, root.transform).GetComponent<UXDStaffRollSelectPanel>();
+			TalkEventScene.Set(menu, "m_subPanels", new UXSlavePanel[] { panel });
+			TalkEventScene.Set(menu, "m_ownScene", new AssetReference("StaffRollDebugMenu"));
+			root.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => menu.IsAsyncInitComplete && panel.gameObject.activeInHierarchy, 600));
+
+			var items = panel.GetComponentsInChildren<UXJKSCommonListItem>().Where(i => i.gameObject.activeSelf).OrderBy(i => i.Index).ToArray();
+			Assert.Equal(new[] { "JPN", "ENG", "ENG_Asia", "UnitTest", "LayoutTest" }, items.Select(i => i.NameText.text));
+
+			ExecuteEvents.Execute(items[0].gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterStaffRoll", 600));
+			Assert.Equal(global::App.DataTableStaffRoll.ID.JPN, GameManager.Instance.StaffRoll.PlayID);
+		}
 	}
 }
