@@ -343,4 +343,178 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppEffectTests : AppServicesTestBase
+	{
+		[Fact]
+		public void AnEffectComesFromItsPoolAndGoesBackAfterItsTime()
+		{
+			AppWorld.Boot();
+			if (Directory.Exists(AppServices.SaveFolder))
+				Directory.Delete(AppServices.SaveFolder, true);
+			var effects = (EffectPlayer)null;
+			for (int i = 0; i < 600 && (i == 0 || !GF.IsAllReady()); i++) {
+				Engine.Frame();
+				effects = EffectPlayer.Instance;
+				// Ready before its pool is: nothing to play yet, and no fault either.
+				if (effects != null && effects.IsReady() && !effects.IsReadyToPlay())
+					Assert.Null(effects.Play(DataTableEffect.ID.EFF_STEP_GRAY));
+			}
+			for (int i = 0; i < 600 && !effects.IsReadyToPlay(); i++)
+				Engine.Frame();
+
+			// The pool hands out a waiting (inactive) object, which the caller shows.
+			var first = effects.Play(DataTableEffect.ID.EFF_STEP_GRAY);
+			Assert.False(first.activeSelf);
+			Assert.Null(effects.Play(DataTableEffect.ID.EFF_STEP_GRAY));	// the pool holds one
+			first.SetActive(true);
+			Assert.NotNull(first.GetComponent<PooledEffectController>());
+			Engine.Frames(20);	// 1/3 s of the 1/2 s
+			Assert.True(first.activeInHierarchy);
+			Engine.Frames(20);
+			Assert.False(first.activeInHierarchy);
+			Assert.Same(first, effects.Play(DataTableEffect.ID.EFF_STEP_GRAY));	// the pool's one object, back again
+			Assert.Null(effects.Play(DataTableEffect.ID.NONE));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+	public class AppPlatformTests : AppServicesTestBase
+	{
+		[Fact]
+		public void SteamSignedOutOwnsNoDlcAndTrophiesAndScreenshotsLandInTheSaveFolder()
+		{
+			AppServices.BootFresh();
+			AppSteamManager.CreateInstance();	// as ChapterBoot does; Steam is not signed in
+			Engine.Frame();
+			Assert.True(AppSteamManager.IsInstancedAndFullyInitialized());
+			var manager = PlatformSpecificGF.Instance.GenericManager;
+			Assert.IsType<SteamManager>(manager);
+			Assert.True(manager.IsSetUp);
+			Assert.True(PlatformSpecificGF.IsDLCEntitlementStateKnown);
+			Assert.False(manager.HasDLCEntitlement(DataTableDLCEntitlement.ID.SwimsuitSet_Tsumugi));
+			Assert.True(manager.HasDLCEntitlement(DataTableDLCEntitlement.ID.NONE));	// content that needs no DLC
+
+			var common = SaveDataOrganizer.Instance.CommonSaveData;
+			manager.AdvanceTrophy(DataTableTrophy.ID.DefeatXEnemiesLow, 99);
+			Assert.False(common.IsBackupTrophyReceived(DataTableTrophy.ID.DefeatXEnemiesLow));
+			manager.AdvanceTrophy(DataTableTrophy.ID.DefeatXEnemiesLow, 100);
+			manager.AdvanceTrophy(DataTableTrophy.ID.ClearCampaignNormal);
+			Assert.True(common.IsBackupTrophyReceived(DataTableTrophy.ID.DefeatXEnemiesLow));
+
+			manager.TakeScreenshot();
+			manager.TakeScreenshot();	// a second press in the same frame is dropped
+			Engine.Frames(2);
+			var shots = Directory.GetFiles(AppServices.SaveFolder, "*.png");
+			Assert.Single(shots);
+			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shots[0]).Take(4));
+
+			AppServices.Restart();
+			common = SaveDataOrganizer.Instance.CommonSaveData;
+			Assert.True(common.IsBackupTrophyReceived(DataTableTrophy.ID.DefeatXEnemiesLow));
+			Assert.True(common.IsBackupTrophyReceived(DataTableTrophy.ID.ClearCampaignNormal));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+	public class AppPersistentUITests : AppServicesTestBase
+	{
+		static void Press(string path)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 1);
+			Engine.Frame();
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 0);
+			Engine.Frame();
+		}
+
+		[Fact]
+		public void AConfirmDialogAnswersOkAndCancel()
+		{
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			var answers = new System.Collections.Generic.List<object>();
+
+			ui.ShowConfirm("Quit?", "Yes", "No", false, answers.Add);
+			Engine.Frames(60);
+			Assert.True(ui.IsConfirmOpen);
+			Assert.True(ui.IsAnyDialogOpen);
+			Press("<Gamepad>/buttonEast");	// cancel
+			Engine.Frames(60);
+			Assert.False(ui.IsConfirmOpen);
+
+			ui.ShowConfirm("Quit?", "Yes", "No", true, answers.Add);	// the positive button selected first
+			Engine.Frames(60);
+			Press("<Gamepad>/buttonSouth");	// submit
+			Engine.Frames(60);
+			Assert.Equal(new object[] { UXSubmitCancelDialog.eSelection.Negative, UXSubmitCancelDialog.eSelection.Positive }, answers);
+			Assert.False(ui.IsAnyDialogOpen);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// The texts of the help bar's shown cells, in order.
+		static string HelpBarCells(PersistentUIController ui)
+		{
+			return string.Join(" ", ui.HelpBar.GetComponentsInChildren<UXHelpBarCell>()
+				.Where(c => c.gameObject.activeSelf)
+				.Select(c => c.transform.Find("ExplanationText").GetComponent<TMPro.TextMeshProUGUI>().text));
+		}
+
+		[Fact]
+		public void TheHelpBarShowsAProfilesCellsAndADialogsWhileItIsOpen()
+		{
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			ui.ShowHelpBar(DataTableHelpBarProfile.ID.Title_SaveDataSelect);
+			Assert.True(ui.IsHelpBarVisible);
+			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
+
+			ui.ShowConfirm("Delete?", "Yes", "No");
+			Engine.Frames(60);
+			Assert.Equal("はい いいえ", HelpBarCells(ui));
+			Press("<Gamepad>/buttonEast");
+			Engine.Frames(60);
+			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
+
+			ui.IgnoreHelpBarRequests = true;
+			Assert.Null(ui.ShowHelpBar(DataTableHelpBarProfile.ID.UI_General_YesNoDialog));
+			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheLoadingScreenComesOnAndGoesOff()
+		{
+			AppServices.BootFresh();
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			bool entered = false, exited = false;
+			ui.StartEnterLoadingSequence(() => entered = true);
+			Assert.True(ui.IsInLoadingSequence);
+			for (int i = 0; i < 300 && !entered; i++) Engine.Frame();
+			Assert.True(entered);
+			Assert.True(ui.IsLoadingScreenActive);
+
+			ui.StartExitLoadingSequence(() => exited = true, true);
+			for (int i = 0; i < 300 && !exited; i++) Engine.Frame();
+			Assert.True(exited);
+			Engine.Frames(120);
+			Assert.False(ui.IsLoadingScreenActive);
+			Assert.False(ui.IsInLoadingSequence);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TextsTakeTheFontOfTheLanguageChosen()
+		{
+			AppServices.BootFresh();
+			var messageText = PersistentUIControllerGF.Instance.PersistentUIController.Confirm.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true)[0];
+			Assert.Equal("JPN_TypeA", messageText.font.name);	// Japanese keeps the fonts the UI is made with
+			GameManager.Instance.ActiveLanguage = Language.Korean;
+			SaveDataOrganizer.Instance.RequestFlushCommonData();
+
+			AppServices.Restart();
+			messageText = PersistentUIControllerGF.Instance.PersistentUIController.Confirm.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true)[0];
+			Assert.Equal("KOR_TypeA", messageText.font.name);
+			Assert.Equal("KOR_TypeA_Default", messageText.fontSharedMaterial.name);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
