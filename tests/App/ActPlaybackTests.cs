@@ -32,8 +32,13 @@ namespace Rensaren.Tests.App
 				started = true;
 				double t = playback.actTime;
 				lastTime = t;
-				// state track from 0.1, add-move track from 0.3 (1 back over 0.1 s)
+				// state track from 0.1, effect track at 0.15 (1 above the enemy), add-move track from 0.3 (1 back over 0.1 s)
 				Assert.Equal(t >= 0.1, playback.isState(ActPlaybackState.State.ArmorTypeSuper));
+				bool effect = false;
+				foreach (Transform e in WorldObjects.Instance.worldObjectRoot.transform)
+					effect |= e.gameObject.activeInHierarchy && e.GetComponent<Actor>() == null && (e.position - new Vector3(0, 1, 5)).magnitude < 0.01f;
+				if (t < 0.3)
+					Assert.Equal(t >= 0.15, effect);
 				if (t < 0.3)
 					Assert.Equal(5f, enemy.transform.position.z, 3);
 			}
