@@ -6,13 +6,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Flag = App.MissionProgress.MissionFlag;
-using Difficulty = UXHDebugMissionListItem.DifficultyIndex;
 
 namespace Rensaren.Tests.App
 {
 	// Job 11 (debug panels): the save data debug scene. ChapterDebugSaveData (created in the loaded scene)
-	// loads a slot; the mission and talk event panels' rows (their list items, bound by the panels' datums)
-	// toggle the save data's flags.
+	// loads a slot; the lamps of the mission and talk event rows (bound by the panels' datums), confirmed by
+	// the pointer, toggle the save data's flags, which a flush keeps for the next run.
 	public class DebugSaveDataPanelTests : AppServicesTestBase
 	{
 		static T Child<T>(string name, Transform parent) where T : Component
@@ -30,7 +29,7 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
-		public void MissionAndTalkEventRowsToggleTheSlotsFlagsWhichAreSaved()
+		public void RowLampsToggleTheSlotsFlagsByPointerAndTheFlagsAreSaved()
 		{
 			AppServices.BootFresh();
 			var scene = TalkEventScene.Object("DebugSaveData", null);
@@ -76,17 +75,15 @@ namespace Rensaren.Tests.App
 			var progress = org.saveData.missionProgress;
 			Assert.False(progress.IsEnabledMissionFlag(mission, Flag.HardCleared));
 
-			// Square (Hard) and triangle (VeryHard) toggle their own flag only; again clears it.
-			missionDatum.SwitchFlag(Difficulty.Hard);
+			// A lamp confirmed by the pointer toggles its own difficulty for the row's mission, and its alpha.
+			icons[1].Submit();
 			Assert.True(progress.IsEnabledMissionFlag(mission, Flag.HardCleared));
 			Assert.False(progress.IsEnabledMissionFlag(mission, Flag.NormalCleared));
-			Assert.False(progress.IsEnabledMissionFlag(mission, Flag.VeryHardCleared));
 			Assert.Equal(1f, icons[1].GetComponentInChildren<Image>().color.a);
 			Assert.Equal(0.2f, icons[2].GetComponentInChildren<Image>().color.a, 3);
-			missionDatum.SwitchFlag(Difficulty.VeryHard);
-			missionDatum.SwitchFlag(Difficulty.VeryHard);
+			icons[2].Submit();
+			icons[2].Submit();
 			Assert.False(progress.IsEnabledMissionFlag(mission, Flag.VeryHardCleared));
-			// A lamp confirmed by the pointer toggles its own difficulty for the row's mission.
 			icons[0].Submit();
 			Assert.True(progress.IsEnabledMissionFlag(mission, Flag.NormalCleared));
 
