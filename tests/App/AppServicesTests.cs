@@ -517,4 +517,161 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
+	public class AppInputBindingTests : AppServicesTestBase
+	{
+		static bool Pressed(string path, Rensaren.GameFrame.Cartridge.GFCInput.ButtonType button)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 1);
+			Engine.Frame();
+			bool down = Rensaren.GameFrame.Cartridge.GFCInput.Instance.ButtonDown(button);
+			UnityEngine.InputSystem.InputSystem.SetControl(path, 0);
+			Engine.Frame();
+			return down;
+		}
+
+		[Fact]
+		public void AKeyboardRebindingChangesWhatGfcInputReadsInAMissionAndIsKept()
+		{
+			const Rensaren.GameFrame.Cartridge.GFCInput.ButtonType jump = Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Button01;
+			AppServices.BootFresh();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			var gm = GameManager.Instance;
+			var bindings = gm.InputBindingsManager;
+			for (int i = 0; i < 10 && !bindings.IsInitialized; i++) Engine.Frame();
+			Assert.True(bindings.IsInitialized);
+
+			// Menus read their own keys, missions the player's.
+			Assert.True(Pressed("<Keyboard>/enter", jump));
+			Assert.False(Pressed("<Keyboard>/space", jump));
+			gm.UseInMissionInputBindings = true;
+			Assert.True(Pressed("<Keyboard>/space", jump));
+
+			bindings.SetKeyboardFunctionInput(DataTableKeyboardFunction.ID.Jump, DataTableKeySpriteType.ID.K_Key);
+			gm.RequestReapplyInputBindings();
+			Assert.True(Pressed("<Keyboard>/k", jump));
+			Assert.False(Pressed("<Keyboard>/space", jump));
+			// A key another function has is swapped: that function takes the key given up.
+			bindings.SetKeyboardFunctionInput(DataTableKeyboardFunction.ID.Ninjutsu, DataTableKeySpriteType.ID.K_Key);
+			Assert.Equal(DataTableKeySpriteType.ID.L_Key, bindings.GetInMissionKeyboardFunctionInput(DataTableKeyboardFunction.ID.Jump));
+			gm.UseInMissionInputBindings = false;
+			Assert.True(Pressed("<Keyboard>/enter", jump));
+			SaveDataOrganizer.Instance.UnloadSlotData();
+
+			AppServices.Restart();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			Engine.Frames(2);
+			GameManager.Instance.UseInMissionInputBindings = true;
+			Assert.True(Pressed("<Keyboard>/l", jump));
+			Assert.Equal(DataTableKeySpriteType.ID.K_Key, GameManager.Instance.InputBindingsManager.GetInMissionKeyboardFunctionInput(DataTableKeyboardFunction.ID.Ninjutsu));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+	public class AppSceneProgressTests : AppServicesTestBase
+	{
+		static void AdvanceAndWait(GameManager gm)
+		{
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			gm.AdvanceSceneProgress(null);
+			for (int i = 0; i < 300 && ui.IsInLoadingSequence; i++) Engine.Frame();
+			Engine.Frames(2);	// the chapter requested is switched to on the next update
+			ui.StartExitLoadingSequence(null, true);	// as the chapter arriving does
+			for (int i = 0; i < 300 && ui.IsInLoadingSequence; i++) Engine.Frame();
+		}
+
+		[Fact]
+		public void ASequenceRunsItsStepsInOrderBehindTheLoadingScreen()
+		{
+			AppServices.BootFresh();
+			var gm = GameManager.Instance;
+			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
+			gm.CreateSceneProgressSequence(
+				new ChapterTitleSceneProgressDatum(ChapterTitle.EntryStateId.StartFromActivityGameIntent),
+				new ChapterHomeSceneProgressDatum(ChapterHome.EntryStateId.ReturnFromMissionFailure));
+			Assert.True(gm.IsInSceneProgressSequence);
+
+			AdvanceAndWait(gm);
+			Assert.Equal("ChapterTitle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal(ChapterTitle.EntryStateId.StartFromActivityGameIntent, ChapterTitle.EntryState);
+			Assert.Equal(ChapterHome.EntryStateId.Default, ChapterHome.EntryState);
+			Assert.True(gm.IsInSceneProgressSequence);
+
+			AdvanceAndWait(gm);
+			Assert.Equal("ChapterHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal(ChapterHome.EntryStateId.ReturnFromMissionFailure, ChapterHome.EntryState);
+			Assert.False(gm.IsInSceneProgressSequence);
+			Assert.Equal(0, Engine.ErrorCount);
+
+			gm.AdvanceSceneProgress(null);	// nothing left: refused and logged
+			Assert.Equal(1, Engine.ErrorCount);
+			Assert.False(PersistentUIControllerGF.Instance.PersistentUIController.IsInLoadingSequence);
+			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
+			ChapterTitle.EntryState = ChapterTitle.EntryStateId.Default;
+		}
+
+		[Fact]
+		public void ASubSceneLoadsOnceAndIsUnloadedForTheNext()
+		{
+			AppServices.BootFresh();
+			var loader = new SubSceneLoader();
+			int completed = 0;
+			loader.OnLoadCompleteEvent.AddListener(() => completed++);
+			Assert.True(loader.RequestLoadScene("CampMap_A"));
+			Assert.True(loader.IsLoading);
+			for (int i = 0; i < 60 && loader.IsLoading; i++) Engine.Frame();
+			var first = loader.GetScene().Value;
+			Assert.True(first.isLoaded);
+			Assert.Equal("CampMap_A", first.name);
+			Assert.True(loader.RequestLoadScene("CampMap_A"));	// already there: no second load
+			Assert.False(loader.IsLoading);
+
+			Assert.True(loader.RequestLoadScene("CampMap_B", true));
+			Assert.False(loader.RequestLoadScene("CampMap_C"));	// refused while loading
+			for (int i = 0; i < 60 && loader.IsLoading; i++) Engine.Frame();
+			Assert.False(first.isLoaded);
+			Assert.Equal("CampMap_B", loader.GetScene().Value.name);
+			Assert.Equal(2, completed);
+			Assert.Equal(1, Engine.ErrorCount);	// the refused request
+
+			var second = loader.GetScene().Value;
+			loader.Dispose();
+			Engine.Frames(2);
+			Assert.False(second.isLoaded);
+		}
+	}
+	public class AppBootToTitleTests : AppServicesTestBase
+	{
+		[Fact]
+		public void ChapterBootFadesItsSplashWaitsForTheServicesAndGoesToTheLogos()
+		{
+			if (Directory.Exists(AppServices.SaveFolder))
+				Directory.Delete(AppServices.SaveFolder, true);
+			AppWorld.Boot();
+			Engine.Frame();
+			// The boot scene as the engine builds it from the scene file.
+			var root = TalkEventScene.Object("ChapterBoot", null);
+			var splash = TalkEventScene.Object("Splash", root.transform);
+			splash.AddComponent<UnityEngine.UI.Image>();
+			var fader = splash.AddComponent<UXSplashImageFader>();
+			var boot = root.AddComponent(typeof(GameManager).Assembly.GetType("ChapterBoot", true));
+			TalkEventScene.Set(boot, "m_splashImageFader", fader);
+			TalkEventScene.Set(boot, "m_NextChapter", new UnityEngine.AddressableAssets.AssetReference("ChapterLogos"));
+			splash.SetActive(true);
+			root.SetActive(true);
+
+			Engine.Frames(60);	// fading in
+			var image = splash.GetComponent<UnityEngine.UI.Image>();
+			Assert.True(image.color.a > 0f);
+			Assert.True(AppSteamManager.IsInstancedAndFullyInitialized());	// Steam answered: not signed in
+			Assert.NotEqual("ChapterLogos", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+			int frames = 0;
+			while (frames < 900 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "ChapterLogos") { Engine.Frame(); frames++; }
+			Assert.Equal("ChapterLogos", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(frames > 120);	// the splash's 3 s in and 1 s out came first
+			Assert.Equal(0f, image.color.a, 2);
+			Assert.True(GF.IsAllReady());
+			Assert.True(PersistentUIControllerGF.Instance.PersistentUIController.IsLoadingScreenActive);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
 }
