@@ -33,13 +33,13 @@ namespace Rensaren.Tests.App
 		}
 
 		// A list panel's grid scroll area: scroll rect, viewport, content and the row template.
-		static void GridArea(Component panel, Transform template)
+		static void GridArea(Component panel, Transform template, int rowsShown)
 		{
 			var area = Ui("ScrollArea", panel.transform);
-			((RectTransform)area.transform).sizeDelta = new Vector2(800, 600);
+			((RectTransform)area.transform).sizeDelta = new Vector2(800, 100 * rowsShown);
 			var scroll = area.AddComponent<ScrollRect>();
 			var viewport = Ui("Viewport", area.transform);
-			((RectTransform)viewport.transform).sizeDelta = new Vector2(800, 600);
+			((RectTransform)viewport.transform).sizeDelta = new Vector2(800, 100 * rowsShown);
 			var content = Ui("Content", viewport.transform);
 			scroll.viewport = (RectTransform)viewport.transform;
 			scroll.content = (RectTransform)content.transform;
@@ -81,7 +81,7 @@ namespace Rensaren.Tests.App
 				Lamp<UXHDebugMissionSelectableIcon>("Hard", row.transform),
 				Lamp<UXHDebugMissionSelectableIcon>("VeryHard", row.transform) });
 			TalkEventScene.Set(item, "m_selectedFrameRoot", Ui("Frame", row.transform).transform);
-			GridArea(mission, row.transform);
+			GridArea(mission, row.transform, 6);
 
 			// Talk event progress: rows with a name and the watched lamp, and a back button.
 			var talk = Add<UXDebugTalkEventProgressPanel>("TalkEventProgressPanel", root.transform);
@@ -92,7 +92,7 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Set(talkItem, "m_nameText", Add<TextMeshProUGUI>("Name", talkRow.transform));
 			TalkEventScene.Set(talkItem, "m_selectableIcon", Lamp<UXHDebugTalkEventSelectableIcon>("Watched", talkRow.transform));
 			TalkEventScene.Set(talkItem, "m_selectedFrameRoot", Ui("Frame", talkRow.transform).transform);
-			GridArea(talk, talkRow.transform);
+			GridArea(talk, talkRow.transform, 6);
 
 			foreach (var panel in new UXSlavePanel[] { top, mission, talk })
 				TalkEventScene.Set(panel, "m_masterPanel", master);
@@ -120,10 +120,10 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugMissionProgressPanel, 300));
 			Engine.Frames(10);
 
-			// The first row is the mission first in the table's order; the submit that opened the panel is
-			// not taken as a toggle, the next ones are: south Normal, west Hard, north VeryHard.
-			var table = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
-			var first = DataTableMission.ID.MISSION_0001;
+			// The first row (the mission first in the table's order) is selected; the submit that opened the
+			// panel is not taken as a toggle, the next ones are: south Normal, west Hard, north VeryHard.
+			var firstRow = System.Array.Find(master.CurrentPanel.GetComponentsInChildren<UXHDebugMissionListItem>(), i => i.Index == 0);
+			var first = (DataTableMission.ID)System.Enum.Parse(typeof(DataTableMission.ID), firstRow.NameText.text);
 			var progress = org.saveData.missionProgress;
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.False(progress.IsEnabledMissionFlag(first, Flag.NormalCleared));
@@ -141,20 +141,21 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
 			Engine.Frames(10);
 
-			// The second button opens the talk event panel, rows in the table's index order; down selects
-			// the second row, whose watched flag south toggles (again, not on the submit that opened it).
+			// The second button opens the talk event panel, rows in the table's index order (two shown); down
+			// selects the second row, whose watched flag south toggles (again, not on the submit that opened it).
 			top.GetComponentsInChildren<UXMutableButton>()[1].Submit();
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugTalkEventProgressPanel, 300));
 			Engine.Frames(10);
 			var names = master.CurrentPanel.GetComponentsInChildren<UXHDebugTalkEventListItem>();
 			Assert.Contains(names, i => i.NameText.text == "1: Main00A (ミッション00 開始)");
+			Assert.Contains(names, i => i.NameText.text == "2: Main01A (ミッション01 開始)");
 			var talkProgress = org.saveData.talkEventProgress;
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			TalkEventScene.Press("<Gamepad>/dpad/down");
-			Assert.False(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A));
+			Assert.False(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main01A));
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A));
-			Assert.False(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main27A));
+			Assert.True(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main01A));
+			Assert.False(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A));
 			TalkEventScene.Press("<Gamepad>/buttonEast");
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
 			Assert.Equal(0, Engine.ErrorCount);
