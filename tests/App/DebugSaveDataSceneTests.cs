@@ -158,6 +158,16 @@ namespace Rensaren.Tests.App
 			Assert.False(talkProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A));
 			TalkEventScene.Press("<Gamepad>/buttonEast");
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
+			Engine.Frames(10);
+
+			// Opened again, the mission panel again lets the opening submit pass without a toggle.
+			top.GetComponentInChildren<UXMutableButton>().Submit();
+			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugMissionProgressPanel, 300));
+			Engine.Frames(10);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(progress.IsEnabledMissionFlag(first, Flag.NormalCleared));
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.False(progress.IsEnabledMissionFlag(first, Flag.NormalCleared));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
