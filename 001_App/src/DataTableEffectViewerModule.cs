@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using App;
 using App.Core;
 using UnityEngine;
+using System.Linq;
 
 public sealed class DataTableEffectViewerModule : DataTableEffectBaseViewerModule
 {
@@ -16,7 +17,9 @@ public sealed class DataTableEffectViewerModule : DataTableEffectBaseViewerModul
         if (null != m_currentEffect)
         {
             EffectPool.RequestRecallTarget(m_currentEffect);
+            m_currentEffect = null;
         }
+        CurrentID = Table.IndexToID(_nIdx);
     }
 
     void CheckOutEffectAsCurrent(DataTableEffect.ID _eEffectId)
@@ -97,6 +100,8 @@ public sealed class DataTableEffectViewerModule : DataTableEffectBaseViewerModul
     {
         await base.Init();
 
+        // One of each of the table's effects, to check out as each is chosen.
+        EffectPool.RequestLoadObjects(Table.dictionary().Keys.Where(_eID => DataTableEffect.ID.NONE != _eID).Select(_eID => (_eID, 1)).ToArray());
         await UniTask.WaitUntil(() => false == EffectPool.IsLoading);
 
         return true;

@@ -97,6 +97,10 @@ namespace App
 
 		private void MoveSnapshot(bool _bAdvance)
 		{
+			// Steps round the table's rows, past NONE at index 0.
+			int nCount = m_seSnapshotTable.Count - 1;
+			int nIdx = (m_seSnapshotTable.GetIndex(m_eCurrentSESnapshotID) - 1 + (_bAdvance ? 1 : nCount - 1)) % nCount + 1;
+			SetSESnapshot(m_seSnapshotTable.IndexToID(nIdx));
 		}
 
 		private void AdvanceSnapshot()
@@ -163,6 +167,9 @@ namespace App
 
 		private void MoveSelectorName(bool _bAdvance)
 		{
+			int nCount = m_selectorNameTable.Count - 1;
+			int nIdx = (m_selectorNameTable.GetIndex(m_eCurrentSelectorNameID) - 1 + (_bAdvance ? 1 : nCount - 1)) % nCount + 1;
+			SetSelectorName(m_selectorNameTable.IndexToID(nIdx));
 		}
 
 		private void AdvanceSelectorName()
@@ -198,6 +205,14 @@ namespace App
 
 		private void MoveSelectorLabel(bool _bAdvance)
 		{
+			// Steps round the labels of the current selector name; from none set, to the first or last.
+			if (!m_labelsInNameDictionary.TryGetValue(m_eCurrentSelectorNameID, out var labels))
+			{
+				return;
+			}
+			int nIdx = labels.IndexOf(m_eCurrentSelectorLabelID);
+			nIdx = nIdx < 0 ? (_bAdvance ? 0 : labels.Count - 1) : (nIdx + (_bAdvance ? 1 : labels.Count - 1)) % labels.Count;
+			SetSelectorLabel(labels[nIdx]);
 		}
 
 		private void AdvanceSelectorLabel()
@@ -228,6 +243,7 @@ namespace App
 
 		protected override void OnSelectIndex(int _nIdx)
 		{
+			CurrentID = Table.IndexToID(_nIdx);
 		}
 
 		/// <summary>
