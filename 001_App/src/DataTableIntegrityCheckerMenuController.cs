@@ -54,7 +54,16 @@ public sealed class DataTableIntegrityCheckerMenuController : MenuSceneControlle
         
         try
         {
-            // do nothing here
+            // Every registered table: each row's ID is the CRC32 of its name.
+            var register = await UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<App.Core.DataTableRegister>("BUILTINSCO_DATATABLEREGISTER").WithCancellation(_cancellationToken);
+            foreach (var tableReference in System.Linq.Enumerable.Concat(register.builtinTables, register.bundleTables))
+            {
+                var table = await UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<Rensaren.Tool.DataTable.DataTableScriptableObject>(tableReference).WithCancellation(_cancellationToken);
+                for (int i = 0; i < table.GetDataCount(); i++)
+                {
+                    Rensaren.Core.ExceptionCheck.Expected(Rensaren.Core.CRC32.ComputeIntWithCheck(table.GetKeyStringFromIndex(i)) == table.GetKeyFromIndex(i), "{0}: ID {1} is not the CRC32 of its name", table.name, table.GetKeyStringFromIndex(i));
+                }
+            }
         }
         finally
         {
