@@ -565,6 +565,39 @@ namespace Rensaren.Tests.App
 			Assert.Equal(DataTableKeySpriteType.ID.K_Key, GameManager.Instance.InputBindingsManager.GetInMissionKeyboardFunctionInput(DataTableKeyboardFunction.ID.Ninjutsu));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void APadPresetChangesWhatGfcInputReadsInAMissionOnlyAndIsKept()
+		{
+			const Rensaren.GameFrame.Cartridge.GFCInput.ButtonType jump = Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Button01;
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(0);
+			var gm = GameManager.Instance;
+			for (int i = 0; i < 10 && !gm.InputBindingsManager.IsInitialized; i++) Engine.Frame();
+			Assert.True(gm.InputBindingsManager.IsInitialized);
+
+			// Preset B swaps Cross and Circle: in a mission jump moves to Circle; the keyboard keeps its key.
+			org.saveData.optionsData.ActiveControllerPreset = OptionsData.ControllerPreset.B;
+			gm.UseInMissionInputBindings = true;
+			Assert.True(Pressed("<Gamepad>/buttonEast", jump));
+			Assert.False(Pressed("<Gamepad>/buttonSouth", jump));
+			Assert.True(Pressed("<Keyboard>/space", jump));
+			Assert.Equal(DataTableHelpBarDefaultKeyType.ID.ButtonCircle, gm.CorrectGamePadKeyTypeIDForSavedPreset(DataTableHelpBarDefaultKeyType.ID.ButtonCross));
+			// Menus keep preset A.
+			gm.UseInMissionInputBindings = false;
+			Assert.True(Pressed("<Gamepad>/buttonSouth", jump));
+			org.RequestFlushLoadedSlotData();
+			org.UnloadSlotData();
+
+			AppServices.Restart();
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			Engine.Frames(2);
+			GameManager.Instance.UseInMissionInputBindings = true;
+			Assert.True(Pressed("<Gamepad>/buttonEast", jump));
+			Assert.False(Pressed("<Gamepad>/buttonSouth", jump));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 	public class AppSceneProgressTests : AppServicesTestBase
 	{
