@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using App;
+using App.Core;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Still = App.DataTableTalkEventStill.ID;
+
+namespace Rensaren.Tests.App
+{
+	// Job 6 (album), part: the album's fullscreen still window (a pop-up of the camp's album panel),
+	// created with the stills the album lists.
+	public class AlbumStillWindowTests : AppServicesTestBase
+	{
+		[Fact]
+		public void AStillOpensMarkedViewedTheRingStepsToTheNextAndAnUnlistedStillIsRefused()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(1);
+			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
+
+			var root = new GameObject("AlbumStillWindow", typeof(RectTransform));
+			root.SetActive(false);
+			var window = root.AddComponent<UXHAlbumFullscreenImageWindow>();
+			root.AddComponent<UXRingInputController>();	// the ring's input, on the window's object
+			var imageObject = new GameObject("Image", typeof(RectTransform));
+			imageObject.transform.SetParent(root.transform, false);
+			imageObject.AddComponent<Image>();
+			TalkEventScene.Set(window, "m_image", imageObject.AddComponent<UXBufferedAddressableSpriteImage>());
+			window.Create(new List<Still> { Still.Still_000, Still.Still_001 });
+			root.SetActive(true);
+			Engine.Frames(5);
+
+			// Creating selects the first still without marking it viewed.
+			var ui = org.saveData.uiData;
+			Assert.Equal(Still.Still_000, window.SelectedStillID);
+			Assert.False(ui.IsStillViewed(Still.Still_000));
+
+			// Opened on the second still, that one is viewed; down steps round the ring to the first,
+			// now viewed as the window is open.
+			object result = null;
+			bool closed = false;
+			window.PopUpForStillID(Still.Still_001, r => { closed = true; result = r; });
+			Assert.True(TalkEventScene.Until(() => window.State == UXCommonBase.eState.Showing, 120));
+			Assert.Equal(Still.Still_001, window.SelectedStillID);
+			Assert.True(ui.IsStillViewed(Still.Still_001));
+			Assert.False(ui.IsStillViewed(Still.Still_000));
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			Assert.True(TalkEventScene.Until(() => window.SelectedStillID == Still.Still_000, 30));
+			Assert.True(ui.IsStillViewed(Still.Still_000));
+
+			// Cancel closes it with a negative answer.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => closed, 120));
+			Assert.Equal(UXSubmitCancelDialog.eSelection.Negative, result);
+			Assert.False(window.IsOpen);
+			Assert.Equal(0, Engine.ErrorCount);
+
+			// A still the window does not list is refused: the callback answers at once, nothing opens.
+			closed = false;
+			window.PopUpForStillID(Still.Still_002, r => closed = true);
+			Assert.True(closed);
+			Engine.Frames(5);
+			Assert.False(window.IsOpen);
+			Assert.False(ui.IsStillViewed(Still.Still_002));
+			Assert.Equal(1, Engine.ErrorCount);
+		}
+	}
+}
