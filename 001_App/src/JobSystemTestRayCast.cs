@@ -4,7 +4,7 @@ using UnityEngine;
 using C = UnityEngine.Color;
 using App;
 
-internal class JobSystemTestRayCast : LauncherCartridgeBase<JobSystemTest> {
+internal class JobSystemTestRayCast : LauncherCartridgeBase<JobSystemTestRayCast> {
     const int kTestCount = 2;
     /// <summary>
     /// このテスト上で扱うコリジョンが持つジオメトリ数の上限

@@ -1,0 +1,99 @@
+using System;
+using App.Core;
+using StandIn;
+using Unity.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Rensaren.Tests.App
+{
+	// Job 8: the test scenes' controllers, each created in its scene as the engine would.
+	public class TestSceneTests
+	{
+		static Component Create(string typeName, string name)
+		{
+			var go = TalkEventScene.Object(name, null);
+			var c = go.AddComponent(Type.GetType(typeName, true));
+			return c;
+		}
+
+		[Fact]
+		public void TheEaseTestPingPongsBetweenItsTwoPoints()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var call = (callTest)Create("callTest, App", "EaseTest");
+			call.ease = Rensaren.Core.Tweening.EaseType.Linear;
+			call.m_duration = 0.5f;
+			call.startpos = Vector3.zero;
+			call.endpos = Vector3.forward * 2;
+			call.gameObject.SetActive(true);
+
+			// Out to the end point over the duration, back to the start over the next, on the line between.
+			float last = -1;
+			bool top = false, fell = false;
+			for (int i = 0; i < 120 && call.m_time < 1f; i++)
+			{
+				Engine.Frame();
+				var p = call.transform.position;
+				Assert.Equal(0f, p.x);
+				Assert.Equal(0f, p.y);
+				Assert.InRange(p.z, 0f, 2f + 1e-4f);
+				if (!top) { Assert.True(p.z >= last); top = p.z >= 2f - 1e-4f; }
+				else { Assert.True(p.z <= last); fell |= p.z < last; }
+				last = p.z;
+			}
+			Assert.True(top);
+			Assert.True(fell);
+			Assert.True(last < 0.2f);
+		}
+
+		[Fact]
+		public void TheSoundObjectPlaysItsSEEveryPeriodAndHopsThenSinks()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			Engine.Frames(10);
+			var sound = Create("App.SoundObjectTest, App", "SoundObject");
+			sound.transform.position = new Vector3(3, 0, 0);
+			TalkEventScene.Set(sound, "seid", global::App.DataTableSE.ID.SE_HIT_SMALL);
+			TalkEventScene.Set(sound, "seTimer", 2f);
+			sound.gameObject.SetActive(true);
+
+			var se = SoundPlayerGF.Instance;
+			Assert.True(TalkEventScene.Until(() => se.IsPlayingSEFromTableID(global::App.DataTableSE.ID.SE_HIT_SMALL), 200));
+			Assert.Equal(3f, sound.transform.position.x);
+			Assert.Equal(1f - Time.deltaTime, sound.transform.position.y, 4);	// lifted one unit, then sinking from the same frame
+			Engine.Frames(10);
+			var y = sound.transform.position.y;
+			Assert.True(y < 1f && y > 0f);
+			Assert.True(TalkEventScene.Until(() => sound.transform.position.y == 0f, 120));
+			// The next period plays it again.
+			Assert.True(TalkEventScene.Until(() => se.IsPlayingSEFromTableID(global::App.DataTableSE.ID.SE_HIT_SMALL), 200));
+			Assert.Equal(3f, sound.transform.position.x);
+			Assert.Equal(1f - Time.deltaTime, sound.transform.position.y, 4);	// lifted one unit, then sinking from the same frame
+		}
+
+		[Fact]
+		public void TheJobTestsMoveTheirPositionsByJobAndCastTheirSpheresInOneBatch()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var jobs = Create("App.JobSystemTest, App", "JobSystemTest");
+			var ray = Create("JobSystemTestRayCast, App", "JobSystemTestRayCast");
+			TalkEventScene.Set(jobs, "execJobSystem", true);
+			jobs.gameObject.SetActive(true);
+			ray.gameObject.SetActive(true);
+			Engine.Frames(11);
+
+			// Ten completed jobs: every position is ten frames of its velocity (ten units a second) up.
+			var position = (NativeArray<Vector3>)jobs.GetType().GetField("position", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(jobs);
+			Assert.Equal(10 * 10 * Time.deltaTime, position[0].y, 3);
+			Assert.Equal(position[0], position[position.Length - 1]);
+			Assert.Equal(0, Engine.ErrorCount);
+			UnityEngine.Object.Destroy(jobs.gameObject);
+			UnityEngine.Object.Destroy(ray.gameObject);
+			Engine.Frames(2);
+		}
+	}
+}
