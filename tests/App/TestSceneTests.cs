@@ -95,5 +95,44 @@ namespace Rensaren.Tests.App
 			UnityEngine.Object.Destroy(ray.gameObject);
 			Engine.Frames(2);
 		}
+
+		static void Press(string control)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(control, 1);
+			Engine.Frames(2);
+			UnityEngine.InputSystem.InputSystem.SetControl(control, 0);
+			Engine.Frames(2);
+		}
+
+		[Fact]
+		public void TheEffectPoolDemoLoadsChecksOutGrowsAndRecallsByPad()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var demo = Create("EffectPoolTestDemoController, App", "EffectPoolTest");
+			var checkedOut = new GameObject("CheckedOut").transform;
+			TalkEventScene.Set(demo, "m_checkedOutEffectParent", checkedOut);
+			demo.gameObject.SetActive(true);
+			var pool = demo.transform;
+
+			// Five of the table's second row and three of its third, loaded under the demo.
+			Assert.True(TalkEventScene.Until(() => pool.childCount == 8, 300));
+			Engine.Frames(5);
+
+			// L1 checks out two of the edit effect; the left stick press recalls the oldest.
+			Press("<Gamepad>/leftShoulder");
+			Assert.Equal(2, checkedOut.childCount);
+			Assert.All(new[] { checkedOut.GetChild(0), checkedOut.GetChild(1) }, t => Assert.StartsWith("EFFECT_EFF_STEP_GRAY", t.name));
+			Press("<Gamepad>/leftStickPress");
+			Assert.Equal(1, checkedOut.childCount);
+			Assert.Equal(7, pool.childCount);
+
+			// West grows the edit effect to six; up recalls every one.
+			Press("<Gamepad>/buttonWest");
+			Assert.True(TalkEventScene.Until(() => pool.childCount == 8, 300));
+			Press("<Gamepad>/dpad/up");
+			Assert.Equal(0, checkedOut.childCount);
+			Assert.Equal(9, pool.childCount);
+		}
 	}
 }
