@@ -3,14 +3,13 @@ using App;
 using App.Core;
 using StandIn;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Still = App.DataTableTalkEventStill.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Job 6 (album), part: the album's fullscreen still window (a pop-up of the camp's album panel),
-	// created with the stills the album lists.
+	// Job 6 (album), part: the album's fullscreen still window (a pop-up the camp's album panel loads
+	// from its prefab), created with the stills the album lists.
 	public class AlbumStillWindowTests : AppServicesTestBase
 	{
 		[Fact]
@@ -21,16 +20,13 @@ namespace Rensaren.Tests.App
 			org.LoadSlotData(1);
 			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
 
-			var root = new GameObject("AlbumStillWindow", typeof(RectTransform));
-			root.SetActive(false);
-			var window = root.AddComponent<UXHAlbumFullscreenImageWindow>();
-			root.AddComponent<UXRingInputController>();	// the ring's input, on the window's object
-			var imageObject = new GameObject("Image", typeof(RectTransform));
-			imageObject.transform.SetParent(root.transform, false);
-			imageObject.AddComponent<Image>();
-			TalkEventScene.Set(window, "m_image", imageObject.AddComponent<UXBufferedAddressableSpriteImage>());
+			// Loaded from its prefab by App's loader (inactive, as the album panel does), then created with
+			// the album's stills.
+			var loader = new ComponentInstanceSingleAssetLoader<UXHAlbumFullscreenImageWindow>();
+			loader.LoadAssetAtAddress("UI_ALBUMFULLSCREENIMAGEWINDOW", null, false, true, true);
+			Assert.True(TalkEventScene.Until(() => !loader.IsLoading, 120));
+			var window = loader.Instance;
 			window.Create(new List<Still> { Still.Still_000, Still.Still_001 });
-			root.SetActive(true);
 			Engine.Frames(5);
 
 			// Creating selects the first still without marking it viewed.
