@@ -121,7 +121,7 @@ namespace Rensaren.Tests.App
 			Engine.Frames(10);
 
 			// The first row (the mission first in the table's order) is selected; the submit that opened the
-			// panel is not taken as a toggle, the next ones are: south Normal, west Hard, north VeryHard.
+			// panel (the first south) is not taken as a toggle, the next ones are: south Normal, west Hard, north VeryHard.
 			var firstRow = System.Array.Find(master.CurrentPanel.GetComponentsInChildren<UXHDebugMissionListItem>(), i => i.Index == 0);
 			var first = (DataTableMission.ID)System.Enum.Parse(typeof(DataTableMission.ID), firstRow.NameText.text);
 			var progress = org.saveData.missionProgress;
@@ -141,8 +141,8 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
 			Engine.Frames(10);
 
-			// The second button opens the talk event panel, rows in the table's index order (two shown); down
-			// selects the second row, whose watched flag south toggles (again, not on the submit that opened it).
+			// The second button opens the talk event panel, rows in the table's index order (six shown); down
+			// selects the second row, whose watched flag south toggles (again, not the first south after opening).
 			top.GetComponentsInChildren<UXMutableButton>()[1].Submit();
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugTalkEventProgressPanel, 300));
 			Engine.Frames(10);
