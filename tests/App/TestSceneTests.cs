@@ -134,5 +134,46 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, checkedOut.childCount);
 			Assert.Equal(9, pool.childCount);
 		}
+
+		[Fact]
+		public void TheMovieTestPopsUpTheLogoMovieOnAnyButtonAndClosesWhenItEnds()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			Engine.Frames(10);
+			// The test scene: its panel with the fullscreen movie window, as in the logo scene.
+			var root = TalkEventScene.Object("ManaTest", null);
+			root.AddComponent<Canvas>();
+			root.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+			var window = TalkEventScene.Object("ManaWindow", root.transform);
+			window.AddComponent<RectTransform>();
+			var movieObject = TalkEventScene.Object("Movie", window.transform);
+			movieObject.AddComponent<RectTransform>();
+			movieObject.AddComponent<UnityEngine.UI.AspectRatioFitter>();
+			var fitter = movieObject.AddComponent<UXJKSStandardAspectRatioFitter>();
+			var movie = movieObject.AddComponent<UnityEngine.UI.RawImage>();
+			movieObject.SetActive(true);
+			var mana = window.AddComponent<UXFullscreenManaWindow>();
+			TalkEventScene.Set(mana, "m_aspectRatioFitter", fitter);
+			TalkEventScene.Set(mana, "m_targetGraphic", movie);
+			var test = root.AddComponent<ManaTestController>();
+			TalkEventScene.Set(test, "m_manaWindow", mana);
+			window.SetActive(true);
+			root.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => mana.IsCreated, 300));
+			Engine.Frames(10);
+			Assert.False(mana.IsOpen);
+
+			// Any button pops the window up over the hidden help bar with the movie playing; it closes by itself at the end.
+			var ui = PersistentUIControllerGF.ObjectInstance;
+			Assert.True(ui.IsHelpBarVisible);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/buttonSouth", 1);
+			Assert.True(TalkEventScene.Until(() => mana.IsOpen, 10));
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/buttonSouth", 0);
+			Assert.False(ui.IsHelpBarVisible);
+			Assert.True(TalkEventScene.Until(() => !mana.IsOpen, 300));
+			Assert.True(ui.IsHelpBarVisible);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
