@@ -175,5 +175,29 @@ namespace Rensaren.Tests.App
 			Assert.True(ui.IsHelpBarVisible);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void TheStageLoadingTestListsEveryStage()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var root = TalkEventScene.Object("TestLoadStages", null);
+			root.AddComponent<Canvas>();
+			var sections = new GameObject("SelectStageSection");
+			sections.transform.SetParent(root.transform, false);
+			var loader = root.AddComponent<TestLoadStages>();
+			TalkEventScene.Set(loader, "selectStageSectionObj", sections);
+			root.SetActive(true);
+
+			// The debug list of every stage row, in the table's order; the section picker stays hidden.
+			Assert.True(TalkEventScene.Until(() => root.GetComponentInChildren<SimpleMenu>() != null, 60));
+			var menu = root.GetComponentInChildren<SimpleMenu>();
+			var list = menu.GetComponentInChildren<UnityEngine.UI.VerticalLayoutGroup>().transform;
+			Engine.Frames(2);
+			Assert.False(sections.activeSelf);
+			Assert.Equal(new[] { "NONE", "STAGE_0010", "STAGE_0020" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, list.childCount), i => list.GetChild(i).GetComponentInChildren<TMPro.TextMeshProUGUI>().text)));
+			Assert.False(menu.isEnd());
+
+		}
 	}
 }
