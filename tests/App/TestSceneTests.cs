@@ -195,7 +195,7 @@ namespace Rensaren.Tests.App
 			var list = menu.GetComponentInChildren<UnityEngine.UI.VerticalLayoutGroup>().transform;
 			Engine.Frames(2);
 			Assert.False(sections.activeSelf);
-			Assert.Equal(new[] { "NONE", "STAGE_0010", "STAGE_0020" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, list.childCount), i => list.GetChild(i).GetComponentInChildren<TMPro.TextMeshProUGUI>().text)));
+			Assert.Equal(new[] { "STAGE_0010" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, list.childCount), i => list.GetChild(i).GetComponentInChildren<TMPro.TextMeshProUGUI>().text)));
 			Assert.False(menu.isEnd());
 
 		}
