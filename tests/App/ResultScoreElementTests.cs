@@ -77,5 +77,34 @@ namespace Rensaren.Tests.App
 			}
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// The result screen's skip (OK during the roll): the roll ends at once, even a better rank
+		// goes straight to the last state, the count-up sound stops and completion is reported.
+		[Fact]
+		public void SkippingMidRollEndsTheRollAndGoesToTheLastStateWithoutTheBadge()
+		{
+			AppServices.BootFresh();
+			var sound = SoundPlayerGF.Instance;
+			var element = Element();
+			var entered = new List<int>();
+			element.GetComponent<Animator>().GetBehaviours<AnimatorStateMachineBehaviour>()[0].AsmOnStateEnterEvent.AddListener((a, info, l) => entered.Add(info.fullPathHash));
+			bool completed = false;
+			element.OnCompleteEvent.AddListener(() => completed = true);
+			element.InitDisplay(false, true);
+			Assert.False(element.transform.Find("NewRecord").gameObject.activeSelf);
+			element.gameObject.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => element.TextRollTimedTask.IsRunning, 30));
+			Engine.Frame();
+
+			element.SkipAnim();
+			Assert.False(element.TextRollTimedTask.IsRunning);
+			Assert.False(sound.IsPlayingSEFromTableID(DataTableSE.ID.SE_RESULT_VALUE_COUNTUP));
+			Assert.True(TalkEventScene.Until(() => completed, 10));
+			Assert.True(element.IsFinish);
+			Assert.DoesNotContain(Animator.StringToHash("Base Layer.Score_Rank_In"), entered);
+			Engine.Frames(60);
+			Assert.DoesNotContain(Animator.StringToHash("Base Layer.Score_Rank_In"), entered);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
