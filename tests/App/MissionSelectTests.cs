@@ -58,5 +58,46 @@ namespace Rensaren.Tests.App
 			Assert.False(back.activeSelf);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// The preview's treasure pane: a slot per treasure box the mission holds on the chosen
+		// difficulty, a mark on each one found, and the found/total count.
+		[Fact]
+		public void ThePreviewsTreasurePaneShowsTheDifficultysBoxesAndTheOnesFound()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(0);
+			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
+			org.saveData.treasureBoxData.GetTreasureBox(DataTableTreasureBox.ID.Battle12OpenLeft);
+
+			var go = new GameObject("TreasurePane", typeof(RectTransform));
+			var pane = go.AddComponent<UXHMissionPreviewTreasurePane>();
+			var slots = new GameObject[3];
+			var marks = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				slots[i] = new GameObject("Slot" + i);
+				marks[i] = new GameObject("Found" + i);
+				marks[i].transform.SetParent(slots[i].transform, false);
+			}
+			var count = new GameObject("Count", typeof(RectTransform));
+			var countText = count.AddComponent<UXFormattedText>();
+			TalkEventScene.Set(countText, "m_text", count.GetComponent<TMPro.TextMeshProUGUI>() ?? count.AddComponent<TMPro.TextMeshProUGUI>());
+			TalkEventScene.Set(pane, "m_slotArray", slots);
+			TalkEventScene.Set(pane, "m_foundMarkArray", marks);
+			TalkEventScene.Set(pane, "m_countText", countText);
+			pane.Create();
+
+			var table = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
+			pane.Refresh(ref table.Data(Mission.MISSION_0001), DataTableDifficulty.ID.Normal);
+			Assert.Equal(new[] { true, true, false }, slots.Select(s => s.activeSelf).ToArray());
+			Assert.Equal(new[] { true, false }, marks.Take(2).Select(m => m.activeSelf).ToArray());
+			Assert.Equal("1/2", count.GetComponent<TMPro.TextMeshProUGUI>().text);
+
+			pane.Refresh(ref table.Data(Mission.MISSION_0001), DataTableDifficulty.ID.Hard);
+			Assert.Equal(new[] { true, false, false }, slots.Select(s => s.activeSelf).ToArray());
+			Assert.Equal("1/1", count.GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }

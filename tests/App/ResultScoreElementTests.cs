@@ -20,7 +20,7 @@ namespace Rensaren.Tests.App
 		{
 			var go = new GameObject(name, typeof(RectTransform));
 			go.transform.SetParent(parent, false);
-			if (typeof(T) == typeof(UXFormattedText)) TalkEventScene.Set(go.AddComponent<T>(), "m_text", go.AddComponent<TextMeshProUGUI>());
+			if (typeof(T) == typeof(UXFormattedText)) TalkEventScene.Set(go.AddComponent<T>(), "m_text", go.GetComponent<TextMeshProUGUI>());
 			else go.AddComponent<Image>();
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
@@ -44,6 +44,7 @@ namespace Rensaren.Tests.App
 		public void TheFigureRollsWithItsSoundThenTheBadgeShowsForABetterRankOrTheLastStateAtOnceAndCompletionIsReported()
 		{
 			AppServices.BootFresh();
+			SoundPlayerGF.EnableSERequests = true;	// a static: a panel enabled in an earlier test turns it off until its show ends
 			var sound = SoundPlayerGF.Instance;
 			foreach (bool betterRank in new[] { true, false })
 			{
@@ -84,6 +85,7 @@ namespace Rensaren.Tests.App
 		public void SkippingMidRollEndsTheRollAndGoesToTheLastStateWithoutTheBadge()
 		{
 			AppServices.BootFresh();
+			SoundPlayerGF.EnableSERequests = true;	// a static: a panel enabled in an earlier test turns it off until its show ends
 			var sound = SoundPlayerGF.Instance;
 			var element = Element();
 			var entered = new List<int>();
