@@ -14,6 +14,9 @@ namespace Rensaren.Tests.App
 		internal static GF Boot()
 		{
 			Engine.Reset();
+			// App's statics outlive a world, as they would across plays without a domain reload: a panel
+			// left mid-show by an earlier test holds SE requests off, so each boot starts them on again.
+			SoundPlayerGF.EnableSERequests = true;
 			var setting = Resources.Load<RensarenGameFrameSetting>("RensarenGameFrameSetting");
 			var game = Resources.Load<RensarenGameFrameSetting>("App/RensarenGameFrameSetting");
 			setting.chapterScenes = game.chapterScenes;
