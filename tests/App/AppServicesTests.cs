@@ -750,5 +750,91 @@ namespace Rensaren.Tests.App
 			Assert.False(slideshow.IsPlaying);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// The title scene as the engine builds it from the scene file: the launcher, the title movie and its three panels.
+		static ChapterTitle BuildTitle(out UXTMainTitlePanel main, out UXTSaveDataSelectPanel select)
+		{
+			var root = TalkEventScene.Object("ChapterTitle", null);
+			root.AddComponent<Canvas>();
+			root.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+			var movieObject = TalkEventScene.Object("Movie", root.transform);
+			movieObject.AddComponent<RectTransform>();
+			movieObject.AddComponent<UnityEngine.UI.Image>();
+			var movie = movieObject.AddComponent<UXManaImage>();
+			var title = root.AddComponent<ChapterTitle>();
+			TalkEventScene.Set(title, "m_movie", movie);
+			UXSlavePanel Panel(string key) => UnityEngine.Object.Instantiate(UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(key).Result, root.transform).GetComponent<UXSlavePanel>();
+			main = (UXTMainTitlePanel)Panel("TITLE_MAINTITLEPANEL");
+			select = (UXTSaveDataSelectPanel)Panel("TITLE_SAVEDATASELECTPANEL");
+			TalkEventScene.Set(title, "m_subPanels", new UXSlavePanel[] { main, select, Panel("TITLE_SCREENTITLEPANEL") });
+			movieObject.SetActive(true);
+			root.SetActive(true);
+			return title;
+		}
+
+		[Fact]
+		public void TheTitleChangesLanguageGoesToSaveSelectDeletesAfterAConfirmAndAsksBeforeANewGame()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(1);
+			org.RequestFlushLoadedSlotData();
+			org.UnloadSlotData();
+			org.LoadSlotData(2);
+			org.RequestFlushLoadedSlotData();
+			org.UnloadSlotData();
+			AppSteamManager.CreateInstance();	// as ChapterBoot did
+			ChapterTitle.EntryState = ChapterTitle.EntryStateId.Default;
+			var title = BuildTitle(out var main, out var select);
+			Assert.True(TalkEventScene.Until(() => title.IsAsyncInitComplete && main.gameObject.activeInHierarchy, 600));
+			Engine.Frames(120);	// the title's pop-up check takes a second
+
+			// The ring steps to the next language at once; a button goes on to the save select.
+			var before = GameManager.Instance.ActiveLanguage;
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.NotEqual(before, GameManager.Instance.ActiveLanguage);
+			Assert.True(main.gameObject.activeInHierarchy);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => select.gameObject.activeInHierarchy && !main.gameObject.activeInHierarchy, 300));
+			Engine.Frames(30);
+
+			// Delete on the empty first slot: nothing asked.
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Engine.Frames(10);
+			Assert.False(ui.IsAnyDialogOpen);
+			// The last slot: deleted after the confirm and the result notice.
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 60));
+			Engine.Frames(30);
+			Assert.NotNull(org.CheckSaveDataInSlot(2));
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(60);
+			Assert.True(ui.IsAnyDialogOpen);	// the result notice
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
+			Assert.Null(org.CheckSaveDataInSlot(2));
+			Assert.NotNull(org.CheckSaveDataInSlot(1));
+			Engine.Frames(30);
+
+			// Cancel goes back to the main title; the save select comes back on the slot left.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => main.gameObject.activeInHierarchy && !select.gameObject.activeInHierarchy, 300));
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => select.gameObject.activeInHierarchy && !main.gameObject.activeInHierarchy, 300));
+			Engine.Frames(30);
+
+			// The now empty slot asks before a new game; No (the default) stays.
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 60));
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
+			Assert.False(org.IsSlotDataLoaded);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
