@@ -1,0 +1,203 @@
+using System;
+using App.Core;
+using StandIn;
+using Unity.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Rensaren.Tests.App
+{
+	// Job 8: the test scenes' controllers, each created in its scene as the engine would.
+	public class TestSceneTests
+	{
+		static Component Create(string typeName, string name)
+		{
+			var go = TalkEventScene.Object(name, null);
+			var c = go.AddComponent(Type.GetType(typeName, true));
+			return c;
+		}
+
+		[Fact]
+		public void TheEaseTestPingPongsBetweenItsTwoPoints()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var call = (callTest)Create("callTest, App", "EaseTest");
+			call.ease = Rensaren.Core.Tweening.EaseType.Linear;
+			call.m_duration = 0.5f;
+			call.startpos = Vector3.zero;
+			call.endpos = Vector3.forward * 2;
+			call.gameObject.SetActive(true);
+
+			// Out to the end point over the duration, back to the start over the next, on the line between.
+			float last = -1;
+			bool top = false, fell = false;
+			for (int i = 0; i < 120 && call.m_time < 1f; i++)
+			{
+				Engine.Frame();
+				var p = call.transform.position;
+				Assert.Equal(0f, p.x);
+				Assert.Equal(0f, p.y);
+				Assert.InRange(p.z, 0f, 2f + 1e-4f);
+				if (!top) { Assert.True(p.z >= last); top = p.z >= 2f - 1e-4f; }
+				else { Assert.True(p.z <= last); fell |= p.z < last; }
+				last = p.z;
+			}
+			Assert.True(top);
+			Assert.True(fell);
+			Assert.True(last < 0.2f);
+		}
+
+		[Fact]
+		public void TheSoundObjectPlaysItsSEEveryPeriodAndHopsThenSinks()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			Engine.Frames(10);
+			var sound = Create("App.SoundObjectTest, App", "SoundObject");
+			sound.transform.position = new Vector3(3, 0, 0);
+			TalkEventScene.Set(sound, "seid", global::App.DataTableSE.ID.SE_HIT_SMALL);
+			TalkEventScene.Set(sound, "seTimer", 2f);
+			sound.gameObject.SetActive(true);
+
+			var se = SoundPlayerGF.Instance;
+			Assert.True(TalkEventScene.Until(() => se.IsPlayingSEFromTableID(global::App.DataTableSE.ID.SE_HIT_SMALL), 200));
+			Assert.Equal(3f, sound.transform.position.x);
+			Assert.Equal(1f - Time.deltaTime, sound.transform.position.y, 4);	// lifted one unit, then sinking from the same frame
+			Engine.Frames(10);
+			var y = sound.transform.position.y;
+			Assert.True(y < 1f && y > 0f);
+			Assert.True(TalkEventScene.Until(() => sound.transform.position.y == 0f, 120));
+			// The next period plays it again.
+			Assert.True(TalkEventScene.Until(() => se.IsPlayingSEFromTableID(global::App.DataTableSE.ID.SE_HIT_SMALL), 200));
+			Assert.Equal(3f, sound.transform.position.x);
+			Assert.Equal(1f - Time.deltaTime, sound.transform.position.y, 4);	// lifted one unit, then sinking from the same frame
+		}
+
+		[Fact]
+		public void TheJobTestsMoveTheirPositionsByJobAndCastTheirSpheresInOneBatch()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var jobs = Create("App.JobSystemTest, App", "JobSystemTest");
+			var ray = Create("JobSystemTestRayCast, App", "JobSystemTestRayCast");
+			TalkEventScene.Set(jobs, "execJobSystem", true);
+			jobs.gameObject.SetActive(true);
+			ray.gameObject.SetActive(true);
+			Engine.Frames(11);
+
+			// Ten completed jobs: every position is ten frames of its velocity (ten units a second) up.
+			var position = (NativeArray<Vector3>)jobs.GetType().GetField("position", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(jobs);
+			Assert.Equal(10 * 10 * Time.deltaTime, position[0].y, 3);
+			Assert.Equal(position[0], position[position.Length - 1]);
+			Assert.Equal(0, Engine.ErrorCount);
+			UnityEngine.Object.Destroy(jobs.gameObject);
+			UnityEngine.Object.Destroy(ray.gameObject);
+			Engine.Frames(2);
+		}
+
+		static void Press(string control)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(control, 1);
+			Engine.Frames(2);
+			UnityEngine.InputSystem.InputSystem.SetControl(control, 0);
+			Engine.Frames(2);
+		}
+
+		[Fact]
+		public void TheEffectPoolDemoLoadsChecksOutGrowsAndRecallsByPad()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var demo = Create("EffectPoolTestDemoController, App", "EffectPoolTest");
+			var checkedOut = new GameObject("CheckedOut").transform;
+			TalkEventScene.Set(demo, "m_checkedOutEffectParent", checkedOut);
+			demo.gameObject.SetActive(true);
+			var pool = demo.transform;
+
+			// Five of the table's second row and three of its third, loaded under the demo.
+			Assert.True(TalkEventScene.Until(() => pool.childCount == 8, 300));
+			Engine.Frames(5);
+
+			// L1 checks out two of the edit effect; the left stick press recalls the oldest.
+			Press("<Gamepad>/leftShoulder");
+			Assert.Equal(2, checkedOut.childCount);
+			Assert.All(new[] { checkedOut.GetChild(0), checkedOut.GetChild(1) }, t => Assert.StartsWith("EFFECT_EFF_STEP_GRAY", t.name));
+			Press("<Gamepad>/leftStickPress");
+			Assert.Equal(1, checkedOut.childCount);
+			Assert.Equal(7, pool.childCount);
+
+			// West grows the edit effect to six; up recalls every one.
+			Press("<Gamepad>/buttonWest");
+			Assert.True(TalkEventScene.Until(() => pool.childCount == 8, 300));
+			Press("<Gamepad>/dpad/up");
+			Assert.Equal(0, checkedOut.childCount);
+			Assert.Equal(9, pool.childCount);
+		}
+
+		[Fact]
+		public void TheMovieTestPopsUpTheLogoMovieOnAnyButtonAndClosesWhenItEnds()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			Engine.Frames(10);
+			// The test scene: its panel with the fullscreen movie window, as in the logo scene.
+			var root = TalkEventScene.Object("ManaTest", null);
+			root.AddComponent<Canvas>();
+			root.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+			var window = TalkEventScene.Object("ManaWindow", root.transform);
+			window.AddComponent<RectTransform>();
+			var movieObject = TalkEventScene.Object("Movie", window.transform);
+			movieObject.AddComponent<RectTransform>();
+			movieObject.AddComponent<UnityEngine.UI.AspectRatioFitter>();
+			var fitter = movieObject.AddComponent<UXJKSStandardAspectRatioFitter>();
+			var movie = movieObject.AddComponent<UnityEngine.UI.RawImage>();
+			movieObject.SetActive(true);
+			var mana = window.AddComponent<UXFullscreenManaWindow>();
+			TalkEventScene.Set(mana, "m_aspectRatioFitter", fitter);
+			TalkEventScene.Set(mana, "m_targetGraphic", movie);
+			var test = root.AddComponent<ManaTestController>();
+			TalkEventScene.Set(test, "m_manaWindow", mana);
+			window.SetActive(true);
+			root.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => mana.IsCreated, 300));
+			Engine.Frames(10);
+			Assert.False(mana.IsOpen);
+
+			// Any button pops the window up over the hidden help bar with the movie playing; it closes by itself at the end.
+			var ui = PersistentUIControllerGF.ObjectInstance;
+			Assert.True(ui.IsHelpBarVisible);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/buttonSouth", 1);
+			Assert.True(TalkEventScene.Until(() => mana.IsOpen, 10));
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/buttonSouth", 0);
+			Assert.False(ui.IsHelpBarVisible);
+			Assert.True(TalkEventScene.Until(() => !mana.IsOpen, 300));
+			Assert.True(ui.IsHelpBarVisible);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheStageLoadingTestListsEveryStage()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var root = TalkEventScene.Object("TestLoadStages", null);
+			root.AddComponent<Canvas>();
+			var sections = new GameObject("SelectStageSection");
+			sections.transform.SetParent(root.transform, false);
+			var loader = root.AddComponent<TestLoadStages>();
+			TalkEventScene.Set(loader, "selectStageSectionObj", sections);
+			root.SetActive(true);
+
+			// The debug list of every stage row, in the table's order; the section picker stays hidden.
+			Assert.True(TalkEventScene.Until(() => root.GetComponentInChildren<SimpleMenu>() != null, 60));
+			var menu = root.GetComponentInChildren<SimpleMenu>();
+			var list = menu.GetComponentInChildren<UnityEngine.UI.VerticalLayoutGroup>().transform;
+			Engine.Frames(2);
+			Assert.False(sections.activeSelf);
+			Assert.Equal(new[] { "STAGE_0010" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, list.childCount), i => list.GetChild(i).GetComponentInChildren<TMPro.TextMeshProUGUI>().text)));
+			Assert.False(menu.isEnd());
+
+		}
+	}
+}
