@@ -174,7 +174,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var l = Layers[layerIndex];
-            return new AnimatorStateInfo { m_FullPath = l.fullPath, m_Name = l.shortName, m_Tag = l.tag, m_NormalizedTime = l.entered && Time.frameCount > l.enteredFrame ? 1f : 0f };
+            return new AnimatorStateInfo { m_FullPath = l.fullPath, m_Name = l.shortName, m_Tag = l.tag, m_NormalizedTime = l.entered ? Math.Max(0, Time.frameCount - l.enteredFrame) : 0f };
         }
 
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour
