@@ -44,7 +44,6 @@ namespace Rensaren.Tests.App
 		public void TheFigureRollsWithItsSoundThenTheBadgeShowsForABetterRankOrTheLastStateAtOnceAndCompletionIsReported()
 		{
 			AppServices.BootFresh();
-			SoundPlayerGF.EnableSERequests = true;	// a static: a panel enabled in an earlier test turns it off until its show ends
 			var sound = SoundPlayerGF.Instance;
 			foreach (bool betterRank in new[] { true, false })
 			{
@@ -85,7 +84,6 @@ namespace Rensaren.Tests.App
 		public void SkippingMidRollEndsTheRollAndGoesToTheLastStateWithoutTheBadge()
 		{
 			AppServices.BootFresh();
-			SoundPlayerGF.EnableSERequests = true;	// a static: a panel enabled in an earlier test turns it off until its show ends
 			var sound = SoundPlayerGF.Instance;
 			var element = Element();
 			var entered = new List<int>();

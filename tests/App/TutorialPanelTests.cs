@@ -123,7 +123,6 @@ namespace Rensaren.Tests.App
 			Engine.Frames(5);
 			Assert.Equal("Movement", pane.transform.Find("TitleText").GetComponent<TextMeshProUGUI>().text);
 			Assert.Equal(0, Engine.ErrorCount);
-			SoundPlayerGF.EnableSERequests = true;	// a static the enabled (never shown) panel turned off; later tests play SE
 		}
 	}
 }
