@@ -186,7 +186,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The steps GameManager has queued, read from its sequence (which has no reader of its own).
-		static string Chain()
+		internal static string Chain()
 		{
 			const BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
 			var sequence = typeof(GameManager).GetField("m_sceneProgressSequence", f).GetValue(GameManager.Instance);
@@ -834,6 +834,64 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
 			Assert.False(org.IsSlotDataLoaded);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheSaveSelectLoadsAUsedSlotAndRequestsTheChapterHome()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(0);
+			org.saveData.missionProgress.EnableMissionFlag(DataTableMission.ID.MISSION_0001, MissionProgress.GetMissionFlagConformDifficulty(DataTableDifficulty.ID.Normal), true);	// the camp is open
+			org.RequestFlushLoadedSlotData();
+			org.UnloadSlotData();
+			AppSteamManager.CreateInstance();	// as ChapterBoot did
+			ChapterTitle.EntryState = ChapterTitle.EntryStateId.Default;
+			ChapterHome.EntryState = ChapterHome.EntryStateId.ReturnFromMissionFailure;
+			var title = BuildTitle(out var main, out var select);
+			Assert.True(TalkEventScene.Until(() => title.IsAsyncInitComplete && main.gameObject.activeInHierarchy, 600));
+			Engine.Frames(120);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => select.gameObject.activeInHierarchy && !main.gameObject.activeInHierarchy, 300));
+			Engine.Frames(30);
+
+			// The used first slot is loaded without a question and the chapter home is requested.
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterHome", 600));
+			Assert.True(org.IsSlotDataLoaded);
+			Assert.Equal(0, org.saveData.slot);
+			Assert.Equal(ChapterHome.EntryStateId.Default, ChapterHome.EntryState);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheSaveSelectStartsANewGameOnAnEmptySlotAfterAYes()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			AppSteamManager.CreateInstance();	// as ChapterBoot did
+			ChapterTitle.EntryState = ChapterTitle.EntryStateId.Default;
+			var title = BuildTitle(out var main, out var select);
+			Assert.True(TalkEventScene.Until(() => title.IsAsyncInitComplete && main.gameObject.activeInHierarchy, 600));
+			Engine.Frames(120);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => select.gameObject.activeInHierarchy && !main.gameObject.activeInHierarchy, 300));
+			Engine.Frames(30);
+
+			// The empty first slot asks; Yes starts mission 1's chain, its opening talk first, home last.
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 60));
+			Engine.Frames(30);
+			Assert.Equal("NegativeButton", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+			UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(ui.transform.GetComponentsInChildren<UXEventButton>().First(b => b.name == "PositiveButton").gameObject);	// the player moves to Yes
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600));
+			Assert.True(org.IsSlotDataLoaded);
+			Assert.Equal(0, org.saveData.slot);
+			Assert.Equal(DataTableTalkEvent.ID.Main00A, GameManager.Instance.TalkEvent.PlayID);
+			Assert.Equal("talk:Main01A mission:MISSION_0001 talk:Main01B home", AppGameManagerTests.Chain());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
