@@ -834,6 +834,14 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
 			Assert.False(org.IsSlotDataLoaded);
+			Engine.Frames(30);
+
+			// The used slot above is loaded and, its camp not open, mission 1's chain is requested.
+			TalkEventScene.Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600), "at " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.name);
+			Assert.True(org.IsSlotDataLoaded);
+			Assert.Equal(1, org.saveData.slot);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
