@@ -70,7 +70,7 @@ public sealed class StaffRollCommand : ScriptCommandGenericBase<StaffRollCommand
             case DataTableStaffRollCommand.ID.TXT_SIZE: m_executionController.TextSize = GetParameter<float>(ParameterIndex.A); break;
             case DataTableStaffRollCommand.ID.TXT_COL: m_executionController.TextColor = GetParameter<Color>(ParameterIndex.A); break;
             case DataTableStaffRollCommand.ID.TXT: m_executionController.StartCredit(GetParameter<string>(ParameterIndex.A)); break;
-            case DataTableStaffRollCommand.ID.TXT_WAIT: m_fWaitRemaining = GetParameter<float>(ParameterIndex.A); break;
+            case DataTableStaffRollCommand.ID.TXT_WAIT: m_fWaitRemaining = GetParameter<float>(ParameterIndex.A); m_executionController.RunningWait = this; break;
         }
     }
 
@@ -78,7 +78,7 @@ public sealed class StaffRollCommand : ScriptCommandGenericBase<StaffRollCommand
 
     protected override bool IsExecutionComplete => m_fWaitRemaining <= 0.0f;
 
-    /// <summary>Counts a TXT_WAIT down; the controller calls it each step.</summary>
+    /// <summary>Counts a running TXT_WAIT down; the controller calls it each step.</summary>
     public void AdvanceWait(float _fDeltaTime)
     {
         m_fWaitRemaining -= _fDeltaTime;

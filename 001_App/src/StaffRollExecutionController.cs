@@ -26,6 +26,9 @@ public sealed class StaffRollExecutionController : ScriptExecutionController<Sta
     }
 
     private readonly List<Credit> m_creditList = new List<Credit>();
+
+    /// <summary>The TXT_WAIT the script is held on, counted down each step.</summary>
+    public StaffRollCommand RunningWait { get; set; }
     private bool m_bIsScriptComplete;
 
     protected override void OnCreate()
@@ -66,7 +69,7 @@ public sealed class StaffRollExecutionController : ScriptExecutionController<Sta
 
     private void OnUpdate(float _fDeltaTime)
     {
-        foreach (var command in CommandListOrEmpty) { command.AdvanceWait(_fDeltaTime); }
+        RunningWait?.AdvanceWait(_fDeltaTime);
 
         float fTravel = ViewHeight + TextSize;
         for (int i = m_creditList.Count - 1; i >= 0; i--)
@@ -87,8 +90,6 @@ public sealed class StaffRollExecutionController : ScriptExecutionController<Sta
             RequestAdvanceChapter();
         }
     }
-
-    private IEnumerable<StaffRollCommand> CommandListOrEmpty => (IEnumerable<StaffRollCommand>)CommandList ?? Array.Empty<StaffRollCommand>();
 
     protected override void DoOnScriptExecutionComplete()
     {
