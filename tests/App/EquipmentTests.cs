@@ -112,29 +112,34 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Opens a sub-panel of the camp as its buttons do and waits until it takes input.
+		internal static T Open<T>(ChapterHome home, int panel) where T : UXSlavePanel
+		{
+			home.RequestChangeActivePanel(panel);
+			bool ok = TalkEventScene.Until(() => home.CurrentPanel is T p && p.AllowInput && !p.IsAnimating, 300);
+			var cp = home.CurrentPanel; var an = (Animator)typeof(UXPanel).GetField("m_animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cp);
+			System.Console.WriteLine("DBG " + cp + " " + cp?.AllowInput + " " + cp?.IsAnimating + " tw=" + typeof(UXPanel).GetField("m_activeTweenReferenceCount", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cp) + " an=" + an + " nt=" + an?.GetCurrentAnimatorStateInfo(0).normalizedTime + " act=" + cp.gameObject.activeInHierarchy + " en=" + an?.enabled + " init=" + ((UXSlavePanel)cp).IsInitLoading + " dyn=" + ((UXSlavePanel)cp).IsDoingDynamicInit + " pop=" + home.WeaponStrengthenPopUpPanel + " act=" + home.ActiveCharacterID);
+			Assert.True(ok, typeof(T).Name + " not open");
+			Engine.Frames(10);
+			return (T)home.CurrentPanel;
+		}
+
 		// The pop-up offers the levels the gold pays for (below the cap); the chosen ones are bought
 		// and the gold pane shows what is left.
 		[Fact]
 		public void AWeaponIsStrengthenedByTheLevelsTheGoldAllows()
 		{
-			var org = LoadFreshSlot();
+			var home = CampTests.OpenCamp();
+			var org = SaveDataOrganizer.Instance;
 			var gm = GameManager.Instance;
 			gm.Money = 350;	// levels 2 and 3 cost 100 + 200, level 4 another 300
-			var home = Camp();
-			var top = EquipmentTop(home);
-			var panel = new GameObject("WeaponStrengthen", typeof(RectTransform)).AddComponent<UXHWeaponStrengthenPanel>();
-			TalkEventScene.Set(panel, "m_masterPanel", home);
-			TalkEventScene.Set(panel, "m_gameManager", gm);
-			TalkEventScene.Set(panel, "m_strengthenPopUpPanelAssetReference", new UnityEngine.AddressableAssets.AssetReference("HOME_WEAPONSTRENGTHENPOPUPPANEL"));
-			Call(panel, "DoCreateEquipPanel");
-			Call(panel, "DoAdditionalAsyncInit", System.Threading.CancellationToken.None);
-			Assert.True(TalkEventScene.Until(() => home.WeaponStrengthenPopUpPanel != null, 60));
-			home.WeaponDetailPane.TargetWeaponID = Weapon.HamanoKen;
-
+			EquipmentTop(home);
+			var panel = Open<UXHWeaponStrengthenPanel>(home, ChapterHome.SubPanel.WeaponStrengthen);
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			Call(panel, "DoOnItemConfirmed", new UXHBaseWeaponEquipPanel.ListDatum(0, panel, Weapon.HamanoKen));
+
+			TalkEventScene.Press("<Gamepad>/buttonSouth");	// the equipped sword
 			var popup = home.WeaponStrengthenPopUpPanel;
-			Assert.True(TalkEventScene.Until(() => popup.IsOpen, 60));
+			Assert.True(TalkEventScene.Until(() => popup.State == UXCommonBase.eState.Showing, 60));
 			Assert.Equal(1, popup.LevelDelta);
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/dpad/down");	// a third level is more than the gold
