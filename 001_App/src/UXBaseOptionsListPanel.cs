@@ -261,7 +261,8 @@ public abstract class UXBaseOptionsListPanel :
 			BackupValueIndex = (int) (object) DefaultValue;
 		}
 
-		public bool RequestReflectSystemVolume => false;
+		public bool RequestReflectSystemVolume => m_bRequestReflectSystemVolume;
+		private bool m_bRequestReflectSystemVolume;
 
 		//---------------------------------------------------------------------
 
@@ -273,11 +274,13 @@ public abstract class UXBaseOptionsListPanel :
 			Action<T> _onSelectedAction,
 			float _fMaximizeSpaceUsageXOffset,
 			Func<T, bool> _passFilterValueFunc = null,
-			Comparison<T> _sortComparison = null)
+			Comparison<T> _sortComparison = null,
+			bool _bRequestReflectSystemVolume = false)
 			: base(_eTextID, _fMaximizeSpaceUsageXOffset)
 		{
 			m_eDefaultValue = _eDefaultValue;
 			m_getFunc = _getFunc;
+			m_bRequestReflectSystemVolume = _bRequestReflectSystemVolume;
 
 			// Filter first, then sort; the resulting list order defines the positions
 			// BackupValueIndex uses.

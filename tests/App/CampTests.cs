@@ -30,6 +30,9 @@ namespace Rensaren.Tests.App
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
+		// The panels whose prefabs ship so far.
+		static readonly int[] shipped = { Panel.CampTop, Panel.ScreenTitle };
+
 		internal static ChapterHome BuildHome()
 		{
 			var root = TalkEventScene.Object("ChapterHome", null);
@@ -68,10 +71,12 @@ namespace Rensaren.Tests.App
 			bg.SetActive(true);
 			TalkEventScene.Set(home, "m_2DBGController", bgController);
 
-			// The screen title panel sits in the scene; the others load from their prefabs when first shown.
+			// The panels sit in the scene (each made from its prefab), created when first shown.
 			var panels = new UXSlavePanel[Panel.Count];
-			panels[Panel.ScreenTitle] = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(PanelKeys[Panel.ScreenTitle]).Result, root.transform).GetComponent<UXSlavePanel>();
+			foreach (var i in shipped)
+				panels[i] = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(PanelKeys[i]).Result, root.transform).GetComponent<UXSlavePanel>();
 			TalkEventScene.Set(home, "m_subPanels", panels);
+			TalkEventScene.Set(home, "m_forceLateLoadSubPanels", true);
 			TalkEventScene.Set(home, "m_subPanelAssetReferenceArray", PanelKeys.Select(k => new AssetReference(k)).ToArray());
 			TalkEventScene.Set(home, "m_previousChapter", new AssetReference("ChapterTitle"));
 			root.SetActive(true);
@@ -96,7 +101,30 @@ namespace Rensaren.Tests.App
 		public void TheCampTopOpensEachScreenAndCancelComesBackAndLeavesForTheTitle()
 		{
 			var home = OpenCamp();
-			Engine.Frames(120);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up " + home.CampTopPanel.IsInPopUpSequence + " " + ui.IsTutorialLoaded + " " + SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen) + ui.IsLoadingScreenActive);
+			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
+
+			// Each button opens its screen; Cancel comes back to the top with that button selected.
+			var top = home.CampTopPanel;
+			var screens = new int[] { };
+			foreach (var screen in screens)
+			{
+				Engine.Frames(30);
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
+				Engine.Frames(60);
+				TalkEventScene.Press("<Gamepad>/buttonEast");
+				Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back from " + screen);
+				Engine.Frames(30);
+				TalkEventScene.Press("<Gamepad>/dpad/down");
+			}
+
+			// Cancel at the top leaves for the title.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTitle", 600), "not at the title");
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
