@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		static readonly int[] shipped = { Panel.CampTop, Panel.ScreenTitle };
+		static readonly int[] shipped = { Panel.CampTop, Panel.ScreenTitle, Panel.OptionsTop };
 
 		internal static ChapterHome BuildHome()
 		{
@@ -64,6 +64,9 @@ namespace Rensaren.Tests.App
 			volumeObject.SetActive(true);
 			TalkEventScene.Set(home, "m_volumeController", volumeController);
 			TalkEventScene.Set(home, "m_subSceneManager", Child<ChapterHomeSubSceneManager>("SubSceneManager", root.transform));
+			// The camp map scene's controller (a scene key loads an empty scene; the map's object stands
+			// beside the home, where the sub-scene manager's FindObjectOfType finds it all the same).
+			Child<ChapterHomeCampMapController>("CampMap", null);
 			var bg = TalkEventScene.Object("2DBG", root.transform);
 			bg.AddComponent<UnityEngine.UI.Image>();
 			var bgController = bg.AddComponent<UXH2DBGController>();
@@ -109,17 +112,18 @@ namespace Rensaren.Tests.App
 
 			// Each button opens its screen; Cancel comes back to the top with that button selected.
 			var top = home.CampTopPanel;
-			var screens = new int[] { };
-			foreach (var screen in screens)
+			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
+			int at = UXHCampTopPanel.MainButtonIndex.Mission;
+			foreach (var (button, screen) in screens)
 			{
 				Engine.Frames(30);
+				for (; at < button; at++) TalkEventScene.Press("<Gamepad>/dpad/down");
 				TalkEventScene.Press("<Gamepad>/buttonSouth");
 				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
 				Engine.Frames(60);
 				TalkEventScene.Press("<Gamepad>/buttonEast");
 				Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back from " + screen);
-				Engine.Frames(30);
-				TalkEventScene.Press("<Gamepad>/dpad/down");
+				Assert.True(TalkEventScene.Until(() => top.ButtonGroup.GetButton(button).gameObject == UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject, 120), "selected " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.transform.parent?.name);
 			}
 
 			// Cancel at the top leaves for the title.
