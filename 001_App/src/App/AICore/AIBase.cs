@@ -1127,7 +1127,9 @@ namespace App.AICore
         {
             // The frame-count guard lets many AIs share one refresh per frame.
             if (lastFrameCount == Time.frameCount) return;
-            if (m_worldObjects == null)
+            // A game frame booted again brings a new WorldObjects cartridge, so the cached one is
+            // replaced when it is no longer the current instance.
+            if (m_worldObjects == null || m_worldObjects != CartridgeBase<WorldObjects>.Instance)
             {
                 m_worldObjects = CartridgeBase<WorldObjects>.Instance;
                 // If WorldObjects is not available yet, lastFrameCount stays -1 and isReady stays
