@@ -61,6 +61,19 @@ namespace App.AIBuddy
         private Vector3 kMoveTargetActionOffset = new Vector3(0.0f, 0.0f, 1.0f);
         private readonly Dictionary<ThinkMode, IThinkBase> baseDictionary;
 
+        /// <summary>
+        /// Entrance and Trace are shared by every buddy; each buddy adds its own Wait, BuddyAttack
+        /// and BuddyAction over these in AIInitialize.
+        /// </summary>
+        protected AIBuddyBase()
+        {
+            baseDictionary = new Dictionary<ThinkMode, IThinkBase>
+            {
+                { ThinkMode.Entrance, new ThinkEntrance() },
+                { ThinkMode.Trace, new ThinkTrace() },
+            };
+        }
+
         //------ Setup ---------
         public override AIType AIGeType()
         {
