@@ -1,24 +1,40 @@
+using System.Collections.Generic;
 using App;
 using App.ActorCartridge;
 using App.Core;
 using StandIn;
+using UniRx;
 using UnityEngine;
 using Xunit;
 
 namespace Rensaren.Tests.App
 {
 	// Job 7 (gimmicks): a lever struck by the player's attack switches on and its message opens the gate
-	// that listens for it.
+	// that listens for it; the player's body touching an item box opens it and asks for its item; a
+	// checkpoint's message lights it and makes the spawn beside it the respawn point.
 	public class GimmickTests
 	{
-		[Fact]
-		public void StrikingALeverOpensTheGateListeningForItsMessage()
+		// the layout position's parameters, written into the actor as the mission writes them at placement
+		static void Layout<T>(Actor actor, string json) where T : LayoutParameterBase
+		{
+			var position = new GameObject("Position").AddComponent<T>();
+			JsonUtility.FromJsonOverwrite(json, position);
+			actor.layoutParameter.WriteLayoutParameter(position);
+		}
+
+		static void Boot()
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
 			SaveDataOrganizer.Instance.LoadSlotData(0);
 			TimeKeeper.Instance.pauseEnable = true;
 			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+		}
+
+		[Fact]
+		public void StrikingALeverOpensTheGateListeningForItsMessage()
+		{
+			Boot();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var lever = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_SWITCH_LEVER_000, new Vector3(0, 0, 1), 180f);
 			var gate = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_WALL_000, new Vector3(0, 0, 8));
@@ -40,6 +56,44 @@ namespace Rensaren.Tests.App
 			// the lever turns on, the gate plays its opening phase
 			Assert.Equal(DataTableAct.ID.EX_PHASE000, lever.actPlayback.activeActID);
 			Assert.Equal(DataTableAct.ID.EX_PHASE000, gate.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void ThePlayerTouchingAnItemBoxOpensItAndAsksForItsItemOnce()
+		{
+			Boot();
+			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			var box = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, new Vector3(0, 0, 1));
+			Layout<LayoutParameterGimmickItemBox>(box, "{\"m_guid\":7,\"data\":{\"itemboxId\":2}}");
+			var sent = new List<GameManagerMessage.Packet>();
+			GameManager.Instance.Reciver().Subscribe(p => sent.Add(p));
+
+			Engine.RaiseTrigger("OnTriggerEnter", player.physicsCollider, box.physicsCollider);
+			Engine.RaiseTrigger("OnTriggerEnter", player.physicsCollider, box.physicsCollider);
+			Engine.Frames(3);
+			// the item (the mission's box list entry 2) once, the used message to the boxes of its guid, the opening act
+			Assert.Single(sent, p => p.id == DataTableMessage.ID.InGame_ItemGetTBOX && p.argInt == 2);
+			Assert.Single(sent, p => p.id == DataTableMessage.ID.Mission_GimmickUsed && p.argInt == 7);
+			Assert.Equal(DataTableAct.ID.EX_PHASE000, box.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void ACheckpointsMessageLightsItAndMakesItsSpawnTheRespawnPoint()
+		{
+			Boot();
+			var checkpoint = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_CHECKPOINT_000, new Vector3(0, 0, 10));
+			var spawn = BattleDamageTests.Create(DataTableActor.ID.PLAYER_SPAWN, new Vector3(0, 0, 11));
+			string listen = "{\"m_reciveMessageID\":" + (int)DataTableMessage.ID.Mission_PlayerRespawn01 + "}";
+			Layout<LayoutParameterGimmickCheckPoint>(checkpoint, listen);
+			Layout<LayoutParameterPlayerSpawn>(spawn, listen);
+			Assert.NotSame(spawn.layoutParameter.gameObject, GameManager.Instance.spawn);
+
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.Mission_PlayerRespawn01));
+			Engine.Frames(3);
+			Assert.Equal(DataTableAct.ID.EX_PHASE000, checkpoint.actPlayback.activeActID);
+			Assert.Same(spawn.layoutParameter.gameObject, GameManager.Instance.spawn);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
