@@ -10,6 +10,8 @@ using Xunit;
 namespace Rensaren.Tests.App
 {
 	// Job 3 (act playback): an act's tracks take effect when the act's time reaches their start.
+	// The enemy's act: state, message, add-move, effect, shift; the player's act: animation, SE, system switch
+	// (gravity ratio), gimmick spawn and ground touch; the enemy's second act: homing on the player.
 	public class ActPlaybackTests
 	{
 		[Fact]
@@ -48,6 +50,45 @@ namespace Rensaren.Tests.App
 			// shift track at 0.5 requests IDLE, which the next step plays
 			Assert.Equal(DataTableAct.ID.IDLE, playback.activeActID);
 			Assert.InRange(lastTime, 0.5, 0.5 + Time.fixedDeltaTime + 1e-6);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void ThePlayersActTracksAndAnEnemysHomingPlayAtTheirTimes()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(1, 0, 3));
+			var playback = player.actPlayback;
+			Vector3 toPlayer = -enemy.transform.position.normalized;
+			float enemyAngle = Vector3.Angle(enemy.transform.forward, toPlayer);
+
+			Assert.True(playback.RequestAct(DataTableAct.ID.EX_PHASE000));
+			Assert.True(enemy.actPlayback.RequestAct(DataTableAct.ID.EX_PHASE000));
+			double seAt = -1;
+			for (int i = 0; i < 60 && !(playback.activeActID == DataTableAct.ID.EX_PHASE000 && playback.actTime >= 0.3); i++) {
+				Engine.Frame();
+				if (seAt < 0 && SoundPlayerGF.Instance.IsPlayingSEFromTableID(DataTableSE.ID.SE_SWORD_FOLEY))
+					seAt = playback.actTime;
+				if (playback.activeActID == DataTableAct.ID.EX_PHASE000 && playback.actTime < 0.1)
+					Assert.Equal(1f, player.gravityRatio);
+			}
+			// from 0.1: the animator's state, the SE, the gravity ratio switch
+			Assert.Equal((int)AnimatorStateID.TREE_MOVE, player.animator.GetCurrentAnimatorStateInfo(0).fullPathHash);
+			Assert.InRange(seAt, 0.1, 0.1 + Time.fixedDeltaTime + 1e-6);
+			Assert.Equal(0.5f, player.gravityRatio);
+			// from 0.2: the wall spawned 2 behind, owned by the player; the ground touch's effect at its feet
+			Assert.Contains(Object.FindObjectsOfType<Actor>(), a => a.actorID == DataTableActor.ID.GIMMICK_PROP_WALL_000
+				&& a.ownerActor == player && (a.transform.position - new Vector3(0, 0, -2)).magnitude < 0.01f);
+			bool effect = false;
+			foreach (Transform e in WorldObjects.Instance.worldObjectRoot.transform)
+				effect |= e.gameObject.activeInHierarchy && e.GetComponent<Actor>() == null && e.name.Contains("EFF_STEP_BROWN") && e.position.magnitude < 0.01f;
+			Assert.True(effect);
+			// the enemy's homing turns it toward the player
+			Assert.True(Vector3.Angle(enemy.transform.forward, toPlayer) < enemyAngle - 10f);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

@@ -200,6 +200,11 @@ namespace App.ActorCartridge
                         }
                         m_work[i].targetActor = aiPlayer.targetActor;
                     }
+                    else
+                    {
+                        // プレイヤーを追跡
+                        m_work[i].targetActor = Rensaren.GameFrame.CartridgeBase<App.Core.WorldObjects>.Instance.player;
+                    }
 
                     m_work[i].homingParameter = homingParameter;
                     m_work[i].time = 0f;
