@@ -21,9 +21,9 @@ namespace App.Core
             /// </summary>
             Interact = 9,
             /// <summary>
-            /// アクターの体
+            /// アクターの体（ActorController の LAYER_ACTOR_BODY と同じ番号）
             /// </summary>
-            ActorCollider = 10,
+            ActorCollider = 30,
             /// <summary>
             /// 物理の壁（押し出して滑るだけの面）
             /// </summary>
