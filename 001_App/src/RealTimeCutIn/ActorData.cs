@@ -103,7 +103,7 @@ namespace RealTimeCutIn {
 
         private void RemoveLipSyncController(App.ActorCartridge.Actor actor) {
             if (actor != null) {
-                var controller = actor.GetComponentInChildren<LipSyncController>();
+                var controller = actor.GetComponentInChildren<LipSyncController>(true);
                 controller.Dispose();
                 controller.gameObject.SafeDestroy();
             }

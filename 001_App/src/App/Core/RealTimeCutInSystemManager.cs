@@ -1511,7 +1511,7 @@ namespace App.Core
 
                 // The listener is added once at initialisation and kept disabled;
                 // StartDirectionCamera enables it and switches off the main camera's listener.
-                var listener = cameraComponent.gameObject.GetComponentInChildren<Camera>().gameObject.ExSafeAddComponent<CriAtomListener>();
+                var listener = cameraComponent.gameObject.GetComponentInChildren<Camera>(true).gameObject.ExSafeAddComponent<CriAtomListener>();
                 listener.enabled = false;
             }
 

@@ -1477,7 +1477,7 @@ namespace App.Core
 					{
 						// Assumes a LipSyncController child exists on any non-null actor. There is
 						// no null check before Dispose.
-						var controller = actor.transform.GetComponentInChildren<LipSyncController>();
+						var controller = actor.transform.GetComponentInChildren<LipSyncController>(true);
 						controller.Dispose();
 						ComponentExtensions.SafeDestroy(controller.gameObject);
 					}
