@@ -68,7 +68,7 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        internal GameObject m_go;
+        internal GameObject m_go { get; set; }
         public GameObject gameObject => m_go;
         public Transform transform => m_go?.transform;
         internal override string GetName() => m_go != null ? m_go.name : m_name;

@@ -6,9 +6,14 @@ namespace UnityEngine
     public class Object
     {
         static int s_nextId;
-        internal bool m_destroyed, m_awoken, m_enabledCalled, m_started;
-        internal readonly int m_id = --s_nextId;
-        internal string m_name = "";
+        // The engine's own state, held in properties (their backing fields are private), so that reflection over an object's
+        // non-public fields (App copies a component's fields that way) finds none of it, as in the engine.
+        internal bool m_destroyed { get; set; }
+        internal bool m_awoken { get; set; }
+        internal bool m_enabledCalled { get; set; }
+        internal bool m_started { get; set; }
+        internal int m_id { get; } = --s_nextId;
+        internal string m_name { get; set; } = "";
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => m_name;
         internal virtual void SetName(string n) => m_name = n ?? "";

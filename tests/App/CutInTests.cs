@@ -1,4 +1,5 @@
 using App;
+using App.ActorCartridge;
 using App.Core;
 using RealTimeCutIn;
 using StandIn;
@@ -33,12 +34,45 @@ namespace Rensaren.Tests.App
 			var mainCamera = Camera.main;
 			bool finished = false;
 			Assert.True(rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => finished = true));
-			int frames = 0;
-			for (; frames < 30 && !rt.IsPlaying(); frames++) Engine.Frame();
-			Engine.Frames(15);
-			System.Console.WriteLine("state " + rt.GetState() + " world " + WorldObjects.Instance.worldObjectRoot.activeSelf + " cam " + Camera.main);
-			for (; frames < 300 && !finished; frames++) Engine.Frame();
+			for (int i = 0; i < 60 && !rt.IsPlaying(); i++) Engine.Frame();
+			Engine.Frames(20);
+			// the world is hidden and the cut-in camera shows the timeline's actor, object and effect
+			Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.NotSame(mainCamera, Camera.main);
+			var player = rt.GetActor(DataTableRealTimeCutInActors.ID.PLAYER00);
+			Assert.True(player.gameObject.activeInHierarchy);
+			Assert.Equal((int)AnimatorStateIDRealTimeCutIn.BATTLE_MOVIE_01, player.animator.GetCurrentAnimatorStateInfo(0).fullPathHash);
+			Assert.NotNull(Camera.main.transform.Find("RTCUTIN_OBJ_SPEEDLINE(Clone)"));
+			Assert.Contains(player.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("EFFECT_EFF_STEP_GRAY"));
+			for (int i = 0; i < 120 && !finished; i++) Engine.Frame();
 			Assert.True(finished);
+			Engine.Frames(2);
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Same(mainCamera, Camera.main);
+			Assert.False(WorldObjects.Instance.cutinRoot.activeSelf);
+			Assert.Null(rt.GetActor(DataTableRealTimeCutInActors.ID.PLAYER00));
+			Assert.Equal(RealTimeCutInSystemManager.State.Ready, rt.GetState());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheMissionStartPlaysTheBuddysPartThenThePlayersAndCallsBackOnce()
+		{
+			var rt = BootRealTime();
+			int finished = 0;
+			Actor buddy = null, player = null;
+			Assert.True(rt.PlayMissionStart(DataTableMission.ID.MISSION_0003, () => finished++));
+			for (int i = 0; i < 300 && finished == 0; i++)
+			{
+				Engine.Frame();
+				buddy = buddy ?? rt.GetActor(DataTableRealTimeCutInActors.ID.BUDDY_A);
+				player = player ?? rt.GetActor(DataTableRealTimeCutInActors.ID.PLAYER00);
+			}
+			Assert.Equal(1, finished);
+			Assert.NotNull(buddy);
+			Assert.NotNull(player);
+			Engine.Frames(2);
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
