@@ -199,5 +199,85 @@ namespace Rensaren.Tests.App
 			Assert.False(menu.isEnd());
 
 		}
+
+		[Fact]
+		public void TheActorTestSpawnsAPlayerUpInIdleThenASecondAndPutsTheSecondBackInTheCache()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(global::App.DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var players = ActorManager.Instance.CacheNum(global::App.DataTableActor.ID.PLAYER00);
+			Create("App.actorTest, App", "ActorTest").gameObject.SetActive(true);
+
+			// A fresh player, five units up and active, in idle.
+			Assert.True(TalkEventScene.Until(() => WorldObjects.Instance.player != null && WorldObjects.Instance.player.isActiveAndEnabled, 120));
+			var first = WorldObjects.Instance.player;
+			Assert.Equal(5f, first.transform.position.y, 1);
+			Assert.True(TalkEventScene.Until(() => first.actPlayback.activeActID == global::App.DataTableAct.ID.IDLE, 30));
+
+			// 120 frames on, a second one is taken and activated; 600 frames later it goes back to the cache.
+			global::App.ActorCartridge.Actor second = null;
+			Assert.True(TalkEventScene.Until(() => (second = System.Linq.Enumerable.FirstOrDefault(UnityEngine.Object.FindObjectsOfType<global::App.ActorCartridge.Actor>(), a => a != first && a.actorID == global::App.DataTableActor.ID.PLAYER00)) != null && second.gameObject.activeSelf, 150));
+			Assert.True(first.isActiveAndEnabled);
+			Engine.Frames(550);
+			Assert.True(second.gameObject.activeSelf);
+			Assert.True(TalkEventScene.Until(() => !second.gameObject.activeSelf, 100));
+			Assert.Equal(players + 1, ActorManager.Instance.CacheNum(global::App.DataTableActor.ID.PLAYER00));
+			Assert.True(first.isActiveAndEnabled);
+		}
+
+		class Track : UnityEngine.Timeline.TrackAsset { }
+		class Clip : UnityEngine.Playables.PlayableAsset
+		{
+			public override UnityEngine.Playables.Playable CreatePlayable(UnityEngine.Playables.PlayableGraph graph, GameObject owner) => UnityEngine.Playables.ScriptPlayable<Seen>.Create(graph);
+		}
+		class Seen : UnityEngine.Playables.PlayableBehaviour
+		{
+			internal static readonly System.Collections.Generic.HashSet<object> bound = new System.Collections.Generic.HashSet<object>();
+			public override void ProcessFrame(UnityEngine.Playables.Playable playable, UnityEngine.Playables.FrameData info, object playerData) => bound.Add(playerData);
+		}
+
+		[Fact]
+		public void TheBindTestBindsThePlayerBuddyAndParticleToTheirTracksAfterTwoSecondsAndPlaysTheTimeline()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			// The scene's timeline: a track per stream name, one second each.
+			var timeline = ScriptableObject.CreateInstance<UnityEngine.Timeline.TimelineAsset>();
+			var tracks = new System.Collections.Generic.List<UnityEngine.Timeline.TrackAsset>();
+			foreach (var stream in new[] { "PlayerAnimationTrack", "BuddyAnimationTrack", "Particle" })
+			{
+				var track = ScriptableObject.CreateInstance<Track>();
+				track.name = stream;
+				var clip = new UnityEngine.Timeline.TimelineClip();
+				TalkEventScene.Set(clip, "m_Duration", 1.0);
+				TalkEventScene.Set(clip, "m_Asset", ScriptableObject.CreateInstance<Clip>());
+				TalkEventScene.Set(track, "m_Clips", new System.Collections.Generic.List<UnityEngine.Timeline.TimelineClip> { clip });
+				tracks.Add(track);
+			}
+			TalkEventScene.Set(timeline, "m_Tracks", tracks);
+			var test = (bindTest)Create("bindTest, App", "BindTest");
+			var director = test.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+			director.playableAsset = timeline;
+			var player = new GameObject("Player").AddComponent<Animator>();
+			var buddy = new GameObject("Buddy").AddComponent<Animator>();
+			var particle = new GameObject("Particle").AddComponent<ParticleSystem>();
+			TalkEventScene.Set(test, "player", player);
+			TalkEventScene.Set(test, "buddy", buddy);
+			TalkEventScene.Set(test, "particle", particle);
+			TalkEventScene.Set(test, "director", director);
+			Seen.bound.Clear();
+			test.gameObject.SetActive(true);
+
+			Engine.Frames((int)(1.9f / Time.deltaTime));
+			Assert.Equal(UnityEngine.Playables.PlayState.Paused, director.state);
+			Assert.True(TalkEventScene.Until(() => director.state == UnityEngine.Playables.PlayState.Playing, 20));
+			Engine.Frames(2);
+			Assert.Equal(new object[] { player, buddy, particle.gameObject }, Seen.bound);
+			bool stopped = false;
+			director.stopped += d => stopped = true;
+			Assert.True(TalkEventScene.Until(() => stopped, (int)(1.1f / Time.deltaTime)));
+		}
 	}
 }

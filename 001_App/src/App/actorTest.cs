@@ -28,17 +28,17 @@ namespace App
 		public async UniTaskVoid ActorCreateTestTask()
 		{
 			// actor
-			var spawnActor1 = await ActorManager.Instance.CreateActor(App.DataTableActor.ID.PLAYER00, fromCache: false);
+			var spawnActor1 = await ActorManager.Instance.CreateActor(App.DataTableActor.ID.PLAYER00);
 
 			spawnActor1.transform.position = Vector3.up * 5;
-			spawnActor1.actPlayback.RequestAct(App.DataTableAct.ID.IDLE, isCrossFade:false);
+			spawnActor1.actPlayback.RequestAct(App.DataTableAct.ID.IDLE, false);
 			spawnActor1.safetyActive = true;
 
 			await UniTask.DelayFrame(120);
-			var spawnActor2 = await ActorManager.Instance.CreateActor(App.DataTableActor.ID.PLAYER00, fromCache: true);
+			var spawnActor2 = await ActorManager.Instance.CreateActor(App.DataTableActor.ID.PLAYER00);
 			spawnActor2.gameObject.SetActive(true);
 			await UniTask.DelayFrame(600);
-			ActorManager.Instance.RemoveActor(spawnActor2, fromCache: false);
+			ActorManager.Instance.RemoveActor(spawnActor2);
 		}
 
 		private void _initialize(bool fromPool)
