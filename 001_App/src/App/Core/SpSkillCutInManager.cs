@@ -487,7 +487,7 @@ namespace App.Core
 			m_binder.CameraActor.transform.ResetCoordinateLocal();
 
 			// 音声リスナーがバッティングするので、生成時に無効にしておく
-			m_binder.CameraActor.gameObject.GetComponentInChildren<Camera>().gameObject.ExSafeAddComponent<CriAtomListener>().enabled = false;
+			m_binder.CameraActor.gameObject.GetComponentInChildren<Camera>(true).gameObject.ExSafeAddComponent<CriAtomListener>().enabled = false;
 
 			SetState( State.Initialized );
 		}
