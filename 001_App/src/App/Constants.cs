@@ -507,16 +507,16 @@ namespace App
         public const float kPhotoCameraCollisionRadius = 0.25f;
 
         /// <summary>
-        /// These arrays are always allocated with three zeroed elements and are not filled anywhere
-        /// in this class, so every read returns 0 until code elsewhere writes to them.
+        /// Fall damage as a percentage of max HP, by difficulty: [0] Normal, [1] Hard, [2] Demonic.
+        /// A negative entry makes the fall fatal.
         /// </summary>
-        public static readonly float[] kFallDamageNormal = new float[3];
+        public static readonly float[] kFallDamageNormal = new float[3] { 10f, 20f, 30f };
 
         /// <summary>
-        /// Three zeroed elements, the same as kFallDamageNormal.
+        /// The same layout as kFallDamageNormal.
         /// </summary>
-        public static readonly float[] kFallDamageHard = new float[3];
-        public static readonly float[] kFallDamageLava = new float[3];
+        public static readonly float[] kFallDamageHard = new float[3] { 20f, 30f, 50f };
+        public static readonly float[] kFallDamageLava = new float[3] { 30f, 50f, -1f };
 
         /// <summary>
         /// static readonly rather than const, so a change takes effect without recompiling the
