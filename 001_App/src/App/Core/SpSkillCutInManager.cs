@@ -487,7 +487,7 @@ namespace App.Core
 			m_binder.CameraActor.transform.ResetCoordinateLocal();
 
 			// 音声リスナーがバッティングするので、生成時に無効にしておく
-			m_binder.CameraActor.gameObject.GetComponentInChildren<Camera>().gameObject.ExSafeAddComponent<CriAtomListener>().enabled = false;
+			m_binder.CameraActor.gameObject.GetComponentInChildren<Camera>(true).gameObject.ExSafeAddComponent<CriAtomListener>().enabled = false;
 
 			SetState( State.Initialized );
 		}
@@ -1477,7 +1477,7 @@ namespace App.Core
 					{
 						// Assumes a LipSyncController child exists on any non-null actor. There is
 						// no null check before Dispose.
-						var controller = actor.transform.GetComponentInChildren<LipSyncController>();
+						var controller = actor.transform.GetComponentInChildren<LipSyncController>(true);
 						controller.Dispose();
 						ComponentExtensions.SafeDestroy(controller.gameObject);
 					}

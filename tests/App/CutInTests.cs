@@ -1,0 +1,79 @@
+using App;
+using App.ActorCartridge;
+using App.Core;
+using RealTimeCutIn;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Rensaren.Tests.App
+{
+	// Jobs 5 and 6 (cut-ins): the real-time cut-in system plays its director's timelines; the special-skill cut-in
+	// shows the buddy's UI cut-in and its 3D timeline.
+	public class CutInTests
+	{
+		// A booted world with a slot loaded, the in-game camera and the player, and the real-time cut-in system ready.
+		static RealTimeCutInSystemManager BootRealTime()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var rt = RealTimeCutInSystemManager.Instance;
+			rt.Initialize();
+			for (int i = 0; i < 120 && rt.GetState() != RealTimeCutInSystemManager.State.Ready; i++)
+				Engine.Frame();
+			Assert.Equal(RealTimeCutInSystemManager.State.Ready, rt.GetState());
+			return rt;
+		}
+
+		[Fact]
+		public void ABattleCutInPlaysItsTimelineThenGivesBackTheWorldAndCamera()
+		{
+			var rt = BootRealTime();
+			var mainCamera = Camera.main;
+			bool finished = false;
+			Assert.True(rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => finished = true));
+			for (int i = 0; i < 60 && !rt.IsPlaying(); i++) Engine.Frame();
+			Engine.Frames(20);
+			// the world is hidden and the cut-in camera shows the timeline's actor, object and effect
+			Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.NotSame(mainCamera, Camera.main);
+			var player = rt.GetActor(DataTableRealTimeCutInActors.ID.PLAYER00);
+			Assert.True(player.gameObject.activeInHierarchy);
+			Assert.Equal((int)AnimatorStateIDRealTimeCutIn.BATTLE_MOVIE_01, player.animator.GetCurrentAnimatorStateInfo(0).fullPathHash);
+			Assert.NotNull(Camera.main.transform.Find("RTCUTIN_OBJ_SPEEDLINE(Clone)"));
+			Assert.Contains(player.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("EFFECT_EFF_STEP_GRAY"));
+			for (int i = 0; i < 120 && !finished; i++) Engine.Frame();
+			Assert.True(finished);
+			Engine.Frames(2);
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Same(mainCamera, Camera.main);
+			Assert.False(WorldObjects.Instance.cutinRoot.activeSelf);
+			Assert.Null(rt.GetActor(DataTableRealTimeCutInActors.ID.PLAYER00));
+			Assert.Equal(RealTimeCutInSystemManager.State.Ready, rt.GetState());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheMissionStartPlaysTheBuddysPartThenThePlayersAndCallsBackOnce()
+		{
+			var rt = BootRealTime();
+			int finished = 0;
+			Actor buddy = null, player = null;
+			Assert.True(rt.PlayMissionStart(DataTableMission.ID.MISSION_0003, () => finished++));
+			for (int i = 0; i < 300 && finished == 0; i++)
+			{
+				Engine.Frame();
+				buddy = buddy ?? rt.GetActor(DataTableRealTimeCutInActors.ID.BUDDY_A);
+				player = player ?? rt.GetActor(DataTableRealTimeCutInActors.ID.PLAYER00);
+			}
+			Assert.Equal(1, finished);
+			Assert.NotNull(buddy);
+			Assert.NotNull(player);
+			Engine.Frames(2);
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}
