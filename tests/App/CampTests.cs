@@ -106,7 +106,7 @@ namespace Rensaren.Tests.App
 			var home = OpenCamp();
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
 			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
-			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up " + home.CampTopPanel.IsInPopUpSequence + " " + ui.IsTutorialLoaded + " " + SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen) + ui.IsLoadingScreenActive);
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
 			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
 			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
 
