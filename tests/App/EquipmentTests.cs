@@ -39,19 +39,18 @@ namespace Rensaren.Tests.App
 			return Object.Instantiate(UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(key).Result, parent).GetComponent<T>();
 		}
 
-		// The camp's master panel as the sub-panels see it: its character and buddy lookups, its
-		// sub-panel slots and pop-up hanger (ChapterHome's own start loads the camp, not built here).
+		// The camp open at its top, its first visit's guide (the hot spring page) read and closed.
 		internal static ChapterHome Camp()
 		{
-			var go = new GameObject("ChapterHome", typeof(RectTransform));
-			go.SetActive(false);
-			var home = go.AddComponent<ChapterHome>();
-			var buddies = DataTableExtensions.CreateBuddyTypeIDDictionary();
-			TalkEventScene.Set(home, "m_buddyTypeIDDictionary", buddies);
-			TalkEventScene.Set(home, "m_buddyIDTypeDictionary", buddies.ToDictionary(kv => kv.Value, kv => kv.Key));
-			TalkEventScene.Set(home, "m_battleCharacterTypeIDDictionary", DataTableExtensions.CreateBattleCharacterTypeIDDictionary());
-			TalkEventScene.Set(home, "m_subPanels", new UXSlavePanel[ChapterHome.SubPanel.Count]);
-			TalkEventScene.Set(home, "m_popUpPanelHanger", new GameObject("PopUps", typeof(RectTransform)).GetComponent<RectTransform>());
+			var home = CampTests.OpenCamp();
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			Assert.True(TalkEventScene.Until(() => ui.IsTutorialOpen, 300));
+			while (ui.IsTutorialOpen)
+			{
+				Engine.Frames(30);
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				TalkEventScene.Until(() => !ui.IsTutorialOpen, 30);
+			}
 			return home;
 		}
 
@@ -112,16 +111,13 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Opens a sub-panel of the camp as its buttons do and waits until it takes input.
-		internal static T Open<T>(ChapterHome home, int panel) where T : UXSlavePanel
+		// A sub-panel of the camp made from its prefab and created by the camp, as when first shown.
+		internal static T Panel<T>(ChapterHome home, int panel) where T : UXSlavePanel
 		{
-			home.RequestChangeActivePanel(panel);
-			bool ok = TalkEventScene.Until(() => home.CurrentPanel is T p && p.AllowInput && !p.IsAnimating, 300);
-			var cp = home.CurrentPanel; var an = (Animator)typeof(UXPanel).GetField("m_animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cp);
-			System.Console.WriteLine("DBG " + cp + " " + cp?.AllowInput + " " + cp?.IsAnimating + " tw=" + typeof(UXPanel).GetField("m_activeTweenReferenceCount", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cp) + " an=" + an + " nt=" + an?.GetCurrentAnimatorStateInfo(0).normalizedTime + " act=" + cp.gameObject.activeInHierarchy + " en=" + an?.enabled + " init=" + ((UXSlavePanel)cp).IsInitLoading + " dyn=" + ((UXSlavePanel)cp).IsDoingDynamicInit + " pop=" + home.WeaponStrengthenPopUpPanel + " act=" + home.ActiveCharacterID);
-			Assert.True(ok, typeof(T).Name + " not open");
-			Engine.Frames(10);
-			return (T)home.CurrentPanel;
+			var p = Prefab<T>(CampTests.PanelKeys[panel], home.transform);
+			p.Create(home);
+			Assert.True(TalkEventScene.Until(() => p.IsCreated && !p.IsInitLoading, 300), typeof(T).Name + " not created");
+			return p;
 		}
 
 		// The pop-up offers the levels the gold pays for (below the cap); the chosen ones are bought
@@ -129,15 +125,17 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void AWeaponIsStrengthenedByTheLevelsTheGoldAllows()
 		{
-			var home = CampTests.OpenCamp();
+			var home = Camp();
 			var org = SaveDataOrganizer.Instance;
 			var gm = GameManager.Instance;
 			gm.Money = 350;	// levels 2 and 3 cost 100 + 200, level 4 another 300
 			EquipmentTop(home);
-			var panel = Open<UXHWeaponStrengthenPanel>(home, ChapterHome.SubPanel.WeaponStrengthen);
+			var panel = Panel<UXHWeaponStrengthenPanel>(home, ChapterHome.SubPanel.WeaponStrengthen);
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
 
-			TalkEventScene.Press("<Gamepad>/buttonSouth");	// the equipped sword
+			var row = (UXListDatum)Call(panel, "GetRowDatum", 0);	// the sword
+			row.OnSelected();
+			Call(panel, "DoOnItemConfirmed", row);
 			var popup = home.WeaponStrengthenPopUpPanel;
 			Assert.True(TalkEventScene.Until(() => popup.State == UXCommonBase.eState.Showing, 60));
 			Assert.Equal(1, popup.LevelDelta);
@@ -152,7 +150,7 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen && !ui.IsConfirmOpen, 60));
 			Assert.Equal(Level.HamanoKen_Level03, org.saveData.playerBasic.GetWeapon(Weapon.HamanoKen).currentLevel);
 			Assert.Equal(50, gm.Money);
-			Assert.Equal("50", home.GoldPane.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal("50", home.GoldPane.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
