@@ -81,7 +81,7 @@ namespace Rensaren.Tests.App
 		static void Buy(UXHClothesEquipPanel panel, Clothes id)
 		{
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			Call(panel, "DoOnItemConfirmed", new UXHClothesEquipPanel.ListDatum(0, panel, id));
+			Confirm(panel, new UXHClothesEquipPanel.ListDatum(0, panel, id));
 			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60));
 			Engine.Frames(30);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
@@ -91,21 +91,36 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 60));
 		}
 
-		[Fact]
-		public void AnOutfitIsBoughtWithGoldAndRefusedWithoutEnough()
+		// Confirms a row of a camp equipment panel as the list does (selected, then confirmed).
+		static void Confirm(UXHBaseEquipPanel panel, UXListDatum row)
 		{
-			var org = LoadFreshSlot();
-			var gm = GameManager.Instance;
-			gm.Money = 1500;
-			var panel = new GameObject("ClothesEquip", typeof(RectTransform)).AddComponent<UXHClothesEquipPanel>();
-			TalkEventScene.Set(panel, "m_gameManager", gm);
-			Call(panel, "DoCreateEquipPanel");
+			row.OnSelected();
+			Call(panel, "DoOnItemConfirmed", row);
+		}
 
-			Buy(panel, Clothes.Tsumugi_Swimsuit_1);
+		[Fact]
+		public void AWeaponIsEquippedAndAnOutfitBoughtWithGoldOrRefusedWithoutEnough()
+		{
+			var home = Camp();
+			var org = SaveDataOrganizer.Instance;
+			var gm = GameManager.Instance;
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			EquipmentTop(home);
+			org.saveData.playerBasic.AddWeapon(new global::App.Weapon(Weapon.MetumanoKen, Level.MetumanoKen_Level01));
+			var weapons = Panel<UXHWeaponEquipPanel>(home, ChapterHome.SubPanel.WeaponEquip);
+			Confirm(weapons, new UXHBaseWeaponEquipPanel.ListDatum(1, weapons, Weapon.MetumanoKen));
+			Assert.Equal(Weapon.MetumanoKen, gm.GetBattleCharacterActiveWeapon(BattleCharacterType.Tsumugi));
+			Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen, 60));
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 60));
+
+			gm.Money = 1500;
+			var clothes = Panel<UXHClothesEquipPanel>(home, ChapterHome.SubPanel.ClothesEquip);
+			Buy(clothes, Clothes.Tsumugi_Swimsuit_1);
 			Assert.True(org.saveData.playerBasic.HasClothes(Clothes.Tsumugi_Swimsuit_1));
 			Assert.Equal(500, gm.Money);
-
-			Buy(panel, Clothes.Tsumugi_Swimsuit_2);	// 1000 with 500 left: refused
+			Buy(clothes, Clothes.Tsumugi_Swimsuit_2);	// 1000 with 500 left: refused
 			Assert.False(org.saveData.playerBasic.HasClothes(Clothes.Tsumugi_Swimsuit_2));
 			Assert.Equal(500, gm.Money);
 			Assert.Equal(0, Engine.ErrorCount);
@@ -133,9 +148,7 @@ namespace Rensaren.Tests.App
 			var panel = Panel<UXHWeaponStrengthenPanel>(home, ChapterHome.SubPanel.WeaponStrengthen);
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
 
-			var row = (UXListDatum)Call(panel, "GetRowDatum", 0);	// the sword
-			row.OnSelected();
-			Call(panel, "DoOnItemConfirmed", row);
+			Confirm(panel, (UXListDatum)Call(panel, "GetRowDatum", 0));	// the sword
 			var popup = home.WeaponStrengthenPopUpPanel;
 			Assert.True(TalkEventScene.Until(() => popup.State == UXCommonBase.eState.Showing, 60));
 			Assert.Equal(1, popup.LevelDelta);
