@@ -75,5 +75,46 @@ namespace Rensaren.Tests.App
 			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void AnyPressThenOkWithinTheWindowCancelsTheCutInEarly()
+		{
+			var rt = BootRealTime();
+			bool finished = false;
+			rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => finished = true);
+			for (int i = 0; i < 60 && !rt.IsPlaying(); i++) Engine.Frame();
+			// the first press only opens the cancel window
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(rt.IsPlaying());
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			int frames = 0;
+			for (; frames < 60 && !finished; frames++) Engine.Frame();
+			Assert.True(finished);
+			// the timeline's second would take 60 frames
+			Assert.True(frames < 30, "cancelled after " + frames + " frames");
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheResultHandsOverAtItsPauseTriggerCannotBeCancelledAndLeavesTheWorldHidden()
+		{
+			var rt = BootRealTime();
+			bool finished = false, paused = false;
+			Assert.True(rt.PlayResult(DataTableMission.ID.MISSION_0003, () => finished = true, () => paused = true));
+			for (int i = 0; i < 120 && !paused; i++) Engine.Frame();
+			Assert.True(paused);
+			Assert.Equal(RealTimeCutInSystemManager.State.Pause, rt.GetState());
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(60);
+			Assert.False(finished);
+			// the mission's end stops it
+			rt.Stop();
+			for (int i = 0; i < 60 && !finished; i++) Engine.Frame();
+			Assert.True(finished);
+			Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
