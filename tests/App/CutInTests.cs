@@ -116,5 +116,46 @@ namespace Rensaren.Tests.App
 			Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// The battle canvas built (BattleUIManager hands its loyalty cut-in to the manager) and the manager ready.
+		static SpSkillCutInManager BootSpSkill()
+		{
+			BattleHudTests.BuildCanvas();
+			var sp = SpSkillCutInManager.Instance;
+			sp.Initialize();
+			for (int i = 0; i < 120 && sp.GetState() != SpSkillCutInManager.State.Ready; i++)
+				Engine.Frame();
+			Assert.Equal(SpSkillCutInManager.State.Ready, sp.GetState());
+			return sp;
+		}
+
+		[Fact]
+		public void TheSpecialSkillCutInShowsTheUiThenTheLevelsTimelineMarksItPlayedAndCallsBack()
+		{
+			var sp = BootSpSkill();
+			var mainCamera = Camera.main;
+			var ui = BattleUIManager.Instance.battleController.LoyaltySkillCutInController;
+			bool finished = false, uiShown = false, world3D = false;
+			sp.Play(BuddyType.A, SpecialSkillLevel.LV02, () => finished = true);
+			for (int i = 0; i < 300 && !finished; i++)
+			{
+				Engine.Frame();
+				uiShown |= ui.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Base Layer.In");
+				if (sp.IsPlaying() && !world3D)
+				{
+					world3D = true;
+					Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
+					Assert.NotSame(mainCamera, Camera.main);
+				}
+			}
+			Assert.True(uiShown, "UI cut-in");
+			Assert.True(world3D, "3D cut-in");
+			Assert.True(finished);
+			Assert.True(SaveDataOrganizer.Instance.saveData.cutinPlayedFlags.IsPlayed(BuddyType.A, SpecialSkillLevel.LV02));
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Same(mainCamera, Camera.main);
+			Assert.Equal(SpSkillCutInManager.State.Ready, sp.GetState());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }

@@ -1102,7 +1102,8 @@ namespace App.Core
             public bool IsReady()
             {
 				// カットインUI準備済み（初期値で表示済み状態）
-				return true;
+				var uiController = Rensaren.GameFrame.CartridgeBase<SpSkillCutInManager>.Instance.m_uiController;
+				return null != uiController && uiController.IsCreated;
             }
 
             public void StartCutIn(PlayRequestParam requestParam)
