@@ -4,6 +4,7 @@ using App.Core;
 using Cysharp.Threading.Tasks;
 using StandIn;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace Rensaren.Tests.App
@@ -18,6 +19,11 @@ namespace Rensaren.Tests.App
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
 			SaveDataOrganizer.Instance.LoadSlotData(0);
+			GameManager.Instance.PlayMissionID = DataTableMission.ID.MISSION_0003;
+			// the stage's post-process volume (a scene object with the stage's profile), as its StageHeader hands it over
+			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
+			volume.sharedProfile = Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
+			GameManager.Instance.volume = volume;
 			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 			BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			bool done = false;
