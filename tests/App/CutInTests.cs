@@ -121,6 +121,8 @@ namespace Rensaren.Tests.App
 		static SpSkillCutInManager BootSpSkill()
 		{
 			BattleHudTests.BuildCanvas();
+			// the canvas's panels, enabled without a show, hold SE requests off (in the mission their show turns them on)
+			SoundPlayerGF.EnableSERequests = true;
 			var sp = SpSkillCutInManager.Instance;
 			sp.Initialize();
 			for (int i = 0; i < 120 && sp.GetState() != SpSkillCutInManager.State.Ready; i++)
@@ -154,6 +156,7 @@ namespace Rensaren.Tests.App
 			Assert.True(SaveDataOrganizer.Instance.saveData.cutinPlayedFlags.IsPlayed(BuddyType.A, SpecialSkillLevel.LV02));
 			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
 			Assert.Same(mainCamera, Camera.main);
+			for (int i = 0; i < 30 && sp.GetState() != SpSkillCutInManager.State.Ready; i++) Engine.Frame();
 			Assert.Equal(SpSkillCutInManager.State.Ready, sp.GetState());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
