@@ -160,5 +160,24 @@ namespace Rensaren.Tests.App
 			Assert.Equal(SpSkillCutInManager.State.Ready, sp.GetState());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void WithTheCutInOptionOffAnAlreadyPlayedLevelShowsOnlyTheUiCutIn()
+		{
+			var sp = BootSpSkill();
+			var save = SaveDataOrganizer.Instance.saveData;
+			save.optionsData.PlayBattleCutInOnOff = OptionsData.OnOff.Off;
+			save.cutinPlayedFlags.SetPlayed(BuddyType.A, SpecialSkillLevel.LV01);
+			bool finished = false, world3D = false;
+			sp.Play(BuddyType.A, SpecialSkillLevel.LV01, () => finished = true);
+			for (int i = 0; i < 300 && !finished; i++)
+			{
+				Engine.Frame();
+				world3D |= !WorldObjects.Instance.worldObjectRoot.activeSelf || sp.IsPlaying();
+			}
+			Assert.True(finished);
+			Assert.False(world3D);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
