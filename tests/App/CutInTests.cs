@@ -1,6 +1,7 @@
 using App;
 using App.ActorCartridge;
 using App.Core;
+using App.SpSkillCutIn;
 using RealTimeCutIn;
 using StandIn;
 using UnityEngine;
@@ -137,7 +138,7 @@ namespace Rensaren.Tests.App
 			var sp = BootSpSkill();
 			var mainCamera = Camera.main;
 			var ui = BattleUIManager.Instance.battleController.LoyaltySkillCutInController;
-			bool finished = false, uiShown = false, world3D = false;
+			bool finished = false, uiShown = false, world3D = false, levelPose = false;
 			sp.Play(BuddyType.A, SpecialSkillLevel.LV02, () => finished = true);
 			for (int i = 0; i < 300 && !finished; i++)
 			{
@@ -149,7 +150,12 @@ namespace Rensaren.Tests.App
 					Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
 					Assert.NotSame(mainCamera, Camera.main);
 				}
+				// the level's timeline poses the buddy
+				var binder = Object.FindObjectOfType<SpSkillCutInDirectorBinder>();
+				levelPose |= binder != null && binder.BuddyActor != null
+					&& binder.BuddyActor.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == (int)AnimatorStateIDSpSkillCutIn.SPSKILLCUTIN_A02;
 			}
+			Assert.True(levelPose, "level 2 pose");
 			Assert.True(uiShown, "UI cut-in");
 			Assert.True(world3D, "3D cut-in");
 			Assert.True(finished);
