@@ -13,7 +13,7 @@ namespace Rensaren.Tests.App
 	// shows the buddy's UI cut-in and its 3D timeline.
 	public class CutInTests
 	{
-		// A booted world with a slot loaded, the in-game camera and the player, and the real-time cut-in system ready.
+		// A booted world with a slot loaded and the in-game camera, and the real-time cut-in system ready.
 		static RealTimeCutInSystemManager BootRealTime()
 		{
 			AppWorld.Boot();
