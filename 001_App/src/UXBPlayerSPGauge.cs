@@ -150,15 +150,42 @@ public sealed class UXBPlayerSPGauge : UXFormattedComponent
         IsGaugeActive = Rensaren.GameFrame.CartridgeBase<App.Core.SaveDataOrganizer>.Instance.saveData.HasUnlockedLoyaltySkills;
 
         SetActiveBuddyChanged(m_gameManager.activeBuddy);
+        m_gameManager.ActiveBuddyChangedEvent.AddListener(SetActiveBuddyChanged);
 
         // Applies the initial values of 0 SP and no active skill, so the ready animation starts
         // off.
         RefreshSkillGaugeState();
+
+        // The gauge follows the player's SP charge, and while the skill runs, its timer.
+        m_playerParameter.specialSkillCharge.SetValueChangeCallback(OnSPChanged);
+        m_playerParameter.specialSkillTimer.SetValueChangeCallback(OnSkillTimerChanged);
+        OnSPChanged(m_playerParameter.specialSkillCharge.t, m_playerParameter.specialSkillCharge.max);
+        OnSkillTimerChanged(m_playerParameter.specialSkillTimer.t, m_playerParameter.specialSkillTimer.max);
+    }
+
+    private void OnSPChanged(float _fValue, float _fMax)
+    {
+        SPRatio = MathUtils.DivideByZeroSafe(_fValue, _fMax);
+    }
+
+    private void OnSkillTimerChanged(float _fValue, float _fMax)
+    {
+        IsLoyaltySkillActive = 0.0f < _fValue;
+        SkillTimerRatio = MathUtils.DivideByZeroSafe(_fValue, _fMax);
     }
 
     protected override void DoDispose()
     {
         base.DoDispose();
+        if (null != m_playerParameter)
+        {
+            m_playerParameter.specialSkillCharge.SetValueChangeCallback(null);
+            m_playerParameter.specialSkillTimer.SetValueChangeCallback(null);
+        }
+        if (null != m_gameManager && null != m_gameManager.ActiveBuddyChangedEvent)
+        {
+            m_gameManager.ActiveBuddyChangedEvent.RemoveListener(SetActiveBuddyChanged);
+        }
         m_gaugeGO = null;
 
         if (null != m_readyAnimator)

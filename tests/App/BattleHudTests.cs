@@ -34,14 +34,61 @@ namespace Rensaren.Tests.App
 			return BattleUIManager.Instance.battleController;
 		}
 
+		static T Part<T>(Component root, string name) where T : Component
+		{
+			foreach (var t in root.GetComponentsInChildren<Transform>(true))
+				if (t.name == name) return t.GetComponent<T>();
+			return null;
+		}
+
+		static string Text(Component root, string name) => Part<UXFormattedText>(root, name).Text.text;
+
 		[Fact]
 		public void BattleUIManagerBuildsTheCanvasAndTheHudFollowsTheMission()
 		{
 			var root = BuildCanvas();
 			Assert.True(root.IsCreated);
 			Assert.True(root.IsActiveAll);
+			var ui = BattleUIManager.Instance;
 			var hud = root.InGameUIController;
-			Assert.Same(hud.PartyStatusPane, BattleUIManager.Instance.partyStatusPane);
+			Assert.Same(hud.PartyStatusPane, ui.partyStatusPane);
+			var gm = GameManager.Instance;
+			var player = WorldObjects.Instance.player;
+
+			// HP and SP gauges
+			var hp = player.parameter.actorParameter.hp;
+			hp.t = hp.max * 0.5f;
+			Assert.Equal(0.5f, Part<UXGaugeImage>(root, "HPBasis").fillAmount, 3);
+			var sp = player.parameter.playerParameter.specialSkillCharge;
+			sp.t = sp.max * 0.25f;
+			Assert.Equal(0.25f, Part<UXNormalizedFillGauge>(root, "SPFill").NormalizedFillAmount, 3);
+
+			// gold rolls up to the mission's gold, the remaining time shows minutes and seconds
+			gm.MoneyInGame += 1234;
+			gm.MissionRestTime = 125.5f;
+			Engine.Frames(90);
+			Assert.Equal("1,234", Text(root, "GoldText"));
+			Assert.Equal("02", Text(root, "Minutes"));
+			Assert.Equal("05", Text(root, "Seconds"));
+
+			// party status: the active buddy's bond gauge follows its attack gauge
+			var bond = gm.BuddyAttackRatioParameter(gm.activeBuddy);
+			bond.t = bond.max * 0.5f;
+			var pane = System.Array.Find(root.GetComponentsInChildren<UXBBuddyStatusPane>(true), b => b.BuddyType == gm.activeBuddy);
+			Assert.Equal(0.5f, pane.GetComponentInChildren<UXBBuddyBondGauge>(true).fillAmount, 3);
+
+			// a tracked boss shows its name and HP
+			var boss = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 3));
+			ui.bossGroupPane.RequestTrackBoss(boss, "Boss");
+			Assert.True(Part<Transform>(root, "Boss0").gameObject.activeSelf);
+			Assert.Equal("Boss", Text(root, "Boss0Name"));
+			var bossHp = boss.parameter.actorParameter.hp;
+			bossHp.t = bossHp.max * 0.25f;
+			Assert.Equal(0.25f, Part<UXGaugeImage>(root, "Boss0Basis").fillAmount, 3);
+
+			// continue icons
+			hud.RequestShowContinueIconCount(2);
+			Assert.Equal(2, System.Array.FindAll(root.GetComponentsInChildren<UXBContinueIconAnimator>(true), c => c.IsPlaying).Length);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
