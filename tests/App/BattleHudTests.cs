@@ -77,18 +77,52 @@ namespace Rensaren.Tests.App
 			var pane = System.Array.Find(root.GetComponentsInChildren<UXBBuddyStatusPane>(true), b => b.BuddyType == gm.activeBuddy);
 			Assert.Equal(0.5f, pane.GetComponentInChildren<UXBBuddyBondGauge>(true).fillAmount, 3);
 
-			// a tracked boss shows its name and HP
-			var boss = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 3));
+			// a tracked boss shows its name and HP; the player's hit on it takes its gauge and shows the damage number
+			var boss = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1), 180f);
 			ui.bossGroupPane.RequestTrackBoss(boss, "Boss");
 			Assert.True(Part<Transform>(root, "Boss0").gameObject.activeSelf);
 			Assert.Equal("Boss", Text(root, "Boss0Name"));
-			var bossHp = boss.parameter.actorParameter.hp;
-			bossHp.t = bossHp.max * 0.25f;
-			Assert.Equal(0.25f, Part<UXGaugeImage>(root, "Boss0Basis").fillAmount, 3);
+			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
+			AttackCollider collider = null;
+			for (int i = 0; i < 10 && collider == null; i++) {
+				Engine.Frame();
+				collider = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == player);
+			}
+			Engine.RaiseTrigger("OnTriggerStay", boss.physicsCollider, collider.GetComponent<Collider>());
+			Assert.Equal(0.5f, Part<UXGaugeImage>(root, "Boss0Basis").fillAmount, 3);
+			var shown = System.Array.Find(root.GetComponentsInChildren<UXBDamageDisplayElement>(true), d => d.IsInUse);
+			Assert.Equal("15", shown.GetComponentInChildren<UXFormattedText>(true).Text.text);
 
 			// continue icons
 			hud.RequestShowContinueIconCount(2);
 			Assert.Equal(2, System.Array.FindAll(root.GetComponentsInChildren<UXBContinueIconAnimator>(true), c => c.IsPlaying).Length);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void LowHpTurnsTheFaceToDangerAndWhileTheSkillRunsTheSpGaugeShowsItsTimer()
+		{
+			var root = BuildCanvas();
+			var status = root.InGameUIController.PlayerStatusPane;
+			var player = WorldObjects.Instance.player.parameter;
+			var hp = player.actorParameter.hp;
+			hp.t = hp.max * 0.3f;
+			Assert.Equal(AppConsts.UI.eFacialExpression.DANGER, status.FacialExpression);
+			hp.t = hp.max * 0.31f;
+			Assert.Equal(AppConsts.UI.eFacialExpression.NORMAL, status.FacialExpression);
+
+			// while the skill runs the gauge shows its timer, not the charge
+			var fill = Part<UXNormalizedFillGauge>(root, "SPFill");
+			var sp = player.playerParameter.specialSkillCharge;
+			sp.Zero();
+			player.playerParameter.specialSkillTimer.Initialize(10f);
+			Assert.Equal(1f, fill.NormalizedFillAmount, 3);
+			sp.t = sp.max * 0.5f;
+			Assert.Equal(1f, fill.NormalizedFillAmount, 3);
+			Engine.Frames(30);
+			float timer = player.playerParameter.specialSkillTimer.ratio;
+			Assert.InRange(timer, 0.5f, 0.99f);
+			Assert.Equal(timer, fill.NormalizedFillAmount, 3);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
