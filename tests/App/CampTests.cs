@@ -1,0 +1,135 @@
+using System.Linq;
+using App;
+using App.Core;
+using StandIn;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+using Panel = ChapterHome.SubPanel;
+
+namespace Rensaren.Tests.App
+{
+	// Issue 10, job 1: the camp. ChapterHome, as the engine builds it from the home scene file:
+	// the launcher (a canvas) with its camera, light, volume, character holders, 2D background and
+	// camp sub-scene manager; its panels load from the project's prefabs.
+	public class CampTests : AppServicesTestBase
+	{
+		internal static readonly string[] PanelKeys =
+		{
+			"HOME_CAMPTOPPANEL", "HOME_WORLDMAPBACKGROUNDPANEL", "HOME_MISSIONSELECTPANEL", "HOME_EQUIPMENTTOPPANEL",
+			"HOME_ALBUMPANEL", "HOME_MISSIONPREVIEWPANEL", "HOME_BUDDYITEMSELECTPANEL", "TITLE_SCREENTITLEPANEL",
+			"HOME_SKILLBOARDLISTPANEL", "HOME_CHARACTERVIEWERPANEL", "HOME_WEAPONEQUIPPANEL", "HOME_CLOTHESEQUIPPANEL",
+			"HOME_WEAPONSTRENGTHENPANEL", "HOME_OPTIONSTOPPANEL", "HOME_OPTIONSLICENSEPANEL", "HOME_OPTIONSMONOTYPEPANEL",
+			"HOME_TUTORIALPANEL",
+		};
+
+		static T Child<T>(string name, Transform parent) where T : Component
+		{
+			var go = TalkEventScene.Object(name, parent);
+			go.SetActive(true);
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
+		}
+
+		// The panels whose prefabs ship so far.
+		static readonly int[] shipped = { Panel.CampTop, Panel.ScreenTitle, Panel.OptionsTop };
+
+		internal static ChapterHome BuildHome()
+		{
+			var root = TalkEventScene.Object("ChapterHome", null);
+			root.AddComponent<RectTransform>();
+			root.AddComponent<Canvas>();
+			root.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+			var home = root.AddComponent<ChapterHome>();
+
+			var holders = TalkEventScene.Object("CharacterHolders", root.transform);
+			var holder = holders.AddComponent<ChapterHomeCharacterHolderController>();
+			foreach (var f in new[] { "m_fixedModeCameraParent", "m_mobileModeTop", "m_mobileModeCameraTurntable", "m_mobileModeCameraPivot", "m_mobileModeCameraZoom" })
+				TalkEventScene.Set(holder, f, Child<Transform>(f, holders.transform));
+			holders.SetActive(true);
+			TalkEventScene.Set(home, "m_characterHolderController", holder);
+			TalkEventScene.Set(home, "m_singleModeCharacterHolder", Child<Transform>("SingleHolder", root.transform));
+			TalkEventScene.Set(home, "m_campModeCharacterHolderArray", Enumerable.Range(0, 4).Select(i => Child<Transform>("CampHolder" + i, root.transform)).ToArray());
+
+			var cameraObject = TalkEventScene.Object("Camera", root.transform);
+			var camera = cameraObject.AddComponent<Camera>();
+			var cameraController = cameraObject.AddComponent<ChapterHomeCameraController>();
+			TalkEventScene.Set(cameraController, "m_camera", camera);
+			cameraObject.SetActive(true);
+			TalkEventScene.Set(home, "m_cameraController", cameraController);
+			TalkEventScene.Set(home, "m_lightingController", Child<ChapterHomeLightingController>("Lighting", root.transform));
+			var volumeObject = TalkEventScene.Object("Volume", root.transform);
+			var volume = Child<UnityEngine.Rendering.Volume>("BackgroundVolume", volumeObject.transform);
+			var volumeController = volumeObject.AddComponent<ChapterHomeVolumeController>();
+			TalkEventScene.Set(volumeController, "m_backgroundVolume", volume);
+			volumeObject.SetActive(true);
+			TalkEventScene.Set(home, "m_volumeController", volumeController);
+			TalkEventScene.Set(home, "m_subSceneManager", Child<ChapterHomeSubSceneManager>("SubSceneManager", root.transform));
+			// The camp map scene's controller (a scene key loads an empty scene; the map's object stands
+			// beside the home, where the sub-scene manager's FindObjectOfType finds it all the same).
+			Child<ChapterHomeCampMapController>("CampMap", null);
+			var bg = TalkEventScene.Object("2DBG", root.transform);
+			bg.AddComponent<UnityEngine.UI.Image>();
+			var bgController = bg.AddComponent<UXH2DBGController>();
+			TalkEventScene.Set(bgController, "m_effectParent", Child<Transform>("Effects", bg.transform).gameObject);
+			bg.SetActive(true);
+			TalkEventScene.Set(home, "m_2DBGController", bgController);
+
+			// The panels sit in the scene (each made from its prefab), created when first shown.
+			var panels = new UXSlavePanel[Panel.Count];
+			foreach (var i in shipped)
+				panels[i] = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(PanelKeys[i]).Result, root.transform).GetComponent<UXSlavePanel>();
+			TalkEventScene.Set(home, "m_subPanels", panels);
+			TalkEventScene.Set(home, "m_forceLateLoadSubPanels", true);
+			TalkEventScene.Set(home, "m_subPanelAssetReferenceArray", PanelKeys.Select(k => new AssetReference(k)).ToArray());
+			TalkEventScene.Set(home, "m_previousChapter", new AssetReference("ChapterTitle"));
+			root.SetActive(true);
+			return home;
+		}
+
+		internal static ChapterHome OpenCamp()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(0);
+			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
+			// The album guide has been seen (its check reads every skill row of the table).
+			org.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.GuideAlbum);
+			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
+			var home = BuildHome();
+			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
+			return home;
+		}
+
+		[Fact]
+		public void TheCampTopOpensEachScreenAndCancelComesBackAndLeavesForTheTitle()
+		{
+			var home = OpenCamp();
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up " + home.CampTopPanel.IsInPopUpSequence + " " + ui.IsTutorialLoaded + " " + SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen) + ui.IsLoadingScreenActive);
+			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
+
+			// Each button opens its screen; Cancel comes back to the top with that button selected.
+			var top = home.CampTopPanel;
+			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
+			int at = UXHCampTopPanel.MainButtonIndex.Mission;
+			foreach (var (button, screen) in screens)
+			{
+				Engine.Frames(30);
+				for (; at < button; at++) TalkEventScene.Press("<Gamepad>/dpad/down");
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
+				Engine.Frames(60);
+				TalkEventScene.Press("<Gamepad>/buttonEast");
+				Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back from " + screen);
+				Assert.True(TalkEventScene.Until(() => top.ButtonGroup.GetButton(button).gameObject == UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject, 120), "selected " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.transform.parent?.name);
+			}
+
+			// Cancel at the top leaves for the title.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTitle", 600), "not at the title");
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}
