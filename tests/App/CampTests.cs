@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		static readonly int[] shipped = { Panel.CampTop, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop };
+		static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop };
 
 		internal static ChapterHome BuildHome()
 		{
@@ -112,7 +112,7 @@ namespace Rensaren.Tests.App
 
 			// Each button opens its screen; Cancel comes back to the top with that button selected.
 			var top = home.CampTopPanel;
-			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
+			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect), (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
 			int at = UXHCampTopPanel.MainButtonIndex.Mission;
 			foreach (var (button, screen) in screens)
 			{
