@@ -1,6 +1,7 @@
 using System;
 using App.Core;
 using StandIn;
+using UniRx;
 using Unity.Collections;
 using UnityEngine;
 using Xunit;
@@ -278,6 +279,87 @@ namespace Rensaren.Tests.App
 			bool stopped = false;
 			director.stopped += d => stopped = true;
 			Assert.True(TalkEventScene.Until(() => stopped, (int)(1.1f / Time.deltaTime)));
+		}
+
+		[Fact(Skip = "waits for helper hud's battle canvas (its result UI throws at Create)")]
+		public void TheActionTestPausesOnStartRevivesTheDeadPlayerAndPutsTheFallenOneBack()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(global::App.DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var player = BattleDamageTests.Create(global::App.DataTableActor.ID.PLAYER00, new Vector3(1, 0, 2));
+			var messages = new System.Collections.Generic.List<global::App.DataTableMessage.ID>();
+			GameManager.Instance.Reciver().Subscribe(p => messages.Add(p.id));
+			// The scene: its volume at the root and the test launcher.
+			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
+			Create("ActionTestUIManager, App", "ActionTest").gameObject.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => BattleUIManager.Instance.battleController != null && TimeKeeper.Instance.pauseEnable, 300));
+			Assert.Same(volume, GameManager.Instance.volume);
+			Engine.Frames(10);
+
+			// START pauses and opens the pause menu; Cancel closes it and play goes on.
+			var pause = BattleUIManager.Instance.battleController.PauseUIController;
+			Press("<Gamepad>/start");
+			Assert.True(TimeKeeper.Instance.isPause);
+			Assert.True(TalkEventScene.Until(() => pause.IsOpen, 60));
+			Engine.Frames(30);
+			Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => !TimeKeeper.Instance.isPause, 120));
+			Assert.False(pause.IsOpen);
+
+			// Dead: the confirm's default (give up) sends Continue and refills HP; yes refills HP and idles in place.
+			var hp = player.parameter.actorParameter.hp;
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			hp.t = 0;
+			GameManager.Instance.Send(new GameManagerMessage.Packet(global::App.DataTableMessage.ID.InGame_PlayerDead));
+			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60));
+			Engine.Frames(30);
+			Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
+			Assert.Contains(global::App.DataTableMessage.ID.InGame_Continue, messages);
+			Assert.Equal(1f, hp.ratio);
+
+			// Fallen: back to its first position with no velocity.
+			player.transform.position = new Vector3(5, -40, 5);
+			player.unityRigidbody.velocity = Vector3.down * 10;
+			GameManager.Instance.Send(new GameManagerMessage.Packet(global::App.DataTableMessage.ID.InGame_PlayerFall, 0));
+			Assert.Equal(new Vector3(1, 0, 2), player.transform.position);
+			Assert.Equal(Vector3.zero, player.unityRigidbody.velocity);
+		}
+
+		[Fact(Skip = "waits for helper hud's battle canvas (its result UI throws at Create)")]
+		public void TheBattleUITestDrivesTheHudByPadUntilTheResult()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(global::App.DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var player = BattleDamageTests.Create(global::App.DataTableActor.ID.PLAYER00, Vector3.zero);
+			// The scene: the battle canvas and the test controller.
+			var canvas = UnityEngine.AddressableAssets.Addressables.InstantiateAsync("UI_BATTLEUICANVAS", null, false);
+			Assert.True(TalkEventScene.Until(() => canvas.IsDone, 60));
+			var test = (BattleUITestController)Create("BattleUITestController, App", "BattleUITest");
+			test.gameObject.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => test.IsInit, 600));
+			var root = canvas.Result.GetComponent<UXBRootUIController>();
+			var hud = root.InGameUIController;
+			var game = GameManager.Instance;
+			Assert.Equal(0, game.MoneyInGame);
+			Assert.Equal(600f, game.MissionRestTime);
+
+			// Up adds the gold step; Circle takes 10-20% of HP; right tracks the player on the boss gauge.
+			Press("<Gamepad>/dpad/up");
+			Assert.Equal(1000, game.MoneyInGame);
+			Press("<Gamepad>/buttonEast");
+			Assert.InRange(WorldObjects.Instance.playerParameterCollection.hp.ratio, 0.8f, 0.9f);
+			Press("<Gamepad>/dpad/right");
+			Assert.True(hud.BossGroupPane.IsBossTracked(player));
+
+			// Tab ends the game: the result shows and the pad drives nothing more.
+			Press("<Keyboard>/tab");
+			Press("<Gamepad>/dpad/up");
+			Assert.Equal(1000, game.MoneyInGame);
 		}
 	}
 }
