@@ -4,6 +4,7 @@ using App.Core;
 using Cysharp.Threading.Tasks;
 using StandIn;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace Rensaren.Tests.App
@@ -18,6 +19,11 @@ namespace Rensaren.Tests.App
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
 			SaveDataOrganizer.Instance.LoadSlotData(0);
+			GameManager.Instance.PlayMissionID = DataTableMission.ID.MISSION_0003;
+			// the stage's post-process volume (a scene object with the stage's profile), as its StageHeader hands it over
+			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
+			volume.sharedProfile = Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
+			GameManager.Instance.volume = volume;
 			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 			BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			bool done = false;
@@ -28,14 +34,95 @@ namespace Rensaren.Tests.App
 			return BattleUIManager.Instance.battleController;
 		}
 
+		static T Part<T>(Component root, string name) where T : Component
+		{
+			foreach (var t in root.GetComponentsInChildren<Transform>(true))
+				if (t.name == name) return t.GetComponent<T>();
+			return null;
+		}
+
+		static string Text(Component root, string name) => Part<UXFormattedText>(root, name).Text.text;
+
 		[Fact]
 		public void BattleUIManagerBuildsTheCanvasAndTheHudFollowsTheMission()
 		{
 			var root = BuildCanvas();
 			Assert.True(root.IsCreated);
 			Assert.True(root.IsActiveAll);
+			var ui = BattleUIManager.Instance;
 			var hud = root.InGameUIController;
-			Assert.Same(hud.PartyStatusPane, BattleUIManager.Instance.partyStatusPane);
+			Assert.Same(hud.PartyStatusPane, ui.partyStatusPane);
+			var gm = GameManager.Instance;
+			var player = WorldObjects.Instance.player;
+
+			// HP and SP gauges
+			var hp = player.parameter.actorParameter.hp;
+			hp.t = hp.max * 0.5f;
+			Assert.Equal(0.5f, Part<UXGaugeImage>(root, "HPBasis").fillAmount, 3);
+			var sp = player.parameter.playerParameter.specialSkillCharge;
+			sp.t = sp.max * 0.25f;
+			Assert.Equal(0.25f, Part<UXNormalizedFillGauge>(root, "SPFill").NormalizedFillAmount, 3);
+
+			// gold rolls up to the mission's gold, the remaining time shows minutes and seconds
+			gm.MoneyInGame += 1234;
+			gm.MissionRestTime = 125.5f;
+			Engine.Frames(90);
+			Assert.Equal("1,234", Text(root, "GoldText"));
+			Assert.Equal("02", Text(root, "Minutes"));
+			Assert.Equal("05", Text(root, "Seconds"));
+
+			// party status: the active buddy's bond gauge follows its attack gauge
+			var bond = gm.BuddyAttackRatioParameter(gm.activeBuddy);
+			bond.t = bond.max * 0.5f;
+			var pane = System.Array.Find(root.GetComponentsInChildren<UXBBuddyStatusPane>(true), b => b.BuddyType == gm.activeBuddy);
+			Assert.Equal(0.5f, pane.GetComponentInChildren<UXBBuddyBondGauge>(true).fillAmount, 3);
+
+			// a tracked boss shows its name and HP; the player's hit on it takes its gauge and shows the damage number
+			var boss = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1), 180f);
+			ui.bossGroupPane.RequestTrackBoss(boss, "Boss");
+			Assert.True(Part<Transform>(root, "Boss0").gameObject.activeSelf);
+			Assert.Equal("Boss", Text(root, "Boss0Name"));
+			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
+			AttackCollider collider = null;
+			for (int i = 0; i < 10 && collider == null; i++) {
+				Engine.Frame();
+				collider = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == player);
+			}
+			Engine.RaiseTrigger("OnTriggerStay", boss.physicsCollider, collider.GetComponent<Collider>());
+			Assert.Equal(0.5f, Part<UXGaugeImage>(root, "Boss0Basis").fillAmount, 3);
+			var shown = System.Array.Find(root.GetComponentsInChildren<UXBDamageDisplayElement>(true), d => d.IsInUse);
+			Assert.Equal("15", shown.GetComponentInChildren<UXFormattedText>(true).Text.text);
+
+			// continue icons
+			hud.RequestShowContinueIconCount(2);
+			Assert.Equal(2, System.Array.FindAll(root.GetComponentsInChildren<UXBContinueIconAnimator>(true), c => c.IsPlaying).Length);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void LowHpTurnsTheFaceToDangerAndWhileTheSkillRunsTheSpGaugeShowsItsTimer()
+		{
+			var root = BuildCanvas();
+			var status = root.InGameUIController.PlayerStatusPane;
+			var player = WorldObjects.Instance.player.parameter;
+			var hp = player.actorParameter.hp;
+			hp.t = hp.max * 0.3f;
+			Assert.Equal(AppConsts.UI.eFacialExpression.DANGER, status.FacialExpression);
+			hp.t = hp.max * 0.31f;
+			Assert.Equal(AppConsts.UI.eFacialExpression.NORMAL, status.FacialExpression);
+
+			// while the skill runs the gauge shows its timer, not the charge
+			var fill = Part<UXNormalizedFillGauge>(root, "SPFill");
+			var sp = player.playerParameter.specialSkillCharge;
+			sp.Zero();
+			player.playerParameter.specialSkillTimer.Initialize(10f);
+			Assert.Equal(1f, fill.NormalizedFillAmount, 3);
+			sp.t = sp.max * 0.5f;
+			Assert.Equal(1f, fill.NormalizedFillAmount, 3);
+			Engine.Frames(30);
+			float timer = player.playerParameter.specialSkillTimer.ratio;
+			Assert.InRange(timer, 0.5f, 0.99f);
+			Assert.Equal(timer, fill.NormalizedFillAmount, 3);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
