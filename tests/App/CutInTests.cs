@@ -75,5 +75,109 @@ namespace Rensaren.Tests.App
 			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void AnyPressThenOkWithinTheWindowCancelsTheCutInEarly()
+		{
+			var rt = BootRealTime();
+			bool finished = false;
+			rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => finished = true);
+			for (int i = 0; i < 60 && !rt.IsPlaying(); i++) Engine.Frame();
+			// the first press only opens the cancel window
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(rt.IsPlaying());
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			int frames = 0;
+			for (; frames < 60 && !finished; frames++) Engine.Frame();
+			Assert.True(finished);
+			// the timeline's second would take 60 frames
+			Assert.True(frames < 30, "cancelled after " + frames + " frames");
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheResultHandsOverAtItsPauseTriggerCannotBeCancelledAndLeavesTheWorldHidden()
+		{
+			var rt = BootRealTime();
+			bool finished = false, paused = false;
+			Assert.True(rt.PlayResult(DataTableMission.ID.MISSION_0003, () => finished = true, () => paused = true));
+			for (int i = 0; i < 120 && !paused; i++) Engine.Frame();
+			Assert.True(paused);
+			Assert.Equal(RealTimeCutInSystemManager.State.Pause, rt.GetState());
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(60);
+			Assert.False(finished);
+			// the mission's end stops it
+			rt.Stop();
+			for (int i = 0; i < 60 && !finished; i++) Engine.Frame();
+			Assert.True(finished);
+			Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// The battle canvas built (BattleUIManager hands its loyalty cut-in to the manager) and the manager ready.
+		static SpSkillCutInManager BootSpSkill()
+		{
+			BattleHudTests.BuildCanvas();
+			// the canvas's panels, enabled without a show, hold SE requests off (in the mission their show turns them on)
+			SoundPlayerGF.EnableSERequests = true;
+			var sp = SpSkillCutInManager.Instance;
+			sp.Initialize();
+			for (int i = 0; i < 120 && sp.GetState() != SpSkillCutInManager.State.Ready; i++)
+				Engine.Frame();
+			Assert.Equal(SpSkillCutInManager.State.Ready, sp.GetState());
+			return sp;
+		}
+
+		[Fact]
+		public void TheSpecialSkillCutInShowsTheUiThenTheLevelsTimelineMarksItPlayedAndCallsBack()
+		{
+			var sp = BootSpSkill();
+			var mainCamera = Camera.main;
+			var ui = BattleUIManager.Instance.battleController.LoyaltySkillCutInController;
+			bool finished = false, uiShown = false, world3D = false;
+			sp.Play(BuddyType.A, SpecialSkillLevel.LV02, () => finished = true);
+			for (int i = 0; i < 300 && !finished; i++)
+			{
+				Engine.Frame();
+				uiShown |= ui.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Base Layer.In");
+				if (sp.IsPlaying() && !world3D)
+				{
+					world3D = true;
+					Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
+					Assert.NotSame(mainCamera, Camera.main);
+				}
+			}
+			Assert.True(uiShown, "UI cut-in");
+			Assert.True(world3D, "3D cut-in");
+			Assert.True(finished);
+			Assert.True(SaveDataOrganizer.Instance.saveData.cutinPlayedFlags.IsPlayed(BuddyType.A, SpecialSkillLevel.LV02));
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Same(mainCamera, Camera.main);
+			for (int i = 0; i < 30 && sp.GetState() != SpSkillCutInManager.State.Ready; i++) Engine.Frame();
+			Assert.Equal(SpSkillCutInManager.State.Ready, sp.GetState());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void WithTheCutInOptionOffAnAlreadyPlayedLevelShowsOnlyTheUiCutIn()
+		{
+			var sp = BootSpSkill();
+			var save = SaveDataOrganizer.Instance.saveData;
+			save.optionsData.PlayBattleCutInOnOff = OptionsData.OnOff.Off;
+			save.cutinPlayedFlags.SetPlayed(BuddyType.A, SpecialSkillLevel.LV01);
+			bool finished = false, world3D = false;
+			sp.Play(BuddyType.A, SpecialSkillLevel.LV01, () => finished = true);
+			for (int i = 0; i < 300 && !finished; i++)
+			{
+				Engine.Frame();
+				world3D |= !WorldObjects.Instance.worldObjectRoot.activeSelf || sp.IsPlaying();
+			}
+			Assert.True(finished);
+			Assert.False(world3D);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
