@@ -4,6 +4,7 @@ using App.AIBuddy;
 using App.AICore;
 using App.Core;
 using StandIn;
+using UnityEngine.InputSystem;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,67 @@ namespace Rensaren.Tests.App
 			var toPlace = (player.transform.position - 2f * AIBase.info.camraXZPlaneFoward - buddy.transform.position).normalized;
 			Assert.True(Vector3.Dot(buddy.transform.forward, toPlace) > 0.95f, "faces " + buddy.transform.forward + " for " + toPlace);
 			Assert.True(buddy.actPlayback.actParameter.z > 0.5f, "runs " + buddy.actPlayback.actParameter);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		static void Press(string control, int frames = 1)
+		{
+			InputSystem.SetControl(control, 1f);
+			Engine.Frames(frames);
+			InputSystem.SetControl(control, 0f);
+			Engine.Frames(2);
+		}
+
+		[Fact]
+		public void OnThePlayersBuddyInputTheBuddyAttacksShowsItsGuideAndCarriesItsItem()
+		{
+			BattleHudTests.BuildCanvas();
+			var gm = GameManager.Instance;
+			gm.activeBuddy = BuddyType.A;
+			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_A, new Vector3(2, 0, 0));
+			Engine.Frames(30);
+
+			// Circle released with the buddy gauge full: the gauge is spent and the buddy attacks
+			var gauge = gm.BuddyAttackRatioParameter(BuddyType.A);
+			gauge.Full();
+			Press("<Gamepad>/buttonEast");
+			Assert.True(gauge.t < gauge.max, "gauge spent");
+			AttackCollider collider = null;
+			for (int i = 0; i < 120 && collider == null; i++) {
+				Engine.Frame();
+				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
+					if (c.actor == buddy) collider = c;
+			}
+			Assert.NotNull(collider);
+			Assert.Equal(DataTableAct.ID.BUDDY_ATTACK_00, buddy.actPlayback.activeActID);
+			Engine.Frames(60);
+
+			// L3 held shows the guide of the active buddy item; released where the engine finds no floor under it, nothing is used
+			gm.SetEquippedBuddyItem(0, DataTableBuddyItem.ID.Bomb);
+			gm.SetBuddyItemHeldCount(0, 2);
+			gm.ActiveBuddyItemIndex = 0;
+			var guide = GuideManager.Instance.GetBuddyAGuide(DataTableBuddyItem.ID.Bomb);
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 1f);
+			Engine.Frames(5);
+			Assert.True(guide.IsEnableGuide());
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
+			Engine.Frames(5);
+			Assert.False(guide.IsEnableGuide());
+			Assert.Equal(2, gm.GetBuddyItemHeldCount(0));
+
+			// on a guide over the floor the player sends this (here the point beside the player where the buddy
+			// comes in): she takes the item, walks to the point and puts it down
+			var point = WorldObjects.Instance.player.transform.position + Quaternion.Euler(0, 110, 0) * AIBase.info.camraXZPlaneFoward * 1.25f;
+			buddy.transform.position = new Vector3(3, 0, 0);
+			Engine.Frames(2);
+			gm.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_RequestBuddyAction, (int)DataTableBuddyItem.ID.Bomb, point));
+			bool put = false;
+			for (int i = 0; i < 120 && !put; i++) {
+				Engine.Frame();
+				put = buddy.actPlayback.activeActID == DataTableAct.ID.BUDDY_ACTION_01;
+			}
+			Assert.True(put, "put " + buddy.actPlayback.activeActID);
+			Assert.Equal(1, gm.GetBuddyItemHeldCount(0));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

@@ -23,13 +23,11 @@ namespace Rensaren.Tests.App
 			return null;
 		}
 
+		// the battle HUD built over the camera and the player (the party status pane hears the player's hits)
 		static Actor Boot()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
-			return BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			BattleHudTests.BuildCanvas();
+			return WorldObjects.Instance.player;
 		}
 
 		[Fact]
@@ -40,10 +38,16 @@ namespace Rensaren.Tests.App
 			var ai = Assert.IsType<AIEnemyInfantrySword>(enemy.brain.brainClass);
 
 			// the table row's short range draws Attack01 only, whose level action is ENEMY_ATTACK_1_EASY_00
-			Assert.NotNull(ColliderOf(enemy, 200));
+			var collider = ColliderOf(enemy, 200);
+			Assert.NotNull(collider);
 			Assert.True(ai.IsFindPlayer);
 			Assert.Same(player, ai.targetActor);
 			Assert.Equal(DataTableAct.ID.ENEMY_ATTACK_1_EASY_00, enemy.actPlayback.activeActID);
+
+			// its hit takes the enemy's attack (10) times its threat level's damage magnification (Lv1: 1.5)
+			float hp = player.parameter.actorParameter.hp.t;
+			Engine.RaiseTrigger("OnTriggerStay", player.physicsCollider, collider.GetComponent<Collider>());
+			Assert.Equal(hp - 15f, player.parameter.actorParameter.hp.t, 3);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
