@@ -33,6 +33,18 @@ namespace Rensaren.Tests.App
 			var toPlace = (player.transform.position - 2f * AIBase.info.camraXZPlaneFoward - buddy.transform.position).normalized;
 			Assert.True(Vector3.Dot(buddy.transform.forward, toPlace) > 0.95f, "faces " + buddy.transform.forward + " for " + toPlace);
 			Assert.True(buddy.actPlayback.actParameter.z > 0.5f, "runs " + buddy.actPlayback.actParameter);
+
+			// left more than 20 m behind, it warps in one metre behind the player
+			buddy.transform.position = new Vector3(30, 0, 0);
+			Engine.Frames(2);
+			Assert.Equal(DataTableAct.ID.BUDDY_WARP_IN, buddy.actPlayback.activeActID);
+			Assert.True((buddy.transform.position - (player.transform.position - player.transform.forward)).magnitude < 0.01f, "warped to " + buddy.transform.position);
+
+			// once another buddy is the active one, it stops thinking and exits
+			GameManager.Instance.activeBuddy = BuddyType.B;
+			Engine.Frames(2);
+			Assert.Equal(ThinkMode.None, ai.thinkModeActive);
+			Assert.Equal(DataTableAct.ID.BUDDY_EXIT, buddy.actPlayback.activeActID);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
