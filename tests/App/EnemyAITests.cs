@@ -34,8 +34,13 @@ namespace Rensaren.Tests.App
 		public void AnInfantryEnemySeesThePlayerDrawsAnAttackFromItsTableAndAttacks()
 		{
 			var player = Boot();
-			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 3), 180f);
+			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 3));
 			var ai = Assert.IsType<AIEnemyInfantrySword>(enemy.brain.brainClass);
+
+			// with its back to the player (outside its search cone) it does not find it
+			Assert.Null(ColliderOf(enemy, 120));
+			Assert.False(ai.IsFindPlayer);
+			enemy.transform.rotation = Quaternion.Euler(0, 180, 0);
 
 			// the table row's short range draws Attack01 only, whose level action is ENEMY_ATTACK_1_EASY_00
 			var collider = ColliderOf(enemy, 200);
