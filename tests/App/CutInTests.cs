@@ -63,6 +63,10 @@ namespace Rensaren.Tests.App
 			int finished = 0;
 			Actor buddy = null, player = null;
 			Assert.True(rt.PlayMissionStart(DataTableMission.ID.MISSION_0003, () => finished++));
+			// a request while one plays is refused and still calls back
+			bool refused = false;
+			Assert.False(rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => refused = true));
+			Assert.True(refused);
 			for (int i = 0; i < 300 && finished == 0; i++)
 			{
 				Engine.Frame();
