@@ -11,8 +11,9 @@ using Level = App.DataTableWeaponLevel.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 3 (equipment): the camp's equipment panels, each on its own (the camp's master
-	// panel, ChapterHome, is not built here), driven through their confirm handlers and dialogs.
+	// Issue 10, job 3 (equipment): the camp's equipment panels, made from their prefabs and created
+	// by the camp (ChapterHome of the test-built home scene, tests/App/CampTests.cs), driven through
+	// their rows' selection and confirm handlers and the dialogs that follow.
 	public class EquipmentTests : AppServicesTestBase
 	{
 		internal static object Call(object target, string method, params object[] args)
@@ -23,15 +24,6 @@ namespace Rensaren.Tests.App
 				if (m != null) return m.Invoke(target, args);
 			}
 			throw new System.MissingMethodException(target.GetType().Name, method);
-		}
-
-		internal static SaveDataOrganizer LoadFreshSlot()
-		{
-			AppServices.BootFresh();
-			var org = SaveDataOrganizer.Instance;
-			org.LoadSlotData(0);
-			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
-			return org;
 		}
 
 		internal static T Prefab<T>(string key, Transform parent = null) where T : Component
