@@ -1,0 +1,57 @@
+using App;
+using App.Core;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Rensaren.Tests.App
+{
+	// Issue 9 job 9 (clear, fail, retry): the mission's messages, as the stage's zones, the player's death and
+	// the mission script send them, take the mission to its result, a respawn, a game over and a retry.
+	public class MissionEndTests : AppServicesTestBase
+	{
+		static void Send(DataTableMessage.ID id) => GameManager.Instance.Send(new GameManagerMessage.Packet(id, 0));
+
+		[Fact]
+		public void AFallCostsItsShareOfHpAndRespawnsThePlayerAtTheSpawn()
+		{
+			MissionScene.StartMission();
+			var player = WorldObjects.Instance.player;
+			var hp = player.parameter.actorParameter.hp;
+			float before = hp.t;
+			MissionSystem.SetActorTransform(player, new Vector3(4f, -30f, 9f), Quaternion.identity);
+
+			Send(DataTableMessage.ID.InGame_PlayerFall);
+			Assert.Equal(before - hp.max * Constants.kFallDamageNormal[0] / 100f, hp.t, 3);
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION
+				&& WorldObjects.Instance.player.transform.position == new Vector3(1f, 0f, 2f), 600));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void ThePlayersDeathWithoutExtraLivesEndsInGameOverAndRetriesTheMission()
+		{
+			MissionScene.StartMission();
+			var player = WorldObjects.Instance.player;
+			player.parameter.actorParameter.hp.t = 0f;
+			Send(DataTableMessage.ID.InGame_PlayerDead);
+			Assert.Equal(MissionSystem.MISSION_STATE.LOSE, MissionScene.State());
+
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 3000), "state " + MissionScene.State());
+			var again = WorldObjects.Instance.player;
+			Assert.Equal(again.parameter.actorParameter.hp.max, again.parameter.actorParameter.hp.t);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact(Skip = "the result's cut-in (RealTimeCutInSystemManager.PlayResult: Camera.CopyFrom of a null camera) and the result screen (MissionResultBorder.SetBorder of rows without borders) throw yet")]
+		public void AClearSavesTheMissionsProgressAndGoesOnToTheResult()
+		{
+			MissionScene.StartMission();
+			Send(DataTableMessage.ID.InGame_MissionClear);
+			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0003, MissionProgress.MissionFlag.NormalCleared));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}

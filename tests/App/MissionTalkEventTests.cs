@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Reflection;
+using App;
+using App.Core;
+using Rensaren.GameFrame.Cartridge;
+using StandIn;
+using UnityEngine.ResourceManagement.ResourceProviders;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Rensaren.Tests.App
+{
+	// Issue 11 job 2 (talk event inside a mission): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
+	// which hides the mission, plays the event in ChapterTalkEvent loaded as a sub-scene (its launcher made there
+	// by the test, as the engine would from the scene file) and resumes the mission after it.
+	public class MissionTalkEventTests : AppServicesTestBase
+	{
+		[Fact]
+		public void ATalkEventPlaysAsASubSceneAndTheMissionResumesAfterIt()
+		{
+			var eventID = DataTableTalkEvent.ID.Main00A;
+			MissionScene.StartMission();
+			var player = WorldObjects.Instance.player;
+
+			MissionSystem.Instance.TalkEvent(eventID, true);
+			var subScenes = (List<SceneInstance>)typeof(SceneOrganizer).GetField("m_subScenes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SceneOrganizer.Instance);
+			Assert.True(TalkEventScene.Until(() => subScenes.Count == 1, 600), "sub-scene");
+			Assert.False(player.gameObject.activeInHierarchy);
+			Assert.False(GameManager.Instance.UseInMissionInputBindings);
+
+			var missionScene = SceneManager.GetActiveScene();
+			SceneManager.SetActiveScene(subScenes[0].Scene);
+			var chapter = TalkEventScene.Build();
+			SceneManager.SetActiveScene(missionScene);
+			Assert.True(TalkEventScene.Until(() => SaveDataOrganizer.Instance.saveData.talkEventProgress.IsTalkEventWatched(eventID), 600), "watched");
+			var ui = chapter.GetComponentInChildren<UXEUIController>();
+			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600), "statement");
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+
+			Assert.True(TalkEventScene.Until(() => !MissionSystem.Instance.IsTalkEvent(), 1800), "resumed");
+			Assert.Empty(subScenes);
+			Assert.True(chapter == null);
+			Assert.True(player.gameObject.activeInHierarchy);
+			Assert.True(GameManager.Instance.UseInMissionInputBindings);
+			Assert.Equal(MissionSystem.MISSION_STATE.MISSION, MissionScene.State());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}
