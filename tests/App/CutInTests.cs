@@ -1,6 +1,7 @@
 using App;
 using App.ActorCartridge;
 using App.Core;
+using App.SpSkillCutIn;
 using RealTimeCutIn;
 using StandIn;
 using UnityEngine;
@@ -12,7 +13,7 @@ namespace Rensaren.Tests.App
 	// shows the buddy's UI cut-in and its 3D timeline.
 	public class CutInTests
 	{
-		// A booted world with a slot loaded, the in-game camera and the player, and the real-time cut-in system ready.
+		// A booted world with a slot loaded and the in-game camera, and the real-time cut-in system ready.
 		static RealTimeCutInSystemManager BootRealTime()
 		{
 			AppWorld.Boot();
@@ -62,6 +63,10 @@ namespace Rensaren.Tests.App
 			int finished = 0;
 			Actor buddy = null, player = null;
 			Assert.True(rt.PlayMissionStart(DataTableMission.ID.MISSION_0003, () => finished++));
+			// a request while one plays is refused and still calls back
+			bool refused = false;
+			Assert.False(rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => refused = true));
+			Assert.True(refused);
 			for (int i = 0; i < 300 && finished == 0; i++)
 			{
 				Engine.Frame();
@@ -137,7 +142,7 @@ namespace Rensaren.Tests.App
 			var sp = BootSpSkill();
 			var mainCamera = Camera.main;
 			var ui = BattleUIManager.Instance.battleController.LoyaltySkillCutInController;
-			bool finished = false, uiShown = false, world3D = false;
+			bool finished = false, uiShown = false, world3D = false, levelPose = false;
 			sp.Play(BuddyType.A, SpecialSkillLevel.LV02, () => finished = true);
 			for (int i = 0; i < 300 && !finished; i++)
 			{
@@ -149,7 +154,12 @@ namespace Rensaren.Tests.App
 					Assert.False(WorldObjects.Instance.worldObjectRoot.activeSelf);
 					Assert.NotSame(mainCamera, Camera.main);
 				}
+				// the level's timeline poses the buddy
+				var binder = Object.FindObjectOfType<SpSkillCutInDirectorBinder>();
+				levelPose |= binder != null && binder.BuddyActor != null
+					&& binder.BuddyActor.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == (int)AnimatorStateIDSpSkillCutIn.SPSKILLCUTIN_A02;
 			}
+			Assert.True(levelPose, "level 2 pose");
 			Assert.True(uiShown, "UI cut-in");
 			Assert.True(world3D, "3D cut-in");
 			Assert.True(finished);
