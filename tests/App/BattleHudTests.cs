@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using App;
 using App.ActorCartridge;
 using App.Core;
@@ -14,11 +15,13 @@ namespace Rensaren.Tests.App
 	public class BattleHudTests
 	{
 		// App booted, a slot loaded, the camera and the player made (CraeteUI waits for the player), then the canvas.
-		internal static UXBRootUIController BuildCanvas()
+		internal static UXBRootUIController BuildCanvas(bool campOpen = false)
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
 			SaveDataOrganizer.Instance.LoadSlotData(0);
+			if (campOpen)
+				SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true);
 			GameManager.Instance.PlayMissionID = DataTableMission.ID.MISSION_0003;
 			// the stage's post-process volume (a scene object with the stage's profile), as its StageHeader hands it over
 			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
@@ -123,6 +126,39 @@ namespace Rensaren.Tests.App
 			float timer = player.playerParameter.specialSkillTimer.ratio;
 			Assert.InRange(timer, 0.5f, 0.99f);
 			Assert.Equal(timer, fill.NormalizedFillAmount, 3);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 10 job 9: the pause menu (as MissionSystem opens it on System_Pause) answers resume, retry and retire.
+		[Fact]
+		public void ThePauseMenuAnswersResumeRetryAndRetire()
+		{
+			var root = BuildCanvas();
+			var answers = new List<UXBPauseMenuInternal.eEndpointAction>();
+			void Open()
+			{
+				root.PauseUIController.Show(answers.Add);
+				Engine.Frames(60);
+				Assert.False(root.InGameUIController.IsVisible);
+			}
+			Open();
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Engine.Frames(60);
+			// up from the first button wraps to the last: retry while the camp is locked, retire once it is open
+			Open();
+			TalkEventScene.Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(60);
+			Assert.Equal(new[] { UXBPauseMenuInternal.eEndpointAction.Nothing, UXBPauseMenuInternal.eEndpointAction.Retry }, answers.ToArray());
+			Assert.True(root.InGameUIController.IsVisible);
+			Assert.Equal(0, Engine.ErrorCount);
+			root = BuildCanvas(campOpen: true);
+			answers.Clear();
+			Open();
+			TalkEventScene.Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(60);
+			Assert.Equal(new[] { UXBPauseMenuInternal.eEndpointAction.Retire }, answers.ToArray());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
