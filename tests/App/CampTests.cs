@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop };
+		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsMonotype };
 
 		internal static ChapterHome BuildHome()
 		{
@@ -97,6 +97,11 @@ namespace Rensaren.Tests.App
 			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
 			var home = BuildHome();
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
+			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
+			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Engine.Frames(30);
 			return home;
 		}
 
@@ -104,10 +109,6 @@ namespace Rensaren.Tests.App
 		public void TheCampTopOpensEachScreenAndCancelComesBackAndLeavesForTheTitle()
 		{
 			var home = OpenCamp();
-			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
-			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
-			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
 			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
 
 			// Each button opens its screen; Cancel comes back to the top with that button selected.
