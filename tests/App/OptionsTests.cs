@@ -11,13 +11,20 @@ namespace Rensaren.Tests.App
 	// Issue 10, job 7: the options, from the camp (CampTests builds the home scene).
 	public class OptionsTests : AppServicesTestBase
 	{
+		static void Down(int rows)
+		{
+			for (int i = 0; i < rows; i++) { TalkEventScene.Press("<Gamepad>/dpad/down"); Engine.Frames(5); }
+		}
+
 		static GameObject Selected => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
 		[Fact]
 		public void TheCampsOptionsSaveTheirChoicesAndResetAfterAConfirm()
 		{
 			var home = CampTests.OpenCamp();
-			var options = SaveDataOrganizer.Instance.saveData.optionsData;
+			var org = SaveDataOrganizer.Instance;
+			var options = org.saveData.optionsData;
+			org.saveData.playerBasic.SetSkillOpen(DataTableSkill.ID.FireLv1_HenshinMode);	// the loyalty skills are open: the cut-in rows show
 			TalkEventScene.Press("<Gamepad>/dpad/up");	// the list wraps from Mission to Options
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "no options top");
@@ -25,6 +32,20 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");	// Game
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no options list " + Selected?.name + " " + home.CurrentPanel);
 			Engine.Frames(30);
+
+			// Game: left lowers the BGM volume a step; the camera's vertical direction and the battle
+			// cut-ins turn with right.
+			TalkEventScene.Press("<Gamepad>/dpad/left");
+			Assert.Equal(90, options.BGMVolumeAbsolute);
+			Down(3);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(OptionsData.SelectDirection.Reversed, options.CameraVerticalDirection);
+			Down(9);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(OptionsData.OnOff.Off, options.PlayBattleCutInOnOff);
+			Down(1);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(OptionsData.BattleCutInToPlayForBuddy.Random, options.BattleCutInToPlayForIyo);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
