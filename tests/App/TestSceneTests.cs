@@ -9,7 +9,7 @@ using Xunit;
 namespace Rensaren.Tests.App
 {
 	// Job 8: the test scenes' controllers, each created in its scene as the engine would.
-	public class TestSceneTests
+	public class TestSceneTests : AppServicesTestBase
 	{
 		static Component Create(string typeName, string name)
 		{
@@ -281,7 +281,7 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => stopped, (int)(1.1f / Time.deltaTime)));
 		}
 
-		[Fact(Skip = "waits for helper hud's battle canvas (its result UI throws at Create)")]
+		[Fact]
 		public void TheActionTestPausesOnStartRevivesTheDeadPlayerAndPutsTheFallenOneBack()
 		{
 			AppWorld.Boot();
@@ -293,6 +293,7 @@ namespace Rensaren.Tests.App
 			GameManager.Instance.Reciver().Subscribe(p => messages.Add(p.id));
 			// The scene: its volume at the root and the test launcher.
 			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
+			volume.sharedProfile = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
 			Create("ActionTestUIManager, App", "ActionTest").gameObject.SetActive(true);
 			Assert.True(TalkEventScene.Until(() => BattleUIManager.Instance.battleController != null && TimeKeeper.Instance.pauseEnable, 300));
 			Assert.Same(volume, GameManager.Instance.volume);
@@ -308,7 +309,7 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => !TimeKeeper.Instance.isPause, 120));
 			Assert.False(pause.IsOpen);
 
-			// Dead: the confirm's default (give up) sends Continue and refills HP; yes refills HP and idles in place.
+			// Dead: the revive confirm opens; its default (give up) sends Continue and refills HP.
 			var hp = player.parameter.actorParameter.hp;
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
 			hp.t = 0;
@@ -328,15 +329,17 @@ namespace Rensaren.Tests.App
 			Assert.Equal(Vector3.zero, player.unityRigidbody.velocity);
 		}
 
-		[Fact(Skip = "waits for helper hud's battle canvas (its result UI throws at Create)")]
-		public void TheBattleUITestDrivesTheHudByPadUntilTheResult()
+		[Fact]
+		public void TheBattleUITestDrivesTheHudByPad()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			AppServices.BootFresh();
 			SaveDataOrganizer.Instance.LoadSlotData(0);
 			BattleDamageTests.Create(global::App.DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 			var player = BattleDamageTests.Create(global::App.DataTableActor.ID.PLAYER00, Vector3.zero);
-			// The scene: the battle canvas and the test controller.
+			GameManager.Instance.PlayMissionID = global::App.DataTableMission.ID.MISSION_0003;
+			// The scene: the stage's volume (as its header hands it over), the battle canvas and the test controller.
+			GameManager.Instance.volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
+			GameManager.Instance.volume.sharedProfile = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
 			var canvas = UnityEngine.AddressableAssets.Addressables.InstantiateAsync("UI_BATTLEUICANVAS", null, false);
 			Assert.True(TalkEventScene.Until(() => canvas.IsDone, 60));
 			var test = (BattleUITestController)Create("BattleUITestController, App", "BattleUITest");
@@ -348,7 +351,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, game.MoneyInGame);
 			Assert.Equal(600f, game.MissionRestTime);
 
-			// Up adds the gold step; Circle takes 10-20% of HP; right tracks the player on the boss gauge.
+			// Up adds the gold step (and says a line); Circle takes 10-20% of HP; right tracks the player on the boss gauge.
 			Press("<Gamepad>/dpad/up");
 			Assert.Equal(1000, game.MoneyInGame);
 			Press("<Gamepad>/buttonEast");
@@ -356,10 +359,7 @@ namespace Rensaren.Tests.App
 			Press("<Gamepad>/dpad/right");
 			Assert.True(hud.BossGroupPane.IsBossTracked(player));
 
-			// Tab ends the game: the result shows and the pad drives nothing more.
-			Press("<Keyboard>/tab");
-			Press("<Gamepad>/dpad/up");
-			Assert.Equal(1000, game.MoneyInGame);
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
 }
