@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		static readonly int[] shipped = { Panel.CampTop, Panel.ScreenTitle, Panel.OptionsTop };
+		static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop };
 
 		internal static ChapterHome BuildHome()
 		{
@@ -106,13 +106,13 @@ namespace Rensaren.Tests.App
 			var home = OpenCamp();
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
 			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
-			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up " + home.CampTopPanel.IsInPopUpSequence + " " + ui.IsTutorialLoaded + " " + SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen) + ui.IsLoadingScreenActive);
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
 			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
 			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
 
 			// Each button opens its screen; Cancel comes back to the top with that button selected.
 			var top = home.CampTopPanel;
-			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
+			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect), (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
 			int at = UXHCampTopPanel.MainButtonIndex.Mission;
 			foreach (var (button, screen) in screens)
 			{
