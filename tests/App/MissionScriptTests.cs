@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using App;
+using App.AIEnemy;
 using App.Core;
 using StandIn;
 using UniRx;
+using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Xunit;
 using GF = Rensaren.GameFrame.GameFrame;
@@ -41,6 +43,37 @@ namespace Rensaren.Tests.App
 			// then the taken IF_GOTO skips the second message and LOSE runs
 			Assert.Equal(new[] { DataTableMessage.ID.InGameEvent_Dummy }, sent.ToArray());
 			Assert.Equal(new[] { MissionSystem.MISSION_STATE.MISSION, MissionSystem.MISSION_STATE.WIN, MissionSystem.MISSION_STATE.LOSE }, states.ToArray());
+		}
+			// In a running mission (the layout's header gives the script), ACTIVE switches the named position's
+		// chief off, then, once the script hears its message, on again, and EN_SUMMON asks it for wave 1.
+		[Fact]
+		public void ActiveAndEnemySummonReachTheNamedPositionsEnemyInOrder()
+		{
+			MissionActorPositioning chiefAt = null;
+			MissionScene.StartMission(() => {
+				var header = TalkEventScene.Object("MissionHeader", null);
+				var headerType = typeof(GameManager).Assembly.GetType("MissionHeader", true);
+				headerType.GetField("missionScript").SetValue(header.AddComponent(headerType),
+					Addressables.LoadAssetAsync<MissionScriptableObject>("MissionScript/MISSIONSCRIPT_SUMMON").Result);
+				header.SetActive(true);
+				chiefAt = TalkEventScene.Object("Chief", null).AddComponent<MissionActorPositioning>();
+				chiefAt.transform.position = new Vector3(0, 0, 30);
+				chiefAt.SetActorID(DataTableActor.ID.ENEMY_CHIEF_0001_A_LV1);
+				chiefAt.SetInitSet(true);
+				TalkEventScene.Set(chiefAt.gameObject.AddComponent<LayoutParameterEnemySummon>(), "m_reciveMessageID", DataTableMessage.ID.Mission_EventDummy);
+				chiefAt.gameObject.SetActive(true);
+			});
+			var chief = MissionSystem.Instance.FindActor(chiefAt.positionName);
+			var ai = Assert.IsAssignableFrom<AIEnemyChiefBase>(chief.brain.brainClass);
+			Engine.Frames(3);
+			Assert.False(chief.gameObject.activeSelf);
+			Assert.Equal(-1, ai.requestSummonWave);
+
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGameEvent_Dummy));
+			Engine.Frames(3);
+			Assert.True(chief.gameObject.activeSelf);
+			Assert.Equal(1, ai.requestSummonWave);
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
 }
