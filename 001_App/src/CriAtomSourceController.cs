@@ -315,7 +315,7 @@ public sealed class CriAtomSourceController : LauncherCartridgeBase<CriAtomSourc
     public void PlayCue3D(string _sCueSheet, int _nCueId, Vector3 _vPos, bool _bLoop, float _fPitch, float _fStaticVolume, float _fDynamicVolume, bool _bIsVoice)
     {
         // Position is set before activation so the first 3D frame does not play from the old spot.
-        transform.position = _vPos;	// m_transform is cached only once the pooled source has been activated
+        m_transform.position = _vPos;
         gameObject.SetActive(true);
         m_criAtomSource.use3dPositioning = true;
         PlayCue(_sCueSheet, _nCueId, _bLoop, _fPitch, _fStaticVolume, _fDynamicVolume, _bIsVoice);

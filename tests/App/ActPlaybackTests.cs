@@ -10,7 +10,7 @@ using Xunit;
 namespace Rensaren.Tests.App
 {
 	// Job 3 (act playback): an act's tracks take effect when the act's time reaches their start.
-	// The enemy's act: state, message, add-move, effect, shift; the player's act: animation, SE, system switch
+	// The enemy's act: state, message, add-move, effect, shift; the player's act: animation, SE (loop slot), system switch
 	// (gravity ratio), gimmick spawn and ground touch; the enemy's second act: homing on the player.
 	public class ActPlaybackTests
 	{
@@ -69,10 +69,15 @@ namespace Rensaren.Tests.App
 			Assert.True(playback.RequestAct(DataTableAct.ID.EX_PHASE000));
 			Assert.True(enemy.actPlayback.RequestAct(DataTableAct.ID.EX_PHASE000));
 			double seAt = -1;
+			CriAtomSourceController se = null;
 			for (int i = 0; i < 60 && !(playback.activeActID == DataTableAct.ID.EX_PHASE000 && playback.actTime >= 0.3); i++) {
 				Engine.Frame();
-				if (seAt < 0 && SoundPlayerGF.Instance.IsPlayingSEFromTableID(DataTableSE.ID.SE_SWORD_FOLEY))
+				if (seAt < 0 && SoundPlayerGF.Instance.IsPlayingSEFromTableID(DataTableSE.ID.SE_SWORD_FOLEY)) {
 					seAt = playback.actTime;
+					// the SE in loop slot 1 follows the player
+					se = playback.seHandles[0];
+					Assert.Same(player.transform, se.transform.parent);
+				}
 				if (playback.activeActID == DataTableAct.ID.EX_PHASE000 && playback.actTime < 0.1)
 					Assert.Equal(1f, player.gravityRatio);
 			}
@@ -89,6 +94,11 @@ namespace Rensaren.Tests.App
 			Assert.True(effect);
 			// the enemy's homing turns it toward the player
 			Assert.True(Vector3.Angle(enemy.transform.forward, toPlayer) < enemyAngle - 10f);
+			// the act's shift to IDLE at 0.6 stops its slotted SE, which leaves the player
+			for (int i = 0; i < 30 && playback.activeActID == DataTableAct.ID.EX_PHASE000; i++)
+				Engine.Frame();
+			Assert.Null(playback.seHandles[0]);
+			Assert.NotSame(player.transform, se.transform.parent);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
