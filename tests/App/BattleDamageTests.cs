@@ -70,5 +70,33 @@ namespace Rensaren.Tests.App
 			Assert.Equal(15f, enemy.parameter.actorParameter.hp.t, 3);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void AKillingHitPaysTheEnemysGoldThroughItsCoinsToTheMissionAndTheHud()
+		{
+			var root = BattleHudTests.BuildCanvas();
+			var player = WorldObjects.Instance.player;
+			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1), 180f);
+			enemy.parameter.actorParameter.hp.t = 10f;
+			int before = GameManager.Instance.MoneyInGame;
+			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
+			AttackCollider collider = null;
+			for (int i = 0; i < 10 && collider == null; i++) {
+				Engine.Frame();
+				collider = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == player);
+			}
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());
+			Assert.Equal(0f, enemy.parameter.actorParameter.hp.t, 3);
+
+			// the coin flies to the HUD's counter and pays the enemy's money (5, its difficulty row) when it lands
+			var coin = System.Array.Find(Object.FindObjectsOfType<GoldEffectController>(), c => c.gameObject.activeInHierarchy);
+			Assert.NotNull(coin);
+			Assert.Equal(before, GameManager.Instance.MoneyInGame);
+			Engine.Frames(120);
+			Assert.False(coin.gameObject.activeInHierarchy);
+			Assert.Equal(before + 5, GameManager.Instance.MoneyInGame);
+			Assert.Equal((before + 5).ToString("n0"), root.InGameUIController.MissionGoldCounter.GetComponentInChildren<UXFormattedText>(true).Text.text);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
