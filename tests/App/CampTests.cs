@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop };
+		static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.Album };
 
 		internal static ChapterHome BuildHome()
 		{

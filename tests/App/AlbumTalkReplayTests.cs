@@ -1,0 +1,42 @@
+using App;
+using App.Core;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Panel = ChapterHome.SubPanel;
+
+namespace Rensaren.Tests.App
+{
+	// Issue 10, job 6 (album), part: a watched talk event chosen in the camp's album replays and the camp
+	// goes back to the camp to reopen the album on it.
+	public class AlbumTalkReplayTests : AppServicesTestBase
+	{
+		[Fact]
+		public void AWatchedTalkEventChosenInTheAlbumReplaysAndTheCampIsToReopenTheAlbum()
+		{
+			var home = CampTests.OpenCamp();
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
+			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);
+
+			// Album, from the camp top: the watched event is listed; choosing it plays it as a talk event chapter.
+			Engine.Frames(30);
+			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Album; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.Album), 300), "album not open");
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600), "no talk event");
+			Assert.Equal(DataTableTalkEvent.ID.Main00A, GameManager.Instance.TalkEvent.PlayID);
+
+			// The talk event plays (on autoplay) to its end; the sequence goes back to the camp, to reopen the album on it.
+			TalkEventScene.Build();
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterHome", 1800), "not back home");
+			Assert.Equal(ChapterHome.EntryStateId.ReturnFromAlbumTalkEvent, ChapterHome.EntryState);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}
