@@ -2,6 +2,7 @@ using App;
 using App.Core;
 using StandIn;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Rensaren.Tests.App
@@ -51,6 +52,32 @@ namespace Rensaren.Tests.App
 			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0003, MissionProgress.MissionFlag.NormalCleared));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+			[Fact]
+		public void RetryFromThePauseMenuReloadsTheMissionAndRetireLeavesIt()
+		{
+			// a save whose camp is open, so the pause menu offers retire below retry
+			MissionScene.StartMission(() => SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(
+				DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true));
+			MissionSystem.SetActorTransform(WorldObjects.Instance.player, new Vector3(6f, 0f, 7f), Quaternion.identity);
+			void Choose(int up)
+			{
+				TalkEventScene.Press("<Gamepad>/start");
+				Engine.Frames(60);
+				for (int i = 0; i < up; i++) TalkEventScene.Press("<Gamepad>/dpad/up");
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+			}
+
+			Choose(2);
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.LOADING, 600), "retry");
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 3000), "state " + MissionScene.State());
+			Assert.Equal(new Vector3(1f, 0f, 2f), WorldObjects.Instance.player.transform.position);
+			Engine.Frames(200);
+
+			Choose(1);
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 1200), SceneManager.GetActiveScene().name);
+			Assert.False(GameManager.Instance.IsInSceneProgressSequence);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
