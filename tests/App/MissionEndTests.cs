@@ -44,7 +44,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		[Fact(Skip = "the result's cut-in (RealTimeCutInSystemManager.PlayResult: Camera.CopyFrom of a null camera) and the result screen (MissionResultBorder.SetBorder of rows without borders) throw yet")]
+		[Fact(Skip = "the result screen throws yet: MissionResultBorder.SetBorder of the save's mission rows without resultBorder")]
 		public void AClearSavesTheMissionsProgressAndGoesOnToTheResult()
 		{
 			MissionScene.StartMission();
@@ -54,7 +54,8 @@ namespace Rensaren.Tests.App
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0003, MissionProgress.MissionFlag.NormalCleared));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
-			[Fact]
+
+		[Fact]
 		public void RetryFromThePauseMenuReloadsTheMissionAndRetireLeavesIt()
 		{
 			// a save whose camp is open, so the pause menu offers retire below retry

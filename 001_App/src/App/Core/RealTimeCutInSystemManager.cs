@@ -1653,7 +1653,9 @@ namespace App.Core
 
             void StartDirectionCamera()
             {
-                m_orgCamera = Camera.main;
+                // The result cut-in starts after MissionSystem has hidden the world root, and the game
+                // camera with it, so Camera.main finds none; the world's camera actor is taken then.
+                m_orgCamera = Camera.main ?? WorldObjects.Instance.camera?.GetComponentInChildren<Camera>(true);
                 var actor_camera = RealTimeCutInSystemManager.Instance.Actors.GetActor(DataTableRealTimeCutInActors.ID.CAMERA);
                 actor_camera.SetActive(true);
 
