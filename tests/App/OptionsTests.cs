@@ -46,6 +46,18 @@ namespace Rensaren.Tests.App
 			Down(1);
 			TalkEventScene.Press("<Gamepad>/dpad/right");
 			Assert.Equal(OptionsData.BattleCutInToPlayForBuddy.Random, options.BattleCutInToPlayForIyo);
+
+			// Controls: the pad preset steps to B.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "not back at the options top");
+			Engine.Frames(30);
+			Down(1);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no controls list");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(OptionsData.ControllerPreset.B, options.ActiveControllerPreset);
+
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
