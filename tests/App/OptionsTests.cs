@@ -30,7 +30,7 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "no options top");
 			Engine.Frames(30);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");	// Game
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no options list " + Selected?.name + " " + home.CurrentPanel);
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no options list");
 			Engine.Frames(30);
 
 			// Game: left lowers the BGM volume a step; the camera's vertical direction and the battle
@@ -58,6 +58,32 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/dpad/right");
 			Assert.Equal(OptionsData.ControllerPreset.B, options.ActiveControllerPreset);
 
+			// Leaving the options writes the slot.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "not back at the options top");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the camp");
+			Engine.Frames(30);
+			var saved = org.CheckSaveDataInSlot(0).optionsData;
+			Assert.Equal((90, OptionsData.SelectDirection.Reversed, OptionsData.OnOff.Off, OptionsData.ControllerPreset.B),
+				(saved.BGMVolumeAbsolute, saved.CameraVerticalDirection, saved.PlayBattleCutInOnOff, saved.ActiveControllerPreset));
+
+			// Triangle on the options top resets them all after a Yes (its result is shown after).
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "no options top");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60), "no confirm");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen, 60), "no result");
+			Assert.Equal((OptionsData.VolumeDefaultAbsolute, OptionsData.SelectDirection.Normal, OptionsData.OnOff.On, OptionsData.ControllerPreset.A),
+				(options.BGMVolumeAbsolute, options.CameraVerticalDirection, options.PlayBattleCutInOnOff, options.ActiveControllerPreset));
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
