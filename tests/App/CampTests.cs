@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsMonotype };
+		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsLicense, Panel.OptionsMonotype };
 
 		internal static ChapterHome BuildHome()
 		{

@@ -19,7 +19,7 @@ namespace Rensaren.Tests.App
 		static GameObject Selected => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
 		[Fact]
-		public void TheCampsOptionsSaveTheirChoicesAndResetAfterAConfirm()
+		public void TheCampsOptionsSaveTheirChoicesResetAfterAConfirmAndTheLicenceScrolls()
 		{
 			var home = CampTests.OpenCamp();
 			var org = SaveDataOrganizer.Instance;
@@ -84,6 +84,19 @@ namespace Rensaren.Tests.App
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
+			Engine.Frames(30);
+
+			// The licence scrolls down with the right stick.
+			Down(2);	// the cursor came back on Game
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsLicense), 300), "no licence");
+			Engine.Frames(30);
+			var bar = home.CurrentPanel.GetComponentInChildren<UnityEngine.UI.Scrollbar>();
+			Assert.Equal(1f, bar.value);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightStick/y", 1);
+			Engine.Frames(60);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightStick/y", 0);
+			Assert.InRange(bar.value, 0.8f, 0.9f);	// 0.15 a second
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
