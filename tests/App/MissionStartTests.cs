@@ -75,14 +75,20 @@ namespace Rensaren.Tests.App
 
 	public class MissionStartTests : AppServicesTestBase
 	{
-		// The sequence reaches ChapterInGame, whose MissionInitialize loads the tables, camera, buddies, stage, layout and
-		// the player at its start, builds the battle canvas; the start (stage title, start cut-in, telop) ends in MISSION
-		// with the player and the active buddy out and the mission's input on.
-		[Fact(Skip = "the start waits on the battle canvas's stage title, whose animator never reaches its end state yet (hud)")]
+		// The sequence reaches ChapterInGame, whose MissionInitialize loads the tables, camera, buddies, stage, layout (the
+		// player at its start, a preset enemy) and builds the battle canvas; the start (stage title, skipped here with OK as
+		// a player may; telop) ends in MISSION with the player and the active buddy out and the mission's input on.
+		[Fact]
 		public void TheMissionSequenceLoadsStageLayoutPlayerAndBuddyAndItsStartEndsInMission()
 		{
-			MissionScene.Start(DataTableMission.ID.MISSION_0003);
-			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 3000), "state " + MissionScene.State());
+			MissionScene.StartMission(() => {
+				var enemyAt = TalkEventScene.Object("Enemy", null);
+				enemyAt.transform.position = new Vector3(3f, 0f, 8f);
+				var positioning = enemyAt.AddComponent<MissionActorPositioning>();
+				positioning.SetActorID(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1);
+				positioning.SetInitSet(true);
+				enemyAt.SetActive(true);
+			});
 			var world = WorldObjects.Instance;
 			Assert.NotNull(world.player);
 			Assert.NotNull(world.camera);
@@ -91,6 +97,8 @@ namespace Rensaren.Tests.App
 			Assert.True(world.buddyA.gameObject.activeSelf);
 			Assert.Equal(new Vector3(1f, 0f, 2f), world.player.transform.position);
 			Assert.True(GameManager.Instance.UseInMissionInputBindings);
+			var enemy = Assert.Single(world.enemyList);
+			Assert.Equal(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, enemy.actorID);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
