@@ -208,5 +208,33 @@ namespace Rensaren.Tests.App
 			Assert.Equal(new[] { UXBPauseMenuInternal.eEndpointAction.Nothing }, answers.ToArray());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// Issue 10 job 10: the result records the clear, rolls the score, moves the mission's gold to the purse, and OK advances
+		// it page by page to completion.
+		[Fact]
+		public void TheResultRecordsTheClearRollsTheScoreAndOkAdvancesItToCompletion()
+		{
+			var root = BuildCanvas();
+			var gm = GameManager.Instance;
+			gm.MissionDifficult = DataTableDifficulty.ID.Normal;
+			gm.MoneyInGame = 1500;
+			gm.MissionRestTime = 125f;
+			int purse = gm.Money;
+			bool complete = false;
+			root.OnResultCompleteEvent.AddListener(() => complete = true);
+			root.RequestSetGameMode(UXBRootUIController.GameMode.Result);
+			Assert.Equal(purse + 1500, gm.Money);
+			Assert.Equal(0, gm.MoneyInGame);
+			Assert.NotEqual(DataTableRank.ID.NONE, SaveDataOrganizer.Instance.saveData.missionClearData.GetOverallRank(DataTableMission.ID.MISSION_0003, gm.MissionDifficult));
+			Engine.Frames(120);
+			Assert.Equal("02:05", Text(root, "ResultScore0Number"));
+			Assert.Equal("1,500", Text(root, "ResultScore1Number"));
+			for (int i = 0; i < 20 && !complete; i++) {
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				Engine.Frames(30);
+			}
+			Assert.True(complete);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
