@@ -97,23 +97,19 @@ namespace Rensaren.Tests.App
 			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
 			var home = BuildHome();
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
-			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
-			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
-			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
-			Engine.Frames(30);
 			return home;
 		}
 
 		[Fact]
 		public void TheCampTopOpensEachScreenAndCancelComesBackAndLeavesForTheTitle()
 		{
-			var home = OpenCamp();
+			// A first visit shows the camp's pop-up pages (the hot spring guide) once the top has shown.
+			var home = EquipmentTests.Camp();
 			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
 
 			// Each button opens its screen; Cancel comes back to the top with that button selected.
 			var top = home.CampTopPanel;
-			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect), (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
+			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect), (UXHCampTopPanel.MainButtonIndex.Album, Panel.Album), (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
 			int at = UXHCampTopPanel.MainButtonIndex.Mission;
 			foreach (var (button, screen) in screens)
 			{

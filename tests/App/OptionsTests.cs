@@ -21,7 +21,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheCampsOptionsSaveTheirChoicesResetAfterAConfirmAndTheLicenceScrolls()
 		{
-			var home = CampTests.OpenCamp();
+			var home = EquipmentTests.Camp();	// past its first visit's guide
 			var org = SaveDataOrganizer.Instance;
 			var options = org.saveData.optionsData;
 			org.saveData.playerBasic.SetSkillOpen(DataTableSkill.ID.FireLv1_HenshinMode);	// the loyalty skills are open: the cut-in rows show
