@@ -320,6 +320,17 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
 			Assert.Contains(global::App.DataTableMessage.ID.InGame_Continue, messages);
 			Assert.Equal(1f, hp.ratio);
+			// Again, yes (left of it): HP refilled in place, no Continue.
+			messages.Clear();
+			hp.t = 0;
+			GameManager.Instance.Send(new GameManagerMessage.Packet(global::App.DataTableMessage.ID.InGame_PlayerDead));
+			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60));
+			Engine.Frames(30);
+			Press("<Gamepad>/dpad/left");
+			Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
+			Assert.DoesNotContain(global::App.DataTableMessage.ID.InGame_Continue, messages);
+			Assert.Equal(1f, hp.ratio);
 
 			// Fallen: back to its first position with no velocity.
 			player.transform.position = new Vector3(5, -40, 5);
