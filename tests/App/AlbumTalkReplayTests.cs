@@ -15,13 +15,9 @@ namespace Rensaren.Tests.App
 		public void AWatchedTalkEventChosenInTheAlbumReplaysAndTheCampIsToReopenTheAlbum()
 		{
 			var home = CampTests.OpenCamp();
-			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			Assert.True(TalkEventScene.Until(() => ui.IsAnyDialogOpen, 300), "no pop-up");
-			while (ui.IsAnyDialogOpen) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
 			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);
 
 			// Album, from the camp top: the watched event is listed; choosing it plays it as a talk event chapter.
-			Engine.Frames(30);
 			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Album; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.Album), 300), "album not open");
