@@ -341,7 +341,7 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
-		public void TheBattleUITestDrivesTheHudByPad()
+		public void TheBattleUITestDrivesTheHudByPadUntilTheResult()
 		{
 			AppServices.BootFresh();
 			SaveDataOrganizer.Instance.LoadSlotData(0);
@@ -369,7 +369,13 @@ namespace Rensaren.Tests.App
 			Assert.InRange(WorldObjects.Instance.playerParameterCollection.hp.ratio, 0.8f, 0.9f);
 			Press("<Gamepad>/dpad/right");
 			Assert.True(hud.BossGroupPane.IsBossTracked(player));
+			Assert.Equal(0, Engine.ErrorCount);
 
+			// Tab ends the game: the result shows in place of the HUD and the pad drives nothing more.
+			Press("<Keyboard>/tab");
+			Assert.False(hud.gameObject.activeSelf);
+			Press("<Gamepad>/dpad/right");
+			Assert.True(hud.BossGroupPane.IsBossTracked(player));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
