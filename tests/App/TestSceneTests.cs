@@ -320,6 +320,17 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
 			Assert.Contains(global::App.DataTableMessage.ID.InGame_Continue, messages);
 			Assert.Equal(1f, hp.ratio);
+			// Again, yes (left of it): HP refilled in place, no Continue.
+			messages.Clear();
+			hp.t = 0;
+			GameManager.Instance.Send(new GameManagerMessage.Packet(global::App.DataTableMessage.ID.InGame_PlayerDead));
+			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60));
+			Engine.Frames(30);
+			Press("<Gamepad>/dpad/left");
+			Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
+			Assert.DoesNotContain(global::App.DataTableMessage.ID.InGame_Continue, messages);
+			Assert.Equal(1f, hp.ratio);
 
 			// Fallen: back to its first position with no velocity.
 			player.transform.position = new Vector3(5, -40, 5);
@@ -330,7 +341,7 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
-		public void TheBattleUITestDrivesTheHudByPad()
+		public void TheBattleUITestDrivesTheHudByPadUntilTheResult()
 		{
 			AppServices.BootFresh();
 			SaveDataOrganizer.Instance.LoadSlotData(0);
@@ -358,7 +369,13 @@ namespace Rensaren.Tests.App
 			Assert.InRange(WorldObjects.Instance.playerParameterCollection.hp.ratio, 0.8f, 0.9f);
 			Press("<Gamepad>/dpad/right");
 			Assert.True(hud.BossGroupPane.IsBossTracked(player));
+			Assert.Equal(0, Engine.ErrorCount);
 
+			// Tab ends the game: the result shows in place of the HUD and the pad drives nothing more.
+			Press("<Keyboard>/tab");
+			Assert.False(hud.gameObject.activeSelf);
+			Press("<Gamepad>/dpad/right");
+			Assert.True(hud.BossGroupPane.IsBossTracked(player));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
