@@ -132,6 +132,9 @@ public sealed class UXTabField : UXBehaviour, IUXKeySpriteRefreshable {
 	/// 必要であれば状態更新後（タブコンテンツの変更後）に通知したいタイミングで呼ぶこと。
 	/// </summary>
 	public void RunTabReflectionEvents () {
+		// The ring master's constructor already selects the initial tab, before m_ringMaster is set.
+		if (null == m_ringMaster)
+			return;
 		this.TabChangedEvent.Invoke (this.SelectedTab);
 	}
 
@@ -265,7 +268,7 @@ public sealed class UXTabField : UXBehaviour, IUXKeySpriteRefreshable {
 		m_tabChangedEvent = new CommonEvents.IntChangedEvent ();
 
 		// childrenからIUXTabをかき集める。（任意の順番）
-		m_tabArray = GetComponentsInChildren<IUXTab> ();
+		m_tabArray = GetComponentsInChildren<IUXTab> (true);
 		m_tabCount = m_tabArray.Length;
 
 		for (int i = 0; i < m_tabCount; ++i)

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.IO;
+using App;
+using App.Core;
+using StandIn;
+using UnityEngine.EventSystems;
+using UnityEngine.Rendering.Universal;
+using Xunit;
+using Action = UXBPauseMenuInternal.eEndpointAction;
+
+namespace Rensaren.Tests.App
+{
+	// Issue 10 job 9 (pause and photo mode): the battle canvas's pause menu answers its buttons; photo mode takes a
+	// screenshot, its edit panel changes the stage volume and the frame, and the UI hides and shows.
+	public class PauseTests : AppServicesTestBase
+	{
+		static readonly string[] Buttons = { "PauseButton0", "PauseButton1", "PauseButton2", "PauseButton3", "PauseButton4" };
+
+		static string Selected => EventSystem.current.currentSelectedGameObject?.name;
+
+		// Pauses the game and opens the menu as MissionSystem does on System_Pause, moves down to the button and
+		// submits it.
+		static List<Action> Choose(UXBPauseMenu pause, int button)
+		{
+			var answers = new List<Action>();
+			TimeKeeper.Instance.isPause = true;
+			pause.Show(answers.Add);
+			Engine.Frames(30);
+			Assert.Equal(Buttons[0], Selected);
+			for (int i = 0; i < button; i++)
+				TalkEventScene.Press("<Gamepad>/dpad/down");
+			Assert.Equal(Buttons[button], Selected);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(30);
+			return answers;
+		}
+
+		[Fact]
+		public void PhotoModeShootsEditsTheVolumeAndFrameHidesTheUIAndComesBack()
+		{
+			new PauseTests().Dispose();	// no save data (nor earlier shots) on disk
+			var root = BattleHudTests.BuildCanvas();
+			var pause = root.PauseUIController;
+			var edit = root.PhotoModeEditPanel;
+			var helpBar = PersistentUIControllerGF.ObjectInstance.HelpBar;
+			GameManager.Instance.volume.profile.TryGet<DepthOfField>(out var dof);
+			float focus = dof.focusDistance.value;
+
+			Assert.Empty(Choose(pause, 0));	// photo mode keeps the menu open
+			Assert.Equal(UXBPauseMenu.PhotoModeStage.Capture, pause.PhotoStage);
+			Assert.True(edit.CameraHelpPane.gameObject.activeInHierarchy);
+			Assert.False(edit.gameObject.activeInHierarchy);
+
+			TalkEventScene.Press("<Gamepad>/buttonSouth");	// OK: a flash, then the shot
+			Engine.Frames(60);
+			Assert.Single(Directory.GetFiles(AppServices.SaveFolder, "*.png"));
+
+			TalkEventScene.Press("<Gamepad>/buttonNorth");	// Y hides the UI, again shows it
+			Assert.False(helpBar.IsVisible);
+			Assert.False(edit.CameraHelpPane.IsActive);
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(helpBar.IsVisible);
+			Assert.True(edit.CameraHelpPane.IsActive);
+
+			TalkEventScene.Press("<Gamepad>/rightStickPress");	// R3: the edit panel, on the lens page
+			Engine.Frames(30);
+			Assert.Equal(UXBPauseMenu.PhotoModeStage.Edit, pause.PhotoStage);
+			Assert.True(edit.AllowInput);
+			float start = dof.focusDistance.value;
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(start + 1f, dof.focusDistance.value);	// one step of the focus distance slider
+			var frame = root.GetComponentInChildren<UXBPhotoModeFramePane>(true);
+			Assert.False(frame.IsActive);
+			TalkEventScene.Press("<Gamepad>/leftShoulder");	// the frame page (the tabs wrap)
+			Engine.Frames(10);
+			Assert.Equal((int)UXBPhotoModeEditPanel.ContentType.Frame, root.GetComponentInChildren<UXTabField>(true).SelectedTab);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Engine.Frames(10);
+			Assert.True(frame.IsActive);
+
+			TalkEventScene.Press("<Gamepad>/buttonEast");	// back to capture, then out of photo mode
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Engine.Frames(60);
+			Assert.Equal(UXBPauseMenu.PhotoModeStage.None, pause.PhotoStage);
+			Assert.Equal(focus, dof.focusDistance.value);	// the stage's own value is back
+			Assert.Equal(Buttons[0], Selected);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+	}
+}
