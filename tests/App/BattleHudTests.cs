@@ -15,7 +15,7 @@ namespace Rensaren.Tests.App
 	public class BattleHudTests
 	{
 		// App booted, a slot loaded, the camera and the player made (CraeteUI waits for the player), then the canvas.
-		internal static UXBRootUIController BuildCanvas(bool campOpen = false)
+		internal static UXBRootUIController BuildCanvas(bool campOpen = false, bool stageVolume = true)
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
@@ -26,7 +26,7 @@ namespace Rensaren.Tests.App
 			// the stage's post-process volume (a scene object with the stage's profile), as its StageHeader hands it over
 			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
 			volume.sharedProfile = Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
-			GameManager.Instance.volume = volume;
+			GameManager.Instance.volume = stageVolume ? volume : null;
 			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 			BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			bool done = false;

@@ -3,6 +3,7 @@ using System.IO;
 using App;
 using App.Core;
 using StandIn;
+using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.Universal;
 using Xunit;
@@ -33,6 +34,47 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Engine.Frames(30);
 			return answers;
+		}
+
+		// The job: in a running mission the pad's START pauses (TimeKeeper -> System_Pause -> MissionSystem opens the
+		// canvas's pause menu); Cancel answers Nothing and MissionSystem resumes: time, the mission's clock and input.
+		// (Retry and retire through the mission: MissionEndTests.RetryFromThePauseMenuReloadsTheMissionAndRetireLeavesIt.)
+		[Fact]
+		public void StartPausesTheMissionAndCancelResumesIt()
+		{
+			MissionScene.StartMission();
+			var pause = BattleUIManager.Instance.battleController.PauseUIController;
+			TalkEventScene.Press("<Gamepad>/start");
+			Engine.Frames(30);
+			Assert.True(pause.gameObject.activeInHierarchy);
+			Assert.Equal(Buttons[0], Selected);
+			Assert.True(TimeKeeper.Instance.isPause);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.False(GameManager.Instance.UseInMissionInputBindings);
+			float clock = MissionSystem.Instance.MissionRestTime;
+			Engine.Frames(30);
+			Assert.Equal(clock, MissionSystem.Instance.MissionRestTime);
+
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Engine.Frames(30);
+			Assert.False(pause.gameObject.activeInHierarchy);
+			Assert.False(TimeKeeper.Instance.isPause);
+			Assert.True(GameManager.Instance.UseInMissionInputBindings);
+			Assert.True(MissionSystem.Instance.MissionRestTime > clock);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Without the stage's volume photo mode cannot start: the button logs an error and only closes the menu, which
+		// answers Nothing (the game resumes) rather than a retry.
+		[Fact]
+		public void PhotoModeWithoutAStageVolumeOnlyClosesTheMenu()
+		{
+			var pause = BattleHudTests.BuildCanvas(stageVolume: false).PauseUIController;
+			Assert.False(pause.IsPhotoModeVolumeInitialized);
+			Assert.Equal(new[] { Action.Nothing }, Choose(pause, 0).ToArray());
+			Assert.Equal(UXBPauseMenu.PhotoModeStage.None, pause.PhotoStage);
+			Assert.False(pause.gameObject.activeInHierarchy);
+			Assert.Equal(2, Engine.ErrorCount);	// 'null _postProcessVolume!' at the canvas's build, then the refused photo mode
 		}
 
 		[Fact]
