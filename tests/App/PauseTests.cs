@@ -15,22 +15,18 @@ namespace Rensaren.Tests.App
 	// screenshot, its edit panel changes the stage volume and the frame, and the UI hides and shows.
 	public class PauseTests : AppServicesTestBase
 	{
-		static readonly string[] Buttons = { "PauseButton0", "PauseButton1", "PauseButton2", "PauseButton3", "PauseButton4" };
+		const string PhotoModeButton = "PauseButton0";	// the first button, selected when the menu opens
 
 		static string Selected => EventSystem.current.currentSelectedGameObject?.name;
 
-		// Pauses the game and opens the menu as MissionSystem does on System_Pause, moves down to the button and
-		// submits it.
-		static List<Action> Choose(UXBPauseMenu pause, int button)
+		// Pauses the game and opens the menu as MissionSystem does on System_Pause, then presses photo mode.
+		static List<Action> ChoosePhotoMode(UXBPauseMenu pause)
 		{
 			var answers = new List<Action>();
 			TimeKeeper.Instance.isPause = true;
 			pause.Show(answers.Add);
 			Engine.Frames(30);
-			Assert.Equal(Buttons[0], Selected);
-			for (int i = 0; i < button; i++)
-				TalkEventScene.Press("<Gamepad>/dpad/down");
-			Assert.Equal(Buttons[button], Selected);
+			Assert.Equal(PhotoModeButton, Selected);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Engine.Frames(30);
 			return answers;
@@ -47,7 +43,7 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/start");
 			Engine.Frames(30);
 			Assert.True(pause.gameObject.activeInHierarchy);
-			Assert.Equal(Buttons[0], Selected);
+			Assert.Equal(PhotoModeButton, Selected);
 			Assert.True(TimeKeeper.Instance.isPause);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.False(GameManager.Instance.UseInMissionInputBindings);
@@ -71,7 +67,7 @@ namespace Rensaren.Tests.App
 		{
 			var pause = BattleHudTests.BuildCanvas(stageVolume: false).PauseUIController;
 			Assert.False(pause.IsPhotoModeVolumeInitialized);
-			Assert.Equal(new[] { Action.Nothing }, Choose(pause, 0).ToArray());
+			Assert.Equal(new[] { Action.Nothing }, ChoosePhotoMode(pause).ToArray());
 			Assert.Equal(UXBPauseMenu.PhotoModeStage.None, pause.PhotoStage);
 			Assert.False(pause.gameObject.activeInHierarchy);
 			Assert.Equal(2, Engine.ErrorCount);	// 'null _postProcessVolume!' at the canvas's build, then the refused photo mode
@@ -88,7 +84,7 @@ namespace Rensaren.Tests.App
 			GameManager.Instance.volume.profile.TryGet<DepthOfField>(out var dof);
 			float focus = dof.focusDistance.value;
 
-			Assert.Empty(Choose(pause, 0));	// photo mode keeps the menu open
+			Assert.Empty(ChoosePhotoMode(pause));	// photo mode keeps the menu open
 			Assert.Equal(UXBPauseMenu.PhotoModeStage.Capture, pause.PhotoStage);
 			Assert.True(edit.CameraHelpPane.gameObject.activeInHierarchy);
 			Assert.False(edit.gameObject.activeInHierarchy);
@@ -126,7 +122,7 @@ namespace Rensaren.Tests.App
 			Engine.Frames(60);
 			Assert.Equal(UXBPauseMenu.PhotoModeStage.None, pause.PhotoStage);
 			Assert.Equal(focus, dof.focusDistance.value);	// the stage's own value is back
-			Assert.Equal(Buttons[0], Selected);
+			Assert.Equal(PhotoModeButton, Selected);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
