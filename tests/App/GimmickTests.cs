@@ -96,5 +96,36 @@ namespace Rensaren.Tests.App
 			Assert.Same(spawn.layoutParameter.gameObject, GameManager.Instance.spawn);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+			// In a running mission, the layout's box (entry 0 of the mission's box list: the bomb) opens on the
+		// player's touch; the mission pauses, saves the box as gotten, gives the item, shows the HUD's treasure
+		// dialog and goes on once it is closed.
+		[Fact]
+		public void AnItemBoxInAMissionSavesItsBoxAsGottenAndShowsItsItemUntilClosed()
+		{
+			MissionActorPositioning boxAt = null;
+			MissionScene.StartMission(() => {
+				boxAt = TalkEventScene.Object("ItemBox", null).AddComponent<MissionActorPositioning>();
+				boxAt.transform.position = new Vector3(1, 0, 3);
+				boxAt.SetActorID(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000);
+				boxAt.SetInitSet(true);
+				JsonUtility.FromJsonOverwrite("{\"data\":{\"itemboxId\":0}}", boxAt.gameObject.AddComponent<LayoutParameterGimmickItemBox>());
+				boxAt.gameObject.SetActive(true);
+			});
+			var box = MissionSystem.Instance.FindActor(boxAt.positionName);
+			var tboxes = SaveDataOrganizer.Instance.saveData.treasureBoxData;
+			Assert.False(tboxes.IsGetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight));
+
+			Engine.RaiseTrigger("OnTriggerEnter", WorldObjects.Instance.player.physicsCollider, box.physicsCollider);
+			var dialog = Object.FindObjectOfType<UXBTreasureDialog>();
+			Assert.True(TalkEventScene.Until(() => !MissionSystem.Instance.IsMissionUpdate(), 10));
+			Assert.True(tboxes.IsGetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight));
+			Assert.Equal(1, DataTableBuddyItem.ID.Bomb.CalcCurrentUseCount());
+			Assert.Equal(DataTableTreasureBox.ID.Battle12OpenRight, dialog.TreasureBoxID);
+
+			Assert.True(TalkEventScene.Until(() => dialog.State == UXCommonBase.eState.Showing, 60));
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => MissionSystem.Instance.IsMissionUpdate(), 120));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
