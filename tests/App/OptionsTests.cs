@@ -19,7 +19,7 @@ namespace Rensaren.Tests.App
 		static GameObject Selected => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
 		[Fact]
-		public void TheCampsOptionsSaveTheirChoicesAndResetAfterAConfirm()
+		public void TheCampsOptionsSaveTheirChoicesResetAfterAConfirmAndTheLicenceScrolls()
 		{
 			var home = CampTests.OpenCamp();
 			var org = SaveDataOrganizer.Instance;
@@ -30,7 +30,7 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "no options top");
 			Engine.Frames(30);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");	// Game
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no options list " + Selected?.name + " " + home.CurrentPanel);
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no options list");
 			Engine.Frames(30);
 
 			// Game: left lowers the BGM volume a step; the camera's vertical direction and the battle
@@ -46,6 +46,57 @@ namespace Rensaren.Tests.App
 			Down(1);
 			TalkEventScene.Press("<Gamepad>/dpad/right");
 			Assert.Equal(OptionsData.BattleCutInToPlayForBuddy.Random, options.BattleCutInToPlayForIyo);
+
+			// Controls: the pad preset steps to B.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "not back at the options top");
+			Engine.Frames(30);
+			Down(1);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no controls list");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(OptionsData.ControllerPreset.B, options.ActiveControllerPreset);
+
+			// Leaving the options writes the slot.
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "not back at the options top");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the camp");
+			Engine.Frames(30);
+			var saved = org.CheckSaveDataInSlot(0).optionsData;
+			Assert.Equal((90, OptionsData.SelectDirection.Reversed, OptionsData.OnOff.Off, OptionsData.ControllerPreset.B),
+				(saved.BGMVolumeAbsolute, saved.CameraVerticalDirection, saved.PlayBattleCutInOnOff, saved.ActiveControllerPreset));
+
+			// Triangle on the options top resets them all after a Yes (its result is shown after).
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "no options top");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60), "no confirm");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen, 60), "no result");
+			Assert.Equal((OptionsData.VolumeDefaultAbsolute, OptionsData.SelectDirection.Normal, OptionsData.OnOff.On, OptionsData.ControllerPreset.A),
+				(options.BGMVolumeAbsolute, options.CameraVerticalDirection, options.PlayBattleCutInOnOff, options.ActiveControllerPreset));
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 300));
+			Engine.Frames(30);
+
+			// The licence scrolls down with the right stick.
+			Down(2);	// the cursor came back on Game
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsLicense), 300), "no licence");
+			Engine.Frames(30);
+			var bar = home.CurrentPanel.GetComponentInChildren<UnityEngine.UI.Scrollbar>();
+			Assert.Equal(1f, bar.value);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightStick/y", 1);
+			Engine.Frames(60);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightStick/y", 0);
+			Assert.InRange(bar.value, 0.8f, 0.9f);	// 0.15 a second
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
