@@ -12,7 +12,8 @@ namespace Rensaren.Tests.App
 {
 	// Issue 11 job 2 (talk event inside a mission): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
 	// which hides the mission, plays the event in ChapterTalkEvent loaded as a sub-scene (its launcher made there
-	// by the test, as the engine would from the scene file) and resumes the mission after it.
+	// by the test, as the engine would from the scene file) and resumes the mission after it; a watched event is
+	// not played again.
 	public class MissionTalkEventTests : AppServicesTestBase
 	{
 		[Fact]
@@ -43,6 +44,12 @@ namespace Rensaren.Tests.App
 			Assert.True(player.gameObject.activeInHierarchy);
 			Assert.True(GameManager.Instance.UseInMissionInputBindings);
 			Assert.Equal(MissionSystem.MISSION_STATE.MISSION, MissionScene.State());
+
+			// an event already watched is not played again: the mission goes on
+			MissionSystem.Instance.TalkEvent(eventID, true);
+			Engine.Frames(5);
+			Assert.False(MissionSystem.Instance.IsTalkEvent());
+			Assert.True(MissionSystem.Instance.IsMissionUpdate());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
