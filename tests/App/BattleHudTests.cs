@@ -15,7 +15,7 @@ namespace Rensaren.Tests.App
 	public class BattleHudTests
 	{
 		// App booted, a slot loaded, the camera and the player made (CraeteUI waits for the player), then the canvas.
-		internal static UXBRootUIController BuildCanvas(bool campOpen = false)
+		internal static UXBRootUIController BuildCanvas(bool campOpen = false, bool stageVolume = true)
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
@@ -26,7 +26,7 @@ namespace Rensaren.Tests.App
 			// the stage's post-process volume (a scene object with the stage's profile), as its StageHeader hands it over
 			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
 			volume.sharedProfile = Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
-			GameManager.Instance.volume = volume;
+			GameManager.Instance.volume = stageVolume ? volume : null;
 			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 			BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			bool done = false;
@@ -206,6 +206,34 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonEast");
 			Engine.Frames(60);
 			Assert.Equal(new[] { UXBPauseMenuInternal.eEndpointAction.Nothing }, answers.ToArray());
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 10 job 10: the result records the clear, rolls the score, moves the mission's gold to the purse, and OK advances
+		// it page by page to completion.
+		[Fact]
+		public void TheResultRecordsTheClearRollsTheScoreAndOkAdvancesItToCompletion()
+		{
+			var root = BuildCanvas();
+			var gm = GameManager.Instance;
+			gm.MissionDifficult = DataTableDifficulty.ID.Normal;
+			gm.MoneyInGame = 1500;
+			gm.MissionRestTime = 125f;
+			int purse = gm.Money;
+			bool complete = false;
+			root.OnResultCompleteEvent.AddListener(() => complete = true);
+			root.RequestSetGameMode(UXBRootUIController.GameMode.Result);
+			Assert.Equal(purse + 1500, gm.Money);
+			Assert.Equal(0, gm.MoneyInGame);
+			Assert.NotEqual(DataTableRank.ID.NONE, SaveDataOrganizer.Instance.saveData.missionClearData.GetOverallRank(DataTableMission.ID.MISSION_0003, gm.MissionDifficult));
+			Engine.Frames(120);
+			Assert.Equal("02:05", Text(root, "ResultScore0Number"));
+			Assert.Equal("1,500", Text(root, "ResultScore1Number"));
+			for (int i = 0; i < 20 && !complete; i++) {
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				Engine.Frames(30);
+			}
+			Assert.True(complete);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
