@@ -31,8 +31,20 @@ namespace Rensaren.Tests.App
 			return Object.Instantiate(UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(key).Result, parent).GetComponent<T>();
 		}
 
-		// The camp open at its top (its first visit's pop-up closed).
-		internal static ChapterHome Camp() => CampTests.OpenCamp();
+		// The camp open at its top, its first visit's guide (the hot spring page) read and closed.
+		internal static ChapterHome Camp()
+		{
+			var home = CampTests.OpenCamp();
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			Assert.True(TalkEventScene.Until(() => ui.IsTutorialOpen, 300));
+			while (ui.IsTutorialOpen)
+			{
+				Engine.Frames(30);
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				TalkEventScene.Until(() => !ui.IsTutorialOpen, 30);
+			}
+			return home;
+		}
 
 		// The equipment top panel's prefab in the camp with the state its start leaves (tables, and
 		// its weapon detail and gold panes attached to the camp).
