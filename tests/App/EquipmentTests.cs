@@ -158,5 +158,29 @@ namespace Rensaren.Tests.App
 			Assert.Equal("50", home.GoldPane.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// The equipment top (opened by the camp's Equipment button) leads from its rows to the weapon,
+		// clothes and strengthen panels; Cancel there comes back to it on the row that opened them.
+		[Fact]
+		public void TheEquipmentTopsRowsOpenTheirPanelsAndCancelComesBack()
+		{
+			var home = Camp();
+			SaveDataOrganizer.Instance.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.StrengthenWeapon);
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.EquipmentTop), 300), "equipment top not open");
+			foreach (var screen in new[] { ChapterHome.SubPanel.WeaponEquip, ChapterHome.SubPanel.ClothesEquip, ChapterHome.SubPanel.WeaponStrengthen })
+			{
+				Engine.Frames(60);
+				if (screen != ChapterHome.SubPanel.WeaponEquip) TalkEventScene.Press("<Gamepad>/dpad/down");
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
+				Engine.Frames(60);
+				TalkEventScene.Press("<Gamepad>/buttonEast");
+				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.EquipmentTop), 300), "not back from " + screen);
+			}
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }

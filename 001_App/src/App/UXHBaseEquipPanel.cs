@@ -150,7 +150,7 @@ namespace App
 			switch (QueuedAction)
 			{
 				case eEndpointAction.Back:
-					ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.CampTop);
+					ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.EquipmentTop);
 					break;
 
 				case eEndpointAction.ToCharacterViewer:
