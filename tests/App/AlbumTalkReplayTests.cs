@@ -14,7 +14,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void AWatchedTalkEventChosenInTheAlbumReplaysAndTheCampIsToReopenTheAlbum()
 		{
-			var home = CampTests.OpenCamp();
+			var home = EquipmentTests.Camp();	// past the first visit's guide
 			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);
 
 			// Album, from the camp top: the watched event is listed; choosing it plays it as a talk event chapter.
