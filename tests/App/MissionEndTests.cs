@@ -44,7 +44,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		[Fact(Skip = "the result screen throws yet: MissionResultBorder.SetBorder of the save's mission rows without resultBorder")]
+		[Fact]
 		public void AClearSavesTheMissionsProgressAndGoesOnToTheResult()
 		{
 			MissionScene.StartMission();
@@ -52,6 +52,12 @@ namespace Rensaren.Tests.App
 			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0003, MissionProgress.MissionFlag.NormalCleared));
+			// OK pages through the result; its end goes on with the sequence, to the camp
+			for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != "ChapterHome"; i++) {
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				Engine.Frames(30);
+			}
+			Assert.Equal("ChapterHome", SceneManager.GetActiveScene().name);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
