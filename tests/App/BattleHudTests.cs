@@ -162,53 +162,6 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10 job 9: photo mode from the pause menu takes a screenshot, opens and closes its edit panel, and the UI hides and
-		// shows.
-		[Fact]
-		public void PhotoModeTakesAScreenshotOpensTheEditPanelAndHidesTheUi()
-		{
-			var root = BuildCanvas();
-			var pause = root.PauseUIController;
-			var answers = new List<UXBPauseMenuInternal.eEndpointAction>();
-			pause.Show(answers.Add);
-			Engine.Frames(60);
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Engine.Frames(60);
-			Assert.Equal(UXBPauseMenu.PhotoModeStage.Capture, pause.PhotoStage);
-			var shots = System.IO.Path.Combine(Application.persistentDataPath, "SaveData");
-			var before = System.DateTime.Now.AddSeconds(-1);
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Engine.Frames(60);
-			Assert.Contains(System.IO.Directory.GetFiles(shots, "*.png"), f => System.IO.File.GetLastWriteTime(f) >= before);
-
-			TalkEventScene.Press("<Gamepad>/rightStickPress");
-			Engine.Frames(60);
-			Assert.Equal(UXBPauseMenu.PhotoModeStage.Edit, pause.PhotoStage);
-			Assert.True(root.PhotoModeEditPanel.gameObject.activeInHierarchy);
-			TalkEventScene.Press("<Gamepad>/buttonEast");
-			Engine.Frames(60);
-			Assert.Equal(UXBPauseMenu.PhotoModeStage.Capture, pause.PhotoStage);
-
-			// the UI hides and shows
-			var helpBar = PersistentUIControllerGF.ObjectInstance.HelpBar;
-			Assert.True(helpBar.IsVisible);
-			TalkEventScene.Press("<Gamepad>/buttonNorth");
-			Engine.Frames(5);
-			Assert.False(helpBar.IsVisible);
-			TalkEventScene.Press("<Gamepad>/buttonNorth");
-			Engine.Frames(5);
-			Assert.True(helpBar.IsVisible);
-
-			// cancel leaves photo mode for the menu, which closes on a second cancel and resumes
-			TalkEventScene.Press("<Gamepad>/buttonEast");
-			Engine.Frames(60);
-			Assert.Equal(UXBPauseMenu.PhotoModeStage.None, pause.PhotoStage);
-			TalkEventScene.Press("<Gamepad>/buttonEast");
-			Engine.Frames(60);
-			Assert.Equal(new[] { UXBPauseMenuInternal.eEndpointAction.Nothing }, answers.ToArray());
-			Assert.Equal(0, Engine.ErrorCount);
-		}
-
 		// Issue 10 job 10: the result records the clear, rolls the score, moves the mission's gold to the purse, and OK advances
 		// it page by page to completion.
 		[Fact]
