@@ -186,6 +186,11 @@ namespace Rensaren.Tests.App
 			Assert.Equal(global::App.DataTableBGM.ID.BGMOPENING, sound.MostRecentlyStartedBGMID);
 			Assert.Equal("目覚めよ。", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text);
 			Assert.Equal("天の声", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_nameText"), "m_text").text);
+			// CHARA loaded Iyo's menu character model; CHARA_POS put it at its holder, CHARA_POSE posed it.
+			var iyo = controller.GetCharacterController(TalkEventExecutionController.CharacterType.Iyo);
+			Assert.True(iyo.IsCharacterModelLoaded && iyo.IsCharacterVisible && !iyo.LipSyncController.enabled);
+			Assert.Same(controller.CharacterHolderParent.GetHolderTransform(TalkEventCharacterHolderParent.Position.Zero_C), iyo.Transform.parent);
+			Assert.Equal(global::App.DataTableAct.ID.ADV_POSE01, Get<global::App.ActorCartridge.Actor>(iyo, "m_characterActor").actPlayback.requestActID);
 
 			// The statement waits for the player: still shown after many frames, its voice over and logged.
 			TalkEventScene.Until(() => false, 120);
@@ -195,6 +200,9 @@ namespace Rensaren.Tests.App
 			// The advance input moves on to the next statement (after the wait) and logs the first.
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => "時は来た。" == Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_statementText"), "m_text").text, 300));
+			// Iyo says it: her name, and her mouth follows the voice.
+			Assert.Equal("イヨ", Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(window, "m_nameText"), "m_text").text);
+			Assert.True(iyo.LipSyncController.enabled);
 
 			// Autoplay moves on by itself: the script ends and the sequence goes on to the home chapter.
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
