@@ -61,14 +61,12 @@ namespace Rensaren.Tests.App
 			layout?.Invoke();
 		}
 
-		// Starts MISSION_0003 as above (layout: more of the layout's objects, placed with the player start), skips the
-		// stage title with OK as a player may (which skips the start cut-in too) and returns once the state is MISSION.
+		// Starts MISSION_0003 as above (layout: more of the layout's objects, placed with the player start), lets the
+		// stage title, the start cut-in and the telop play out and returns once the state is MISSION.
 		internal static void StartMission(System.Action layout = null)
 		{
 			Start(DataTableMission.ID.MISSION_0003, layout);
-			for (int i = 0; i < 300 && State() != MissionSystem.MISSION_STATE.MISSION; i++)
-				TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(State() == MissionSystem.MISSION_STATE.MISSION, "state " + State());
+			Assert.True(TalkEventScene.Until(() => State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + State());
 			Engine.Frames(60);
 		}
 	}
@@ -76,8 +74,8 @@ namespace Rensaren.Tests.App
 	public class MissionStartTests : AppServicesTestBase
 	{
 		// The sequence reaches ChapterInGame, whose MissionInitialize loads the tables, camera, buddies, stage, layout (the
-		// player at its start, a preset enemy) and builds the battle canvas; the start (stage title, skipped here with OK as
-		// a player may; telop) ends in MISSION with the player and the active buddy out and the mission's input on.
+		// player at its start, a preset enemy) and builds the battle canvas; the start (stage title, the start
+		// cut-in, telop) ends in MISSION with the player and the active buddy out and the mission's input on.
 		[Fact]
 		public void TheMissionSequenceLoadsStageLayoutPlayerAndBuddyAndItsStartEndsInMission()
 		{
