@@ -16,6 +16,16 @@ namespace Rensaren.Tests.App
 			for (int i = 0; i < rows; i++) { TalkEventScene.Press("<Gamepad>/dpad/down"); Engine.Frames(5); }
 		}
 
+		static bool KeyDown(string key)
+		{
+			UnityEngine.InputSystem.InputSystem.SetControl(key, 1);
+			Engine.Frame();
+			bool down = Rensaren.GameFrame.Cartridge.GFCInput.Instance.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Button04);
+			UnityEngine.InputSystem.InputSystem.SetControl(key, 0);
+			Engine.Frame();
+			return down;
+		}
+
 		static GameObject Selected => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
 		[Fact]
@@ -58,6 +68,16 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/dpad/right");
 			Assert.Equal(OptionsData.ControllerPreset.B, options.ActiveControllerPreset);
 
+			// R1 turns to the keyboard tab; its first row (buddy change back, Q) is rebound to K with a key press.
+			const DataTableKeyboardFunction.ID buddyBack = DataTableKeyboardFunction.ID.BuddyChangeRegress;
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(10);
+			TalkEventScene.Press("<Keyboard>/k");
+			Engine.Frames(10);
+			Assert.Equal(DataTableKeySpriteType.ID.K_Key, GameManager.Instance.InputBindingsManager.GetInMissionKeyboardFunctionInput(buddyBack));
+
 			// Leaving the options writes the slot.
 			TalkEventScene.Press("<Gamepad>/buttonEast");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "not back at the options top");
@@ -68,6 +88,12 @@ namespace Rensaren.Tests.App
 			var saved = org.CheckSaveDataInSlot(0).optionsData;
 			Assert.Equal((90, OptionsData.SelectDirection.Reversed, OptionsData.OnOff.Off, OptionsData.ControllerPreset.B),
 				(saved.BGMVolumeAbsolute, saved.CameraVerticalDirection, saved.PlayBattleCutInOnOff, saved.ActiveControllerPreset));
+			Assert.Equal(DataTableKeySpriteType.ID.K_Key, org.CheckSaveDataInSlot(0).steamData.GetKeyboardFunctionInputOverride(buddyBack));
+			// A mission's bindings read K (not Q) as the buddy change back (GFCInput's Button04).
+			GameManager.Instance.UseInMissionInputBindings = true;
+			Assert.True(KeyDown("<Keyboard>/k"));
+			Assert.False(KeyDown("<Keyboard>/q"));
+			GameManager.Instance.UseInMissionInputBindings = false;
 
 			// Triangle on the options top resets them all after a Yes (its result is shown after).
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
