@@ -48,16 +48,28 @@ namespace Rensaren.Tests.App
 		public void AClearSavesTheMissionsProgressAndGoesOnToTheResult()
 		{
 			MissionScene.StartMission();
+			// the mission's buddy A gains affection (as a defeated enemy gives it); the mission's row holds a weapon reward
+			var basic = SaveDataOrganizer.Instance.saveData.playerBasic;
+			basic.AddAffection(BuddyType.A, 120);
+			Assert.Null(basic.GetWeapon(DataTableWeapon.ID.MetumanoKen));
 			Send(DataTableMessage.ID.InGame_MissionClear);
 			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0003, MissionProgress.MissionFlag.NormalCleared));
+			// the affection pane shows buddy A's gain
+			var result = BattleUIManager.Instance.battleController;
+			var added = System.Array.Find(result.GetComponentsInChildren<Transform>(true), t => t.name == "ResultDearness0Add");
+			Assert.Equal("+  120", added.GetComponent<UXFormattedText>().Text.text);
 			// OK pages through the result; its end goes on with the sequence, to the camp
 			for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != "ChapterHome"; i++) {
 				TalkEventScene.Press("<Gamepad>/buttonSouth");
 				Engine.Frames(30);
 			}
 			Assert.Equal("ChapterHome", SceneManager.GetActiveScene().name);
+			// the gauge wrote the gain and the level it reached to the save when it finished; the weapon reward was added
+			Assert.Equal(120, basic.GetAffectionOld(BuddyType.A));
+			Assert.Equal(2, basic.GetAffectionLevel(BuddyType.A));
+			Assert.Equal(DataTableWeaponLevel.ID.MetumanoKen_Level01, basic.GetWeapon(DataTableWeapon.ID.MetumanoKen).currentLevel);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
