@@ -7,12 +7,12 @@ using Panel = ChapterHome.SubPanel;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 6 (album), part: a watched talk event chosen in the camp's album replays and the camp
-	// goes back to the camp to reopen the album on it.
+	// Issue 10, job 6 (album), part: a watched talk event chosen in the camp's album replays and the returning
+	// camp reopens the album on it.
 	public class AlbumTalkReplayTests : AppServicesTestBase
 	{
 		[Fact]
-		public void AWatchedTalkEventChosenInTheAlbumReplaysAndTheCampIsToReopenTheAlbum()
+		public void AWatchedTalkEventChosenInTheAlbumReplaysAndTheCampReopensTheAlbumOnIt()
 		{
 			var home = EquipmentTests.Camp();	// past the first visit's guide
 			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);
@@ -26,12 +26,19 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600), "no talk event");
 			Assert.Equal(DataTableTalkEvent.ID.Main00A, GameManager.Instance.TalkEvent.PlayID);
 
-			// The talk event plays (on autoplay) to its end; the sequence goes back to the camp, to reopen the album on it.
+			// The talk event plays (on autoplay) to its end; the sequence goes back to the camp to reopen the album on it.
 			TalkEventScene.Build();
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterHome", 1800), "not back home");
 			Assert.Equal(ChapterHome.EntryStateId.ReturnFromAlbumTalkEvent, ChapterHome.EntryState);
+
+			// The returning camp, its panels present from the scene, reopens the album with the event's row (row 0) selected.
+			home = CampTests.BuildHome(lateLoad: false);
+			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.CheckPanelActive(Panel.Album), 900), "album not reopened");
+			Engine.Frames(60);
+			var selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+			Assert.Equal(0, selected.GetComponent<UXListItem>().Index);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

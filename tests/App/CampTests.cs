@@ -33,7 +33,7 @@ namespace Rensaren.Tests.App
 		// The panels whose prefabs ship so far.
 		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsLicense, Panel.OptionsMonotype, Panel.Album, Panel.EquipmentTop, Panel.WeaponEquip, Panel.ClothesEquip, Panel.WeaponStrengthen };
 
-		internal static ChapterHome BuildHome()
+		internal static ChapterHome BuildHome(bool lateLoad = true)
 		{
 			var root = TalkEventScene.Object("ChapterHome", null);
 			root.AddComponent<RectTransform>();
@@ -79,7 +79,7 @@ namespace Rensaren.Tests.App
 			foreach (var i in shipped)
 				panels[i] = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(PanelKeys[i]).Result, root.transform).GetComponent<UXSlavePanel>();
 			TalkEventScene.Set(home, "m_subPanels", panels);
-			TalkEventScene.Set(home, "m_forceLateLoadSubPanels", true);
+			TalkEventScene.Set(home, "m_forceLateLoadSubPanels", lateLoad);
 			TalkEventScene.Set(home, "m_subPanelAssetReferenceArray", PanelKeys.Select(k => new AssetReference(k)).ToArray());
 			TalkEventScene.Set(home, "m_previousChapter", new AssetReference("ChapterTitle"));
 			root.SetActive(true);
