@@ -60,6 +60,30 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 10 job 7 from pause: the menu's second button opens the game options; left lowers the BGM volume a
+		// step in the save data, and Cancel closes them back to the menu on that button.
+		[Fact]
+		public void ThePauseMenusOptionsSaveAChoiceAndCancelComesBack()
+		{
+			MissionScene.StartMission();
+			var options = BattleUIManager.Instance.battleController.OptionsListPanel;
+			TalkEventScene.Press("<Gamepad>/start");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			Assert.Equal("PauseButton1", Selected);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => options.gameObject.activeInHierarchy && !options.IsAnimating, 300), "no options");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/left");
+			Assert.Equal(90, SaveDataOrganizer.Instance.saveData.optionsData.BGMVolumeAbsolute);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Engine.Frames(60);
+			Assert.False(options.gameObject.activeInHierarchy);
+			Assert.Equal("PauseButton1", Selected);
+			Assert.True(TimeKeeper.Instance.isPause);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// Without the stage's volume photo mode cannot start: the button logs an error and only closes the menu, which
 		// answers Nothing (the game resumes) rather than a retry.
 		[Fact]
