@@ -16,15 +16,17 @@ namespace Rensaren.Tests.App
 		{
 			var home = EquipmentTests.Camp();	// past the first visit's guide
 			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);
+			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main01A);
 
-			// Album, from the camp top: the watched event is listed; choosing it plays it as a talk event chapter.
+			// Album, from the camp top: the watched events are listed; choosing the second plays it as a talk event chapter.
 			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Album; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.Album), 300), "album not open");
 			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTalkEvent", 600), "no talk event");
-			Assert.Equal(DataTableTalkEvent.ID.Main00A, GameManager.Instance.TalkEvent.PlayID);
+			Assert.Equal(DataTableTalkEvent.ID.Main01A, GameManager.Instance.TalkEvent.PlayID);
 
 			// The talk event plays (on autoplay) to its end; the sequence goes back to the camp to reopen the album on it.
 			TalkEventScene.Build();
@@ -33,12 +35,12 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterHome", 1800), "not back home");
 			Assert.Equal(ChapterHome.EntryStateId.ReturnFromAlbumTalkEvent, ChapterHome.EntryState);
 
-			// The returning camp, its panels present from the scene, reopens the album with the event's row (row 0) selected.
+			// The returning camp, its panels present from the scene, reopens the album with the event's row (row 1) selected.
 			home = CampTests.BuildHome(lateLoad: false);
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.CheckPanelActive(Panel.Album), 900), "album not reopened");
 			Engine.Frames(60);
 			var selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
-			Assert.Equal(0, selected.GetComponent<UXListItem>().Index);
+			Assert.Equal(1, selected.GetComponent<UXListItem>().Index);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
