@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsLicense, Panel.OptionsMonotype, Panel.Album, Panel.EquipmentTop, Panel.WeaponEquip, Panel.ClothesEquip, Panel.WeaponStrengthen };
+		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsLicense, Panel.OptionsMonotype, Panel.Album, Panel.EquipmentTop, Panel.WeaponEquip, Panel.ClothesEquip, Panel.WeaponStrengthen, Panel.SkillBoard };
 
 		internal static ChapterHome BuildHome()
 		{
@@ -107,10 +107,11 @@ namespace Rensaren.Tests.App
 			var home = EquipmentTests.Camp();
 			Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(DataTableTutorialPage.ID.Onsen));
 			SaveDataOrganizer.Instance.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.StrengthenWeapon);	// the equipment screen's guide
+			SaveDataOrganizer.Instance.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.SkillboardUsage);	// the skill board's
 
 			// Each button opens its screen; Cancel comes back to the top with that button selected.
 			var top = home.CampTopPanel;
-			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect), (UXHCampTopPanel.MainButtonIndex.Equipment, Panel.EquipmentTop), (UXHCampTopPanel.MainButtonIndex.Album, Panel.Album), (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
+			var screens = new[] { (UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect), (UXHCampTopPanel.MainButtonIndex.Equipment, Panel.EquipmentTop), (UXHCampTopPanel.MainButtonIndex.SkillBoard, Panel.SkillBoard), (UXHCampTopPanel.MainButtonIndex.Album, Panel.Album), (UXHCampTopPanel.MainButtonIndex.Tutorial, Panel.Tutorial), (UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop) };
 			int at = UXHCampTopPanel.MainButtonIndex.Mission;
 			foreach (var (button, screen) in screens)
 			{
