@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// The panels whose prefabs ship so far.
-		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsLicense, Panel.OptionsMonotype, Panel.Album, Panel.EquipmentTop, Panel.WeaponEquip, Panel.ClothesEquip, Panel.WeaponStrengthen, Panel.SkillBoard };
+		internal static readonly int[] shipped = { Panel.CampTop, Panel.MapBackground, Panel.MissionSelect, Panel.ScreenTitle, Panel.Tutorial, Panel.OptionsTop, Panel.OptionsLicense, Panel.OptionsMonotype, Panel.Album, Panel.EquipmentTop, Panel.WeaponEquip, Panel.ClothesEquip, Panel.WeaponStrengthen, Panel.SkillBoard, Panel.MissionPreview, Panel.BuddyItemSelect };
 
 		internal static ChapterHome BuildHome()
 		{
@@ -128,6 +128,47 @@ namespace Rensaren.Tests.App
 			// Cancel at the top leaves for the title.
 			TalkEventScene.Press("<Gamepad>/buttonEast");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTitle", 600), "not at the title");
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 10, job 2: from mission select the preview opens; square opens the buddy items and
+		// Cancel comes back; R1 chooses the next opened difficulty and OK starts the mission sequence.
+		[Fact]
+		public void ThePreviewOpensTheBuddyItemsAndStartsTheMissionOnTheChosenDifficulty()
+		{
+			var home = EquipmentTests.Camp();
+			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
+			progress.EnableMissionFlag(DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true);
+			void Open(string button, int screen)
+			{
+				Engine.Frames(60);
+				TalkEventScene.Press(button);
+				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
+			}
+			Open("<Gamepad>/buttonSouth", Panel.MissionSelect);
+			// (the list shows its rows but no row takes the pad's selection here: its first row is confirmed directly)
+			Engine.Frames(60);
+			EquipmentTests.Call(home.MissionSelectPanel, "OnItemConfirmed", 0);
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview " + home.MissionSelectPanel.IsAnimating + " " + home.MissionSelectPanel.IsActive + " " + " " + Engine.ErrorCount + " " + home.FocalMissionID + " " + home.MissionPreviewPanel?.IsCreated + " " + home.MissionPreviewPanel?.IsInitLoading + " active " + string.Join(",", Enumerable.Range(0, Panel.Count).Where(home.CheckPanelActive)));
+			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
+			Open("<Gamepad>/buttonWest", Panel.BuddyItemSelect);
+			Open("<Gamepad>/buttonEast", Panel.MissionPreview);
+
+			// Hard stays closed until every main mission is cleared on Normal (the first has no
+			// predecessor); Demonic waits for Hard.
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Assert.Equal(DataTableDifficulty.ID.Normal, home.MissionPreviewPanel.SelectedDifficultyID);
+			var missions = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
+			foreach (var id in missions.dictionary().Keys)
+				if (!missions.Data(id).debugMission && !id.IsSubScenario()) progress.EnableMissionFlag(id, MissionProgress.MissionFlag.NormalCleared, true);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Assert.Equal(DataTableDifficulty.ID.Hard, home.MissionPreviewPanel.SelectedDifficultyID);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
+			Assert.Equal(DataTableMission.ID.MISSION_0001, GameManager.Instance.PlayMissionID);
+			Assert.Equal(DataTableDifficulty.ID.Hard, GameManager.Instance.MissionDifficult);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
