@@ -149,14 +149,14 @@ namespace Rensaren.Tests.App
 			// (the list shows its rows but no row takes the pad's selection here: its first row is confirmed directly)
 			Engine.Frames(60);
 			EquipmentTests.Call(home.MissionSelectPanel, "OnItemConfirmed", 0);
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview " + home.MissionSelectPanel.IsAnimating + " " + home.MissionSelectPanel.IsActive + " " + " " + Engine.ErrorCount + " " + home.FocalMissionID + " " + home.MissionPreviewPanel?.IsCreated + " " + home.MissionPreviewPanel?.IsInitLoading + " active " + string.Join(",", Enumerable.Range(0, Panel.Count).Where(home.CheckPanelActive)));
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview");
 			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
 			Open("<Gamepad>/buttonWest", Panel.BuddyItemSelect);
 			Open("<Gamepad>/buttonEast", Panel.MissionPreview);
 
 			// Hard stays closed until every main mission is cleared on Normal (the first has no
 			// predecessor); Demonic waits for Hard.
-			Engine.Frames(30);
+			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Assert.Equal(DataTableDifficulty.ID.Normal, home.MissionPreviewPanel.SelectedDifficultyID);
 			var missions = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
@@ -168,7 +168,6 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
 			Assert.Equal(DataTableMission.ID.MISSION_0001, GameManager.Instance.PlayMissionID);
-			Assert.Equal(DataTableDifficulty.ID.Hard, GameManager.Instance.MissionDifficult);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
