@@ -526,8 +526,8 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
 
     private readonly List<DataTableSESheet.ID> m_cueSheetIDList = new List<DataTableSESheet.ID>();
 
-    /// <summary>The sound sheets the script's CUE_SHEET rows name, loaded from START to END.</summary>
-    public DataTableSESheet.ID[] CueSheetIDArray => m_cueSheetIDList.ToArray();
+    /// <summary>The sound sheets the script's CUE_SHEET rows name, loaded from START to END; gathered once at compile.</summary>
+    public DataTableSESheet.ID[] CueSheetIDArray { get; private set; } = new DataTableSESheet.ID[0];
 
     #endregion
 
@@ -567,6 +567,7 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
             if (command is TalkEventCommand_PRESENT presentCommand) { m_ePresentID = presentCommand.PresentID; }
             if (command is TalkEventCommand_CUE_SHEET cueSheetCommand) { m_cueSheetIDList.Add(cueSheetCommand.SheetID); }
         }
+        CueSheetIDArray = m_cueSheetIDList.ToArray();
 
         ScriptCommandUtils.InitializeCommandList(commandList);
         CreateCommandList(commandList);
