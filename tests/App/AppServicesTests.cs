@@ -24,6 +24,23 @@ namespace Rensaren.Tests.App
 			Restart();
 		}
 
+		// The fullscreen movie window of the logo scene (the movie test scene holds one too), left inactive under its parent.
+		internal static UXFullscreenManaWindow ManaWindow(Transform parent)
+		{
+			var window = TalkEventScene.Object("ManaWindow", parent);
+			window.AddComponent<RectTransform>();
+			var movieObject = TalkEventScene.Object("Movie", window.transform);
+			movieObject.AddComponent<RectTransform>();
+			movieObject.AddComponent<UnityEngine.UI.AspectRatioFitter>();
+			var fitter = movieObject.AddComponent<UXJKSStandardAspectRatioFitter>();
+			var movie = movieObject.AddComponent<UnityEngine.UI.RawImage>();
+			movieObject.SetActive(true);
+			var mana = window.AddComponent<UXFullscreenManaWindow>();
+			TalkEventScene.Set(mana, "m_aspectRatioFitter", fitter);
+			TalkEventScene.Set(mana, "m_targetGraphic", movie);
+			return mana;
+		}
+
 		// Another run on the same disk.
 		internal static void Restart()
 		{
@@ -717,21 +734,11 @@ namespace Rensaren.Tests.App
 			// The logo scene as the engine builds it from the scene file.
 			var root = TalkEventScene.Object("ChapterLogos", null);
 			root.AddComponent<RectTransform>();
-			var window = TalkEventScene.Object("ManaWindow", root.transform);
-			window.AddComponent<RectTransform>();
-			var movieObject = TalkEventScene.Object("Movie", window.transform);
-			movieObject.AddComponent<RectTransform>();
-			movieObject.AddComponent<UnityEngine.UI.AspectRatioFitter>();
-			var fitter = movieObject.AddComponent<UXJKSStandardAspectRatioFitter>();
-			var movie = movieObject.AddComponent<UnityEngine.UI.RawImage>();
-			movieObject.SetActive(true);
-			var mana = window.AddComponent<UXFullscreenManaWindow>();
-			TalkEventScene.Set(mana, "m_aspectRatioFitter", fitter);
-			TalkEventScene.Set(mana, "m_targetGraphic", movie);
+			var mana = AppServices.ManaWindow(root.transform);
 			var logos = root.AddComponent<ChapterLogos>();
 			TalkEventScene.Set(logos, "m_manaWindow", mana);
 			TalkEventScene.Set(logos, "m_nextChapter", new UnityEngine.AddressableAssets.AssetReference("ChapterTitle"));
-			window.SetActive(true);
+			mana.gameObject.SetActive(true);
 			root.SetActive(true);
 
 			Engine.Frames(30);
