@@ -11,7 +11,7 @@ namespace Rensaren.Tests.App
 {
 	// Job 3 (act playback): an act's tracks take effect when the act's time reaches their start.
 	// The enemy's act: state, message, add-move, effect, shift; the player's act: animation, SE (loop slot), system switch
-	// (gravity ratio), gimmick spawn and ground touch; the enemy's second act: homing on the player.
+	// (gravity ratio), gimmick spawn and ground touch; the enemy's second act: homing on the player; look-at.
 	public class ActPlaybackTests
 	{
 		[Fact]
@@ -99,6 +99,35 @@ namespace Rensaren.Tests.App
 				Engine.Frame();
 			Assert.Null(playback.seHandles[0]);
 			Assert.NotSame(player.transform, se.transform.parent);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
+		public void TheLookAtTrackTurnsAnEnemyTowardItsTargetFromItsFrameAtItsRate()
+		{
+			// only actors moved by CharacterControllerPlus look at (ENEMY_ZAKO_0001_A_LV2); as nothing lands here
+			// (no physics hits), its act ATTACK_LOW_02 turns gravity off and the fall shift off from 0
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV2, new Vector3(3, 0, 3), 180f);
+			Assert.True(enemy.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_02));
+			// from 0.1 it turns toward its AI's target (the player), 3 degrees a 60th of a second at most
+			Vector3 before = enemy.transform.forward;
+			for (int i = 0; i < 25; i++) {
+				Engine.Frame();
+				float turned = Vector3.Angle(before, enemy.transform.forward);
+				before = enemy.transform.forward;
+				Assert.Equal(DataTableAct.ID.ATTACK_LOW_02, enemy.actPlayback.activeActID);
+				if (enemy.actPlayback.actTime < 0.1)
+					Assert.Equal(0f, turned);
+				Assert.True(turned <= 3f * Time.fixedDeltaTime * 60f + 0.01f, "turned " + turned);
+			}
+			Vector3 toPlayer = player.transform.position - enemy.transform.position;
+			toPlayer.y = 0f;
+			Assert.True(Vector3.Angle(enemy.transform.forward, toPlayer) < 0.5f, "faces " + enemy.transform.forward);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
