@@ -46,6 +46,15 @@ namespace Rensaren.Tests.App
 
 		static string Text(Component root, string name) => Part<UXFormattedText>(root, name).Text.text;
 
+		// The result's weapon page: in the engine its clip shows the weapon pane, which adds the weapon as it opens. The
+		// stand-in plays no clips, so a test shows the pane while the page waits, as it raises the physics messages.
+		internal static bool ShowWeaponPaneOnItsPage(Component root)
+		{
+			if (!Part<Animator>(root, "Result").GetCurrentAnimatorStateInfo(0).IsName("WeaponHelpIn")) return false;
+			Part<Transform>(root, "ResultWeapon").gameObject.SetActive(true);
+			return true;
+		}
+
 		[Fact]
 		public void BattleUIManagerBuildsTheCanvasAndTheHudFollowsTheMission()
 		{
@@ -172,6 +181,7 @@ namespace Rensaren.Tests.App
 			gm.MissionDifficult = DataTableDifficulty.ID.Normal;
 			gm.MoneyInGame = 1500;
 			gm.MissionRestTime = 125f;
+			gm.MissionGetWeaponId = DataTableWeapon.ID.MetumanoKen;
 			int purse = gm.Money;
 			bool complete = false;
 			root.OnResultCompleteEvent.AddListener(() => complete = true);
@@ -182,11 +192,16 @@ namespace Rensaren.Tests.App
 			Engine.Frames(120);
 			Assert.Equal("02:05", Text(root, "ResultScore0Number"));
 			Assert.Equal("1,500", Text(root, "ResultScore1Number"));
+			// a weapon not yet owned gets its page before the end, and showing it adds the weapon
+			bool weaponPage = false;
 			for (int i = 0; i < 20 && !complete; i++) {
 				TalkEventScene.Press("<Gamepad>/buttonSouth");
 				Engine.Frames(30);
+				weaponPage |= ShowWeaponPaneOnItsPage(root);
 			}
 			Assert.True(complete);
+			Assert.True(weaponPage, "weapon page");
+			Assert.NotNull(gm.GetWeapon(DataTableWeapon.ID.MetumanoKen));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

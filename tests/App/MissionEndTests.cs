@@ -64,6 +64,7 @@ namespace Rensaren.Tests.App
 			for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != "ChapterHome"; i++) {
 				TalkEventScene.Press("<Gamepad>/buttonSouth");
 				Engine.Frames(30);
+				if (result != null) BattleHudTests.ShowWeaponPaneOnItsPage(result);
 			}
 			Assert.Equal("ChapterHome", SceneManager.GetActiveScene().name);
 			// the gauge wrote the gain and the level it reached to the save when it finished; the weapon reward was added
