@@ -48,6 +48,41 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		[Fact]
+		public void RAndLShoulderChangeTheActiveBuddyWhoWarpsInAndThinks()
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			SaveDataOrganizer.Instance.LoadSlotData(0);
+			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			var gm = GameManager.Instance;
+			gm.activeBuddy = BuddyType.A;
+			BattleDamageTests.Create(DataTableActor.ID.BUDDY_A, new Vector3(2, 0, 0));
+			Engine.Frames(30);
+
+			// R1 steps forward to B, L1 from A back past the start of the list to C: each comes in at the player's side and thinks
+			foreach (var (control, type) in new[] { ("rightShoulder", BuddyType.B), ("leftShoulder", BuddyType.C) }) {
+				gm.activeBuddy = BuddyType.A;
+				Press("<Gamepad>/" + control);
+				Assert.Equal(type, gm.activeBuddy);
+				Actor buddy = null;
+				for (int i = 0; i < 60 && buddy == null; i++) {
+					Engine.Frame();
+					buddy = type == BuddyType.B ? WorldObjects.Instance.buddyB : WorldObjects.Instance.buddyC;
+				}
+				Assert.NotNull(buddy);
+				Assert.Equal(DataTableAct.ID.BUDDY_WARP_IN, buddy.actPlayback.activeActID);
+				Assert.True((buddy.transform.position - player.transform.position).magnitude < 2f, "came in at " + buddy.transform.position);
+				var ai = Assert.IsAssignableFrom<AIBuddyBase>(buddy.brain.brainClass);
+				Assert.Equal(type == BuddyType.B ? typeof(AIBuddyB) : typeof(AIBuddyC), ai.GetType());
+				Engine.Frames(90);
+				Assert.True(buddy.IsActive());
+				Assert.Equal(ThinkMode.Trace, ai.thinkModeActive);
+			}
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		static void Press(string control, int frames = 1)
 		{
 			InputSystem.SetControl(control, 1f);

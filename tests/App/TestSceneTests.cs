@@ -361,6 +361,14 @@ namespace Rensaren.Tests.App
 			Assert.True(hud.BossGroupPane.IsBossTracked(player));
 			Assert.Equal(0, Engine.ErrorCount);
 
+			// L1 puts the lock-on mark on the buddy; a second L1 lets it fade out.
+			game.activeBuddy = global::App.BuddyType.A;
+			BattleDamageTests.Create(global::App.DataTableActor.ID.BUDDY_A, new Vector3(2, 0, 0));
+			Press("<Gamepad>/leftShoulder");
+			Assert.True(hud.LockOnMarkerPane.gameObject.activeSelf);
+			Press("<Gamepad>/leftShoulder");
+			Assert.True(TalkEventScene.Until(() => !hud.LockOnMarkerPane.gameObject.activeSelf, 120));
+
 			// Tab ends the game: the result shows in place of the HUD and the pad drives nothing more.
 			Press("<Keyboard>/tab");
 			Assert.False(hud.gameObject.activeSelf);
