@@ -131,7 +131,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10, job 2: from mission select the preview opens; square opens the buddy items and
+		// Issue 10, job 2: from mission select (rows chosen by pad) the preview opens; square opens the buddy items and
 		// Cancel comes back; R1 chooses the next opened difficulty and OK starts the mission sequence.
 		[Fact]
 		public void ThePreviewOpensTheBuddyItemsAndStartsTheMissionOnTheChosenDifficulty()
@@ -146,9 +146,13 @@ namespace Rensaren.Tests.App
 				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
 			}
 			Open("<Gamepad>/buttonSouth", Panel.MissionSelect);
-			// (the list shows its rows but no row takes the pad's selection here: its first row is confirmed directly)
+			// The pad's selection is on the first row; down moves to the next opened mission (its world map shows).
 			Engine.Frames(60);
-			EquipmentTests.Call(home.MissionSelectPanel, "OnItemConfirmed", 0);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			Assert.Equal(DataTableMission.ID.MISSION_0002, home.FocalMissionID);
+			Assert.Equal(DataTableWorldMap.ID.Return, home.WorldMapBackgroundPanel.SelectedWorldMapID);
+			TalkEventScene.Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview");
 			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
 			Open("<Gamepad>/buttonWest", Panel.BuddyItemSelect);
