@@ -20,7 +20,7 @@ namespace Rensaren.Tests.App
 		{
 			UnityEngine.InputSystem.InputSystem.SetControl(key, 1);
 			Engine.Frame();
-			bool down = Rensaren.GameFrame.Cartridge.GFCInput.Instance.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Button04);
+			bool down = Rensaren.GameFrame.Cartridge.GFCInput.Instance.ButtonDown(Rensaren.GameFrame.Cartridge.GFCInput.ButtonType.Button01);
 			UnityEngine.InputSystem.InputSystem.SetControl(key, 0);
 			Engine.Frame();
 			return down;
@@ -35,6 +35,9 @@ namespace Rensaren.Tests.App
 			var org = SaveDataOrganizer.Instance;
 			var options = org.saveData.optionsData;
 			org.saveData.playerBasic.SetSkillOpen(DataTableSkill.ID.FireLv1_HenshinMode);	// the loyalty skills are open: the cut-in rows show
+			var missions = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
+			foreach (var id in missions.dictionary().Keys)	// the campaign is cleared: the BGM choices show
+				if (!missions.Data(id).debugMission && !id.IsSubScenario()) org.saveData.missionProgress.EnableMissionFlag(id, MissionProgress.MissionFlag.NormalCleared, true);
 			TalkEventScene.Press("<Gamepad>/dpad/up");	// the list wraps from Mission to Options
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "no options top");
@@ -56,6 +59,11 @@ namespace Rensaren.Tests.App
 			Down(1);
 			TalkEventScene.Press("<Gamepad>/dpad/right");
 			Assert.Equal(OptionsData.BattleCutInToPlayForBuddy.Random, options.BattleCutInToPlayForIyo);
+			// The camp's BGM choice steps to the next track, and the camp plays it.
+			Down(3);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			Assert.Equal(OptionsData.BGMOverrideIndex.DivineTuning, options.CampBGMOverrideIndex);
+			Assert.True(SoundPlayerGF.Instance.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMOPENING));
 
 			// Controls: the pad preset steps to B.
 			TalkEventScene.Press("<Gamepad>/buttonEast");
@@ -68,15 +76,16 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/dpad/right");
 			Assert.Equal(OptionsData.ControllerPreset.B, options.ActiveControllerPreset);
 
-			// R1 turns to the keyboard tab; its first row (buddy change back, Q) is rebound to K with a key press.
-			const DataTableKeyboardFunction.ID buddyBack = DataTableKeyboardFunction.ID.BuddyChangeRegress;
+			// R1 turns to the keyboard tab; its fifth row (jump, space) is rebound to M with a key press.
+			const DataTableKeyboardFunction.ID jump = DataTableKeyboardFunction.ID.Jump;
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Engine.Frames(30);
+			Down(4);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Engine.Frames(10);
-			TalkEventScene.Press("<Keyboard>/k");
+			TalkEventScene.Press("<Keyboard>/m");
 			Engine.Frames(10);
-			Assert.Equal(DataTableKeySpriteType.ID.K_Key, GameManager.Instance.InputBindingsManager.GetInMissionKeyboardFunctionInput(buddyBack));
+			Assert.Equal(DataTableKeySpriteType.ID.M_Key, GameManager.Instance.InputBindingsManager.GetInMissionKeyboardFunctionInput(jump));
 
 			// Leaving the options writes the slot.
 			TalkEventScene.Press("<Gamepad>/buttonEast");
@@ -86,13 +95,13 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the camp");
 			Engine.Frames(30);
 			var saved = org.CheckSaveDataInSlot(0).optionsData;
-			Assert.Equal((90, OptionsData.SelectDirection.Reversed, OptionsData.OnOff.Off, OptionsData.ControllerPreset.B),
-				(saved.BGMVolumeAbsolute, saved.CameraVerticalDirection, saved.PlayBattleCutInOnOff, saved.ActiveControllerPreset));
-			Assert.Equal(DataTableKeySpriteType.ID.K_Key, org.CheckSaveDataInSlot(0).steamData.GetKeyboardFunctionInputOverride(buddyBack));
-			// A mission's bindings read K (not Q) as the buddy change back (GFCInput's Button04).
+			Assert.Equal((90, OptionsData.SelectDirection.Reversed, OptionsData.OnOff.Off, OptionsData.ControllerPreset.B, OptionsData.BGMOverrideIndex.DivineTuning),
+				(saved.BGMVolumeAbsolute, saved.CameraVerticalDirection, saved.PlayBattleCutInOnOff, saved.ActiveControllerPreset, saved.CampBGMOverrideIndex));
+			Assert.Equal(DataTableKeySpriteType.ID.M_Key, org.CheckSaveDataInSlot(0).steamData.GetKeyboardFunctionInputOverride(jump));
+			// A mission's bindings read M (not space) as the jump (GFCInput's Button01).
 			GameManager.Instance.UseInMissionInputBindings = true;
-			Assert.True(KeyDown("<Keyboard>/k"));
-			Assert.False(KeyDown("<Keyboard>/q"));
+			Assert.True(KeyDown("<Keyboard>/m"));
+			Assert.False(KeyDown("<Keyboard>/space"));
 			GameManager.Instance.UseInMissionInputBindings = false;
 
 			// Triangle on the options top resets them all after a Yes (its result is shown after).
