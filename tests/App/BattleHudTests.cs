@@ -108,6 +108,17 @@ namespace Rensaren.Tests.App
 			// continue icons
 			hud.RequestShowContinueIconCount(2);
 			Assert.Equal(2, System.Array.FindAll(root.GetComponentsInChildren<UXBContinueIconAnimator>(true), c => c.IsPlaying).Length);
+
+			// buddy shortcuts: R2 held shows them in buddy mode, and the active buddy's button calls her in beside the player
+			gm.activeBuddy = BuddyType.A;
+			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_A, new Vector3(6, 0, 0));
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightTrigger", 1f);
+			Engine.Frames(2);
+			Assert.True(hud.BuddyActionShortcutPane.IsAnimatorEnabled);
+			Assert.Equal(BuddyOrAction.Buddy, hud.BuddyActionShortcutPane.BuddyOrActionMode);
+			TalkEventScene.Press("<Gamepad>/buttonWest");
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightTrigger", 0f);
+			Assert.Equal(1.5f, Vector3.Distance(buddy.transform.position, player.transform.position), 2);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
