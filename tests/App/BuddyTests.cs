@@ -101,19 +101,24 @@ namespace Rensaren.Tests.App
 			Engine.Frames(30);
 
 			// Circle released with the buddy gauge full: the gauge is spent and the buddy attacks
-			var gauge = gm.BuddyAttackRatioParameter(BuddyType.A);
-			gauge.Full();
-			Press("<Gamepad>/buttonEast");
-			Assert.True(gauge.t < gauge.max, "gauge spent");
-			AttackCollider collider = null;
-			for (int i = 0; i < 120 && collider == null; i++) {
-				Engine.Frame();
-				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
-					if (c.actor == buddy) collider = c;
+			void Attacks(Actor attacker, BuddyType type)
+			{
+				var gauge = gm.BuddyAttackRatioParameter(type);
+				gauge.Full();
+				Press("<Gamepad>/buttonEast");
+				Assert.True(gauge.t < gauge.max, "gauge spent");
+				AttackCollider collider = null;
+				for (int i = 0; i < 120 && collider == null; i++) {
+					Engine.Frame();
+					foreach (var c in Object.FindObjectsOfType<AttackCollider>())
+						if (c.actor == attacker) collider = c;
+				}
+				Assert.NotNull(collider);
+				Assert.Equal(DataTableAct.ID.BUDDY_ATTACK_00, attacker.actPlayback.activeActID);
+				Engine.Frames(90);
+				Assert.NotEqual(ThinkMode.BuddyAttack, ((AIBuddyBase)attacker.brain.brainClass).thinkModeActive);
 			}
-			Assert.NotNull(collider);
-			Assert.Equal(DataTableAct.ID.BUDDY_ATTACK_00, buddy.actPlayback.activeActID);
-			Engine.Frames(60);
+			Attacks(buddy, BuddyType.A);
 
 			// L3 held shows the guide of the active buddy item; released where the engine finds no floor under it, nothing is used
 			gm.SetEquippedBuddyItem(0, DataTableBuddyItem.ID.Bomb);
@@ -141,6 +146,12 @@ namespace Rensaren.Tests.App
 			}
 			Assert.True(put, "put " + buddy.actPlayback.activeActID);
 			Assert.Equal(1, gm.GetBuddyItemHeldCount(0));
+
+			// B (her wire's rocket punch) and C attack the same way
+			foreach (var (type, id) in new[] { (BuddyType.B, DataTableActor.ID.BUDDY_B), (BuddyType.C, DataTableActor.ID.BUDDY_C) }) {
+				gm.activeBuddy = type;
+				Attacks(BattleDamageTests.Create(id, new Vector3(2, 0, 0)), type);
+			}
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
