@@ -154,5 +154,34 @@ namespace Rensaren.Tests.App
 			}
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void HoldingL3BuddyCLiftsTheObjectInSightAndReleasingThrowsIt()
+		{
+			BattleHudTests.BuildCanvas();
+			GameManager.Instance.activeBuddy = BuddyType.C;
+			// a liftable object ahead at the camera's height (the player's search looks 10 degrees up and down)
+			var lift = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_BULLET_000, new Vector3(0, 2, 3));
+			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_C, new Vector3(2, 0, 0));
+			Engine.Frames(30);
+			Assert.Same(lift, ((ActorBrainPlayer)WorldObjects.Instance.player.brain.brainClass).buddyCLiftTarget);
+
+			// L3 held: she takes it up in her hands
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 1f);
+			Engine.Frames(30);
+			Assert.Equal(DataTableAct.ID.BUDDY_ACTION_START, buddy.actPlayback.activeActID);
+			Assert.Equal(DataTableAct.ID.EX_CARRY, lift.actPlayback.activeActID);
+			Assert.Same(buddy, lift.baggageOwnerActor);
+			Assert.Same(buddy.boneCollection.GetBone(DataTableBoneCollection.ID.PRG_EFFECT), lift.transform.parent);
+
+			// released: she throws it where the camera aims
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
+			Engine.Frames(30);
+			Assert.Equal(DataTableAct.ID.EX_THROW, lift.actPlayback.activeActID);
+			Assert.Null(lift.baggageOwnerActor);
+			var velocity = lift.unityRigidbody.velocity;
+			Assert.True(Vector3.Dot(velocity.normalized, AIBase.info.camraXZPlaneFoward) > 0.9f, "thrown at " + velocity);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
