@@ -183,5 +183,33 @@ namespace Rensaren.Tests.App
 			Assert.True(Vector3.Dot(velocity.normalized, AIBase.info.camraXZPlaneFoward) > 0.9f, "thrown at " + velocity);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void HoldingL3BuddyBAimsHerWireAndReleasingShootsItOutAndBack()
+		{
+			BattleHudTests.BuildCanvas();
+			GameManager.Instance.activeBuddy = BuddyType.B;
+			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_B, new Vector3(2, 0, 0));
+			Engine.Frames(30);
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 1f);
+			Engine.Frames(5);
+			Assert.True(GuideManager.Instance.buddyBAction.IsEnableGuide());
+
+			// released: her hand flies out its full wire; with nothing hit on the way (a grab point needs the engine's
+			// hit) she pulls it back and follows again
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
+			float reach = 0f;
+			bool pulledBack = false;
+			for (int i = 0; i < 90; i++) {
+				Engine.Frame();
+				foreach (var hand in Object.FindObjectsOfType<Actor>())
+					if (hand.ownerActor == buddy) reach = Mathf.Max(reach, (hand.transform.position - buddy.transform.position).magnitude);
+				pulledBack |= buddy.actPlayback.activeActID == DataTableAct.ID.BUDDY_ACTION_00;
+			}
+			Assert.True(reach > 14f, "reached " + reach);
+			Assert.True(pulledBack);
+			Assert.Equal(ThinkMode.Trace, ((AIBuddyB)buddy.brain.brainClass).thinkModeActive);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
