@@ -56,10 +56,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void ThePlayersActTracksAndAnEnemysHomingPlayAtTheirTimes()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(1, 0, 3));
 			var playback = player.actPlayback;
@@ -107,10 +104,7 @@ namespace Rensaren.Tests.App
 		{
 			// only actors moved by CharacterControllerPlus look at (ENEMY_ZAKO_0001_A_LV2); as nothing lands here
 			// (no physics hits), its act ATTACK_LOW_02 turns gravity off and the fall shift off from 0
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV2, new Vector3(3, 0, 3), 180f);
 			Assert.True(enemy.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_02));

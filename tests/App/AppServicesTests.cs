@@ -433,14 +433,6 @@ namespace Rensaren.Tests.App
 	}
 	public class AppPersistentUITests : AppServicesTestBase
 	{
-		static void Press(string path)
-		{
-			UnityEngine.InputSystem.InputSystem.SetControl(path, 1);
-			Engine.Frame();
-			UnityEngine.InputSystem.InputSystem.SetControl(path, 0);
-			Engine.Frame();
-		}
-
 		[Fact]
 		public void AConfirmDialogAnswersOkAndCancel()
 		{
@@ -453,13 +445,13 @@ namespace Rensaren.Tests.App
 			Engine.Frames(60);
 			Assert.True(ui.IsConfirmOpen);
 			Assert.True(ui.IsAnyDialogOpen);
-			Press("<Gamepad>/buttonEast");	// cancel
+			TalkEventScene.Press("<Gamepad>/buttonEast");	// cancel
 			Engine.Frames(60);
 			Assert.False(ui.IsConfirmOpen);
 
 			ui.ShowConfirm("Quit?", "Yes", "No", true, answers.Add);	// the positive button selected first
 			Engine.Frames(60);
-			Press("<Gamepad>/buttonSouth");	// submit
+			TalkEventScene.Press("<Gamepad>/buttonSouth");	// submit
 			Engine.Frames(60);
 			Assert.Equal(new object[] { UXSubmitCancelDialog.eSelection.Negative, UXSubmitCancelDialog.eSelection.Positive }, answers);
 			Assert.False(ui.IsAnyDialogOpen);
@@ -487,7 +479,7 @@ namespace Rensaren.Tests.App
 			ui.ShowConfirm("Delete?", "Yes", "No");
 			Engine.Frames(60);
 			Assert.Equal("はい いいえ", HelpBarCells(ui));
-			Press("<Gamepad>/buttonEast");
+			TalkEventScene.Press("<Gamepad>/buttonEast");
 			Engine.Frames(60);
 			Assert.Equal("確認 キャンセル", HelpBarCells(ui));
 

@@ -25,15 +25,22 @@ namespace Rensaren.Tests.App
 			return made;
 		}
 
-		[Fact]
-		public void ThePlayersAttackColliderTouchingAnEnemyTakesHpWithHitStopReactionKnockbackAndBuddyGauge()
+		// App booted, a slot loaded (as the title does) and the in-game camera made; with time effects on where the test
+		// needs them (the mission's start sequence turns them on).
+		internal static Actor World(bool timeEffects = false)
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			// a slot loaded (as the title does) and time effects on (as the mission's start sequence turns them on)
 			SaveDataOrganizer.Instance.LoadSlotData(0);
-			TimeKeeper.Instance.pauseEnable = true;
-			Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			if (timeEffects)
+				TimeKeeper.Instance.pauseEnable = true;
+			return Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+		}
+
+		[Fact]
+		public void ThePlayersAttackColliderTouchingAnEnemyTakesHpWithHitStopReactionKnockbackAndBuddyGauge()
+		{
+			World(true);
 			var player = Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var enemy = Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1), 180f);
 			Assert.Same(player, WorldObjects.Instance.player);

@@ -16,10 +16,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheActiveBuddyFollowsThePlayer()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			GameManager.Instance.activeBuddy = BuddyType.A;
 			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_A, new Vector3(6, 0, 0));
@@ -51,10 +48,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void RAndLShoulderChangeTheActiveBuddyWhoWarpsInAndThinks()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var gm = GameManager.Instance;
 			gm.activeBuddy = BuddyType.A;

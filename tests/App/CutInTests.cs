@@ -16,10 +16,7 @@ namespace Rensaren.Tests.App
 		// A booted world with a slot loaded and the in-game camera, and the real-time cut-in system ready.
 		static RealTimeCutInSystemManager BootRealTime()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var rt = RealTimeCutInSystemManager.Instance;
 			rt.Initialize();
 			for (int i = 0; i < 120 && rt.GetState() != RealTimeCutInSystemManager.State.Ready; i++)

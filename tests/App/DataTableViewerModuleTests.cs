@@ -8,23 +8,15 @@ namespace Rensaren.Tests.App
 {
 	public class DataTableViewerModuleTests
 	{
-		static TMP_Text Text(string name, Transform parent)
+		internal static TMP_Text Text(string name, Transform parent)
 		{
 			var t = new GameObject(name).AddComponent<TextMeshProUGUI>();
 			t.transform.SetParent(parent, false);
 			return t;
 		}
 
-		static void Press(string control)
-		{
-			UnityEngine.InputSystem.InputSystem.SetControl(control, 1);
-			Engine.Frames(2);
-			UnityEngine.InputSystem.InputSystem.SetControl(control, 0);
-			Engine.Frames(2);
-		}
-
 		// The viewer scene: the common viewer with its four texts and the module.
-		static GameObject Viewer<T>(out T module) where T : Component
+		internal static GameObject Viewer<T>(out T module) where T : Component
 		{
 			var root = new GameObject("DataTableViewer");
 			root.SetActive(false);
@@ -56,7 +48,7 @@ namespace Rensaren.Tests.App
 			Engine.Frames(5);
 
 			// Right chooses the first SE; A plays it.
-			Press("<Gamepad>/dpad/right");
+			TalkEventScene.Press("<Gamepad>/dpad/right", 2);
 			var sound = SoundPlayerGF.Instance;
 			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/buttonEast", 1);
 			Assert.True(TalkEventScene.Until(() => sound.IsPlayingSEFromTableID(global::App.DataTableSE.ID.SE_HIT_SMALL), 3));
@@ -64,20 +56,20 @@ namespace Rensaren.Tests.App
 			Engine.Frames(2);
 
 			// The shoulders step the snapshot round its rows, past NONE.
-			Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder", 2);
 			Assert.Equal("Reverb", snapshot.text);
-			Press("<Gamepad>/leftShoulder");
-			Press("<Gamepad>/leftShoulder");
+			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
+			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
 			Assert.Equal("Menu", snapshot.text);
-			Press("<Gamepad>/leftShoulder");
+			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
 			Assert.Equal("OutSideCastle", snapshot.text);
 
 			// Down moves to the next selector name; the triggers step round that name's labels.
-			Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/dpad/down", 2);
 			Assert.Equal("ActiveBuddy", selectorName.text);
-			Press("<Gamepad>/rightTrigger");
+			TalkEventScene.Press("<Gamepad>/rightTrigger", 2);
 			Assert.Equal("ActiveBuddy_Iyo", selectorLabel.text);
-			Press("<Gamepad>/leftTrigger");
+			TalkEventScene.Press("<Gamepad>/leftTrigger", 2);
 			Assert.Equal("ActiveBuddy_Komimi", selectorLabel.text);
 		}
 
@@ -95,9 +87,9 @@ namespace Rensaren.Tests.App
 			Engine.Frames(30);
 
 			// Right chooses the effect; A spawns it under the display.
-			Press("<Gamepad>/dpad/right");
+			TalkEventScene.Press("<Gamepad>/dpad/right", 2);
 			Assert.Equal(0, display.childCount);
-			Press("<Gamepad>/buttonEast");
+			TalkEventScene.Press("<Gamepad>/buttonEast", 2);
 			Assert.Equal(1, display.childCount);
 			Assert.StartsWith("EFFECT_EFF_STEP_GRAY", display.GetChild(0).name);
 			Assert.True(display.GetChild(0).gameObject.activeSelf);

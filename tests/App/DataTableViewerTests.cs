@@ -8,39 +8,16 @@ namespace Rensaren.Tests.App
 {
 	public class DataTableViewerTests
 	{
-		static TMP_Text Text(string name, Transform parent)
-		{
-			var t = new GameObject(name).AddComponent<TextMeshProUGUI>();
-			t.transform.SetParent(parent, false);
-			return t;
-		}
-
-		static void Press(string control)
-		{
-			UnityEngine.InputSystem.InputSystem.SetControl(control, 1);
-			Engine.Frames(2);
-			UnityEngine.InputSystem.InputSystem.SetControl(control, 0);
-			Engine.Frames(2);
-		}
-
 		[Fact]
 		public void TheBGMViewerStepsThroughTheTableAndPlaysTheChosenBGM()
 		{
 			AppWorld.Boot();
 			// The viewer scene: the common viewer with its four texts and the BGM module.
-			var root = new GameObject("DataTableViewer");
-			root.SetActive(false);
-			var viewer = root.AddComponent<DataTableViewerCommonController>();
-			var module = root.AddComponent<DataTableBGMViewerModule>();
-			var data = Text("Data", root.transform);
-			var tableName = Text("TableName", root.transform);
-			var index = Text("IDIndex", root.transform);
-			var id = Text("ID", root.transform);
-			TalkEventScene.Set(viewer, "m_Text", data);
-			TalkEventScene.Set(viewer, "m_TableName", tableName);
-			TalkEventScene.Set(viewer, "m_IDIndexText", index);
-			TalkEventScene.Set(viewer, "m_IDText", id);
-			TalkEventScene.Set(viewer, "m_module", module);
+			var root = DataTableViewerModuleTests.Viewer<DataTableBGMViewerModule>(out var module);
+			var data = root.transform.Find("Data").GetComponent<TMP_Text>();
+			var tableName = root.transform.Find("TableName").GetComponent<TMP_Text>();
+			var index = root.transform.Find("IDIndex").GetComponent<TMP_Text>();
+			var id = root.transform.Find("ID").GetComponent<TMP_Text>();
 			root.SetActive(true);
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
 			var bgmTable = global::App.Core.DataTable.Instance.GetTable<global::App.DataTableBGM>();
@@ -53,16 +30,16 @@ namespace Rensaren.Tests.App
 			Assert.Equal("NONE\n" + (int)global::App.DataTableBGM.ID.NONE, id.text);
 
 			// Right steps to the next row; A plays it.
-			Press("<Gamepad>/dpad/right");
+			TalkEventScene.Press("<Gamepad>/dpad/right", 2);
 			Assert.Equal($"001_[001/{count - 1:000}]", index.text);
 			Assert.StartsWith(bgmTable.GetKeyStringFromIndex(1) + "\n", id.text);
 			Assert.Equal(bgmTable.GetDataFromIndex(1).ToString(), data.text);
-			Press("<Gamepad>/buttonEast");
+			TalkEventScene.Press("<Gamepad>/buttonEast", 2);
 			Assert.Equal((global::App.DataTableBGM.ID)bgmTable.GetKeyFromIndex(1), SoundPlayerGF.Instance.MostRecentlyStartedBGMID);
 
 			// Left from the first row wraps round to the last.
-			Press("<Gamepad>/dpad/left");
-			Press("<Gamepad>/dpad/left");
+			TalkEventScene.Press("<Gamepad>/dpad/left", 2);
+			TalkEventScene.Press("<Gamepad>/dpad/left", 2);
 			Assert.Equal($"{count - 1:000}_[{count - 1:000}/{count - 1:000}]", index.text);
 		}
 	}

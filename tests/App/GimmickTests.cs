@@ -22,19 +22,10 @@ namespace Rensaren.Tests.App
 			actor.layoutParameter.WriteLayoutParameter(position);
 		}
 
-		static void Boot()
-		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			TimeKeeper.Instance.pauseEnable = true;
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
-		}
-
 		[Fact]
 		public void StrikingALeverOpensTheGateListeningForItsMessage()
 		{
-			Boot();
+			BattleDamageTests.World(true);
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var lever = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_SWITCH_LEVER_000, new Vector3(0, 0, 1), 180f);
 			var gate = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_WALL_000, new Vector3(0, 0, 8));
@@ -62,7 +53,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void ThePlayerTouchingAnItemBoxOpensItAndAsksForItsItemOnce()
 		{
-			Boot();
+			BattleDamageTests.World(true);
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var box = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, new Vector3(0, 0, 1));
 			Layout<LayoutParameterGimmickItemBox>(box, "{\"m_guid\":7,\"data\":{\"itemboxId\":2}}");
@@ -82,7 +73,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void ACheckpointsMessageLightsItAndMakesItsSpawnTheRespawnPoint()
 		{
-			Boot();
+			BattleDamageTests.World(true);
 			var checkpoint = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_CHECKPOINT_000, new Vector3(0, 0, 10));
 			var spawn = BattleDamageTests.Create(DataTableActor.ID.PLAYER_SPAWN, new Vector3(0, 0, 11));
 			string listen = "{\"m_reciveMessageID\":" + (int)DataTableMessage.ID.Mission_PlayerRespawn01 + "}";

@@ -14,11 +14,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void SwitchCameraBlendsToTheRequestedControllerOverItsDuration()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			TimeKeeper.Instance.pauseEnable = true;
-			var cameraActor = BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			var cameraActor = BattleDamageTests.World(true);
 			BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var camera = cameraActor.GetComponent<InGameCamera>();
 			Assert.Equal(InGameCamera.CameraType.BattleCamera, camera.activeCameraType);

@@ -16,11 +16,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheLeftStickTurnsThePlayerIntoItsMoveActAndSquareAttacksAndChainsACombo()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			TimeKeeper.Instance.pauseEnable = true;
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World(true);
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			Engine.Frames(10);
 			Assert.Equal(DataTableAct.ID.IDLE, player.actPlayback.activeActID);
@@ -59,11 +55,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void CrossJumpsAndTheStickSteersInTheAirTheDodgeButtonDashesTowardTheStick()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			TimeKeeper.Instance.pauseEnable = true;
-			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World(true);
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			Engine.Frames(10);
 

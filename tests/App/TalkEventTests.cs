@@ -125,12 +125,12 @@ namespace Rensaren.Tests.App
 			return done();
 		}
 
-		internal static void Press(string control)
+		internal static void Press(string control, int frames = 1)
 		{
 			InputSystem.SetControl(control, 1);
-			Engine.Frame();
+			Engine.Frames(frames);
 			InputSystem.SetControl(control, 0);
-			Engine.Frame();
+			Engine.Frames(frames);
 		}
 
 		// Boots the game and starts a scene progress sequence of this talk event followed by the home

@@ -97,14 +97,6 @@ namespace Rensaren.Tests.App
 			Engine.Frames(2);
 		}
 
-		static void Press(string control)
-		{
-			UnityEngine.InputSystem.InputSystem.SetControl(control, 1);
-			Engine.Frames(2);
-			UnityEngine.InputSystem.InputSystem.SetControl(control, 0);
-			Engine.Frames(2);
-		}
-
 		[Fact]
 		public void TheEffectPoolDemoLoadsChecksOutGrowsAndRecallsByPad()
 		{
@@ -121,17 +113,17 @@ namespace Rensaren.Tests.App
 			Engine.Frames(5);
 
 			// L1 checks out two of the edit effect; the left stick press recalls the oldest.
-			Press("<Gamepad>/leftShoulder");
+			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
 			Assert.Equal(2, checkedOut.childCount);
 			Assert.All(new[] { checkedOut.GetChild(0), checkedOut.GetChild(1) }, t => Assert.StartsWith("EFFECT_EFF_STEP_GRAY", t.name));
-			Press("<Gamepad>/leftStickPress");
+			TalkEventScene.Press("<Gamepad>/leftStickPress", 2);
 			Assert.Equal(1, checkedOut.childCount);
 			Assert.Equal(7, pool.childCount);
 
 			// West grows the edit effect to six; up recalls every one.
-			Press("<Gamepad>/buttonWest");
+			TalkEventScene.Press("<Gamepad>/buttonWest", 2);
 			Assert.True(TalkEventScene.Until(() => pool.childCount == 8, 300));
-			Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/dpad/up", 2);
 			Assert.Equal(0, checkedOut.childCount);
 			Assert.Equal(9, pool.childCount);
 		}
@@ -194,10 +186,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheActorTestSpawnsAPlayerUpInIdleThenASecondAndPutsTheSecondBackInTheCache()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(global::App.DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var players = ActorManager.Instance.CacheNum(global::App.DataTableActor.ID.PLAYER00);
 			Create("App.actorTest, App", "ActorTest").gameObject.SetActive(true);
 
@@ -274,10 +263,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheActionTestPausesOnStartRevivesTheDeadPlayerAndPutsTheFallenOneBack()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			BattleDamageTests.Create(global::App.DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
+			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(global::App.DataTableActor.ID.PLAYER00, new Vector3(1, 0, 2));
 			var messages = new System.Collections.Generic.List<global::App.DataTableMessage.ID>();
 			GameManager.Instance.Reciver().Subscribe(p => messages.Add(p.id));
@@ -291,11 +277,11 @@ namespace Rensaren.Tests.App
 
 			// START pauses and opens the pause menu; Cancel closes it and play goes on.
 			var pause = BattleUIManager.Instance.battleController.PauseUIController;
-			Press("<Gamepad>/start");
+			TalkEventScene.Press("<Gamepad>/start", 2);
 			Assert.True(TimeKeeper.Instance.isPause);
 			Assert.True(TalkEventScene.Until(() => pause.IsOpen, 60));
 			Engine.Frames(30);
-			Press("<Gamepad>/buttonEast");
+			TalkEventScene.Press("<Gamepad>/buttonEast", 2);
 			Assert.True(TalkEventScene.Until(() => !TimeKeeper.Instance.isPause, 120));
 			Assert.False(pause.IsOpen);
 
@@ -306,7 +292,7 @@ namespace Rensaren.Tests.App
 			GameManager.Instance.Send(new GameManagerMessage.Packet(global::App.DataTableMessage.ID.InGame_PlayerDead));
 			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60));
 			Engine.Frames(30);
-			Press("<Gamepad>/buttonSouth");
+			TalkEventScene.Press("<Gamepad>/buttonSouth", 2);
 			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
 			Assert.Contains(global::App.DataTableMessage.ID.InGame_Continue, messages);
 			Assert.Equal(1f, hp.ratio);
@@ -316,8 +302,8 @@ namespace Rensaren.Tests.App
 			GameManager.Instance.Send(new GameManagerMessage.Packet(global::App.DataTableMessage.ID.InGame_PlayerDead));
 			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60));
 			Engine.Frames(30);
-			Press("<Gamepad>/dpad/left");
-			Press("<Gamepad>/buttonSouth");
+			TalkEventScene.Press("<Gamepad>/dpad/left", 2);
+			TalkEventScene.Press("<Gamepad>/buttonSouth", 2);
 			Assert.True(TalkEventScene.Until(() => !ui.IsConfirmOpen, 60));
 			Assert.DoesNotContain(global::App.DataTableMessage.ID.InGame_Continue, messages);
 			Assert.Equal(1f, hp.ratio);
@@ -353,26 +339,26 @@ namespace Rensaren.Tests.App
 			Assert.Equal(600f, game.MissionRestTime);
 
 			// Up adds the gold step (and says a line); Circle takes 10-20% of HP; right tracks the player on the boss gauge.
-			Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/dpad/up", 2);
 			Assert.Equal(1000, game.MoneyInGame);
-			Press("<Gamepad>/buttonEast");
+			TalkEventScene.Press("<Gamepad>/buttonEast", 2);
 			Assert.InRange(WorldObjects.Instance.playerParameterCollection.hp.ratio, 0.8f, 0.9f);
-			Press("<Gamepad>/dpad/right");
+			TalkEventScene.Press("<Gamepad>/dpad/right", 2);
 			Assert.True(hud.BossGroupPane.IsBossTracked(player));
 			Assert.Equal(0, Engine.ErrorCount);
 
 			// L1 puts the lock-on mark on the buddy; a second L1 lets it fade out.
 			game.activeBuddy = global::App.BuddyType.A;
 			BattleDamageTests.Create(global::App.DataTableActor.ID.BUDDY_A, new Vector3(2, 0, 0));
-			Press("<Gamepad>/leftShoulder");
+			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
 			Assert.True(hud.LockOnMarkerPane.gameObject.activeSelf);
-			Press("<Gamepad>/leftShoulder");
+			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
 			Assert.True(TalkEventScene.Until(() => !hud.LockOnMarkerPane.gameObject.activeSelf, 120));
 
 			// Tab ends the game: the result shows in place of the HUD and the pad drives nothing more.
-			Press("<Keyboard>/tab");
+			TalkEventScene.Press("<Keyboard>/tab", 2);
 			Assert.False(hud.gameObject.activeSelf);
-			Press("<Gamepad>/dpad/right");
+			TalkEventScene.Press("<Gamepad>/dpad/right", 2);
 			Assert.True(hud.BossGroupPane.IsBossTracked(player));
 			Assert.Equal(0, Engine.ErrorCount);
 		}

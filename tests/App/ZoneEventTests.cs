@@ -30,11 +30,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void ZonesEnteredSendTheirEventsSectionCameraDistanceAndFall()
 		{
-			AppWorld.Boot();
-			Assert.True(AppWorld.FramesUntilReady(600) > 0);
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			TimeKeeper.Instance.pauseEnable = true;
-			var camera = BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5)).GetComponent<InGameCamera>();
+			var camera = BattleDamageTests.World(true).GetComponent<InGameCamera>();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var sent = new List<GameManagerMessage.Packet>();
 			GameManager.Instance.Reciver().Subscribe(p => sent.Add(p));
