@@ -25,6 +25,17 @@ namespace Rensaren.Tests.App
 			return made;
 		}
 
+		// the attack collider the actor puts out within so many frames, or null
+		internal static AttackCollider ColliderOf(Actor actor, int frames)
+		{
+			for (int i = 0; i < frames; i++) {
+				Engine.Frame();
+				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
+					if (c.actor == actor) return c;
+			}
+			return null;
+		}
+
 		// App booted, a slot loaded (as the title does) and the in-game camera made; with time effects on where the test
 		// needs them (the mission's start sequence turns them on).
 		internal static Actor World(bool timeEffects = false)
@@ -49,12 +60,7 @@ namespace Rensaren.Tests.App
 
 			// the attack act's collider track puts out its collider at its frame
 			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
-			AttackCollider collider = null;
-			for (int i = 0; i < 10 && collider == null; i++) {
-				Engine.Frame();
-				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
-					if (c.actor == player) collider = c;
-			}
+			var collider = ColliderOf(player, 10);
 			Assert.NotNull(collider);
 
 			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());
@@ -87,11 +93,7 @@ namespace Rensaren.Tests.App
 			enemy.parameter.actorParameter.hp.t = 10f;
 			int before = GameManager.Instance.MoneyInGame;
 			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
-			AttackCollider collider = null;
-			for (int i = 0; i < 10 && collider == null; i++) {
-				Engine.Frame();
-				collider = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == player);
-			}
+			var collider = ColliderOf(player, 10);
 			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, collider.GetComponent<Collider>());
 			Assert.Equal(0f, enemy.parameter.actorParameter.hp.t, 3);
 

@@ -95,11 +95,7 @@ namespace Rensaren.Tests.App
 			Assert.True(Part<Transform>(root, "Boss0").gameObject.activeSelf);
 			Assert.Equal("Boss", Text(root, "Boss0Name"));
 			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
-			AttackCollider collider = null;
-			for (int i = 0; i < 10 && collider == null; i++) {
-				Engine.Frame();
-				collider = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == player);
-			}
+			var collider = BattleDamageTests.ColliderOf(player, 10);
 			Engine.RaiseTrigger("OnTriggerStay", boss.physicsCollider, collider.GetComponent<Collider>());
 			Assert.Equal(0.5f, Part<UXGaugeImage>(root, "Boss0Basis").fillAmount, 3);
 			var shown = System.Array.Find(root.GetComponentsInChildren<UXBDamageDisplayElement>(true), d => d.IsInUse);

@@ -101,12 +101,7 @@ namespace Rensaren.Tests.App
 				gauge.Full();
 				Press("<Gamepad>/buttonEast");
 				Assert.True(gauge.t < gauge.max, "gauge spent");
-				AttackCollider collider = null;
-				for (int i = 0; i < 120 && collider == null; i++) {
-					Engine.Frame();
-					foreach (var c in Object.FindObjectsOfType<AttackCollider>())
-						if (c.actor == attacker) collider = c;
-				}
+				var collider = BattleDamageTests.ColliderOf(attacker, 120);
 				Assert.NotNull(collider);
 				Assert.Equal(DataTableAct.ID.BUDDY_ATTACK_00, attacker.actPlayback.activeActID);
 				Engine.Frames(90);

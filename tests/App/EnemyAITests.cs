@@ -13,16 +13,6 @@ namespace Rensaren.Tests.App
 	// Job 5 (enemy AI): enemies made by ActorManager from their prefabs, whose brains think from the AI tables.
 	public class EnemyAITests
 	{
-		static AttackCollider ColliderOf(Actor actor, int frames)
-		{
-			for (int i = 0; i < frames; i++) {
-				Engine.Frame();
-				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
-					if (c.actor == actor) return c;
-			}
-			return null;
-		}
-
 		// the battle HUD built over the camera and the player (the party status pane hears the player's hits)
 		static Actor Boot()
 		{
@@ -38,12 +28,12 @@ namespace Rensaren.Tests.App
 			var ai = Assert.IsType<AIEnemyInfantrySword>(enemy.brain.brainClass);
 
 			// with its back to the player (outside its search cone) it does not find it
-			Assert.Null(ColliderOf(enemy, 120));
+			Assert.Null(BattleDamageTests.ColliderOf(enemy, 120));
 			Assert.False(ai.IsFindPlayer);
 			enemy.transform.rotation = Quaternion.Euler(0, 180, 0);
 
 			// the table row's short range draws Attack01 only, whose level action is ENEMY_ATTACK_1_EASY_00
-			var collider = ColliderOf(enemy, 200);
+			var collider = BattleDamageTests.ColliderOf(enemy, 200);
 			Assert.NotNull(collider);
 			Assert.True(ai.IsFindPlayer);
 			Assert.Same(player, ai.targetActor);
@@ -112,7 +102,7 @@ namespace Rensaren.Tests.App
 			// with a ticket free it attacks, holding the ticket
 			foreach (var t in held)
 				tickets.RecallMidbossAttackTicket(t);
-			Assert.NotNull(ColliderOf(chief, 300));
+			Assert.NotNull(BattleDamageTests.ColliderOf(chief, 300));
 			Assert.Equal(1, tickets.MidbossAttackTicketFreeCount);
 
 			// at half HP the condition holds and the wave is summoned again (the old one sent off)

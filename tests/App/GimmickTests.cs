@@ -35,12 +35,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(DataTableAct.ID.EX_PHASE003, gate.actPlayback.activeActID);
 
 			Assert.True(player.actPlayback.RequestAct(DataTableAct.ID.ATTACK_LOW_00));
-			AttackCollider collider = null;
-			for (int i = 0; i < 10 && collider == null; i++) {
-				Engine.Frame();
-				foreach (var c in Object.FindObjectsOfType<AttackCollider>())
-					if (c.actor == player) collider = c;
-			}
+			var collider = BattleDamageTests.ColliderOf(player, 10);
 			Assert.NotNull(collider);
 			Engine.RaiseTrigger("OnTriggerStay", lever.physicsCollider, collider.GetComponent<Collider>());
 			Engine.Frames(3);
