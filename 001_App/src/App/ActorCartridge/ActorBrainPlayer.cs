@@ -108,6 +108,7 @@ namespace App.ActorCartridge {
 		BuddyActionExecuterBase m_activeBuddyActionExecuter;
 		bool bBuddyLoadBusy;
 		SearchRange m_buddyPreGuidSearch;
+		bool m_lockOnStarted;
 		private readonly float kFallLimit = -10;
 		private readonly float kFallTimer = 1.0f;
 		
@@ -183,6 +184,7 @@ namespace App.ActorCartridge {
 			specialSkill(deltaTime) ||
 			buddyAction(deltaTime) ||
 			changeBuddy() ||
+			lockOn() ||
 			buddyItemChange() ||
 			attackAction(deltaTime) ||
 			this.actor.parameter.isConditionStun == false &&
@@ -1724,6 +1726,33 @@ namespace App.ActorCartridge {
 
 
 			return true;
+		}
+
+		/// <summary>
+		/// ロックオン：R3で範囲内の敵をロック。R3再入力、対象の死亡・消失・範囲外で解除
+		/// </summary>
+		/// <returns>常にfalse（行動は止めない）</returns>
+		bool lockOn() {
+			var target = m_wos.lockTarget;
+			bool isDown = m_input.ButtonDown(ButtonType.R3);
+			if (m_lockOnStarted) {
+				if (!isDown && isLockOn && target.worldObject.IsActive() && !target.parameter.actorParameter.hp.IsZero() &&
+					(target.transform.position - m_actorPosition).sqrMagnitude <= Constants.kMaintainLockOnRange * Constants.kMaintainLockOnRange) {
+					if (BattleUIManager.isInstancing) { BattleUIManager.Instance.lockOnMarkerPane?.RefreshTargetWorldPosition(target.transform.position); }
+					return false;
+				}
+				m_wos.lockTarget = null;
+			}
+			else if (isDown) {
+				var search = new SearchRange(m_actorPosition, m_cameraProjectForward, 360f, -Constants.kStartLockOnRange, Constants.kStartLockOnRange, Constants.kStartLockOnRange);
+				m_wos.lockTarget = search.SearchTargetLockOn(m_wos.enemyList);
+			}
+			if (m_lockOnStarted == isLockOn) { return false; }
+			m_lockOnStarted = isLockOn;
+			if (BattleUIManager.isInstancing) { BattleUIManager.Instance.lockOnMarkerPane?.Show(isLockOn); }
+			var camera = isLockOn ? InGameCamera.CameraType.LockOnCamera : InGameCamera.CameraType.BattleCamera;
+			CartridgeBase<GameManager>.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)camera, new Vector3(Constants.kCameraLockOnTransitionDuration, 0, 0)));
+			return false;
 		}
 
 		public Actor buddyCLiftTarget { get; private set; } = null;
