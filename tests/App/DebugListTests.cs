@@ -66,9 +66,15 @@ namespace Rensaren.Tests.App
 			var items = panel.GetComponentsInChildren<UXJKSCommonListItem>().Where(i => i.gameObject.activeSelf).OrderBy(i => i.Index).ToArray();
 			Assert.Equal(new[] { "JPN", "ENG", "ENG_Asia", "UnitTest", "LayoutTest" }, items.Select(i => i.NameText.text));
 
-			ExecuteEvents.Execute(items[0].gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+			// The pad moves down to ENG and submits it: its roll runs, then the list's scene comes back.
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterStaffRoll", 600));
-			Assert.Equal(global::App.DataTableStaffRoll.ID.JPN, GameManager.Instance.StaffRoll.PlayID);
+			Assert.Equal(global::App.DataTableStaffRoll.ID.ENG, GameManager.Instance.StaffRoll.PlayID);
+			var (_, viewport) = StaffRollTests.Build();
+			Assert.True(TalkEventScene.Until(() => null != StaffRollTests.Credit(viewport, "Director"), 600));
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "StaffRollDebugMenu", 900));
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
 }

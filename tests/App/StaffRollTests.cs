@@ -12,7 +12,7 @@ namespace Rensaren.Tests.App
 	{
 		// The staff roll scene as the engine builds it from the scene file: the chapter launcher and its
 		// execution controller with the credits' viewport and the credit line it copies.
-		static (ChapterStaffRoll, RectTransform) Build()
+		internal static (ChapterStaffRoll, RectTransform) Build()
 		{
 			var root = TalkEventScene.Object("StaffRoll", null);
 			var chapter = root.AddComponent<ChapterStaffRoll>();
@@ -31,7 +31,7 @@ namespace Rensaren.Tests.App
 			return (chapter, viewport);
 		}
 
-		static TextMeshProUGUI Credit(RectTransform viewport, string text) =>
+		internal static TextMeshProUGUI Credit(RectTransform viewport, string text) =>
 			viewport.GetComponentsInChildren<TextMeshProUGUI>().FirstOrDefault(t => t.text == text);
 
 		[Fact]
