@@ -54,6 +54,7 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
     [SerializeField] private UXFader m_fader;
     [SerializeField] private App.UXFormattedImage m_bgImage;
     [SerializeField] private App.UXFormattedImage m_stillImage;
+    [SerializeField] private UXFullscreenManaWindow m_manaWindow;
 
     public TalkEventCameraController CameraController => m_cameraController;
     public TalkEventCharacterHolderParent CharacterHolderParent => m_characterHolderParent;
@@ -481,19 +482,16 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
     private bool m_bIsPlayingMovie;
     public bool IsPlayingMovie => m_bIsPlayingMovie;
 
-    /// <summary>Plays the movie full screen; the second value places it at random sideways as a share of the screen.</summary>
+    /// <summary>
+    /// Plays the movie in the scene's movie window, which closes itself when it ends; the second value places it
+    /// at random sideways as a share of the screen (at 1 its centre may fall anywhere across the screen).
+    /// </summary>
     public void RequestPlayMovie(DataTableMovie.ID _eMovieID, float _fRandomX)
     {
         m_bIsPlayingMovie = true;
-        CriMoviePlayer.Play(_eMovieID, 1.0f);
-        WaitMovieEnd(GameFrame.appCancelToken).Forget();
-    }
-
-    private async UniTaskVoid WaitMovieEnd(CancellationToken _cancellationToken)
-    {
-        await UniTask.Yield(PlayerLoopTiming.Update, _cancellationToken);
-        await UniTask.WaitUntil(() => !CriMoviePlayer.IsPlaying, PlayerLoopTiming.Update, _cancellationToken);
-        m_bIsPlayingMovie = false;
+        var windowTransform = (RectTransform)m_manaWindow.transform;
+        windowTransform.anchoredPosition = new Vector2(UnityEngine.Random.Range(-0.5f, 0.5f) * _fRandomX * Screen.width, windowTransform.anchoredPosition.y);
+        m_manaWindow.PopUpForMana(_eMovieID, _ => m_bIsPlayingMovie = false);
     }
 
     public bool IsPresentPlaying { get; set; }
@@ -553,6 +551,7 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
         m_fader.Create();
         m_bgImage.Create();
         m_stillImage.Create();
+        m_manaWindow.Create();
         IsStillImageActive = false;
 
         var commandList = TalkEventCommandUtils.CompileTalkEventTable(ExecuteScriptTable, this);
@@ -571,6 +570,13 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
 
         ScriptCommandUtils.InitializeCommandList(commandList);
         CreateCommandList(commandList);
+    }
+
+    // The movie window joins the movie player on its own async init; the script starts once it has.
+    private protected override async UniTask AsyncInit(CancellationToken _cancellationToken)
+    {
+        await base.AsyncInit(_cancellationToken);
+        await UniTask.WaitUntil(() => m_manaWindow.IsCreated, PlayerLoopTiming.Update, _cancellationToken);
     }
 
     protected override bool IsBlockingExecution => m_bIsLogOpen;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 11 job 2 (talk event inside a mission): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
+	// Issue 11 job 2 (talk event inside a mission; issue 18: its movie): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
 	// which hides the mission, plays the event in ChapterTalkEvent loaded as a sub-scene (its launcher made there
 	// by the test, as the engine would from the scene file) and resumes the mission after it; a watched event is
 	// not played again.
@@ -19,7 +19,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void ATalkEventPlaysAsASubSceneAndTheMissionResumesAfterIt()
 		{
-			var eventID = DataTableTalkEvent.ID.Main00A;
+			var eventID = DataTableTalkEvent.ID.UnitTest;	// its script plays a movie first, then lines and a present
 			MissionScene.StartMission();
 			var player = WorldObjects.Instance.player;
 
@@ -35,7 +35,13 @@ namespace Rensaren.Tests.App
 			SceneManager.SetActiveScene(missionScene);
 			Assert.True(TalkEventScene.Until(() => SaveDataOrganizer.Instance.saveData.talkEventProgress.IsTalkEventWatched(eventID), 600), "watched");
 			var ui = chapter.GetComponentInChildren<UXEUIController>();
+			var mana = chapter.GetComponentInChildren<UXFullscreenManaWindow>();
+			Assert.True(TalkEventScene.Until(() => mana.IsOpen, 600), "movie");
 			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600), "statement");
+			Assert.False(mana.IsOpen);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.PresentPane.IsPlaying, 300), "present");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
 
 			Assert.True(TalkEventScene.Until(() => !MissionSystem.Instance.IsTalkEvent(), 1800), "resumed");

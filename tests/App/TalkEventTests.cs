@@ -15,7 +15,7 @@ namespace Rensaren.Tests.App
 {
 	// The scene of a talk event, as the engine builds it from the scene file: the chapter launcher, its
 	// execution controller with the camera, the character holders, the fixed camera positions, the fader,
-	// the background and still images, and the message window UI (the project's prefab TALKEVENT_UI).
+	// the background and still images, the movie window, and the message window UI (the project's prefab TALKEVENT_UI).
 	static class TalkEventScene
 	{
 		internal static void Set(object target, string field, object value)
@@ -109,6 +109,9 @@ namespace Rensaren.Tests.App
 			Set(controller, "m_fader", fader);
 			Set(controller, "m_bgImage", bg);
 			Set(controller, "m_stillImage", still);
+			var mana = AppServices.ManaWindow(root.transform);
+			mana.gameObject.SetActive(true);
+			Set(controller, "m_manaWindow", mana);
 			controller.gameObject.SetActive(true);
 
 			root.SetActive(true);
@@ -209,6 +212,42 @@ namespace Rensaren.Tests.App
 			Assert.True(controller.IsAutoplay);
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 900));
 			Assert.False(sound.AreSESheetsLoaded(global::App.DataTableSESheet.ID.SE_TALK));
+		}
+
+		[Fact]
+		public void AMovieAndAPresentPlayAndTheScriptGoesOnToItsEnd()
+		{
+			// The test event's script: MOVIE (at most half the screen sideways), a line, PRESENT, a line, END.
+			TalkEventScene.StartSequence(global::App.DataTableTalkEvent.ID.UnitTest);
+			var chapter = TalkEventScene.Build();
+			var controller = Get<TalkEventExecutionController>(chapter, "m_executionController");
+			var ui = Get<UXEUIController>(controller, "m_uiController");
+			var mana = Get<UXFullscreenManaWindow>(controller, "m_manaWindow");
+			Func<string> statement = () => Get<TMPro.TextMeshProUGUI>(Get<UXFormattedText>(ui.MainMessageWindow, "m_statementText"), "m_text").text;
+
+			// The movie plays in the scene's movie window, placed sideways within its share; no line meanwhile.
+			Assert.True(TalkEventScene.Until(() => mana.IsOpen, 600), "movie");
+			Assert.NotNull(mana.GetComponentInChildren<CriWare.CriManaMovieControllerForUI>());
+			Assert.InRange(((RectTransform)mana.transform).anchoredPosition.x, -Screen.width / 4f, Screen.width / 4f);
+			Assert.False(ui.IsMainMessageWindowActive);
+			// Once it has ended the window closes and the script goes on to its line.
+			Assert.True(TalkEventScene.Until(() => ui.IsMainMessageWindowActive, 600), "line");
+			Assert.False(mana.IsOpen);
+			Assert.Equal("目覚めよ。", statement());
+
+			// PRESENT shows the present's pane with its sprite; the advance input goes on.
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			var pane = ui.PresentPane;
+			Assert.True(TalkEventScene.Until(() => pane.IsPlaying, 300), "present");
+			Assert.Equal("Present_000", pane.GetComponentInChildren<Image>().sprite.name);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => "時は来た。" == statement(), 600), "after the present");
+			Assert.False(pane.IsPlaying);
+
+			// END: the sequence goes on.
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 900));
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
 }
