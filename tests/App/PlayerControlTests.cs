@@ -14,10 +14,12 @@ namespace Rensaren.Tests.App
 	public class PlayerControlTests
 	{
 		[Fact]
-		public void TheLeftStickTurnsThePlayerIntoItsMoveActAndSquareAttacksAndChainsACombo()
+		public void TheLeftStickTurnsThePlayerIntoItsMoveActSquareSquareHitsTwiceAndTheComboEndsInIdle()
 		{
-			BattleDamageTests.World(true);
-			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			BattleHudTests.BuildCanvas();
+			var player = WorldObjects.Instance.player;
+			// an infantry enemy in the player's way, looking aside (it does not see the player)
+			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(2, 0, 0));
 			Engine.Frames(10);
 			Assert.Equal(DataTableAct.ID.IDLE, player.actPlayback.activeActID);
 
@@ -26,21 +28,28 @@ namespace Rensaren.Tests.App
 			Assert.Equal(DataTableAct.ID.MOVE, player.actPlayback.activeActID);
 			Assert.True(Vector3.Dot(player.transform.forward, Vector3.right) > 0.9f, "faces " + player.transform.forward);
 
-			// Square starts the first attack; Square again while its combo shift is open chains the next
+			// Square starts the first attack, whose collider hits the enemy (10 x 1.5 of its 30 HP)
 			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
 			Engine.Frames(5);
-			InputSystem.SetControl("<Gamepad>/buttonWest", 1f);
-			Engine.Frame();
-			InputSystem.SetControl("<Gamepad>/buttonWest", 0f);
-			Engine.Frames(2);
+			Press("<Gamepad>/buttonWest");
 			Assert.Equal(DataTableAct.ID.ATTACK_LOW_00, player.actPlayback.activeActID);
-			Engine.Frames(6);
+			var first = BattleDamageTests.ColliderOf(player, 10);
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, first.GetComponent<Collider>());
+			Assert.Equal(15f, enemy.parameter.actorParameter.hp.t, 3);
+
+			// Square again while its combo shift is open chains the next, whose own collider hits too
+			Engine.Frames(3);
 			Assert.Equal(DataTableAct.ID.ATTACK_LOW_00, player.actPlayback.activeActID);
-			InputSystem.SetControl("<Gamepad>/buttonWest", 1f);
-			Engine.Frames(2);
-			InputSystem.SetControl("<Gamepad>/buttonWest", 0f);
-			Engine.Frames(2);
+			Press("<Gamepad>/buttonWest");
 			Assert.Equal(DataTableAct.ID.ATTACK_LOW_01, player.actPlayback.activeActID);
+			var second = BattleDamageTests.ColliderOf(player, 10);
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, second.GetComponent<Collider>());
+			Assert.Equal(0f, enemy.parameter.actorParameter.hp.t, 3);
+
+			// the combo's end shifts back to IDLE, where Cross jumps
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+			Press("<Gamepad>/buttonSouth");
+			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
@@ -50,6 +59,58 @@ namespace Rensaren.Tests.App
 			Engine.Frame();
 			InputSystem.SetControl(control, 0f);
 			Engine.Frames(2);
+		}
+
+		// the battle HUD, the player (who has learned the parry, Gonosaki) and an infantry enemy facing it, close enough to attack
+		static (Actor, Actor) FacingAnEnemy()
+		{
+			BattleHudTests.BuildCanvas();
+			SaveDataOrganizer.Instance.saveData.playerBasic.SetSkillAvailable(DataTableSkill.ID.Gonosaki);
+			return (WorldObjects.Instance.player, BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 1.5f), 180f));
+		}
+
+		// The dodge button with the stick at rest parries: pressed as an enemy's blow comes,
+		// its hit within the parry's first frames takes no HP, the player plays PARRY_SUCCESS and the enemy DMG_PARRY;
+		// Square then strikes back (PARRY_ATTACK_LOW, taken at its combo shift's time) and both return to their acts.
+		[Fact]
+		public void TheDodgeButtonWithTheStickAtRestParriesAnEnemysBlowAndSquareStrikesBack()
+		{
+			var (player, enemy) = FacingAnEnemy();
+			float hp = player.parameter.actorParameter.hp.t;
+
+			// the enemy's attack is under way (its collider comes at 0.2 s): parry, and its collider touches the player
+			Assert.True(TalkEventScene.Until(() => enemy.actPlayback.activeActID == DataTableAct.ID.ENEMY_ATTACK_1_EASY_00 && enemy.actPlayback.actTime >= 0.12, 300));
+			Press("<Gamepad>/select");
+			Assert.Equal(DataTableAct.ID.PARRY, player.actPlayback.activeActID);
+			var blow = BattleDamageTests.ColliderOf(enemy, 10);
+			Engine.RaiseTrigger("OnTriggerStay", player.physicsCollider, blow.GetComponent<Collider>());
+			Assert.Equal(hp, player.parameter.actorParameter.hp.t, 3);
+			Engine.Frame();
+			Assert.Equal(DataTableAct.ID.PARRY_SUCCESS, player.actPlayback.activeActID);
+			Assert.Equal(DataTableAct.ID.DMG_PARRY, enemy.actPlayback.activeActID);
+
+			Press("<Gamepad>/buttonWest");
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.PARRY_ATTACK_LOW, 30), "" + player.actPlayback.activeActID);
+			Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+			Assert.True(TalkEventScene.Until(() => enemy.actPlayback.activeActID != DataTableAct.ID.DMG_PARRY, 60));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// The parry's window is its first 0.13 s: pressed as the enemy's attack starts, the blow (at 0.2 s) lands as a hit.
+		[Fact]
+		public void AParryPressedTooEarlyLetsTheBlowLand()
+		{
+			var (player, enemy) = FacingAnEnemy();
+			float hp = player.parameter.actorParameter.hp.t;
+
+			Assert.True(TalkEventScene.Until(() => enemy.actPlayback.activeActID == DataTableAct.ID.ENEMY_ATTACK_1_EASY_00, 300));
+			Press("<Gamepad>/select");
+			Assert.Equal(DataTableAct.ID.PARRY, player.actPlayback.activeActID);
+			var blow = BattleDamageTests.ColliderOf(enemy, 15);
+			Engine.RaiseTrigger("OnTriggerStay", player.physicsCollider, blow.GetComponent<Collider>());
+			Assert.Equal(hp - 15f, player.parameter.actorParameter.hp.t, 3);
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 
 		[Fact]
