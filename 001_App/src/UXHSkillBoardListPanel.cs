@@ -499,6 +499,9 @@ public sealed class UXHSkillBoardListPanel : UXJKSMultiContentListPanel<BuddyTyp
     }
 
     base.DoOnShowStart();
+    // The opened list's selection is set without a change, so its skill is shown in the detail
+    // pane here.
+    ForceRefreshForSelectedIndex();
 
     ChapterHomeMaster.RequestChangeCharacterLayoutMode(c_eCharacterLayoutMode);
     m_detailPane.IsShowingInstant = false;

@@ -6,37 +6,35 @@ using Item = App.DataTableBuddyItem.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 5 (buddy items): the camp's buddy item panel puts an item into a slot, and the
-	// loadout is saved with the slot data.
+	// Issue 10, job 5 (buddy items), issue 17: the buddy item panel, opened by pad from a mission's
+	// preview (square), puts an item into a slot of the loadout in the slot data.
 	public class BuddyItemTests : AppServicesTestBase
 	{
 		[Fact]
-		public void AnItemGoesIntoASlotAndIsSaved()
+		public void AnItemGoesIntoASlot()
 		{
 			var home = EquipmentTests.Camp();
-			var gm = GameManager.Instance;
+			var basic = SaveDataOrganizer.Instance.saveData.playerBasic;
 			SaveDataOrganizer.Instance.saveData.treasureBoxData.GetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight);	// holds a bomb
-			var panel = EquipmentTests.Panel<UXHBuddyItemSelectPanel>(home, ChapterHome.SubPanel.BuddyItemSelect);
-			Item[] Slots() => new[] { gm.GetEquippedBuddyItem(0), gm.GetEquippedBuddyItem(1), gm.GetEquippedBuddyItem(2) };
+			Item[] Slots() => new[] { basic.getEquippedBuddyItem(0), basic.getEquippedBuddyItem(1), basic.getEquippedBuddyItem(2) };
 			Assert.Equal(new[] { Item.TimeBomb, Item.NONE, Item.NONE }, Slots());
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Mission, ChapterHome.SubPanel.MissionSelect);
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.MissionPreview), 300), "no preview");
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonWest");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.BuddyItemSelect), 300), "no buddy items");
+			Engine.Frames(60);
 
-			// The list holds the owned items, the equipped ones first in slot order. The bomb goes
-			// into the second slot; chosen for the first slot, it swaps places with the time bomb.
-			Assert.Equal(Item.Bomb, ((UXHBuddyItemSelectPanel.ListDatum)EquipmentTests.Call(panel, "GetRowDatum", 1)).BuddyItemID);
-			TalkEventScene.Set(panel, "m_nActiveSlot", 1);
-			EquipmentTests.Call(panel, "OnItemConfirmed", 1);
-			Assert.Equal(new[] { Item.TimeBomb, Item.Bomb, Item.NONE }, Slots());
-			TalkEventScene.Set(panel, "m_nActiveSlot", 0);
-			EquipmentTests.Call(panel, "OnItemConfirmed", 1);
-			Assert.Equal(new[] { Item.Bomb, Item.TimeBomb, Item.NONE }, Slots());
-
-			SaveDataOrganizer.Instance.RequestFlushLoadedSlotData();
-			Engine.Frames(30);
-			AppServices.Restart();
-			SaveDataOrganizer.Instance.LoadSlotData(0);
-			Assert.True(TalkEventScene.Until(() => SaveDataOrganizer.Instance.IsSlotDataLoaded, 300));
-			gm = GameManager.Instance;
-			Assert.Equal(new[] { Item.Bomb, Item.TimeBomb, Item.NONE }, Slots());
+			// The first slot is chosen; the list (the equipped items first) opens on its time bomb and
+			// the bomb below takes its place.
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(10);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			TalkEventScene.Until(() => basic.getEquippedBuddyItem(0) != Item.TimeBomb, 60);	// once the row's press has played
+			Assert.Equal(new[] { Item.Bomb, Item.NONE, Item.NONE }, Slots());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

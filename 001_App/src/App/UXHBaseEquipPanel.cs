@@ -100,6 +100,9 @@ namespace App
 			BattleCharacterType eActiveType = thisMasterPanel.BattleCharacterIDToType(eActiveID);
 			// Opens on the active character's tab instead of the default.
 			SetContentType(eActiveType, true);
+			// The opened list's selection is set without a change, so its row (the detail pane's
+			// target) is announced here.
+			ForceRefreshForSelectedIndex();
 
 			UXHGoldPane goldPane = thisMasterPanel.GoldPane;
 			// Fades the shared gold pane in only if it is hidden, so moving between equip panels
