@@ -92,12 +92,14 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
     }
 
     /// <summary>
-    /// Switches to the focal mission's tab and puts the cursor on it.
+    /// Switches to the focal mission's tab and puts the cursor on it. With no focal mission yet, the
+    /// opened list's selection (set without a change, so unannounced) becomes the focal mission.
     /// </summary>
     private void SelectFocalMission()
     {
         if (!ChapterHomeMaster.HasValidFocalMissionID)
         {
+            ForceRefreshForSelectedIndex();
             return;
         }
 

@@ -128,6 +128,8 @@ public sealed class UXHTutorialPanel : UXJKSCommonListPanel<UXHTutorialPanel.Lis
 	protected override void DoOnShowStart()
 	{
 		base.DoOnShowStart();
+		// The opened list's selection is set without a change, so its page is shown here.
+		this.ForceRefreshForSelectedIndex();
 
 		var _tempHomeMaster = this.ChapterHomeMaster;
 		// Applies this panel's fixed character layout each time it starts showing.

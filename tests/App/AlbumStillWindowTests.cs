@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using App;
 using App.Core;
 using StandIn;
@@ -9,7 +10,7 @@ using Still = App.DataTableTalkEventStill.ID;
 namespace Rensaren.Tests.App
 {
 	// Job 6 (album), part: the album's fullscreen still window (a pop-up the camp's album panel loads
-	// from its prefab), created with the stills the album lists.
+	// from its prefab), created with the stills the album lists; and the album's stills by pad from the camp.
 	public class AlbumStillWindowTests : AppServicesTestBase
 	{
 		[Fact]
@@ -62,6 +63,45 @@ namespace Rensaren.Tests.App
 			Assert.False(window.IsOpen);
 			Assert.False(ui.IsStillViewed(Still.Still_002));
 			Assert.Equal(1, Engine.ErrorCount);
+		}
+
+		// Issue 17: in the camp's album, R1 (the multi-content list's switch) lists the stills; an unlocked still
+		// opens in the window, marked viewed in the save; a locked one is refused with an alert and stays unviewed.
+		[Fact]
+		public void TheAlbumSwitchesToTheStillsOpensAnUnlockedOneAndRefusesALockedOne()
+		{
+			var home = EquipmentTests.Camp();
+			var save = SaveDataOrganizer.Instance.saveData;
+			save.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);	// unlocks Still_000
+			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Album; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.Album), 300), "album not open");
+			var album = home.GetComponentInChildren<UXHAlbumPanel>();
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Engine.Frames(30);
+			var rows = album.GetComponentsInChildren<UXJKSCommonListItem>().OrderBy(r => r.Index).Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal(new[] { "Still 000", "Locked Still" }, rows.Take(2));
+
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			var window = album.FullscreenImageWindow;
+			Assert.True(TalkEventScene.Until(() => window.State == UXCommonBase.eState.Showing, 120), "still not open");
+			Assert.Equal(Still.Still_000, window.SelectedStillID);
+			Assert.True(save.uiData.IsStillViewed(Still.Still_000));
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => !window.IsOpen, 120));
+
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen, 120), "no alert");
+			Assert.False(window.IsOpen);
+			Assert.False(save.uiData.IsStillViewed(Still.Still_001));
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAlertOpen, 120));
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
 }

@@ -131,47 +131,57 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10, job 2: from mission select (rows chosen by pad) the preview opens; square opens the buddy items and
-		// Cancel comes back; R1 chooses the next opened difficulty and OK starts the mission sequence.
+		// Issue 10, job 2 (and issue 17): mission select opens with its first row as the focal mission (its world map
+		// shows); rows chosen by pad open the preview of missions 2 and 3 with their texts; square opens the buddy
+		// items and Cancel comes back; R1 chooses the next opened difficulty and OK starts the mission sequence.
 		[Fact]
 		public void ThePreviewOpensTheBuddyItemsAndStartsTheMissionOnTheChosenDifficulty()
 		{
 			var home = EquipmentTests.Camp();
 			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
 			progress.EnableMissionFlag(DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true);
+			progress.EnableMissionFlag(DataTableMission.ID.MISSION_0002, MissionProgress.MissionFlag.NormalCleared, true);
 			void Open(string button, int screen)
 			{
 				Engine.Frames(60);
 				TalkEventScene.Press(button);
 				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
 			}
+			string Location() => home.MissionPreviewPanel.transform.Find("Preview/Location").GetComponent<TMPro.TextMeshProUGUI>().text;
 			Open("<Gamepad>/buttonSouth", Panel.MissionSelect);
-			// The pad's selection is on the first row; down moves to the next opened mission (its world map shows).
 			Engine.Frames(60);
+			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
+			Assert.Equal(DataTableWorldMap.ID.Outbound, home.WorldMapBackgroundPanel.SelectedWorldMapID);
+			// Down moves to the next opened mission (its world map shows); its preview shows its texts.
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			Assert.Equal(DataTableMission.ID.MISSION_0002, home.FocalMissionID);
 			Assert.Equal(DataTableWorldMap.ID.Return, home.WorldMapBackgroundPanel.SelectedWorldMapID);
-			TalkEventScene.Press("<Gamepad>/dpad/up");
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview");
-			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
+			Open("<Gamepad>/buttonSouth", Panel.MissionPreview);
+			Assert.Equal("Mission 02 LocationName", Location());
+			Open("<Gamepad>/buttonEast", Panel.MissionSelect);
+			Engine.Frames(60);
+			for (int i = 0; i < 2 && home.FocalMissionID != DataTableMission.ID.MISSION_0003; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			Open("<Gamepad>/buttonSouth", Panel.MissionPreview);
+			Assert.Equal(DataTableMission.ID.MISSION_0003, home.FocalMissionID);
+			Assert.Equal("Mission 03 LocationName", Location());
 			Open("<Gamepad>/buttonWest", Panel.BuddyItemSelect);
 			Open("<Gamepad>/buttonEast", Panel.MissionPreview);
 
-			// Hard stays closed until every main mission is cleared on Normal (the first has no
-			// predecessor); Demonic waits for Hard.
+			// Hard stays closed until every main mission is cleared on Normal and the one before (mission 2)
+			// on Hard; Demonic waits for Hard.
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Assert.Equal(DataTableDifficulty.ID.Normal, home.MissionPreviewPanel.SelectedDifficultyID);
 			var missions = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
 			foreach (var id in missions.dictionary().Keys)
 				if (!missions.Data(id).debugMission && !id.IsSubScenario()) progress.EnableMissionFlag(id, MissionProgress.MissionFlag.NormalCleared, true);
+			progress.EnableMissionFlag(DataTableMission.ID.MISSION_0002, MissionProgress.MissionFlag.HardCleared, true);
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Assert.Equal(DataTableDifficulty.ID.Hard, home.MissionPreviewPanel.SelectedDifficultyID);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
-			Assert.Equal(DataTableMission.ID.MISSION_0001, GameManager.Instance.PlayMissionID);
+			Assert.Equal(DataTableMission.ID.MISSION_0003, GameManager.Instance.PlayMissionID);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

@@ -5,83 +5,18 @@ using App.Core;
 using StandIn;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Category = App.DataTableTutorialCategory.ID;
 using Page = App.DataTableTutorialPage.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 6 (album and tutorial), the tutorial part: the camp's tutorial panel lists each
-	// category under its header with its pages in order, leaves out the pages that stand in for
-	// another on the keyboard, and a selected page shows in the tutorial pane. The panel is built on
-	// its own (its master, ChapterHome, only opens and closes it).
+	// Issue 10, job 6 (album and tutorial), the tutorial part, and issue 17: the camp's tutorial panel, opened by
+	// pad from the camp top, lists each category under its header with its pages in order, leaves out the pages
+	// that stand in for another on the keyboard; the opened list's page shows in the tutorial pane and the pad
+	// walks the pages in order, passing the headers, and stays in the list.
 	public class TutorialPanelTests : AppServicesTestBase
 	{
-		static GameObject Ui(string name, Transform parent)
-		{
-			var go = new GameObject(name, typeof(RectTransform));
-			if (parent != null) go.transform.SetParent(parent, false);
-			return go;
-		}
-
-		static T Add<T>(string name, Transform parent) where T : Component => Ui(name, parent).AddComponent<T>();
-
-		static T Text<T>(string name, Transform parent) where T : Component
-		{
-			var go = Ui(name, parent);
-			var tmp = go.AddComponent<TextMeshProUGUI>();
-			var c = go.AddComponent<T>();
-			TalkEventScene.Set(c, "m_text", tmp);
-			return c;
-		}
-
-		static UXHTutorialPanel Build(out UXTutorialGenericPane pane)
-		{
-			var root = Ui("TutorialPanel", null);
-			root.SetActive(false);
-			var panel = root.AddComponent<UXHTutorialPanel>();
-
-			pane = Add<UXTutorialGenericPane>("TutorialGenericPane", root.transform);
-			TalkEventScene.Set(pane, "m_titleText", Text<UXDataTableText>("TitleText", pane.transform));
-			TalkEventScene.Set(pane, "m_detailText", Text<UXFormattedText>("DetailText", pane.transform));
-			var image = Ui("BufferedImage", pane.transform);
-			image.AddComponent<Image>();
-			TalkEventScene.Set(pane, "m_bufferedImage", image.AddComponent<UXBufferedAddressableSpriteImage>());
-			var movie = Ui("MovieImage", pane.transform);
-			movie.AddComponent<RawImage>();
-			TalkEventScene.Set(pane, "m_movieImage", movie.AddComponent<UXManaImage>());
-			TalkEventScene.Set(panel, "m_tutorialGenericPane", pane);
-
-			// A row: its name, and a content item per mode (category header, page).
-			var row = Ui("TutorialRow", null);
-			var item = row.AddComponent<UXHTutorialListItem>();
-			TalkEventScene.Set(item, "m_nameText", Add<TextMeshProUGUI>("Name", row.transform));
-			var header = Add<UXHTutorialListHeaderItem>("Header", row.transform);
-			var page = Add<UXHTutorialListContentItem>("Page", row.transform);
-			var transition = page.gameObject.AddComponent<UXHBuddyItemSlotExternalTransition>();	// the one transition App has
-			TalkEventScene.Set(transition, "m_cursorParent", Ui("Cursor", page.transform));
-			TalkEventScene.Set(page, "m_selectableExternalTransition", transition);
-			TalkEventScene.Set(item, "m_modeContentItemArray", new UXHTutorialListContentItemBase[] { header, page });
-
-			var area = Ui("ScrollArea", root.transform);
-			((RectTransform)area.transform).sizeDelta = new Vector2(800, 600);
-			var scroll = area.AddComponent<ScrollRect>();
-			var viewport = Ui("Viewport", area.transform);
-			((RectTransform)viewport.transform).sizeDelta = new Vector2(800, 600);
-			var content = Ui("Content", viewport.transform);
-			scroll.viewport = (RectTransform)viewport.transform;
-			scroll.content = (RectTransform)content.transform;
-			var grid = area.AddComponent<UXGridScrollArea>();
-			((RectTransform)row.transform).sizeDelta = new Vector2(800, 100);
-			row.transform.SetParent(content.transform, false);
-			TalkEventScene.Set(grid, "m_viewTemplate", row.transform);
-			TalkEventScene.Set(grid, "m_cellSize", new Vector2(800, 100));
-			TalkEventScene.Set(panel, "m_listScrollArea", grid);
-			root.SetActive(true);
-			return panel;
-		}
-
 		static UXHTutorialPanel.ListDatum[] Rows(UXHTutorialPanel panel)
 		{
 			var t = typeof(UXGridScrollListPanel<UXHTutorialPanel.ListDatum>);
@@ -91,15 +26,14 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
-		public void CategoriesShowUnderHeadersWithTheirPagesInOrderAndASelectedPageShowsInThePane()
+		public void CategoriesShowUnderHeadersWithTheirPagesInOrderAndThePadWalksThePagesShowingEachInThePane()
 		{
-			AppServices.BootFresh();
-			var org = SaveDataOrganizer.Instance;
-			org.LoadSlotData(0);
-			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
-			var panel = Build(out var pane);
-			panel.Create();
-			Assert.True(TalkEventScene.Until(() => panel.IsCreated, 300));
+			var home = EquipmentTests.Camp();
+			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Tutorial; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.Tutorial), 300), "tutorial not open");
+			var panel = home.GetComponentInChildren<UXHTutorialPanel>();
+			Engine.Frames(60);
 
 			// Every category's header in category order; Basic Controls' pages by their in-category
 			// index; the Steam keyboard stand-in page of Iyo's loyalty attack is left out.
@@ -118,10 +52,15 @@ namespace Rensaren.Tests.App
 			Assert.Contains("BasicControls", names);
 			Assert.Contains("Double Jump", names);
 
-			// Selecting a page shows its title in the pane.
-			rows[2].OnSelected();
-			Engine.Frames(5);
-			Assert.Equal("Movement", pane.transform.Find("TitleText").GetComponent<TextMeshProUGUI>().text);
+			// The opened page shows in the pane; down walks the pages (rows 1, 2, 5) and stays on the last; up walks back.
+			var title = panel.transform.Find("TutorialGenericPane/TitleText").GetComponent<TextMeshProUGUI>();
+			var walk = new[] { title.text }.Concat(new[] { "down", "down", "down", "up", "up" }.Select(dir =>
+			{
+				TalkEventScene.Press("<Gamepad>/dpad/" + dir);
+				Engine.Frames(5);
+				return title.text + " " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<UXListItem>()?.Index;
+			})).ToArray();
+			Assert.Equal(new[] { "Double Jump", "Movement 2", "Iyo Loyalty Attack 5", "Iyo Loyalty Attack 5", "Movement 2", "Double Jump 1" }, walk);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
