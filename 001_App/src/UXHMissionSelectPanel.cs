@@ -92,13 +92,13 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
     }
 
     /// <summary>
-    /// Switches to the focal mission's tab and puts the cursor on it. With no focal mission yet, the
-    /// opened list's selection (set without a change, so unannounced) becomes the focal mission.
+    /// Switches to the focal mission's tab and puts the cursor on it.
     /// </summary>
     private void SelectFocalMission()
     {
         if (!ChapterHomeMaster.HasValidFocalMissionID)
         {
+            // The opened list's selection, set without a change and so unannounced, becomes the focal mission.
             ForceRefreshForSelectedIndex();
             return;
         }
