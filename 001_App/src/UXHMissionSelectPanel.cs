@@ -98,6 +98,8 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
     {
         if (!ChapterHomeMaster.HasValidFocalMissionID)
         {
+            // The opened list's selection, set without a change and so unannounced, becomes the focal mission.
+            ForceRefreshForSelectedIndex();
             return;
         }
 
