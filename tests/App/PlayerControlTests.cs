@@ -97,6 +97,34 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// A hit that does not kill sends the actor to its reaction act (DMG_GROUND_0F), whose end shifts back to IDLE:
+		// the infantry enemy hit by Square (15 of its 30 HP) attacks again, and the player hit by its blow takes input again.
+		[Fact]
+		public void AfterAHitThatDoesNotKillTheEnemyAttacksAgainAndThePlayerTakesInputAgain()
+		{
+			var (player, enemy) = FacingAnEnemy();
+			float hp = player.parameter.actorParameter.hp.t;
+			Press("<Gamepad>/buttonWest");
+			var square = BattleDamageTests.ColliderOf(player, 10);
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, square.GetComponent<Collider>());
+			Assert.Equal(15f, enemy.parameter.actorParameter.hp.t, 3);
+			Engine.Frame();
+			Assert.Equal(DataTableAct.ID.DMG_GROUND_0F, enemy.actPlayback.activeActID);
+
+			Assert.True(TalkEventScene.Until(() => enemy.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+			var blow = BattleDamageTests.ColliderOf(enemy, 60);
+			Assert.NotNull(blow);
+			Engine.RaiseTrigger("OnTriggerStay", player.physicsCollider, blow.GetComponent<Collider>());
+			Assert.Equal(hp - 15f, player.parameter.actorParameter.hp.t, 3);
+			Engine.Frame();
+			Assert.Equal(DataTableAct.ID.DMG_GROUND_0F, player.actPlayback.activeActID);
+
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+			Press("<Gamepad>/buttonSouth");
+			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// The parry's window is its first 0.13 s: pressed as the enemy's attack starts, the blow (at 0.2 s) lands as a hit.
 		[Fact]
 		public void AParryPressedTooEarlyLetsTheBlowLand()
