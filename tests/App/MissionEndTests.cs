@@ -44,18 +44,22 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		[Fact]
-		public void AClearSavesTheMissionsProgressAndGoesOnToTheResult()
+		// MISSION_0003's row holds a layout, the player's start cut-in and a weapon reward; MISSION_0004's (as the other
+		// rows mission select offers) none of them.
+		[Theory]
+		[InlineData(DataTableMission.ID.MISSION_0003)]
+		[InlineData(DataTableMission.ID.MISSION_0004)]
+		public void AClearSavesTheMissionsProgressAndGoesOnToTheResult(DataTableMission.ID mission)
 		{
-			MissionScene.StartMission();
-			// the mission's buddy A gains affection (as a defeated enemy gives it); the mission's row holds a weapon reward
+			MissionScene.StartMission(null, mission);
+			// the mission's buddy A gains affection (as a defeated enemy gives it)
 			var basic = SaveDataOrganizer.Instance.saveData.playerBasic;
 			basic.AddAffection(BuddyType.A, 120);
 			Assert.Null(basic.GetWeapon(DataTableWeapon.ID.MetumanoKen));
 			Send(DataTableMessage.ID.InGame_MissionClear);
 			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
-			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0003, MissionProgress.MissionFlag.NormalCleared));
+			Assert.True(progress.IsEnabledMissionFlag(mission, MissionProgress.MissionFlag.NormalCleared));
 			// the affection pane shows buddy A's gain
 			var result = BattleUIManager.Instance.battleController;
 			var added = System.Array.Find(result.GetComponentsInChildren<Transform>(true), t => t.name == "ResultDearness0Add");
@@ -67,10 +71,10 @@ namespace Rensaren.Tests.App
 				if (result != null) BattleHudTests.ShowWeaponPaneOnItsPage(result);
 			}
 			Assert.Equal("ChapterHome", SceneManager.GetActiveScene().name);
-			// the gauge wrote the gain and the level it reached to the save when it finished; the weapon reward was added
+			// the gauge wrote the gain and the level it reached to the save when it finished; a weapon reward was added
 			Assert.Equal(120, basic.GetAffectionOld(BuddyType.A));
 			Assert.Equal(2, basic.GetAffectionLevel(BuddyType.A));
-			Assert.Equal(DataTableWeaponLevel.ID.MetumanoKen_Level01, basic.GetWeapon(DataTableWeapon.ID.MetumanoKen).currentLevel);
+			Assert.Equal(mission == DataTableMission.ID.MISSION_0003 ? DataTableWeaponLevel.ID.MetumanoKen_Level01 : (DataTableWeaponLevel.ID?)null, basic.GetWeapon(DataTableWeapon.ID.MetumanoKen)?.currentLevel);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 

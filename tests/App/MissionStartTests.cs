@@ -61,11 +61,11 @@ namespace Rensaren.Tests.App
 			layout?.Invoke();
 		}
 
-		// Starts MISSION_0003 as above (layout: more of the layout's objects, placed with the player start), lets the
-		// stage title, the start cut-in and the telop play out and returns once the state is MISSION.
-		internal static void StartMission(System.Action layout = null)
+		// Starts the mission (MISSION_0003 unless named) as above (layout: more of the layout's objects, placed with the
+		// player start), lets the stage title, the start cut-in and the telop play out and returns once the state is MISSION.
+		internal static void StartMission(System.Action layout = null, DataTableMission.ID missionID = DataTableMission.ID.MISSION_0003)
 		{
-			Start(DataTableMission.ID.MISSION_0003, layout);
+			Start(missionID, layout);
 			Assert.True(TalkEventScene.Until(() => State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + State());
 			Engine.Frames(60);
 		}
