@@ -22,7 +22,7 @@ namespace Rensaren.Tests.App
 			return (MissionSystem.MISSION_STATE)f.GetValue(MissionSystem.Instance);
 		}
 
-		// Boots with no save data, loads slot 0, starts the mission's scene progress sequence and builds the chapter's launcher
+		// Boots with no save data, loads slot 0, starts the mission's scene progress sequence (playing its pre-mission talk event) and builds the chapter's launcher
 		// and the layout's player start; returns once the mission's start sequence has been entered.
 		internal static void Start(DataTableMission.ID missionID, System.Action layout = null)
 		{
@@ -32,7 +32,15 @@ namespace Rensaren.Tests.App
 
 			GameManager.Instance.CreateMissionSceneProgressSequence(missionID, DataTableDifficulty.ID.Normal);
 			GameManager.Instance.AdvanceSceneProgress(null);
-			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterInGame", 600));
+			// a pre-mission talk event (the mission never cleared) plays first, on autoplay, then hands on to the mission
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name is "ChapterInGame" or "ChapterTalkEvent", 600));
+			if (SceneManager.GetActiveScene().name == "ChapterTalkEvent")
+			{
+				TalkEventScene.Build();
+				Engine.Frames(60);
+				TalkEventScene.Press("<Gamepad>/buttonNorth");
+			}
+			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterInGame", 1800));
 			Assert.Equal(missionID, GameManager.Instance.PlayMissionID);
 
 			// the chapter scene's launcher

@@ -13,14 +13,17 @@ namespace Rensaren.Tests.App
 	// Issue 11 job 2 (talk event inside a mission; issue 18: its movie): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
 	// which hides the mission, plays the event in ChapterTalkEvent loaded as a sub-scene (its launcher made there
 	// by the test, as the engine would from the scene file) and resumes the mission after it; a watched event is
-	// not played again.
+	// not played again. The mission is one whose pre-mission talk event plays before it (its row had no script: the
+	// talk scene threw loading nothing and never handed on).
 	public class MissionTalkEventTests : AppServicesTestBase
 	{
 		[Fact]
 		public void ATalkEventPlaysAsASubSceneAndTheMissionResumesAfterIt()
 		{
 			var eventID = DataTableTalkEvent.ID.UnitTest;	// its script plays a movie first, then lines and a present
-			MissionScene.StartMission();
+			// MISSION_0027, never cleared: its pre-mission talk event Main27A plays through first, then the mission starts
+			MissionScene.StartMission(null, DataTableMission.ID.MISSION_0027);
+			Assert.True(SaveDataOrganizer.Instance.saveData.talkEventProgress.IsTalkEventWatched(DataTableTalkEvent.ID.Main27A));
 			var player = WorldObjects.Instance.player;
 
 			MissionSystem.Instance.TalkEvent(eventID, true);
