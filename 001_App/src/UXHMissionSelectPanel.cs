@@ -248,6 +248,8 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
 
     protected override void DoOnShowStart()
     {
+        // The list's reset on show is announced and would make its row the focal mission, so the focal row is found first.
+        SetSelectIndexOnShowStartForPredicate(datum => ChapterHomeMaster.FocalMissionID == datum.MissionID);
         base.DoOnShowStart();
 
         ChapterHomeMaster.RequestChangeCharacterLayoutMode(c_eCharacterLayoutMode);

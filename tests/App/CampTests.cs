@@ -133,7 +133,8 @@ namespace Rensaren.Tests.App
 
 		// Issue 10, job 2 (and issue 17): mission select opens with its first row as the focal mission (its world map
 		// shows); rows chosen by pad open the preview of missions 2 and 3 with their texts; square opens the buddy
-		// items and Cancel comes back; R1 chooses the next opened difficulty and OK starts the mission sequence.
+		// items and Cancel comes back (from the preview, to the list on its mission); R1 chooses the next opened
+		// difficulty and OK starts the mission sequence.
 		[Fact]
 		public void ThePreviewOpensTheBuddyItemsAndStartsTheMissionOnTheChosenDifficulty()
 		{
@@ -158,11 +159,18 @@ namespace Rensaren.Tests.App
 			Assert.Equal(DataTableWorldMap.ID.Return, home.WorldMapBackgroundPanel.SelectedWorldMapID);
 			Open("<Gamepad>/buttonSouth", Panel.MissionPreview);
 			Assert.Equal("Mission 02 LocationName", Location());
+			// Cancel comes back to the list on the focal mission, its world map showing.
 			Open("<Gamepad>/buttonEast", Panel.MissionSelect);
 			Engine.Frames(60);
-			for (int i = 0; i < 2 && home.FocalMissionID != DataTableMission.ID.MISSION_0003; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			Assert.Equal(DataTableWorldMap.ID.Return, home.WorldMapBackgroundPanel.SelectedWorldMapID);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
 			Open("<Gamepad>/buttonSouth", Panel.MissionPreview);
 			Assert.Equal(DataTableMission.ID.MISSION_0003, home.FocalMissionID);
+			Open("<Gamepad>/buttonEast", Panel.MissionSelect);
+			Engine.Frames(60);
+			Assert.Equal(DataTableMission.ID.MISSION_0003, home.FocalMissionID);
+			Assert.Equal(DataTableWorldMap.ID.Outbound, home.WorldMapBackgroundPanel.SelectedWorldMapID);
+			Open("<Gamepad>/buttonSouth", Panel.MissionPreview);
 			Assert.Equal("Mission 03 LocationName", Location());
 			Open("<Gamepad>/buttonWest", Panel.BuddyItemSelect);
 			Open("<Gamepad>/buttonEast", Panel.MissionPreview);
