@@ -104,6 +104,15 @@ public sealed class UXHAlbumPanel : UXJKSMultiContentListPanel<UXHAlbumPanel.Con
 		PlayDisplayStatement();
 	}
 
+	/// <summary>
+	/// The switched list's selection (also on show, which sets the tab) is set without a change, so its row is announced for the pane.
+	/// </summary>
+	protected override void OnTabChanged(int _nTabIdx)
+	{
+		base.OnTabChanged(_nTabIdx);
+		ForceRefreshForSelectedIndex();
+	}
+
 	protected override void BuildRowDataForContentType(ContentType _eContentType,
 		List<ListDatum> _contentTypeRowData)
 	{

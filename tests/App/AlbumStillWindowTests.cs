@@ -77,11 +77,15 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.Album), 300), "album not open");
 			var album = home.GetComponentInChildren<UXHAlbumPanel>();
+			string[] Rows() => album.GetComponentsInChildren<UXJKSCommonListItem>().OrderBy(r => r.Index).Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
+			// The side pane shows the selected row's section and title, at open and after each switch.
+			string Pane() => album.GetComponentsInChildren<UXHAlbumPaneBaseSection>().Single(s => s.IsActive).transform.Find("Title").GetComponent<TMPro.TextMeshProUGUI>().text;
 			Engine.Frames(60);
+			Assert.Equal(Rows()[0], Pane());
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Engine.Frames(30);
-			var rows = album.GetComponentsInChildren<UXJKSCommonListItem>().OrderBy(r => r.Index).Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
-			Assert.Equal(new[] { "Still 000", "Locked Still" }, rows.Take(2));
+			Assert.Equal(new[] { "Still 000", "Locked Still" }, Rows().Take(2));
+			Assert.Equal("Still 000", Pane());
 
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			var window = album.FullscreenImageWindow;
@@ -101,6 +105,10 @@ namespace Rensaren.Tests.App
 			Engine.Frames(30);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => !ui.IsAlertOpen, 120));
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/leftShoulder");
+			Engine.Frames(30);
+			Assert.Equal(Rows()[0], Pane());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
