@@ -73,9 +73,7 @@ namespace Rensaren.Tests.App
 			var home = EquipmentTests.Camp();
 			var save = SaveDataOrganizer.Instance.saveData;
 			save.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main00A);	// unlocks Still_000
-			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Album; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.Album), 300), "album not open");
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, ChapterHome.SubPanel.Album);
 			var album = home.GetComponentInChildren<UXHAlbumPanel>();
 			string[] Rows() => album.GetComponentsInChildren<UXJKSCommonListItem>().OrderBy(r => r.Index).Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
 			// The side pane shows the selected row's section and title, at open and after each switch.

@@ -19,9 +19,7 @@ namespace Rensaren.Tests.App
 			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main01A);
 
 			// Album, from the camp top: the watched events are listed; choosing the second plays it as a talk event chapter.
-			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Album; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.Album), 300), "album not open");
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, Panel.Album);
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");

@@ -29,9 +29,7 @@ namespace Rensaren.Tests.App
 		public void CategoriesShowUnderHeadersWithTheirPagesInOrderAndThePadWalksThePagesShowingEachInThePane()
 		{
 			var home = EquipmentTests.Camp();
-			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Tutorial; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.Tutorial), 300), "tutorial not open");
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Tutorial, ChapterHome.SubPanel.Tutorial);
 			var panel = home.GetComponentInChildren<UXHTutorialPanel>();
 			Engine.Frames(60);
 
