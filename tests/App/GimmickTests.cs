@@ -90,10 +90,7 @@ namespace Rensaren.Tests.App
 		{
 			MissionActorPositioning boxAt = null;
 			MissionScene.StartMission(() => {
-				boxAt = TalkEventScene.Object("ItemBox", null).AddComponent<MissionActorPositioning>();
-				boxAt.transform.position = new Vector3(1, 0, 3);
-				boxAt.SetActorID(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000);
-				boxAt.SetInitSet(true);
+				boxAt = MissionScene.Place("ItemBox", DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, new Vector3(1, 0, 3));
 				JsonUtility.FromJsonOverwrite("{\"data\":{\"itemboxId\":0}}", boxAt.gameObject.AddComponent<LayoutParameterGimmickItemBox>());
 				boxAt.gameObject.SetActive(true);
 			});

@@ -56,10 +56,7 @@ namespace Rensaren.Tests.App
 				headerType.GetField("missionScript").SetValue(header.AddComponent(headerType),
 					Addressables.LoadAssetAsync<MissionScriptableObject>("MissionScript/MISSIONSCRIPT_SUMMON").Result);
 				header.SetActive(true);
-				chiefAt = TalkEventScene.Object("Chief", null).AddComponent<MissionActorPositioning>();
-				chiefAt.transform.position = new Vector3(0, 0, 30);
-				chiefAt.SetActorID(DataTableActor.ID.ENEMY_CHIEF_0001_A_LV1);
-				chiefAt.SetInitSet(true);
+				chiefAt = MissionScene.Place("Chief", DataTableActor.ID.ENEMY_CHIEF_0001_A_LV1, new Vector3(0, 0, 30));
 				TalkEventScene.Set(chiefAt.gameObject.AddComponent<LayoutParameterEnemySummon>(), "m_reciveMessageID", DataTableMessage.ID.Mission_EventDummy);
 				chiefAt.gameObject.SetActive(true);
 			});

@@ -51,12 +51,7 @@ namespace Rensaren.Tests.App
 
 			// the stage's base scene becomes the active one; the layout's player start is placed in it
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "STG_0010_BASE", 600));
-			var start = TalkEventScene.Object("PlayerStart", null);
-			start.transform.position = new Vector3(1f, 0f, 2f);
-			var positioning = start.AddComponent<MissionActorPositioning>();
-			positioning.SetActorID(DataTableActor.ID.PLAYER00);
-			positioning.SetInitSet(true);
-			start.SetActive(true);
+			Place("PlayerStart", DataTableActor.ID.PLAYER00, new Vector3(1f, 0f, 2f)).gameObject.SetActive(true);
 			// the stage's header (its post-process volume) and start camera
 			var header = TalkEventScene.Object("StageHeader", null);
 			var volume = header.AddComponent<Volume>();
@@ -67,6 +62,16 @@ namespace Rensaren.Tests.App
 			startCamera.AddComponent<StageStartCamera2>();
 			startCamera.SetActive(true);
 			layout?.Invoke();
+		}
+
+		// A layout object that places an actor at the mission's start, inactive: the caller adds its layout parameters, then activates it.
+		internal static MissionActorPositioning Place(string name, DataTableActor.ID actorID, Vector3 position)
+		{
+			var positioning = TalkEventScene.Object(name, null).AddComponent<MissionActorPositioning>();
+			positioning.transform.position = position;
+			positioning.SetActorID(actorID);
+			positioning.SetInitSet(true);
+			return positioning;
 		}
 
 		// Starts the mission (MISSION_0003 unless named) as above (layout: more of the layout's objects, placed with the
@@ -88,12 +93,7 @@ namespace Rensaren.Tests.App
 		public void TheMissionSequenceLoadsStageLayoutPlayerAndBuddyAndItsStartEndsInMission()
 		{
 			MissionScene.StartMission(() => {
-				var enemyAt = TalkEventScene.Object("Enemy", null);
-				enemyAt.transform.position = new Vector3(3f, 0f, 8f);
-				var positioning = enemyAt.AddComponent<MissionActorPositioning>();
-				positioning.SetActorID(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1);
-				positioning.SetInitSet(true);
-				enemyAt.SetActive(true);
+				MissionScene.Place("Enemy", DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(3f, 0f, 8f)).gameObject.SetActive(true);
 			});
 			var world = WorldObjects.Instance;
 			Assert.NotNull(world.player);
