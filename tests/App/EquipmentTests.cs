@@ -91,8 +91,9 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// The bought outfit is worn (the camp's character is built again in it), then Cancel goes back to the top.
 		[Fact]
-		public void AnOutfitIsBoughtWithGoldAndRefusedWithoutEnough()
+		public void AnOutfitIsBoughtWithGoldAndWornAndRefusedWithoutEnough()
 		{
 			var home = Camp();
 			var gm = GameManager.Instance;
@@ -102,6 +103,9 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Ok();	// Yes
 			Ok();	// bought
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");	// worn
+			Engine.Frames(120);
 			TalkEventScene.Press("<Gamepad>/dpad/down");	// a swimsuit, 1000 with 500 left
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Ok();
@@ -109,6 +113,7 @@ namespace Rensaren.Tests.App
 			BackToTop(home);
 			var saved = SaveDataOrganizer.Instance.CheckSaveDataInSlot(0).playerBasic;
 			Assert.Equal((true, false, 500), (saved.HasClothes(DataTableClothes.ID.Tsumugi_Bath_Towel_1), saved.HasClothes(DataTableClothes.ID.Tsumugi_Swimsuit_1), saved.money));
+			Assert.Equal(DataTableClothes.ID.Tsumugi_Bath_Towel_1, saved.getBattleCharacterActiveClothes(BattleCharacterType.Tsumugi));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
