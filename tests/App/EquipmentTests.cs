@@ -118,13 +118,20 @@ namespace Rensaren.Tests.App
 		}
 
 		// The pop-up offers the levels the gold pays for (below the cap); the chosen ones are bought
-		// and the gold pane shows what is left.
+		// and the gold pane shows what is left. MetumanoKen (mission 3's reward) is at its cap: refused.
 		[Fact]
 		public void AWeaponIsStrengthenedByTheLevelsTheGoldAllows()
 		{
 			var home = Camp();
+			var basic = SaveDataOrganizer.Instance.saveData.playerBasic;
+			basic.AddWeapon(new global::App.Weapon(Weapon.MetumanoKen, Level.MetumanoKen_Level01));
 			GameManager.Instance.Money = 350;	// levels 2 and 3 cost 100 + 200, level 4 another 300
 			OpenEquipment(home, 2, ChapterHome.SubPanel.WeaponStrengthen);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");	// MetumanoKen
+			Ok();	// at its max level
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/up");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");	// the sword
 			var popup = home.WeaponStrengthenPopUpPanel;
 			Assert.True(TalkEventScene.Until(() => popup.State == UXCommonBase.eState.Showing, 60));
@@ -138,7 +145,7 @@ namespace Rensaren.Tests.App
 			Ok();	// strengthened
 			BackToTop(home);
 			var saved = SaveDataOrganizer.Instance.CheckSaveDataInSlot(0).playerBasic;
-			Assert.Equal((Level.HamanoKen_Level03, 50), (saved.GetWeapon(Weapon.HamanoKen).currentLevel, saved.money));
+			Assert.Equal((Level.HamanoKen_Level03, Level.MetumanoKen_Level01, 50), (saved.GetWeapon(Weapon.HamanoKen).currentLevel, saved.GetWeapon(Weapon.MetumanoKen).currentLevel, saved.money));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
