@@ -7,7 +7,7 @@ using Item = App.DataTableBuddyItem.ID;
 namespace Rensaren.Tests.App
 {
 	// Issue 10, job 5 (buddy items), issue 17: the buddy item panel, opened by pad from a mission's
-	// preview (square), puts an item into a slot of the loadout in the slot data.
+	// preview (square), puts an item into a slot of the loadout in the slot data; an empty slot is refused.
 	public class BuddyItemTests : AppServicesTestBase
 	{
 		[Fact]
@@ -34,6 +34,15 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			TalkEventScene.Until(() => basic.getEquippedBuddyItem(0) != Item.TimeBomb, 60);	// once the row's press has played
+			Assert.Equal(new[] { Item.Bomb, Item.NONE, Item.NONE }, Slots());
+
+			// South on the empty second slot is refused with its alert; OK puts the focus back on that slot.
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/right");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			EquipmentTests.Ok();
+			Engine.Frames(10);
+			Assert.Equal("Slot1", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.name);
 			Assert.Equal(new[] { Item.Bomb, Item.NONE, Item.NONE }, Slots());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
