@@ -247,12 +247,13 @@ public sealed class UXBPauseMenu : UXControllableUpdatePopUpPanel
     cameraHelpPane.IsActive = false;
     Fader faderInstance = CartridgeBase<Fader>.Instance;
     CartridgeBase<App.Core.SoundPlayerGF>.Instance.PlaySEFromTableID(App.DataTableSE.ID.SE_UI_OK);
-    // 0.2 s out to white and 0.2 s back in; the shot is taken only after the fade-in and two more
-    // frames, so neither white nor the overlays are captured.
-    faderInstance.FadeOutWhiteWithReset(0.2f);
+    // 0.2 s out to white and 0.2 s back in, on unscaled time since the pause has stopped game time;
+    // the shot is taken only after the fade-in and two more frames, so neither white nor the
+    // overlays are captured.
+    faderInstance.FadeOutWhiteWithReset(0.2f, isTimeUnscaled: true);
     await UniTask.WaitUntil((Func<bool>) (() => !faderInstance.IsFadeExec()));
     await UniTask.DelayFrame(c_nPhotoRenderFrameDelayCount);
-    faderInstance.FadeInWhite(0.2f);
+    faderInstance.FadeInWhite(0.2f, isTimeUnscaled: true);
     await UniTask.WaitUntil((Func<bool>) (() => !faderInstance.IsFadeExec()));
     await UniTask.DelayFrame(c_nPhotoRenderFrameDelayCount);
     PlatformSpecificManager genericManager = CartridgeBase<App.Core.PlatformSpecificGF>.Instance.GenericManager;

@@ -60,6 +60,37 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 22 job 5: in MISSION_0004 started as the game starts it, START pauses (time scale 0); photo mode's South
+		// writes one picture (its white flash runs on unscaled time), East leaves photo mode, and East again the pause.
+		[Fact]
+		public void APhotoInAPausedMissionIsWrittenAndEastLeavesPhotoModeAndThePause()
+		{
+			MissionScene.StartMission(missionID: DataTableMission.ID.MISSION_0004);
+			var pause = BattleUIManager.Instance.battleController.PauseUIController;
+			TalkEventScene.Press("<Gamepad>/start");
+			Engine.Frames(30);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(PhotoModeButton, Selected);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => pause.PhotoStage == UXBPauseMenu.PhotoModeStage.Capture, 300), "no photo mode");
+			Engine.Frames(30);
+
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Engine.Frames(60);
+			Assert.Single(Directory.GetFiles(AppServices.SaveFolder, "*.png"));
+
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Engine.Frames(60);
+			Assert.Equal(UXBPauseMenu.PhotoModeStage.None, pause.PhotoStage);
+			Assert.Equal(PhotoModeButton, Selected);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Engine.Frames(30);
+			Assert.False(pause.gameObject.activeInHierarchy);
+			Assert.False(TimeKeeper.Instance.isPause);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// Issue 10 job 7 from pause: the menu's second button opens the game options; left lowers the BGM volume a
 		// step in the save data, and Cancel closes them back to the menu on that button.
 		[Fact]
