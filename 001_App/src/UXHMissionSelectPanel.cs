@@ -79,6 +79,7 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
 
     /// <summary>
     /// A tab with no opened mission (the sub missions before any is opened) keeps the current list.
+    /// The switched list's selection is set without a change, so its row is announced as the focal mission.
     /// </summary>
     protected override void OnTabChanged(int _nTabIdx)
     {
@@ -89,6 +90,7 @@ public sealed class UXHMissionSelectPanel : UXJKSMultiContentListPanel<UXHMissio
         }
 
         base.OnTabChanged(_nTabIdx);
+        ForceRefreshForSelectedIndex();
     }
 
     /// <summary>

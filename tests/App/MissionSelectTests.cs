@@ -59,6 +59,47 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 22: a player who has cleared missions 1 to 3 and bought the skill board's skill that unlocks SUBMISSION_A01
+		// has it opened. In mission select R1 switches to the sub missions and L1 back to the main ones (on the row left);
+		// the previews show the missions' titles, and OK starts the sub mission.
+		[Fact]
+		public void R1ListsTheOpenedSubMissionAndOKOnItsPreviewStartsIt()
+		{
+			var home = EquipmentTests.Camp();
+			var save = SaveDataOrganizer.Instance.saveData;
+			foreach (var id in new[] { Mission.MISSION_0001, Mission.MISSION_0002, Mission.MISSION_0003 })
+				save.missionProgress.EnableMissionFlag(id, Flag.NormalCleared, true);
+			save.playerBasic.SetSkillOpen(DataTableSkill.ID.UnlockSubMission1_Iyo);
+			void Open(string button, int screen)
+			{
+				Engine.Frames(60);
+				TalkEventScene.Press(button);
+				Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(screen), 300), "not opened: " + screen);
+				Engine.Frames(60);
+			}
+			string Title() => home.MissionPreviewPanel.transform.Find("Preview/Title").GetComponent<TMPro.TextMeshProUGUI>().text;
+
+			Open("<Gamepad>/buttonSouth", ChapterHome.SubPanel.MissionSelect);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			Assert.Equal(Mission.MISSION_0002, home.FocalMissionID);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Assert.Equal(Mission.SUBMISSION_A01, home.FocalMissionID);
+			Assert.Equal(DataTableWorldMap.ID.Outbound, home.WorldMapBackgroundPanel.SelectedWorldMapID);
+			TalkEventScene.Press("<Gamepad>/leftShoulder");
+			Assert.Equal(Mission.MISSION_0002, home.FocalMissionID);
+			Open("<Gamepad>/buttonSouth", ChapterHome.SubPanel.MissionPreview);
+			Assert.Equal("The Second Mission", Title());
+			Open("<Gamepad>/buttonEast", ChapterHome.SubPanel.MissionSelect);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Open("<Gamepad>/buttonSouth", ChapterHome.SubPanel.MissionPreview);
+			Assert.Equal(Mission.SUBMISSION_A01, home.FocalMissionID);
+			Assert.Equal("SubMission A01 MissionName", Title());
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
+			Assert.Equal(Mission.SUBMISSION_A01, GameManager.Instance.PlayMissionID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// The preview's treasure pane: a slot per treasure box the mission holds on the chosen
 		// difficulty, a mark on each one found, and the found/total count.
 		[Fact]
