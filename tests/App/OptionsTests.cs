@@ -134,5 +134,47 @@ namespace Rensaren.Tests.App
 			Assert.InRange(bar.value, 0.8f, 0.9f);	// 0.15 a second
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// Issue 22, job 6: after the staff roll was seen (its last talk event, Main28A, watched) the options top
+		// lists it; choosing it plays the staff roll and comes back on its row. Quit asks first; Cancel keeps the game.
+		[Fact]
+		public void TheStaffRollRowPlaysItOnceSeenAndQuitAsksFirst()
+		{
+			var home = EquipmentTests.Camp();
+			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main28A);
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop);
+			Engine.Frames(30);
+			var rows = home.OptionsTopPanel.GetComponentsInChildren<UXJKSCommonListItem>().Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+			Assert.Contains(DataTableText.ID.Options_Category_StaffRoll.GetLocalizedText(), rows);
+			Down(3);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterStaffRoll", 600), "no staff roll");
+			var (_, viewport) = StaffRollTests.Build();
+			Assert.True(TalkEventScene.Until(() => null != StaffRollTests.Credit(viewport, "Director"), 600), "the roll did not play");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterHome", 900), "not back");
+			home = CampTests.BuildHome();
+			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.CheckPanelActive(Panel.OptionsTop), 900), "not back at the options top");
+			Engine.Frames(30);
+			Assert.Equal((int)UXHOptionsTopPanel.ListItem.StaffRoll, Selected.GetComponent<UXListItem>().Index);
+
+			// Quit asks first; Cancel keeps the game, on the quit row.
+			bool quit = false;
+			System.Action onQuit = () => quit = true;
+			Application.quitting += onQuit;
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			Down(1);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.IsConfirmOpen, 60), "no confirm");
+			Assert.Contains(DataTableText.ID.QuitGame_CheckDialog.GetLocalizedText(), ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => !ui.IsAnyDialogOpen, 60), "confirm not closed");
+			Engine.Frames(30);
+			Application.quitting -= onQuit;
+			Assert.False(quit);
+			Assert.True(home.CheckPanelActive(Panel.OptionsTop));
+			Assert.Equal((int)UXHOptionsTopPanel.ListItem.QuitGame, Selected.GetComponent<UXListItem>().Index);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
