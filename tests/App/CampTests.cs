@@ -86,7 +86,7 @@ namespace Rensaren.Tests.App
 			return home;
 		}
 
-		internal static ChapterHome OpenCamp()
+		internal static ChapterHome OpenCamp(ChapterHome.EntryStateId entry = ChapterHome.EntryStateId.Default)
 		{
 			AppServices.BootFresh();
 			var org = SaveDataOrganizer.Instance;
@@ -94,7 +94,7 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
 			// The album guide has been seen (its check reads every skill row of the table).
 			org.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.GuideAlbum);
-			ChapterHome.EntryState = ChapterHome.EntryStateId.Default;
+			ChapterHome.EntryState = entry;
 			var home = BuildHome();
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
 			return home;
@@ -190,6 +190,29 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
 			Assert.Equal(DataTableMission.ID.MISSION_0003, GameManager.Instance.PlayMissionID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 22, job 6: the final mission's first clear on Normal (and on Hard) flags the game clear's unlock
+		// dialogs (GameManager's mission sequence); the camp entered from that clear shows them in turn on its top,
+		// each closed by pad, then its guide, and only once.
+		[Fact]
+		public void AfterTheGamesClearTheCampTopShowsItsUnlockDialogsInTurn()
+		{
+			ChapterHome.ShowNormalGameClearDialogs = true;
+			ChapterHome.ShowHardGameClearDialogs = true;
+			var home = OpenCamp(ChapterHome.EntryStateId.ReturnFromMissionClear);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			foreach (var text in new[] { DataTableText.ID.UnlockDialog_Title_CampBGM, DataTableText.ID.UnlockDialog_Title_BattleBGM, DataTableText.ID.UnlockDialog_Title_StaffRoll, DataTableText.ID.UnlockDialog_Title_Hard, DataTableText.ID.UnlockDialog_Title_Demonic })
+			{
+				Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen && ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.text == text.GetLocalizedText()), 300), "no dialog " + text);
+				Engine.Frames(30);
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+			}
+			EquipmentTests.ReadGuide();
+			Assert.False(ChapterHome.ShowNormalGameClearDialogs || ChapterHome.ShowHardGameClearDialogs);
+			// The top takes input again: Options opens.
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
