@@ -57,7 +57,7 @@ public class ActorBrainGimmickItemBox : AIGimmickLayoutBase
             return;
         }
 
-        if (!layout.IsGottenItem)
+        if (layout.data.moneyNum <= 0)
         {
             // レイアウトにアイテム入れてない場合はもらえるようにする
             layout.SendGetItemMessage();

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using App;
 using App.Core;
 using StandIn;
+using UniRx;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -48,6 +50,45 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.LOADING, 600), "retry");
 			ThePadDrivesThePlayer();
 			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// A box whose item is already gotten (saved) and a box of an itemboxId the mission's list lacks (refused by
+		// GetTBoxID, which logs it) are both created as money boxes: touched by the player, each opens and pays the
+		// mission's Normal box money (100) through its coins, asking for no item (each box has its own guid, so one opening does not
+		// open the other).
+		[Fact]
+		public void ABoxAlreadyGottenAndABoxOfAnUnknownIdPayTheirMoney()
+		{
+			MissionActorPositioning gotten = null, unknown = null;
+			MissionScene.StartMission(() => {
+				SaveDataOrganizer.Instance.saveData.treasureBoxData.GetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight);
+				gotten = Box(new Vector3(1, 0, 3), 0);
+				unknown = Box(new Vector3(3, 0, 3), 9);
+			});
+			var sent = new List<GameManagerMessage.Packet>();
+			GameManager.Instance.Reciver().Subscribe(p => sent.Add(p));
+			int before = GameManager.Instance.MoneyInGame;
+			var player = WorldObjects.Instance.player;
+			foreach (var at in new[] { gotten, unknown })
+			{
+				var box = MissionSystem.Instance.FindActor(at.positionName);
+				Assert.NotNull(box);
+				Engine.RaiseTrigger("OnTriggerEnter", player.physicsCollider, box.physicsCollider);
+				Engine.Frames(120);
+				Assert.Equal(DataTableAct.ID.EX_PHASE000, box.actPlayback.activeActID);
+			}
+			Assert.Equal(before + 200, GameManager.Instance.MoneyInGame);
+			Assert.DoesNotContain(sent, p => p.id == DataTableMessage.ID.InGame_ItemGetTBOX);
+			Assert.True(MissionSystem.Instance.IsMissionUpdate());
+			Assert.Equal(1, Engine.ErrorCount);
+		}
+
+		static MissionActorPositioning Box(Vector3 position, int itemboxId)
+		{
+			var at = MissionScene.Place("ItemBox" + itemboxId, DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, position);
+			JsonUtility.FromJsonOverwrite("{\"m_guid\":" + (itemboxId + 1) + ",\"data\":{\"itemboxId\":" + itemboxId + "}}", at.gameObject.AddComponent<LayoutParameterGimmickItemBox>());
+			at.gameObject.SetActive(true);
+			return at;
 		}
 	}
 }
