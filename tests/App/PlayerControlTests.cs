@@ -11,7 +11,7 @@ namespace Rensaren.Tests.App
 	// Job 2 (player control): the pad's left stick reaches the player's brain through GFCInput. Travel comes from
 	// the acts' data (no root motion: the animator has no clips): the jump's rise and the dodge's dash are add-move
 	// tracks, and in the air the stick steers through the act velocity.
-	public class PlayerControlTests
+	public class PlayerControlTests : AppServicesTestBase
 	{
 		[Fact]
 		public void TheLeftStickTurnsThePlayerIntoItsMoveActSquareSquareHitsTwiceAndTheComboEndsInIdle()
@@ -47,6 +47,48 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0f, enemy.parameter.actorParameter.hp.t, 3);
 
 			// the combo's end shifts back to IDLE, where Cross jumps
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+			Press("<Gamepad>/buttonSouth");
+			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 21 job 2: from the mission's start (DROP_RETURN into IDLE), each of the player's acts by pad ends back in IDLE,
+		// where it takes input: Triangle (ATTACK_HIGH_00 and its collider); Cross (the jump, its fall back down and its
+		// landing); the dodge; R2 + L3 with the special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
+		[Fact]
+		public void FromTheMissionStartTriangleAJumpWithItsLandingADodgeAndTheSpecialSkillEachEndInIdle()
+		{
+			MissionScene.StartMission();
+			var player = WorldObjects.Instance.player;
+			Assert.Equal(DataTableAct.ID.IDLE, player.actPlayback.activeActID);
+			float ground = player.transform.position.y;
+
+			Press("<Gamepad>/buttonNorth");
+			Assert.Equal(DataTableAct.ID.ATTACK_HIGH_00, player.actPlayback.activeActID);
+			Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+
+			Press("<Gamepad>/buttonSouth");
+			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
+			Assert.Equal(ground, player.transform.position.y, 2);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
+
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
+			Press("<Gamepad>/select");
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Assert.Equal(DataTableAct.ID.DODGE_F, player.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
+
+			SaveDataOrganizer.Instance.saveData.playerBasic.SetSkillAvailable(DataTableSkill.ID.FireLv1_HenshinMode);
+			player.parameter.playerParameter.specialSkillCharge.Full();
+			InputSystem.SetControl("<Gamepad>/rightTrigger", 1f);
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 1f);
+			Engine.Frames(2);
+			InputSystem.SetControl("<Gamepad>/rightTrigger", 0f);
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.SPECIAL_SKILL_START, 600));
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
@@ -157,8 +199,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(1.5f, player.transform.position.y, 2);
 			Assert.True(player.transform.position.x > 0.1f, "at " + player.transform.position);
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
-			Engine.Frames(20);
-			Assert.Equal(DataTableAct.ID.IDLE, player.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
 
 			// the dodge button with the stick left: the dodge faces left and dashes 3 that way
 			Vector3 before = player.transform.position;
