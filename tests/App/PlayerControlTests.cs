@@ -53,11 +53,12 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 21 job 2: from the mission's start (DROP_RETURN into IDLE), each of the player's acts by pad ends back in IDLE,
-		// where it takes input: Triangle (ATTACK_HIGH_00 and its collider); Cross (the jump, its fall back down and its
-		// landing); the dodge; R2 + L3 with the special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
+		// Issue 21 job 2: from the mission's start (DROP_RETURN into IDLE), each of the player's acts by pad ends back in
+		// IDLE, where it takes input: Triangle (ATTACK_HIGH_00 and its collider); Cross (the jump, its fall back down and
+		// its landing); Square at the jump's top (the air attack, then the fall and landing); the dodge; R2 + L3 with the
+		// special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
 		[Fact]
-		public void FromTheMissionStartTriangleAJumpWithItsLandingADodgeAndTheSpecialSkillEachEndInIdle()
+		public void FromTheMissionStartTriangleAJumpWithItsLandingAnAirAttackADodgeAndTheSpecialSkillEachEndInIdle()
 		{
 			MissionScene.StartMission();
 			var player = WorldObjects.Instance.player;
@@ -71,6 +72,18 @@ namespace Rensaren.Tests.App
 
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
+			Assert.Equal(ground, player.transform.position.y, 2);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
+
+			// Square at the jump's top: the air attack (the air allowance comes back on a ground contact, which the
+			// engine's ground probe reports and the stand-in's finds none: given here), then the fall and landing
+			player.controller.RestAirAttack();
+			Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.actTime >= 0.25, 30));
+			Press("<Gamepad>/buttonWest");
+			Assert.Equal(DataTableAct.ID.ATTACK_AIR_LOW_00, player.actPlayback.activeActID);
+			Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
 			Assert.Equal(ground, player.transform.position.y, 2);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
