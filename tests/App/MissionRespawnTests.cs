@@ -38,7 +38,8 @@ namespace Rensaren.Tests.App
 				DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true));
 			ThePadDrivesThePlayer();
 
-			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_PlayerFall, 0));
+			// the player enters a pit's fall zone
+			Engine.RaiseTrigger("OnTriggerEnter", ZoneEventTests.Zone("Pit", DataTableMessage.ID.InGame_PlayerFall), WorldObjects.Instance.player.physicsCollider);
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() != MissionSystem.MISSION_STATE.MISSION, 60));
 			ThePadDrivesThePlayer();
 

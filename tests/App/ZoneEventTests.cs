@@ -13,7 +13,7 @@ namespace Rensaren.Tests.App
 	// entering one is the engine's trigger message raised on the two colliders.
 	public class ZoneEventTests
 	{
-		static Collider Zone(string name, DataTableMessage.ID id, string extraJson = null, MonoBehaviour arg00 = null)
+		internal static Collider Zone(string name, DataTableMessage.ID id, string extraJson = null, MonoBehaviour arg00 = null)
 		{
 			var go = new GameObject(name);
 			var box = go.AddComponent<BoxCollider>();
