@@ -2,7 +2,6 @@ using App;
 using App.Core;
 using StandIn;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace Rensaren.Tests.App
@@ -18,11 +17,7 @@ namespace Rensaren.Tests.App
 		public void KillingTheLayoutsEnemyByPadRemovesItAndTheScriptClearsTheMission(DataTableMission.ID mission, DataTableActor.ID enemyID)
 		{
 			MissionScene.StartMission(() => {
-				var header = TalkEventScene.Object("MissionHeader", null);
-				var headerType = typeof(GameManager).Assembly.GetType("MissionHeader", true);
-				headerType.GetField("missionScript").SetValue(header.AddComponent(headerType),
-					Addressables.LoadAssetAsync<MissionScriptableObject>("MissionScript/MISSIONSCRIPT_DEFEAT").Result);
-				header.SetActive(true);
+				MissionScene.Header("MissionScript/MISSIONSCRIPT_DEFEAT");
 				var at = MissionScene.Place("Enemy", enemyID, new Vector3(1f, 0f, 3f));
 				at.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 				at.gameObject.SetActive(true);

@@ -51,11 +51,7 @@ namespace Rensaren.Tests.App
 		{
 			MissionActorPositioning chiefAt = null;
 			MissionScene.StartMission(() => {
-				var header = TalkEventScene.Object("MissionHeader", null);
-				var headerType = typeof(GameManager).Assembly.GetType("MissionHeader", true);
-				headerType.GetField("missionScript").SetValue(header.AddComponent(headerType),
-					Addressables.LoadAssetAsync<MissionScriptableObject>("MissionScript/MISSIONSCRIPT_SUMMON").Result);
-				header.SetActive(true);
+				MissionScene.Header("MissionScript/MISSIONSCRIPT_SUMMON");
 				chiefAt = MissionScene.Place("Chief", DataTableActor.ID.ENEMY_CHIEF_0001_A_LV1, new Vector3(0, 0, 30));
 				TalkEventScene.Set(chiefAt.gameObject.AddComponent<LayoutParameterEnemySummon>(), "m_reciveMessageID", DataTableMessage.ID.Mission_EventDummy);
 				chiefAt.gameObject.SetActive(true);

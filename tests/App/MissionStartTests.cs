@@ -74,6 +74,15 @@ namespace Rensaren.Tests.App
 			return positioning;
 		}
 
+		// The layout's mission header (a scene object of the layout), giving the mission its script.
+		internal static void Header(string scriptKey)
+		{
+			var header = TalkEventScene.Object("MissionHeader", null);
+			var headerType = typeof(GameManager).Assembly.GetType("MissionHeader", true);
+			headerType.GetField("missionScript").SetValue(header.AddComponent(headerType), Addressables.LoadAssetAsync<MissionScriptableObject>(scriptKey).Result);
+			header.SetActive(true);
+		}
+
 		// Starts the mission (MISSION_0003 unless named) as above (layout: more of the layout's objects, placed with the
 		// player start), lets the stage title, the start cut-in and the telop play out and returns once the state is MISSION.
 		internal static void StartMission(System.Action layout = null, DataTableMission.ID missionID = DataTableMission.ID.MISSION_0003)
