@@ -92,9 +92,15 @@ namespace Rensaren.Tests.App
 			var org = SaveDataOrganizer.Instance;
 			org.LoadSlotData(0);
 			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
-			// The album guide has been seen (its check reads every skill row of the table).
-			org.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.GuideAlbum);
 			ChapterHome.EntryState = entry;
+			return EnterCamp();
+		}
+
+		// The home scene, loaded by the game, built as the engine would; returns once the camp top is open.
+		internal static ChapterHome EnterCamp()
+		{
+			// The album guide has been seen (its check reads every skill row of the table).
+			SaveDataOrganizer.Instance.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.GuideAlbum);
 			var home = BuildHome();
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
 			return home;
@@ -193,23 +199,49 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 22, job 6: the final mission's first clear on Normal (and on Hard) flags the game clear's unlock
-		// dialogs (GameManager's mission sequence); the camp entered from that clear shows them in turn on its top,
-		// each closed by pad, then its guide, and only once.
+		// Issue 22, job 6: the final mission, started before the campaign is cleared on Normal, runs its chain (its talk
+		// events, the mission and its result, the staff roll of a first clear, the ending's talk event) to the camp,
+		// whose top shows the game clear's unlock dialogs in turn, each closed by pad, then its guides, and only once.
 		[Fact]
 		public void AfterTheGamesClearTheCampTopShowsItsUnlockDialogsInTurn()
 		{
-			ChapterHome.ShowNormalGameClearDialogs = true;
-			ChapterHome.ShowHardGameClearDialogs = true;
-			var home = OpenCamp(ChapterHome.EntryStateId.ReturnFromMissionClear);
+			// a save with every main mission before the last one cleared
+			MissionScene.StartMission(() => {
+				var missions = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
+				foreach (var id in missions.dictionary().Keys)
+					if (!missions.Data(id).debugMission && !id.IsSubScenario() && id != DataTableMission.ID.MISSION_0027)
+						SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(id, MissionProgress.MissionFlag.NormalCleared, true);
+			}, DataTableMission.ID.MISSION_0027);
+			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
+			// the mission script's win; OK pages through the result
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+			string Scene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+			for (int i = 0; i < 40 && Scene() != "ChapterTalkEvent"; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Assert.Equal("ChapterTalkEvent", Scene());
+			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0027, MissionProgress.MissionFlag.NormalCleared));
+			Assert.True(progress.CalcIsCampaignClearedOnDifficulty(MissionProgress.Difficulty.Normal, false));
+			// the post-mission talk event, the staff roll, the ending's talk event, then the camp
+			MissionScene.PlayTalkEvent();
+			Assert.True(TalkEventScene.Until(() => Scene() == "ChapterStaffRoll", 1800), Scene());
+			StaffRollTests.Build();
+			Assert.True(TalkEventScene.Until(() => Scene() == "ChapterTalkEvent", 7200), Scene());
+			MissionScene.PlayTalkEvent();
+			Assert.True(TalkEventScene.Until(() => Scene() == "ChapterHome", 1800), Scene());
+			var talks = SaveDataOrganizer.Instance.saveData.talkEventProgress;
+			Assert.True(talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main27C) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main28A));
+			var home = EnterCamp();
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			foreach (var text in new[] { DataTableText.ID.UnlockDialog_Title_CampBGM, DataTableText.ID.UnlockDialog_Title_BattleBGM, DataTableText.ID.UnlockDialog_Title_StaffRoll, DataTableText.ID.UnlockDialog_Title_Hard, DataTableText.ID.UnlockDialog_Title_Demonic })
+			foreach (var text in new[] { DataTableText.ID.UnlockDialog_Title_CampBGM, DataTableText.ID.UnlockDialog_Title_BattleBGM, DataTableText.ID.UnlockDialog_Title_StaffRoll, DataTableText.ID.UnlockDialog_Title_Hard })
 			{
 				Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen && ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.text == text.GetLocalizedText()), 300), "no dialog " + text);
 				Engine.Frames(30);
 				TalkEventScene.Press("<Gamepad>/buttonSouth");
 			}
-			EquipmentTests.ReadGuide();
+			// then the guides its save brings (its earlier clears' and the camp's first visit), each closed by pad
+			var guides = new[] { DataTableTutorialPage.ID.WeaponSkill, DataTableTutorialPage.ID.Advice1, DataTableTutorialPage.ID.Advice2, DataTableTutorialPage.ID.Onsen };
+			foreach (var _ in guides) EquipmentTests.ReadGuide();
+			Assert.All(guides, page => Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(page)));
 			Assert.False(ChapterHome.ShowNormalGameClearDialogs || ChapterHome.ShowHardGameClearDialogs);
 			// The top takes input again: Options opens.
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop);

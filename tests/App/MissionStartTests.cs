@@ -34,12 +34,7 @@ namespace Rensaren.Tests.App
 			GameManager.Instance.AdvanceSceneProgress(null);
 			// a pre-mission talk event (the mission never cleared) plays first, on autoplay, then hands on to the mission
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name is "ChapterInGame" or "ChapterTalkEvent", 600));
-			if (SceneManager.GetActiveScene().name == "ChapterTalkEvent")
-			{
-				TalkEventScene.Build();
-				Engine.Frames(60);
-				TalkEventScene.Press("<Gamepad>/buttonNorth");
-			}
+			if (SceneManager.GetActiveScene().name == "ChapterTalkEvent") PlayTalkEvent();
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterInGame", 1800));
 			Assert.Equal(missionID, GameManager.Instance.PlayMissionID);
 
@@ -62,6 +57,14 @@ namespace Rensaren.Tests.App
 			startCamera.AddComponent<StageStartCamera2>();
 			startCamera.SetActive(true);
 			layout?.Invoke();
+		}
+
+		// The sequence's talk event scene, built as the engine would, played through on autoplay (pad).
+		internal static void PlayTalkEvent()
+		{
+			TalkEventScene.Build();
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
 		}
 
 		// A layout object that places an actor at the mission's start, inactive: the caller adds its layout parameters, then activates it.
