@@ -201,24 +201,42 @@ namespace Rensaren.Tests.App
 
 		// Issue 22, job 6: the final mission, started before the campaign is cleared on Normal, runs its chain (its talk
 		// events, the mission and its result, the staff roll of a first clear, the ending's talk event) to the camp,
-		// whose top shows the game clear's unlock dialogs in turn, each closed by pad, then its guides, and only once.
+		// whose top shows the Normal clear's unlock dialogs in turn, each closed by pad, then its guides; chosen again
+		// on Hard from mission select, its clear brings the Hard clear's dialog alone (the Normal ones show only once).
 		[Fact]
 		public void AfterTheGamesClearTheCampTopShowsItsUnlockDialogsInTurn()
 		{
-			// a save with every main mission before the last one cleared
-			MissionScene.StartMission(() => {
+			// every main mission before the last one cleared on a difficulty (the save's)
+			void ClearMainMissions(MissionProgress.MissionFlag flag)
+			{
 				var missions = global::App.Core.DataTable.Instance.GetTable<DataTableMission>();
 				foreach (var id in missions.dictionary().Keys)
 					if (!missions.Data(id).debugMission && !id.IsSubScenario() && id != DataTableMission.ID.MISSION_0027)
-						SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(id, MissionProgress.MissionFlag.NormalCleared, true);
-			}, DataTableMission.ID.MISSION_0027);
-			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
-			// the mission script's win; OK pages through the result
-			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
-			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+						SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(id, flag, true);
+			}
 			string Scene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-			for (int i = 0; i < 40 && Scene() != "ChapterTalkEvent"; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
-			Assert.Equal("ChapterTalkEvent", Scene());
+			// the mission script's win; OK pages through the result until the sequence goes on
+			void Clear(string next)
+			{
+				GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
+				Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+				for (int i = 0; i < 40 && Scene() != next; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+				Assert.Equal(next, Scene());
+			}
+			void Dialogs(params DataTableText.ID[] texts)
+			{
+				var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+				foreach (var text in texts)
+				{
+					Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen && ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.text == text.GetLocalizedText()), 300), "no dialog " + text);
+					Engine.Frames(30);
+					TalkEventScene.Press("<Gamepad>/buttonSouth");
+				}
+			}
+
+			MissionScene.StartMission(() => ClearMainMissions(MissionProgress.MissionFlag.NormalCleared), DataTableMission.ID.MISSION_0027);
+			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
+			Clear("ChapterTalkEvent");
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0027, MissionProgress.MissionFlag.NormalCleared));
 			Assert.True(progress.CalcIsCampaignClearedOnDifficulty(MissionProgress.Difficulty.Normal, false));
 			// the post-mission talk event, the staff roll, the ending's talk event, then the camp
@@ -231,19 +249,41 @@ namespace Rensaren.Tests.App
 			var talks = SaveDataOrganizer.Instance.saveData.talkEventProgress;
 			Assert.True(talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main27C) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main28A));
 			var home = EnterCamp();
-			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			foreach (var text in new[] { DataTableText.ID.UnlockDialog_Title_CampBGM, DataTableText.ID.UnlockDialog_Title_BattleBGM, DataTableText.ID.UnlockDialog_Title_StaffRoll, DataTableText.ID.UnlockDialog_Title_Hard })
-			{
-				Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen && ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(t => t.text == text.GetLocalizedText()), 300), "no dialog " + text);
-				Engine.Frames(30);
-				TalkEventScene.Press("<Gamepad>/buttonSouth");
-			}
+			Dialogs(DataTableText.ID.UnlockDialog_Title_CampBGM, DataTableText.ID.UnlockDialog_Title_BattleBGM, DataTableText.ID.UnlockDialog_Title_StaffRoll, DataTableText.ID.UnlockDialog_Title_Hard);
 			// then the guides its save brings (its earlier clears' and the camp's first visit), each closed by pad
 			var guides = new[] { DataTableTutorialPage.ID.WeaponSkill, DataTableTutorialPage.ID.Advice1, DataTableTutorialPage.ID.Advice2, DataTableTutorialPage.ID.Onsen };
 			foreach (var _ in guides) EquipmentTests.ReadGuide();
 			Assert.All(guides, page => Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(page)));
 			Assert.False(ChapterHome.ShowNormalGameClearDialogs || ChapterHome.ShowHardGameClearDialogs);
 			// The top takes input again: Options opens.
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop);
+
+			// The final mission chosen on Hard (every main mission before it cleared on Hard) goes from its clear straight
+			// back to the camp, which shows the Hard clear's dialog alone.
+			ClearMainMissions(MissionProgress.MissionFlag.HardCleared);
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the top");
+			Engine.Frames(30);
+			for (int i = UXHCampTopPanel.MainButtonIndex.Mission; i < UXHCampTopPanel.MainButtonIndex.Options; i++) TalkEventScene.Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionSelect), 300), "no mission select");
+			Engine.Frames(60);
+			for (int i = 0; i < 40 && home.FocalMissionID != DataTableMission.ID.MISSION_0027; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview");
+			Engine.Frames(60);
+			for (int i = 0; i < 4 && home.MissionPreviewPanel.SelectedDifficultyID != DataTableDifficulty.ID.Hard; i++) TalkEventScene.Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => Scene() == "ChapterInGame", 600), Scene());
+			MissionScene.Build(null);
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + MissionScene.State());
+			Engine.Frames(60);
+			Clear("ChapterHome");
+			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0027, MissionProgress.MissionFlag.HardCleared));
+			Assert.True(progress.CalcIsCampaignClearedOnDifficulty(MissionProgress.Difficulty.Hard, false));
+			home = EnterCamp();
+			Dialogs(DataTableText.ID.UnlockDialog_Title_Demonic);
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop);
 			Assert.Equal(0, Engine.ErrorCount);
 		}

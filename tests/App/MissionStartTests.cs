@@ -37,7 +37,13 @@ namespace Rensaren.Tests.App
 			if (SceneManager.GetActiveScene().name == "ChapterTalkEvent") PlayTalkEvent();
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterInGame", 1800));
 			Assert.Equal(missionID, GameManager.Instance.PlayMissionID);
+			Build(layout);
+		}
 
+		// The loaded ChapterInGame's launcher, the stage's header and start camera and the layout's player start (and
+		// the caller's layout objects), as the engine would build them from the scene files.
+		internal static void Build(System.Action layout)
+		{
 			// the chapter scene's launcher
 			var root = TalkEventScene.Object("InGame", null);
 			// (ChapterInGame is internal to App)
