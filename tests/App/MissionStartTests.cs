@@ -34,15 +34,16 @@ namespace Rensaren.Tests.App
 			GameManager.Instance.AdvanceSceneProgress(null);
 			// a pre-mission talk event (the mission never cleared) plays first, on autoplay, then hands on to the mission
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name is "ChapterInGame" or "ChapterTalkEvent", 600));
-			if (SceneManager.GetActiveScene().name == "ChapterTalkEvent")
-			{
-				TalkEventScene.Build();
-				Engine.Frames(60);
-				TalkEventScene.Press("<Gamepad>/buttonNorth");
-			}
+			if (SceneManager.GetActiveScene().name == "ChapterTalkEvent") PlayTalkEvent();
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterInGame", 1800));
 			Assert.Equal(missionID, GameManager.Instance.PlayMissionID);
+			Build(layout);
+		}
 
+		// The loaded ChapterInGame's launcher, the stage's header and start camera and the layout's player start (and
+		// the caller's layout objects), as the engine would build them from the scene files.
+		internal static void Build(System.Action layout)
+		{
 			// the chapter scene's launcher
 			var root = TalkEventScene.Object("InGame", null);
 			// (ChapterInGame is internal to App)
@@ -62,6 +63,14 @@ namespace Rensaren.Tests.App
 			startCamera.AddComponent<StageStartCamera2>();
 			startCamera.SetActive(true);
 			layout?.Invoke();
+		}
+
+		// The sequence's talk event scene, built as the engine would, played through on autoplay (pad).
+		internal static void PlayTalkEvent()
+		{
+			TalkEventScene.Build();
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonNorth");
 		}
 
 		// A layout object that places an actor at the mission's start, inactive: the caller adds its layout parameters, then activates it.
