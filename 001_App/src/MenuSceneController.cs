@@ -244,11 +244,16 @@ public abstract class MenuSceneController : UXMasterPanel
     /// <summary>
     /// Called once the init is done: the chapter's BGM starts and the screen is uncovered. A
     /// panel changed before this call (ChangeActivePanelInstantOnEnter) is already in place when
-    /// the screen shows.
+    /// the screen shows, and takes input unless it holds it back (AllowInputOnInitComplete): no
+    /// show animation ran to turn its input on.
     /// </summary>
     protected virtual void OnAsyncInitComplete()
     {
         m_bIsAsyncInitComplete = true;
+        if (CurrentPanel is UXSlavePanel current && current.AllowInputOnInitComplete)
+        {
+            current.AllowInput = true;
+        }
 
         PlayFixedBGM();
         StartUncoverScreen();

@@ -279,13 +279,6 @@ public sealed class UXHOptionsTopPanel : UXEnumListPanel<UXHOptionsTopPanel.List
         }
     }
 
-    protected override void DoOnForceSkipAnims() {
-        base.DoOnForceSkipAnims();
-
-        // Shown at once on the return from the staff roll: no show animation ends to turn input on.
-        AllowInput = true;
-    }
-
     private void CloseAndQueueEndpointAction(eEndpointAction _eQueuedAction) {
         QueuedAction = _eQueuedAction;
 

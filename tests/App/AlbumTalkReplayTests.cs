@@ -39,6 +39,9 @@ namespace Rensaren.Tests.App
 			Engine.Frames(60);
 			var selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 			Assert.Equal(1, selected.GetComponent<UXListItem>().Index);
+			// the reopened album takes the pad: Cancel comes back to the camp top
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the top");
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
