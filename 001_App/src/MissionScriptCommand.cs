@@ -272,10 +272,12 @@ public partial class    MissionScript
         string              value;
         DataTableRealTimeCutIn.ID id;
 
-        if (command.CommandParam( 0, out value )
+        if (!command.isInitialized
+            && command.CommandParam( 0, out value )
             && Enum.TryParse<DataTableRealTimeCutIn.ID>(value, out id))
         {
             MissionUnitility.RealtimeCutinEvent( id );
+            command.isInitialized   = true;
         }
 
         if ( !MissionUnitility.IsRealtimeCutinEvent() )

@@ -14,7 +14,7 @@ namespace Rensaren.Tests.App
 	public class MissionRespawnTests : AppServicesTestBase
 	{
 		// as soon as the mission runs: the stick turns the player into its move act (facing right), Square attacks
-		static void ThePadDrivesThePlayer()
+		internal static void ThePadDrivesThePlayer()
 		{
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 3000), "state " + MissionScene.State());
 			var player = WorldObjects.Instance.player;

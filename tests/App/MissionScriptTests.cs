@@ -68,5 +68,32 @@ namespace Rensaren.Tests.App
 			Assert.Equal(1, ai.requestSummonWave);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// Issue 28: in a mission started as the game starts it, CMD_REALTIMECUTIN plays its cut-in once; once it has
+		// ended the world, camera and player come back, the pad drives the player and the script's next line sends its message.
+		[Fact]
+		public void ARealtimeCutInLinePlaysItsCutInOnceThenThePlayerAndTheScriptGoOn()
+		{
+			MissionScene.Start(DataTableMission.ID.MISSION_0003, () => MissionScene.Header("MissionScript/MISSIONSCRIPT_REALTIMECUTIN"));
+			var sent = new List<DataTableMessage.ID>();
+			GameManager.Instance.Reciver().Subscribe(p => sent.Add(p.id));
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 1200));
+			var camera = Camera.main;
+			var rt = RealTimeCutInSystemManager.Instance;
+			int plays = 0;
+			for (int i = 0; i < 600; i++)
+			{
+				bool was = rt.IsPlaying();
+				Engine.Frame();
+				if (!was && rt.IsPlaying()) plays++;
+			}
+			Assert.Equal(1, plays);
+			Assert.True(WorldObjects.Instance.worldObjectRoot.activeSelf);
+			Assert.Same(camera, Camera.main);
+			Assert.True(WorldObjects.Instance.player.gameObject.activeInHierarchy);
+			Assert.Contains(DataTableMessage.ID.InGameEvent_Dummy, sent);
+			MissionRespawnTests.ThePadDrivesThePlayer();
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
