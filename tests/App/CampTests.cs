@@ -97,11 +97,11 @@ namespace Rensaren.Tests.App
 		}
 
 		// The home scene, loaded by the game, built as the engine would; returns once the camp top is open.
-		internal static ChapterHome EnterCamp()
+		internal static ChapterHome EnterCamp(bool lateLoad = true)
 		{
 			// The album guide has been seen (its check reads every skill row of the table).
 			SaveDataOrganizer.Instance.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.GuideAlbum);
-			var home = BuildHome();
+			var home = BuildHome(lateLoad);
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
 			return home;
 		}
@@ -196,6 +196,82 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
 			Assert.Equal(DataTableMission.ID.MISSION_0003, GameManager.Instance.PlayMissionID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 27, job 1: from a fresh save, the first mission chosen in mission select runs its chain (the prologue's
+		// and its own talk events, the mission, its result and the talk event after it) back to the camp (its panels
+		// loaded on first use, or present in the scene), where the album lists the stills in order (the prologue's
+		// named), then the skill board and the equipment open, each back to the top with Cancel.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void AfterTheFirstMissionsClearTheCampsAlbumSkillBoardAndEquipmentOpen(bool lateLoad)
+		{
+			string Scene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+			void Talks(string next)
+			{
+				while (Scene() == "ChapterTalkEvent")
+				{
+					var chapter = TalkEventScene.Build();
+					Engine.Frames(60);
+					TalkEventScene.Press("<Gamepad>/buttonNorth");
+					Assert.True(TalkEventScene.Until(() => chapter == null, 1800), "talk event not over");
+					Assert.True(TalkEventScene.Until(() => Scene() == "ChapterTalkEvent" || Scene() == next, 1800), Scene());
+				}
+				Assert.Equal(next, Scene());
+			}
+			var home = EquipmentTests.Camp();
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect);
+			Engine.Frames(60);
+			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.MissionPreview), 300), "no preview");
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => Scene() == "ChapterTalkEvent", 600), Scene());
+			Talks("ChapterInGame");
+			MissionScene.Build(null);
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + MissionScene.State());
+			Engine.Frames(60);
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+			for (int i = 0; i < 40 && Scene() != "ChapterTalkEvent"; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Talks("ChapterHome");
+			var talks = SaveDataOrganizer.Instance.saveData.talkEventProgress;
+			Assert.True(talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01B));
+			home = EnterCamp(lateLoad);
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			while (TalkEventScene.Until(() => ui.IsTutorialOpen, 120)) EquipmentTests.ReadGuide();
+
+			// Album: R1 lists the stills in the table's order, the prologue's by its name, the others locked.
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, Panel.Album);
+			var album = home.GetComponentInChildren<UXHAlbumPanel>();
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Engine.Frames(30);
+			var rows = album.GetComponentsInChildren<UXJKSCommonListItem>().OrderBy(r => r.Index).Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text).ToArray();
+			Assert.Equal(new[] { "Still 000", "Locked Still", "Locked Still" }, rows.Take(3));
+			int at = UXHCampTopPanel.MainButtonIndex.Album;
+			void Back(int button)
+			{
+				Engine.Frames(60);
+				TalkEventScene.Press("<Gamepad>/buttonEast");
+				Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the top");
+				Engine.Frames(30);
+				for (; at > button; at--) TalkEventScene.Press("<Gamepad>/dpad/up");
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+			}
+			// Skill board (its first visit's guide), then the equipment (its guide).
+			Back(UXHCampTopPanel.MainButtonIndex.SkillBoard);
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.SkillBoard), 300), "no skill board");
+			EquipmentTests.ReadGuide();
+			Back(UXHCampTopPanel.MainButtonIndex.Equipment);
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.EquipmentTop), 300), "no equipment");
+			EquipmentTests.ReadGuide();
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.IsInCampTop, 300), "not back at the top");
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using App;
 using App.Core;
@@ -168,6 +169,42 @@ namespace Rensaren.Tests.App
 			Assert.True(progress.IsEnabledMissionFlag(first, Flag.NormalCleared));
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.False(progress.IsEnabledMissionFlag(first, Flag.NormalCleared));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 27, job 2: the talk event panel names every row it lists (its index, ID and title), the pad scrolling
+		// the list from the first row to the last.
+		[Fact]
+		public void TheTalkEventPanelNamesEveryRowItLists()
+		{
+			AppServices.BootFresh();
+			var scene = TalkEventScene.Object("DebugSaveDataLauncher", null);
+			scene.AddComponent(typeof(UXHDebugMissionListItem).Assembly.GetType("ChapterDebugSaveData"));
+			scene.SetActive(true);
+			Assert.True(TalkEventScene.Until(() => SaveDataOrganizer.Instance.IsSlotDataLoaded, 300));
+			var master = Build();
+			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
+			Engine.Frames(10);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugTalkEventProgressPanel, 300));
+			Engine.Frames(10);
+
+			var names = new System.Collections.Generic.SortedDictionary<int, string>();
+			var events = System.Enum.GetValues(typeof(DataTableTalkEvent.ID)).Length - 1;
+			for (int i = 0; i < events; i++)
+			{
+				foreach (var item in master.CurrentPanel.GetComponentsInChildren<UXHDebugTalkEventListItem>())
+					names[item.Index] = item.NameText.text;
+				TalkEventScene.Press("<Gamepad>/dpad/down");
+			}
+			Assert.Equal(events, names.Count);
+			Assert.Equal("9: Main04A (Mission 04 Start)", names[8]);
+			Assert.Equal("5: Opening (オープニング)", names[4]);
+			Assert.Equal("86: Skill11A (Skill 11 Start)", names[85]);
+			// every event of the game by its title; the test events (no title of their own) by their ID
+			Assert.All(names.Values.Take(121), name => Assert.Matches(@"^\d+: \w+ \(.+\)$", name));
+			Assert.Equal("122: UnitTest ()", names[121]);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
