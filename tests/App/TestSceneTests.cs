@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using App.Core;
 using StandIn;
 using UniRx;
 using Unity.Collections;
 using UnityEngine;
 using Xunit;
+using Line = App.DataTableVoicedStatement.ID;
 
 namespace Rensaren.Tests.App
 {
@@ -354,6 +356,26 @@ namespace Rensaren.Tests.App
 			Assert.True(hud.LockOnMarkerPane.gameObject.activeSelf);
 			TalkEventScene.Press("<Gamepad>/leftShoulder", 2);
 			Assert.True(TalkEventScene.Until(() => !hud.LockOnMarkerPane.gameObject.activeSelf, 120));
+
+			// Left says a random speaker's statement (left again while it shows takes it back): each speaker's shows in turn.
+			var pane = hud.StatementDisplayPane;
+			var text = pane.GetComponentInChildren<UXFormattedText>(true).Text;
+			var lines = new[] { Line.TUMUGI_BATTLE17_0001, Line.IYO_BATTLE17_0001, Line.HAGANE_BATTLE17_0001, Line.KOMIMI_BATTLE17_0001, Line.B13_STA_0010_NOBU, Line.B23_STA_0020_SIN, Line.B33_STA_0010_KEN }
+				.Select(global::App.DataTableExtensions.GetLocalizedText).ToArray();
+			var said = new System.Collections.Generic.HashSet<string>();
+			for (int i = 0; i < 200 && !said.SetEquals(lines); i++)
+			{
+				TalkEventScene.Press("<Gamepad>/dpad/left", 2);
+				said.Add(text.text);
+			}
+			Assert.Equal(lines.OrderBy(l => l), said.OrderBy(l => l));
+			Assert.Contains("タケダのセリフ", said);
+			// L1 held with 2, then 1, turns the buddy's face joyful, then neutral again.
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/leftShoulder", 1);
+			TalkEventScene.Press("<Keyboard>/2", 2);
+			TalkEventScene.Press("<Keyboard>/1", 2);
+			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/leftShoulder", 0);
+			Assert.Equal(0, Engine.ErrorCount);
 
 			// Tab ends the game: the result shows in place of the HUD and the pad drives nothing more.
 			TalkEventScene.Press("<Keyboard>/tab", 2);
