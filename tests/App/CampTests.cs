@@ -213,9 +213,7 @@ namespace Rensaren.Tests.App
 			{
 				while (Scene() == "ChapterTalkEvent")
 				{
-					var chapter = TalkEventScene.Build();
-					Engine.Frames(60);
-					TalkEventScene.Press("<Gamepad>/buttonNorth");
+					var chapter = MissionScene.PlayTalkEvent();
 					Assert.True(TalkEventScene.Until(() => chapter == null, 1800), "talk event not over");
 					Assert.True(TalkEventScene.Until(() => Scene() == "ChapterTalkEvent" || Scene() == next, 1800), Scene());
 				}
@@ -234,9 +232,7 @@ namespace Rensaren.Tests.App
 			MissionScene.Build(null);
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + MissionScene.State());
 			Engine.Frames(60);
-			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
-			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
-			for (int i = 0; i < 40 && Scene() != "ChapterTalkEvent"; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			MissionScene.Clear("ChapterTalkEvent");
 			Talks("ChapterHome");
 			var talks = SaveDataOrganizer.Instance.saveData.talkEventProgress;
 			Assert.True(talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01B));
@@ -291,14 +287,6 @@ namespace Rensaren.Tests.App
 						SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(id, flag, true);
 			}
 			string Scene() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-			// the mission script's win; OK pages through the result until the sequence goes on
-			void Clear(string next)
-			{
-				GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
-				Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
-				for (int i = 0; i < 40 && Scene() != next; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
-				Assert.Equal(next, Scene());
-			}
 			void Dialogs(params DataTableText.ID[] texts)
 			{
 				var ui = PersistentUIControllerGF.Instance.PersistentUIController;
@@ -312,7 +300,7 @@ namespace Rensaren.Tests.App
 
 			MissionScene.StartMission(() => ClearMainMissions(MissionProgress.MissionFlag.NormalCleared), DataTableMission.ID.MISSION_0027);
 			var progress = SaveDataOrganizer.Instance.saveData.missionProgress;
-			Clear("ChapterTalkEvent");
+			MissionScene.Clear("ChapterTalkEvent");
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0027, MissionProgress.MissionFlag.NormalCleared));
 			Assert.True(progress.CalcIsCampaignClearedOnDifficulty(MissionProgress.Difficulty.Normal, false));
 			// the post-mission talk event, the staff roll, the ending's talk event, then the camp
@@ -355,7 +343,7 @@ namespace Rensaren.Tests.App
 			MissionScene.Build(null);
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + MissionScene.State());
 			Engine.Frames(60);
-			Clear("ChapterHome");
+			MissionScene.Clear("ChapterHome");
 			Assert.True(progress.IsEnabledMissionFlag(DataTableMission.ID.MISSION_0027, MissionProgress.MissionFlag.HardCleared));
 			Assert.True(progress.CalcIsCampaignClearedOnDifficulty(MissionProgress.Difficulty.Hard, false));
 			home = EnterCamp();

@@ -66,11 +66,21 @@ namespace Rensaren.Tests.App
 		}
 
 		// The sequence's talk event scene, built as the engine would, played through on autoplay (pad).
-		internal static void PlayTalkEvent()
+		internal static ChapterTalkEvent PlayTalkEvent()
 		{
-			TalkEventScene.Build();
+			var chapter = TalkEventScene.Build();
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/buttonNorth");
+			return chapter;
+		}
+
+		// The mission script's win; OK pages through the result until the sequence goes on to the next scene.
+		internal static void Clear(string next)
+		{
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
+			Assert.True(TalkEventScene.Until(() => State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + State());
+			for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != next; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Assert.Equal(next, SceneManager.GetActiveScene().name);
 		}
 
 		// A layout object that places an actor at the mission's start, inactive: the caller adds its layout parameters, then activates it.
