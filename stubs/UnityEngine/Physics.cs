@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine physics (Physics, RaycastHit, LayerMask, colliders, Rigidbody, Collision, the batched cast commands) and Gizmos:
-// queries never hit and nothing collides; at the physics step (after FixedUpdate) each non-kinematic body falls with gravity, slows with
-// its drag and moves by its velocity (constraints hold). Trigger and collision messages are delivered when a caller raises them
-// (StandIn.Engine.RaiseTrigger / RaiseCollision).
+// the queries (raycasts, sphere and capsule casts, their batch commands, overlaps) answer from the enabled box, sphere and capsule
+// colliders of active objects in the loaded scenes, as plain geometry; no contacts are computed and nothing collides. At the physics
+// step (after FixedUpdate) each non-kinematic body falls with gravity, slows with its drag and moves by its velocity (constraints hold).
+// Trigger and collision messages are delivered when a caller raises them (StandIn.Engine.RaiseTrigger / RaiseCollision).
 using System;
+using System.Collections.Generic;
 using Unity.Collections;
 using Unity.Jobs;
 
@@ -25,14 +27,19 @@ namespace UnityEngine
         }
     }
 
+    // Unmanaged, as the engine's (the batch commands write it into native memory): the collider is held by its instance id.
     public struct RaycastHit
     {
-        public Vector3 point => default;
-        public Vector3 normal => default;
-        public float distance => 0f;
-        public Collider collider => null;
-        public Transform transform => null;
-        public Rigidbody rigidbody => null;
+        internal Vector3 m_Point, m_Normal;
+        internal float m_Distance;
+        internal int m_Collider;
+        public Vector3 point { get => m_Point; internal set => m_Point = value; }
+        public Vector3 normal { get => m_Normal; internal set => m_Normal = value; }
+        public float distance { get => m_Distance; internal set => m_Distance = value; }
+        public Collider collider { get => Physics.ColliderById(m_Collider); internal set => m_Collider = Physics.IdOf(value); }
+        // The collider's body (on its object or the nearest parent); the transform is the body's when there is one, as in the engine.
+        public Rigidbody rigidbody => collider != null ? collider.Body : null;
+        public Transform transform { get { var b = rigidbody; return b != null ? b.transform : collider != null ? collider.transform : null; } }
     }
 
     public class Collider : Component
@@ -41,6 +48,7 @@ namespace UnityEngine
         [SerializeField] bool m_IsTrigger;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+        internal Rigidbody Body { get { for (var t = transform; t != null; t = t.parent) { var b = t.GetComponent<Rigidbody>(); if (b != null) return b; } return null; } }
         // The world-space box around the shape (the shape's local box, turned and scaled with the transform).
         internal virtual void LocalBox(out Vector3 center, out Vector3 extents) { center = Vector3.zero; extents = Vector3.zero; }
         // The nearest point of the shape to the position (the position itself when inside).
@@ -181,7 +189,8 @@ namespace UnityEngine
         public ContactPoint[] contacts => m_Contacts;
     }
 
-    // Batched casts (run when their handle is completed): no hit, so each result is an empty RaycastHit.
+    // Batched casts, run when their handle is completed: result i is command i's nearest hit (as a single cast: not a collider
+    // the shape starts in), or an empty RaycastHit (null collider) where it hits nothing.
     public struct SpherecastCommand
     {
         public Vector3 origin { get; set; }
@@ -192,7 +201,7 @@ namespace UnityEngine
         public SpherecastCommand(Vector3 origin, float radius, Vector3 direction, float distance = float.MaxValue, int layerMask = -5)
         { this.origin = origin; this.radius = radius; this.direction = direction; this.distance = distance; this.layerMask = layerMask; }
         public static JobHandle ScheduleBatch(NativeArray<SpherecastCommand> commands, NativeArray<RaycastHit> results, int minCommandsPerJob, JobHandle dependsOn = default)
-            => Physics.NoHits(results, dependsOn);
+            => Physics.Batch(results, commands.Length, i => { var c = commands[i]; return Physics.Nearest(c.origin, c.origin, c.radius, c.direction, c.distance, c.layerMask); }, dependsOn);
     }
     public struct CapsulecastCommand
     {
@@ -204,28 +213,205 @@ namespace UnityEngine
         public CapsulecastCommand(Vector3 p1, Vector3 p2, float radius, Vector3 direction, float distance = float.MaxValue, int layerMask = -5)
         { point1 = p1; point2 = p2; this.radius = radius; this.direction = direction; this.distance = distance; this.layerMask = layerMask; }
         public static JobHandle ScheduleBatch(NativeArray<CapsulecastCommand> commands, NativeArray<RaycastHit> results, int minCommandsPerJob, JobHandle dependsOn = default)
-            => Physics.NoHits(results, dependsOn);
+            => Physics.Batch(results, commands.Length, i => { var c = commands[i]; return Physics.Nearest(c.point1, c.point2, c.radius, c.direction, c.distance, c.layerMask); }, dependsOn);
     }
 
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        const int DefaultRaycastLayers = ~(1 << 2);
 
         // One physics step of dt seconds for every non-kinematic body of an active object.
         internal static void Step(float dt)
         {
             foreach (var o in Object.FindObjectsOfType<Rigidbody>()) o.Step(dt);
         }
-        internal static JobHandle NoHits(NativeArray<RaycastHit> results, JobHandle dependsOn)
-            => IJobParallelForExtensions.Schedule(new NoHitJob { results = results }, results.Length, 1, dependsOn);
-        struct NoHitJob : IJobParallelFor { public NativeArray<RaycastHit> results; public void Execute(int i) => results[i] = default; }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask, QueryTriggerInteraction queryTriggerInteraction) => 0;
-        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius) => new Collider[0];
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) => 0;
-        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) => 0;
-        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) => 0;
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = Nearest(origin, origin, 0f, direction, maxDistance, layerMask);
+            return hitInfo.m_Collider != 0;
+        }
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+            => Fill(results, Casts(origin, origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, true));
+        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+            => Fill(results, Casts(origin, origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, true));
+        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+            => Fill(results, Casts(point1, point2, radius, direction, maxDistance, layerMask, queryTriggerInteraction, true));
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+        {
+            var found = Overlaps(position, position, radius, layerMask, queryTriggerInteraction);
+            int n = Math.Min(found.Count, results.Length);
+            found.CopyTo(0, results, 0, n);
+            return n;
+        }
+        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius)
+            => Overlaps(point0, point1, radius, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal).ToArray();
+
+        // ---- the queries, as plain geometry ----
+        // The colliders a query sees: enabled, of an active object in a loaded scene, on a layer of the mask, and not a trigger when
+        // the query ignores them (UseGlobal hits triggers, the engine's default).
+        static List<Shape> Shapes(int layerMask, QueryTriggerInteraction q)
+        {
+            var list = new List<Shape>();
+            foreach (var c in Object.FindObjectsOfType<Collider>())
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore)
+                    && (c is BoxCollider || c is SphereCollider || c is CapsuleCollider))
+                    list.Add(new Shape(c));
+            return list;
+        }
+        static List<Collider> Overlaps(Vector3 p, Vector3 q, float radius, int layerMask, QueryTriggerInteraction qti)
+        {
+            var found = new List<Collider>();
+            foreach (var s in Shapes(layerMask, qti))
+                if (s.Gap(p, q, out _, out _) - s.r <= radius) found.Add(s.c);
+            return found;
+        }
+        // Every collider the shape (the segment p-q grown by radius; a ray when radius is 0) meets along its path, nearest first.
+        // A cast that starts overlapping a collider reports it (atStart) at distance 0, point zero and normal against the path, as
+        // the engine's all-hits casts do; a ray never hits a collider it starts in.
+        static List<RaycastHit> Casts(Vector3 p, Vector3 q, float radius, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction qti, bool atStart)
+        {
+            var hits = new List<RaycastHit>();
+            if (direction.sqrMagnitude == 0f || maxDistance < 0f) return hits;
+            var dir = direction.normalized;
+            foreach (var s in Shapes(layerMask, qti))
+                if (s.Sweep(p, q, radius, dir, maxDistance, out var hit, out bool inside) && (!inside || atStart && radius > 0f)) { hit.collider = s.c; hits.Add(hit); }
+            hits.Sort((x, y) => x.m_Distance.CompareTo(y.m_Distance));
+            return hits;
+        }
+        // A single cast's answer: the nearest collider met on the path (not one the shape starts in), or an empty hit.
+        internal static RaycastHit Nearest(Vector3 p, Vector3 q, float radius, Vector3 direction, float maxDistance, int layerMask)
+        {
+            var hits = Casts(p, q, radius, direction, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal, false);
+            return hits.Count > 0 ? hits[0] : default;
+        }
+        static int Fill(RaycastHit[] results, List<RaycastHit> hits)
+        {
+            int n = Math.Min(hits.Count, results.Length);
+            hits.CopyTo(0, results, 0, n);
+            return n;
+        }
+        internal static JobHandle Batch(NativeArray<RaycastHit> results, int count, Func<int, RaycastHit> cast, JobHandle dependsOn)
+            => JobHandle.Schedule(() => { for (int i = 0; i < results.Length; i++) results[i] = i < count ? cast(i) : default; }, dependsOn);
+
+        // A hit names its collider by instance id; the colliders hits have named are kept to be found again.
+        static readonly Dictionary<int, Collider> s_hitColliders = new Dictionary<int, Collider>();
+        static int s_pruneAt = 1024;
+        internal static int IdOf(Collider c)
+        {
+            if (Object.IsNull(c)) return 0;
+            if (s_hitColliders.Count >= s_pruneAt)
+            {
+                foreach (var id in new List<int>(s_hitColliders.Keys)) if (Object.IsNull(s_hitColliders[id])) s_hitColliders.Remove(id);
+                s_pruneAt = Math.Max(1024, s_hitColliders.Count * 2);
+            }
+            s_hitColliders[c.m_id] = c;
+            return c.m_id;
+        }
+        internal static Collider ColliderById(int id) => id != 0 && s_hitColliders.TryGetValue(id, out var c) ? c : null;
+
+        // A collider's shape in world space: a box (center a, rotation, half extents), or a capsule (the segment a-b grown by r;
+        // a sphere when a == b), placed, turned and scaled by its transform (the radius scaled by the largest scale across the axis).
+        readonly struct Shape
+        {
+            public readonly Collider c;
+            readonly bool box;
+            readonly Vector3 a, b, ext;
+            readonly Quaternion rot;
+            public readonly float r;
+            public Shape(Collider c)
+            {
+                this.c = c;
+                c.LocalBox(out var center, out var e);
+                var t = c.transform; var ls = t.lossyScale;
+                var s = new Vector3(Mathf.Abs(ls.x), Mathf.Abs(ls.y), Mathf.Abs(ls.z));
+                a = b = t.TransformPoint(center); rot = t.rotation; ext = Vector3.zero; r = 0f;
+                box = c is BoxCollider;
+                if (box) ext = Vector3.Scale(e, s);
+                else if (c is SphereCollider) r = e.x * Mathf.Max(s.x, Mathf.Max(s.y, s.z));
+                else
+                {
+                    int d = ((CapsuleCollider)c).direction;
+                    r = ((CapsuleCollider)c).radius * Mathf.Max(s[(d + 1) % 3], s[(d + 2) % 3]);
+                    var axis = Vector3.zero; axis[d] = 1f;
+                    var half = (rot * axis) * Mathf.Max(Mathf.Max(e[d] * s[d], r) - r, 0f);
+                    b = a + half; a -= half;
+                }
+            }
+            // The nearest point of the box, or of the segment, to p.
+            Vector3 Closest(Vector3 p)
+            {
+                if (box)
+                {
+                    var l = Quaternion.Inverse(rot) * (p - a);
+                    return a + rot * new Vector3(Mathf.Clamp(l.x, -ext.x, ext.x), Mathf.Clamp(l.y, -ext.y, ext.y), Mathf.Clamp(l.z, -ext.z, ext.z));
+                }
+                var ab = b - a; var len2 = ab.sqrMagnitude;
+                return len2 == 0f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / len2);
+            }
+            // The distance from the segment p-q to the box or segment, with the two nearest points (a golden-section search along
+            // p-q: the distance is convex along it).
+            public float Gap(Vector3 p, Vector3 q, out Vector3 onPath, out Vector3 onShape)
+            {
+                float lo = 0f, hi = 1f;
+                if (p != q)
+                    for (int i = 0; i < 32; i++)
+                    {
+                        float m1 = hi - (hi - lo) * 0.618034f, m2 = lo + (hi - lo) * 0.618034f;
+                        var p1 = Vector3.Lerp(p, q, m1); var p2 = Vector3.Lerp(p, q, m2);
+                        if ((p1 - Closest(p1)).sqrMagnitude <= (p2 - Closest(p2)).sqrMagnitude) hi = m2; else lo = m1;
+                    }
+                onPath = Vector3.Lerp(p, q, (lo + hi) * 0.5f);
+                onShape = Closest(onPath);
+                return (onPath - onShape).magnitude;
+            }
+            // The first touch of the segment p-q grown by radius, moved along dir up to max, with this shape. The clearance along
+            // the path is convex, so Newton's steps toward its root start short of the touch and stay short of it. inside: the
+            // shape starts overlapping it (hit then at distance 0, point zero, normal against the path).
+            public bool Sweep(Vector3 p, Vector3 q, float radius, Vector3 dir, float max, out RaycastHit hit, out bool inside)
+            {
+                hit = default;
+                inside = false;
+                if (radius == 0f && box) return Ray(p, dir, max, ref hit, out inside);
+                float t = 0f;
+                var n = Vector3.zero;
+                for (int i = 0; i < 64; i++)
+                {
+                    float gap = Gap(p + dir * t, q + dir * t, out var onPath, out var onShape);
+                    float clearance = gap - r - radius;
+                    if (i == 0 && clearance <= 0f) { inside = true; hit.m_Normal = -dir; return true; }
+                    if (gap > 0f) n = (onPath - onShape) / gap;
+                    if (clearance <= 1e-4f) { hit.m_Distance = t; hit.m_Normal = n; hit.m_Point = onShape + n * r; return true; }
+                    float approach = -Vector3.Dot(dir, n);
+                    if (approach <= 1e-6f) return false;
+                    t += clearance / approach;
+                    if (t > max) return false;
+                }
+                return false;
+            }
+            // A ray against the box: its slabs, in the box's own axes.
+            bool Ray(Vector3 o, Vector3 dir, float max, ref RaycastHit hit, out bool inside)
+            {
+                var inv = Quaternion.Inverse(rot);
+                Vector3 lo = inv * (o - a), ld = inv * dir;
+                inside = Mathf.Abs(lo.x) <= ext.x && Mathf.Abs(lo.y) <= ext.y && Mathf.Abs(lo.z) <= ext.z;
+                if (inside) { hit.m_Normal = -dir; return true; }
+                float near = float.NegativeInfinity, far = float.PositiveInfinity; int axis = -1;
+                for (int k = 0; k < 3; k++)
+                {
+                    if (ld[k] == 0f) { if (Mathf.Abs(lo[k]) > ext[k]) return false; continue; }
+                    float t1 = (-ext[k] - lo[k]) / ld[k], t2 = (ext[k] - lo[k]) / ld[k];
+                    if (t1 > t2) { var x = t1; t1 = t2; t2 = x; }
+                    if (t1 > near) { near = t1; axis = k; }
+                    far = Mathf.Min(far, t2);
+                }
+                if (axis < 0 || near > far || near < 0f || near > max) return false;
+                var n = Vector3.zero; n[axis] = ld[axis] > 0f ? -1f : 1f;
+                hit.m_Distance = near; hit.m_Point = o + dir * near; hit.m_Normal = rot * n;
+                return true;
+            }
+        }
     }
 
     public static class Gizmos
