@@ -254,7 +254,7 @@ namespace UnityEngine
         static List<Shape> Shapes(int layerMask, QueryTriggerInteraction q)
         {
             var list = new List<Shape>();
-            foreach (var c in Object.FindObjectsOfType<Collider>())
+            foreach (var c in s_batchColliders ?? Object.FindObjectsOfType<Collider>())
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore)
                     && (c is BoxCollider || c is SphereCollider || c is CapsuleCollider))
                     list.Add(new Shape(c));
@@ -292,8 +292,15 @@ namespace UnityEngine
             hits.CopyTo(0, results, 0, n);
             return n;
         }
+        // A batch's casts share the colliders found once as it runs.
+        static Collider[] s_batchColliders;
         internal static JobHandle Batch(NativeArray<RaycastHit> results, int count, Func<int, RaycastHit> cast, JobHandle dependsOn)
-            => JobHandle.Schedule(() => { for (int i = 0; i < results.Length; i++) results[i] = i < count ? cast(i) : default; }, dependsOn);
+            => JobHandle.Schedule(() =>
+            {
+                s_batchColliders = Object.FindObjectsOfType<Collider>();
+                try { for (int i = 0; i < results.Length; i++) results[i] = i < count ? cast(i) : default; }
+                finally { s_batchColliders = null; }
+            }, dependsOn);
 
         // A hit names its collider by instance id; the colliders hits have named are kept to be found again.
         static readonly Dictionary<int, Collider> s_hitColliders = new Dictionary<int, Collider>();
