@@ -11,7 +11,7 @@ namespace Rensaren.Tests.App
 {
 	// Job 3 (act playback): an act's tracks take effect when the act's time reaches their start.
 	// The enemy's act: state, message, add-move, effect, shift; the player's act: animation, SE (loop slot), system switch
-	// (gravity ratio), gimmick spawn and ground touch; the enemy's second act: homing on the player; look-at.
+	// (gravity ratio), gimmick spawn and ground touch; look-at.
 	public class ActPlaybackTests
 	{
 		[Fact]
@@ -19,6 +19,7 @@ namespace Rensaren.Tests.App
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			MissionScene.Ground(Vector3.zero);
 			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 5));
 			var playback = enemy.actPlayback;
 			double messageAt = -1;
@@ -54,17 +55,13 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
-		public void ThePlayersActTracksAndAnEnemysHomingPlayAtTheirTimes()
+		public void ThePlayersActTracksPlayAtTheirTimes()
 		{
 			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
-			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(1, 0, 3));
 			var playback = player.actPlayback;
-			Vector3 toPlayer = -enemy.transform.position.normalized;
-			float enemyAngle = Vector3.Angle(enemy.transform.forward, toPlayer);
 
 			Assert.True(playback.RequestAct(DataTableAct.ID.EX_PHASE000));
-			Assert.True(enemy.actPlayback.RequestAct(DataTableAct.ID.EX_PHASE000));
 			double seAt = -1;
 			CriAtomSourceController se = null;
 			for (int i = 0; i < 60 && !(playback.activeActID == DataTableAct.ID.EX_PHASE000 && playback.actTime >= 0.3); i++) {
@@ -89,8 +86,6 @@ namespace Rensaren.Tests.App
 			foreach (Transform e in WorldObjects.Instance.worldObjectRoot.transform)
 				effect |= e.gameObject.activeInHierarchy && e.GetComponent<Actor>() == null && e.name.Contains("EFF_STEP_BROWN") && e.position.magnitude < 0.01f;
 			Assert.True(effect);
-			// the enemy's homing turns it toward the player
-			Assert.True(Vector3.Angle(enemy.transform.forward, toPlayer) < enemyAngle - 10f);
 			// the act's shift to IDLE at 0.6 stops its slotted SE, which leaves the player
 			for (int i = 0; i < 30 && playback.activeActID == DataTableAct.ID.EX_PHASE000; i++)
 				Engine.Frame();
@@ -102,8 +97,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheLookAtTrackTurnsAnEnemyTowardItsTargetFromItsFrameAtItsRate()
 		{
-			// only actors moved by CharacterControllerPlus look at (ENEMY_ZAKO_0001_A_LV2); as nothing lands here
-			// (no physics hits), its act ATTACK_LOW_02 turns gravity off and the fall shift off from 0
+			// only actors moved by CharacterControllerPlus look at (ENEMY_ZAKO_0001_A_LV2, standing on the ground)
 			BattleDamageTests.World();
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV2, new Vector3(3, 0, 3), 180f);

@@ -36,7 +36,7 @@ namespace Rensaren.Tests.App
 			return null;
 		}
 
-		// App booted, a slot loaded (as the title does) and the in-game camera made; with time effects on where the test
+		// App booted, a slot loaded (as the title does), the stage's ground and the in-game camera made; with time effects on where the test
 		// needs them (the mission's start sequence turns them on).
 		internal static Actor World(bool timeEffects = false)
 		{
@@ -45,6 +45,7 @@ namespace Rensaren.Tests.App
 			SaveDataOrganizer.Instance.LoadSlotData(0);
 			if (timeEffects)
 				TimeKeeper.Instance.pauseEnable = true;
+			MissionScene.Ground(Vector3.zero);
 			return Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 		}
 

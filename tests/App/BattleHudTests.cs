@@ -14,7 +14,7 @@ namespace Rensaren.Tests.App
 	// the mission's values.
 	public class BattleHudTests
 	{
-		// App booted, a slot loaded, the camera and the player made (CraeteUI waits for the player), then the canvas.
+		// App booted, a slot loaded, the stage's ground, the camera and the player made (CraeteUI waits for the player), then the canvas.
 		internal static UXBRootUIController BuildCanvas(bool campOpen = false, bool stageVolume = true)
 		{
 			AppWorld.Boot();
@@ -27,6 +27,7 @@ namespace Rensaren.Tests.App
 			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
 			volume.sharedProfile = Addressables.LoadAssetAsync<UnityEngine.Rendering.VolumeProfile>("Stage/VOLUMEPROFILE_STAGE").Result;
 			GameManager.Instance.volume = stageVolume ? volume : null;
+			MissionScene.Ground(Vector3.zero);
 			BattleDamageTests.Create(DataTableActor.ID.CAMERA, new Vector3(0, 2, -5));
 			BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			bool done = false;

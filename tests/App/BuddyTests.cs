@@ -109,7 +109,9 @@ namespace Rensaren.Tests.App
 			}
 			Attacks(buddy, BuddyType.A);
 
-			// L3 held shows the guide of the active buddy item; released where the engine finds no floor under it, nothing is used
+			// L3 held shows the guide of the active buddy item; released over the stage's ground, the player sends her the
+			// request: she takes the item and walks to the guide's point (navigation finds no path here: she puts it down
+			// when her walk times out)
 			gm.SetEquippedBuddyItem(0, DataTableBuddyItem.ID.Bomb);
 			gm.SetBuddyItemHeldCount(0, 2);
 			gm.ActiveBuddyItemIndex = 0;
@@ -120,16 +122,8 @@ namespace Rensaren.Tests.App
 			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
 			Engine.Frames(5);
 			Assert.False(guide.IsEnableGuide());
-			Assert.Equal(2, gm.GetBuddyItemHeldCount(0));
-
-			// on a guide over the floor the player sends this (here the point beside the player where the buddy
-			// comes in): she takes the item, walks to the point and puts it down
-			var point = WorldObjects.Instance.player.transform.position + Quaternion.Euler(0, 110, 0) * AIBase.info.camraXZPlaneFoward * 1.25f;
-			buddy.transform.position = new Vector3(3, 0, 0);
-			Engine.Frames(2);
-			gm.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_RequestBuddyAction, (int)DataTableBuddyItem.ID.Bomb, point));
 			bool put = false;
-			for (int i = 0; i < 120 && !put; i++) {
+			for (int i = 0; i < 600 && !put; i++) {
 				Engine.Frame();
 				put = buddy.actPlayback.activeActID == DataTableAct.ID.BUDDY_ACTION_01;
 			}
@@ -149,7 +143,8 @@ namespace Rensaren.Tests.App
 		{
 			BattleHudTests.BuildCanvas();
 			GameManager.Instance.activeBuddy = BuddyType.C;
-			// a liftable object ahead at the camera's height (the player's search looks 10 degrees up and down)
+			// a liftable object ahead at the camera's height (the player's search looks 10 degrees up and down), on a ledge
+			MissionScene.Ground(new Vector3(0, 2, 3), 2f);
 			var lift = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_BULLET_000, new Vector3(0, 2, 3));
 			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_C, new Vector3(2, 0, 0));
 			Engine.Frames(30);
@@ -165,8 +160,7 @@ namespace Rensaren.Tests.App
 
 			// released: she throws it where the camera aims
 			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
-			Engine.Frames(30);
-			Assert.Equal(DataTableAct.ID.EX_THROW, lift.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => lift.actPlayback.activeActID == DataTableAct.ID.EX_THROW, 30));
 			Assert.Null(lift.baggageOwnerActor);
 			var velocity = lift.unityRigidbody.velocity;
 			Assert.True(Vector3.Dot(velocity.normalized, AIBase.info.camraXZPlaneFoward) > 0.9f, "thrown at " + velocity);

@@ -52,6 +52,7 @@ namespace Rensaren.Tests.App
 
 			// the stage's base scene becomes the active one; the layout's player start is placed in it
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "STG_0010_BASE", 600));
+			Ground(Vector3.zero);
 			Place("PlayerStart", DataTableActor.ID.PLAYER00, new Vector3(1f, 0f, 2f)).gameObject.SetActive(true);
 			// the stage's header (its post-process volume) and start camera
 			var header = TalkEventScene.Object("StageHeader", null);
@@ -63,6 +64,18 @@ namespace Rensaren.Tests.App
 			startCamera.AddComponent<StageStartCamera2>();
 			startCamera.SetActive(true);
 			layout?.Invoke();
+		}
+
+		// The stage's ground (a scene object of the stage): a box on the default layer, which App's ground and slide casts
+		// take, its top at the given point, with its StepMaterial.
+		internal static BoxCollider Ground(Vector3 top, float size = 200f)
+		{
+			var go = TalkEventScene.Object("Ground", null);
+			go.transform.position = top + Vector3.down * 0.5f;
+			go.AddComponent<BoxCollider>().size = new Vector3(size, 1f, size);
+			TalkEventScene.Set(go.AddComponent<StepMaterial>(), "m_colliderStepMaterial", DataTableStageGroundType.ID.Soil);
+			go.SetActive(true);
+			return go.GetComponent<BoxCollider>();
 		}
 
 		// The sequence's talk event scene, built as the engine would, played through on autoplay (pad).

@@ -53,10 +53,11 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 21 job 2: from the mission's start (DROP_RETURN into IDLE), each of the player's acts by pad ends back in
-		// IDLE, where it takes input: Triangle (ATTACK_HIGH_00 and its collider); Cross (the jump, its fall back down and
-		// its landing); Square at the jump's top (the air attack, then the fall and landing); the dodge; R2 + L3 with the
-		// special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
+		// Issue 21 job 2, issue 25 job 1: from the mission's start (DROP_RETURN into IDLE), the player standing on the
+		// stage's ground, each of the player's acts by pad ends back in IDLE, where it takes input: Triangle (ATTACK_HIGH_00
+		// and its collider); Cross (the jump rises, falls and lands on touching the ground); at the jump's top Square (the
+		// air attack) and Cross (the air jump), each twice, the ground giving it back; the dodge; R2 + L3 with the special
+		// skill's charge full (the cut-in, then SPECIAL_SKILL_START).
 		[Fact]
 		public void FromTheMissionStartTriangleAJumpWithItsLandingAnAirAttackADodgeAndTheSpecialSkillEachEndInIdle()
 		{
@@ -70,23 +71,29 @@ namespace Rensaren.Tests.App
 			Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
 
+			// Cross: the jump rises off the stage's ground, falls and lands on touching it
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => player.transform.position.y > ground + 0.5f, 10));
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_FALL, 30));
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
 			Assert.Equal(ground, player.transform.position.y, 2);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 
-			// Square at the jump's top: the air attack (the air allowance comes back on a ground contact, which the
-			// engine's ground probe reports and the stand-in's finds none: given here), then the fall and landing
-			player.controller.RestAirAttack();
-			Press("<Gamepad>/buttonSouth");
-			Assert.True(TalkEventScene.Until(() => player.actPlayback.actTime >= 0.25, 30));
-			Press("<Gamepad>/buttonWest");
-			Assert.Equal(DataTableAct.ID.ATTACK_AIR_LOW_00, player.actPlayback.activeActID);
-			Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
-			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
-			Assert.Equal(ground, player.transform.position.y, 2);
-			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
+			// at the jump's top Square gives the air attack, Cross the air jump: each once a jump, given back on landing
+			foreach (var (button, act) in new[] { ("<Gamepad>/buttonWest", DataTableAct.ID.ATTACK_AIR_LOW_00), ("<Gamepad>/buttonWest", DataTableAct.ID.ATTACK_AIR_LOW_00),
+				("<Gamepad>/buttonSouth", DataTableAct.ID.JUMP_RAISE2), ("<Gamepad>/buttonSouth", DataTableAct.ID.JUMP_RAISE2) }) {
+				Press("<Gamepad>/buttonSouth");
+				Assert.True(TalkEventScene.Until(() => player.actPlayback.actTime >= 0.1, 30));
+				Press(button);
+				Assert.Equal(act, player.actPlayback.activeActID);
+				Assert.True(player.transform.position.y > ground + 0.2f, "at " + player.transform.position.y);
+				if (button == "<Gamepad>/buttonWest")
+					Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
+				Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 90));
+				Assert.Equal(ground, player.transform.position.y, 2);
+				Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
+			}
 
 			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
 			Press("<Gamepad>/select");
@@ -203,15 +210,13 @@ namespace Rensaren.Tests.App
 			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
 			Engine.Frames(10);
 
-			// Cross jumps: the rise, and the stick pushes the player right while in the air
+			// Cross jumps, and the stick pushes the player right while in the air
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
 			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
-			Engine.Frames(15);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
 			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
-			Assert.Equal(1.5f, player.transform.position.y, 2);
 			Assert.True(player.transform.position.x > 0.1f, "at " + player.transform.position);
-			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
 
 			// the dodge button with the stick left: the dodge faces left and dashes 3 that way

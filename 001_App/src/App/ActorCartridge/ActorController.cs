@@ -316,10 +316,6 @@ namespace App.ActorCartridge
 			
 			//ホーミング更新
 			m_homingManager.Update(deltaTime);
-
-			//サブアニメーション更新（死亡タイマー）とデッドと削除のチェック
-			secondaryAnimationUpdate();
-			deadAndRemove();
 			
 			//ステートのクリア
 			ClearState(State.All);
