@@ -6,9 +6,9 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 21 job 3 (a defeated enemy leaves): the layout's enemy, cut down by the player's Square attacks, plays its
-	// dead act, is removed from the world when its dead timer runs out, and the mission script's IF_NOT_EXIST_ENEMY
-	// then holds and wins the mission.
+	// Issue 21 job 3, issue 25 job 3 (a defeated enemy leaves): the layout's enemy, standing on the stage's ground (moved by
+	// CharacterControllerPlus), cut down by the player's Square attacks, plays its dead act, is removed from the world when
+	// its dead timer runs out, and the mission script's IF_NOT_EXIST_ENEMY then holds and wins the mission.
 	public class EnemyDefeatTests : AppServicesTestBase
 	{
 		[Theory]
@@ -26,6 +26,8 @@ namespace Rensaren.Tests.App
 			var player = world.player;
 			var enemy = MissionSystem.Instance.FindActor("Enemy");
 			Assert.Contains(enemy, world.enemyList);
+			Assert.True(enemy.controller.characterController.isGround);
+			Assert.Equal(0f, enemy.transform.position.y, 2);
 
 			// Square until the enemy's HP is gone, each attack's collider touching it
 			for (int i = 0; i < 40 && enemy.parameter.actorParameter.hp.t > 0f; i++) {

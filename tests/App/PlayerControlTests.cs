@@ -115,6 +115,35 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 25 job 2: off the edge of a raised ground the player falls (FALL) and lands (LANDING) on the ground below,
+		// then takes input again. The way off is the dodge toward the stick (its travel is the act's; a walk's is the
+		// animation's root motion, which the stand-in's animator, with no clips, does not give).
+		[Fact]
+		public void OffTheEdgeOfARaisedGroundThePlayerFallsAndLandsOnTheGroundBelow()
+		{
+			MissionScene.StartMission(() => {
+				// the stage's ground at the player's start is a raised one, 3 across; the ground below is 2 lower
+				var raised = Object.FindObjectOfType<StepMaterial>().GetComponent<BoxCollider>();
+				raised.transform.position = new Vector3(1f, -0.5f, 2f);
+				raised.size = new Vector3(3f, 1f, 3f);
+				MissionScene.Ground(new Vector3(0f, -2f, 0f));
+			});
+			var player = WorldObjects.Instance.player;
+			Assert.Equal(0f, player.transform.position.y, 2);
+
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
+			Press("<Gamepad>/select");
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Assert.Equal(DataTableAct.ID.DODGE_F, player.actPlayback.activeActID);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.FALL, 30), "" + player.transform.position);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.LANDING, 60));
+			Assert.Equal(-2f, player.transform.position.y, 2);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
+			Press("<Gamepad>/buttonSouth");
+			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		static void Press(string control)
 		{
 			InputSystem.SetControl(control, 1f);
