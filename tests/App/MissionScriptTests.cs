@@ -6,6 +6,7 @@ using StandIn;
 using UniRx;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
 using Xunit;
 using GF = Rensaren.GameFrame.GameFrame;
 
@@ -66,6 +67,29 @@ namespace Rensaren.Tests.App
 			Engine.Frames(3);
 			Assert.True(chief.gameObject.activeSelf);
 			Assert.Equal(1, ai.requestSummonWave);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Issue 25 job 5: a script waiting for the player in an area (IF_AREA_INNER on the layout's 'Area', a trigger box on
+		// the zones' layer 3 to the player's right) holds until the player comes in by pad (the dodge toward the stick), then wins.
+		[Fact]
+		public void AScriptWaitingForThePlayerInAnAreaGoesOnOnceThePlayerComesIn()
+		{
+			MissionScene.StartMission(() => {
+				MissionScene.Header("MissionScript/MISSIONSCRIPT_AREA");
+				var area = TalkEventScene.Object("Area", null);
+				area.layer = 28;
+				area.transform.position = new Vector3(5f, 0.5f, 2f);
+				area.AddComponent<BoxCollider>().isTrigger = true;
+				area.SetActive(true);
+			});
+			Engine.Frames(30);
+			Assert.Equal(MissionSystem.MISSION_STATE.MISSION, MissionScene.State());
+
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
+			TalkEventScene.Press("<Gamepad>/select");
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() != MissionSystem.MISSION_STATE.MISSION, 60), "at " + WorldObjects.Instance.player.transform.position);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
