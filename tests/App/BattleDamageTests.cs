@@ -36,8 +36,8 @@ namespace Rensaren.Tests.App
 			return null;
 		}
 
-		// App booted, a slot loaded (as the title does), the stage's ground and the in-game camera made; with time effects on where the test
-		// needs them (the mission's start sequence turns them on).
+		// App booted, a slot loaded (as the title does), the stage's ground and the in-game camera made; with time effects on
+		// where the test needs them (the mission's start sequence turns them on).
 		internal static Actor World(bool timeEffects = false)
 		{
 			AppWorld.Boot();

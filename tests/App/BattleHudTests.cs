@@ -14,7 +14,8 @@ namespace Rensaren.Tests.App
 	// the mission's values.
 	public class BattleHudTests
 	{
-		// App booted, a slot loaded, the stage's ground, the camera and the player made (CraeteUI waits for the player), then the canvas.
+		// App booted, a slot loaded, the stage's ground, the camera and the player made (CraeteUI waits for the player), then
+		// the canvas.
 		internal static UXBRootUIController BuildCanvas(bool campOpen = false, bool stageVolume = true)
 		{
 			AppWorld.Boot();

@@ -71,7 +71,8 @@ namespace Rensaren.Tests.App
 		}
 
 		// Issue 25 job 5: a script waiting for the player in an area (IF_AREA_INNER on the layout's 'Area', a trigger box on
-		// the zones' layer 3 to the player's right) holds until the player comes in by pad (the dodge toward the stick), then wins.
+		// the zones' layer, 4 to the player's right) holds until the player comes in by pad (the dodge toward the stick), then
+		// wins.
 		[Fact]
 		public void AScriptWaitingForThePlayerInAnAreaGoesOnOnceThePlayerComesIn()
 		{

@@ -68,14 +68,13 @@ namespace Rensaren.Tests.App
 
 		// The stage's ground (a scene object of the stage): a box on the default layer, which App's ground and slide casts
 		// take, its top at the given point, with its StepMaterial.
-		internal static BoxCollider Ground(Vector3 top, float size = 200f)
+		internal static void Ground(Vector3 top, float size = 200f)
 		{
 			var go = TalkEventScene.Object("Ground", null);
 			go.transform.position = top + Vector3.down * 0.5f;
 			go.AddComponent<BoxCollider>().size = new Vector3(size, 1f, size);
 			TalkEventScene.Set(go.AddComponent<StepMaterial>(), "m_colliderStepMaterial", DataTableStageGroundType.ID.Soil);
 			go.SetActive(true);
-			return go.GetComponent<BoxCollider>();
 		}
 
 		// The sequence's talk event scene, built as the engine would, played through on autoplay (pad).
