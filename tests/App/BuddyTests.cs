@@ -1,3 +1,4 @@
+using System.Linq;
 using App;
 using App.ActorCartridge;
 using App.AIBuddy;
@@ -11,7 +12,7 @@ using Xunit;
 namespace Rensaren.Tests.App
 {
 	// Job 6 (buddies): the active buddy made by ActorManager from its prefab, its brain thinking beside the player.
-	public class BuddyTests
+	public class BuddyTests : AppServicesTestBase
 	{
 		[Fact]
 		public void TheActiveBuddyFollowsThePlayer()
@@ -45,36 +46,63 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 26 jobs 1 and 2: in MISSION_0011 (Hagane has joined from MISSION_0006, Komimi from MISSION_0011) the HUD's three
+		// slots are open; R1 steps A -> B -> C -> A, each coming in at the player's side, thinking and attacking on Circle;
+		// L1 from A steps back past the start of the list to C.
 		[Fact]
-		public void RAndLShoulderChangeTheActiveBuddyWhoWarpsInAndThinks()
+		public void InAMissionBAndCHaveJoinedR1ChangesTheBuddyInTurnAndEachAttacksOnCircle()
 		{
-			BattleDamageTests.World();
-			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			MissionScene.StartMission(null, DataTableMission.ID.MISSION_0011);
 			var gm = GameManager.Instance;
-			gm.activeBuddy = BuddyType.A;
-			BattleDamageTests.Create(DataTableActor.ID.BUDDY_A, new Vector3(2, 0, 0));
-			Engine.Frames(30);
+			var player = WorldObjects.Instance.player;
+			Assert.Equal(BuddyType.A, gm.activeBuddy);
+			var slots = BattleUIManager.Instance.partyStatusPane.GetComponentsInChildren<UXBBuddyStatusPane>(true);
+			Assert.Equal(new[] { BuddyType.A, BuddyType.B, BuddyType.C }, slots.Where(s => s.IsActive).Select(s => s.BuddyType).OrderBy(t => t).ToArray());
+			Attacks(WorldObjects.Instance.buddyA, BuddyType.A);
 
-			// R1 steps forward to B, L1 from A back past the start of the list to C: each comes in at the player's side and thinks
-			foreach (var (control, type) in new[] { ("rightShoulder", BuddyType.B), ("leftShoulder", BuddyType.C) }) {
-				gm.activeBuddy = BuddyType.A;
+			foreach (var (control, type) in new[] { ("rightShoulder", BuddyType.B), ("rightShoulder", BuddyType.C), ("rightShoulder", BuddyType.A), ("leftShoulder", BuddyType.C) }) {
 				Press("<Gamepad>/" + control);
 				Assert.Equal(type, gm.activeBuddy);
-				Actor buddy = null;
-				for (int i = 0; i < 60 && buddy == null; i++) {
-					Engine.Frame();
-					buddy = type == BuddyType.B ? WorldObjects.Instance.buddyB : WorldObjects.Instance.buddyC;
-				}
-				Assert.NotNull(buddy);
+				var buddy = Buddy(type);
 				Assert.Equal(DataTableAct.ID.BUDDY_WARP_IN, buddy.actPlayback.activeActID);
 				Assert.True((buddy.transform.position - player.transform.position).magnitude < 2f, "came in at " + buddy.transform.position);
 				var ai = Assert.IsAssignableFrom<AIBuddyBase>(buddy.brain.brainClass);
-				Assert.Equal(type == BuddyType.B ? typeof(AIBuddyB) : typeof(AIBuddyC), ai.GetType());
+				Assert.Equal(type == BuddyType.A ? typeof(AIBuddyA) : type == BuddyType.B ? typeof(AIBuddyB) : typeof(AIBuddyC), ai.GetType());
 				Engine.Frames(90);
 				Assert.True(buddy.IsActive());
 				Assert.Equal(ThinkMode.Trace, ai.thinkModeActive);
+				Assert.Same(slots.Single(s => s.IsSelected), slots.Single(s => s.BuddyType == type));
+				if (control == "rightShoulder") Attacks(buddy, type);
 			}
 			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// The active buddy of the type, once she has come in.
+		static Actor Buddy(BuddyType type)
+		{
+			Actor buddy = null;
+			for (int i = 0; i < 60 && buddy == null; i++) {
+				Engine.Frame();
+				var world = WorldObjects.Instance;
+				buddy = type == BuddyType.A ? world.buddyA : type == BuddyType.B ? world.buddyB : world.buddyC;
+				if (buddy != null && !buddy.IsActive()) buddy = null;
+			}
+			Assert.NotNull(buddy);
+			return buddy;
+		}
+
+		// Circle released with the buddy gauge full: the gauge is spent and the buddy attacks, then goes back to thinking.
+		static void Attacks(Actor attacker, BuddyType type)
+		{
+			var gauge = GameManager.Instance.BuddyAttackRatioParameter(type);
+			gauge.Full();
+			Press("<Gamepad>/buttonEast");
+			Assert.True(gauge.t < gauge.max, "gauge spent");
+			var collider = BattleDamageTests.ColliderOf(attacker, 120);
+			Assert.NotNull(collider);
+			Assert.Equal(DataTableAct.ID.BUDDY_ATTACK_00, attacker.actPlayback.activeActID);
+			Engine.Frames(90);
+			Assert.NotEqual(ThinkMode.BuddyAttack, ((AIBuddyBase)attacker.brain.brainClass).thinkModeActive);
 		}
 
 		static void Press(string control, int frames = 1)
@@ -94,19 +122,6 @@ namespace Rensaren.Tests.App
 			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_A, new Vector3(2, 0, 0));
 			Engine.Frames(30);
 
-			// Circle released with the buddy gauge full: the gauge is spent and the buddy attacks
-			void Attacks(Actor attacker, BuddyType type)
-			{
-				var gauge = gm.BuddyAttackRatioParameter(type);
-				gauge.Full();
-				Press("<Gamepad>/buttonEast");
-				Assert.True(gauge.t < gauge.max, "gauge spent");
-				var collider = BattleDamageTests.ColliderOf(attacker, 120);
-				Assert.NotNull(collider);
-				Assert.Equal(DataTableAct.ID.BUDDY_ATTACK_00, attacker.actPlayback.activeActID);
-				Engine.Frames(90);
-				Assert.NotEqual(ThinkMode.BuddyAttack, ((AIBuddyBase)attacker.brain.brainClass).thinkModeActive);
-			}
 			Attacks(buddy, BuddyType.A);
 
 			// L3 held shows the guide of the active buddy item; released where the engine finds no floor under it, nothing is used
@@ -173,31 +188,39 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 26 job 2: in MISSION_0011, B called in by R1 aims her wire while L3 is held; on release her hand flies out its
+		// full wire (EX_PHASE006), finds nothing (a grab point needs the engine's hit), and is wound back (EX_PHASE001,
+		// EX_PHASE002) to her wrist; she ends the action in her idle and follows again.
 		[Fact]
 		public void HoldingL3BuddyBAimsHerWireAndReleasingShootsItOutAndBack()
 		{
-			BattleHudTests.BuildCanvas();
-			GameManager.Instance.activeBuddy = BuddyType.B;
-			var buddy = BattleDamageTests.Create(DataTableActor.ID.BUDDY_B, new Vector3(2, 0, 0));
-			Engine.Frames(30);
+			MissionScene.StartMission(null, DataTableMission.ID.MISSION_0011);
+			Press("<Gamepad>/rightShoulder");
+			var buddy = Buddy(BuddyType.B);
+			Engine.Frames(90);
 			InputSystem.SetControl("<Gamepad>/leftStickPress", 1f);
 			Engine.Frames(5);
 			Assert.True(GuideManager.Instance.buddyBAction.IsEnableGuide());
 
-			// released: her hand flies out its full wire; with nothing hit on the way (a grab point needs the engine's
-			// hit) she pulls it back and follows again
 			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
+			Actor hand = null;
 			float reach = 0f;
-			bool pulledBack = false;
-			for (int i = 0; i < 90; i++) {
+			var handActs = new System.Collections.Generic.List<DataTableAct.ID>();
+			var buddyActs = new System.Collections.Generic.List<DataTableAct.ID>();
+			for (int i = 0; i < 120; i++) {
 				Engine.Frame();
-				foreach (var hand in Object.FindObjectsOfType<Actor>())
-					if (hand.ownerActor == buddy) reach = Mathf.Max(reach, (hand.transform.position - buddy.transform.position).magnitude);
-				pulledBack |= buddy.actPlayback.activeActID == DataTableAct.ID.BUDDY_ACTION_00;
+				hand = hand ?? Object.FindObjectsOfType<Actor>().FirstOrDefault(a => a.ownerActor == buddy);
+				if (hand == null) continue;
+				if (hand.IsActive()) reach = Mathf.Max(reach, (hand.transform.position - buddy.transform.position).magnitude);
+				if (handActs.LastOrDefault() != hand.actPlayback.activeActID) handActs.Add(hand.actPlayback.activeActID);
+				if (buddyActs.LastOrDefault() != buddy.actPlayback.activeActID) buddyActs.Add(buddy.actPlayback.activeActID);
 			}
 			Assert.True(reach > 14f, "reached " + reach);
-			Assert.True(pulledBack);
+			Assert.Equal(new[] { DataTableAct.ID.EX_PHASE006, DataTableAct.ID.EX_PHASE001, DataTableAct.ID.EX_PHASE002 }, handActs.Where(a => a != DataTableAct.ID.IDLE).ToArray());
+			Assert.False(hand.IsActive());
+			Assert.Equal(DataTableAct.ID.IDLE, hand.actPlayback.activeActID);
 			Assert.Equal(ThinkMode.Trace, ((AIBuddyB)buddy.brain.brainClass).thinkModeActive);
+			Assert.Equal(new[] { DataTableAct.ID.BUDDY_ACTION_START, DataTableAct.ID.BUDDY_ACTION_00, DataTableAct.ID.IDLE, DataTableAct.ID.MOVE_LOOKAT }, buddyActs.ToArray());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}

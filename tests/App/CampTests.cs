@@ -199,6 +199,26 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 26 job 3: MISSION_0011 (every main mission before it cleared), the first where both Hagane and Komimi fight,
+		// started as the game starts it and cleared, its result paged by pad: the camp it returns to has Tsumugi, Iyo,
+		// Hagane and Komimi present, as the next mission's row has them ready.
+		[Fact]
+		public void AfterAMissionWhereBAndCHaveJoinedTheCampHasThemPresent()
+		{
+			MissionScene.StartMission(() => {
+				for (int n = 1; n < 11; n++)
+					SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag((DataTableMission.ID)System.Enum.Parse(typeof(DataTableMission.ID), "MISSION_" + n.ToString("0000")), MissionProgress.MissionFlag.NormalCleared, true);
+			}, DataTableMission.ID.MISSION_0011);
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+			for (int i = 0; i < 40 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "ChapterHome"; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Assert.Equal("ChapterHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			EnterCamp();
+			var present = Object.FindObjectsOfType<ChapterHomeCharacterController>().Where(c => c.IsInShowingPosition).Select(c => c.LoadedMenuCharacterID).OrderBy(c => c.ToString()).ToArray();
+			Assert.Equal(new[] { DataTableMenuCharacter.ID.Hagane, DataTableMenuCharacter.ID.Iyo, DataTableMenuCharacter.ID.Komimi, DataTableMenuCharacter.ID.Tsumugi }, present);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// Issue 22, job 6: the final mission, started before the campaign is cleared on Normal, runs its chain (its talk
 		// events, the mission and its result, the staff roll of a first clear, the ending's talk event) to the camp,
 		// whose top shows the Normal clear's unlock dialogs in turn, each closed by pad, then its guides; chosen again

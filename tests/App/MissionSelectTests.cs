@@ -100,6 +100,44 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 26 job 4: with Hagane's other sub missions cleared and the skill that unlocks SUBMISSION_B01 bought, her sub
+		// mission chosen in mission select starts with her as the active buddy; its clear, its result paged by pad, counts
+		// for Hagane (all of hers cleared) and not for Iyo, with no error.
+		[Fact]
+		public void ClearingASubMissionOfHaganesCountsForHerNotForIyo()
+		{
+			var home = EquipmentTests.Camp();
+			var save = SaveDataOrganizer.Instance.saveData;
+			foreach (var id in new[] { Mission.MISSION_0001, Mission.MISSION_0002, Mission.MISSION_0003, Mission.SUBMISSION_B02, Mission.SUBMISSION_B03, Mission.SUBMISSION_B04, Mission.SUBMISSION_B05 })
+				save.missionProgress.EnableMissionFlag(id, Flag.NormalCleared, true);
+			save.playerBasic.SetSkillOpen(DataTableSkill.ID.UnlockSubMission1_Hagane);
+			Assert.False(save.missionProgress.CalcClearedAllFoamSpaceMissionsForBuddy(DataTableBuddy.ID.Hagane));
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.MissionSelect), 300), "no mission select");
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			for (int i = 0; i < 20 && home.FocalMissionID != Mission.SUBMISSION_B01; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.MissionPreview), 300), "no preview");
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterInGame", 600), "mission not started");
+			Assert.Equal(Mission.SUBMISSION_B01, GameManager.Instance.PlayMissionID);
+			MissionScene.Build(null);
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.MISSION, 1200), "state " + MissionScene.State());
+			Assert.Equal(BuddyType.B, GameManager.Instance.activeBuddy);
+
+			GameManager.Instance.Send(new GameManagerMessage.Packet(DataTableMessage.ID.InGame_MissionClear, 0));
+			Assert.True(TalkEventScene.Until(() => MissionScene.State() == MissionSystem.MISSION_STATE.RESULT_AFTER, 3000), "state " + MissionScene.State());
+			for (int i = 0; i < 40 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "ChapterHome"; i++) { TalkEventScene.Press("<Gamepad>/buttonSouth"); Engine.Frames(30); }
+			Assert.Equal("ChapterHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(save.missionProgress.IsEnabledMissionFlag(Mission.SUBMISSION_B01, Flag.NormalCleared));
+			Assert.True(save.missionProgress.CalcClearedAllFoamSpaceMissionsForBuddy(DataTableBuddy.ID.Hagane));
+			Assert.False(save.missionProgress.CalcClearedAllFoamSpaceMissionsForBuddy(DataTableBuddy.ID.Iyo));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// The preview's treasure pane: a slot per treasure box the mission holds on the chosen
 		// difficulty, a mark on each one found, and the found/total count.
 		[Fact]
