@@ -9,16 +9,17 @@ using StandIn;
 
 namespace UnityEngine
 {
-    // A fixed step a frame, so runs repeat; realtimeSinceStartup is the wall clock.
+    // A fixed step a frame, so runs repeat (the fixed step goes by scaled time, as the engine's: none while time stands still);
+    // realtimeSinceStartup is the wall clock.
     public static class Time
     {
-        internal static float s_time, s_unscaledTime, s_delta, s_unscaledDelta;
+        internal static float s_time, s_unscaledTime, s_delta, s_unscaledDelta, s_fixedAhead;
         internal static int s_frameCount;
         internal static bool s_inFixed;
         static readonly Stopwatch s_clock = Stopwatch.StartNew();
         internal static void Reset()
         {
-            s_time = s_unscaledTime = s_delta = s_unscaledDelta = 0f; s_frameCount = 0;
+            s_time = s_unscaledTime = s_delta = s_unscaledDelta = s_fixedAhead = 0f; s_frameCount = 0;
             fixedDeltaTime = 0.02f; timeScale = 1f; s_clock.Restart();
         }
         internal static void Advance()
@@ -26,7 +27,14 @@ namespace UnityEngine
             s_unscaledDelta = fixedDeltaTime; s_delta = fixedDeltaTime * timeScale;
             s_time += s_delta; s_unscaledTime += s_unscaledDelta; s_frameCount++;
         }
-        public static float deltaTime => s_inFixed ? fixedDeltaTime * timeScale : s_delta;
+        // The fixed steps the frame's scaled time covers (what is left over waits for the next frame).
+        internal static int FixedSteps()
+        {
+            int n = 0;
+            for (s_fixedAhead += s_delta; s_fixedAhead >= fixedDeltaTime * 0.999f; s_fixedAhead -= fixedDeltaTime) n++;
+            return n;
+        }
+        public static float deltaTime => s_inFixed ? fixedDeltaTime : s_delta;
         public static float unscaledDeltaTime => s_unscaledDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedUnscaledDeltaTime => fixedDeltaTime;

@@ -47,11 +47,13 @@ namespace StandIn
             var loop = PlayerLoop.s_current;
             if (loop.subSystemList != null)
                 foreach (var category in loop.subSystemList)
-                {
-                    CategoryStarting?.Invoke(category.type);
-                    Run(category);
-                    CategoryFinished?.Invoke(category.type);
-                }
+                    // the fixed step runs as often as scaled time has gone on by it: once a frame, none while time stands still
+                    for (int n = category.type == typeof(PL.FixedUpdate) ? Time.FixedSteps() : 1; n > 0; n--)
+                    {
+                        CategoryStarting?.Invoke(category.type);
+                        Run(category);
+                        CategoryFinished?.Invoke(category.type);
+                    }
             World.RunCoroutines(true);
             World.ProcessDestroyQueue();
         }
@@ -65,7 +67,7 @@ namespace StandIn
                 Time.s_inFixed = true;
                 try { World.RunMessage("FixedUpdate"); } finally { Time.s_inFixed = false; }
             }
-            else if (t == typeof(PL.FixedUpdate.PhysicsFixedUpdate)) Physics.Step(Time.fixedDeltaTime * Time.timeScale);
+            else if (t == typeof(PL.FixedUpdate.PhysicsFixedUpdate)) Physics.Step(Time.fixedDeltaTime);
             else if (t == typeof(PL.Update.ScriptRunDelayedStartupFrame)) World.RunStarts();
             else if (t == typeof(PL.Update.ScriptRunBehaviourUpdate)) World.RunMessage("Update");
             else if (t == typeof(PL.Update.ScriptRunDelayedDynamicFrameRate)) World.RunCoroutines(false);
