@@ -217,5 +217,33 @@ namespace Rensaren.Tests.App
 			Assert.Equal(new[] { DataTableAct.ID.BUDDY_ACTION_START, DataTableAct.ID.BUDDY_ACTION_00, DataTableAct.ID.IDLE, DataTableAct.ID.MOVE_LOOKAT }, buddyActs.ToArray());
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		// Issue 25 job 4: in MISSION_0006, where Hagane joins, B called in by R1 aims her wire at the infantry ahead while L3
+		// is held; released, her hand catches it and pulls it to a step and a half in front of the player, where it reels
+		// (DMG_GROUND_2B) and comes back to its idle.
+		[Fact]
+		public void InAMissionWhereBJoinsHerWireOnL3CatchesTheInfantryAndPullsIt()
+		{
+			MissionScene.StartMission(() => {
+				MissionScene.Place("Enemy", DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(1f, 0f, 10f)).gameObject.SetActive(true);
+			}, DataTableMission.ID.MISSION_0006);
+			var player = WorldObjects.Instance.player;
+			var enemy = Assert.Single(WorldObjects.Instance.enemyList);
+			Press("<Gamepad>/rightShoulder");
+			Buddy(BuddyType.B);
+			Engine.Frames(30);
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 1f);
+			Engine.Frames(5);
+			Assert.Same(enemy, GuideManager.Instance.buddyBAction.hitActor);
+			Assert.Equal(8f, (enemy.transform.position - player.transform.position).magnitude, 1);
+
+			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
+			Assert.True(TalkEventScene.Until(() => enemy.actPlayback.activeActID == DataTableAct.ID.DMG_GROUND_2B, 60), "in " + enemy.actPlayback.activeActID);
+			Engine.Frames(15);
+			Assert.Equal(1.5f, (enemy.transform.position - player.transform.position).magnitude, 1);
+			Assert.True(Vector3.Dot(enemy.transform.forward, (player.transform.position - enemy.transform.position).normalized) > 0.99f, "faces " + enemy.transform.forward);
+			Assert.True(TalkEventScene.Until(() => enemy.actPlayback.activeActID == DataTableAct.ID.IDLE, 60), "in " + enemy.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 }
