@@ -183,7 +183,7 @@ namespace Rensaren.Tests.App
 		}
 
 		// Issue 26 job 2: in MISSION_0011, B called in by R1 aims her wire while L3 is held; on release her hand flies out its
-		// full wire (EX_PHASE006), finds nothing (a grab point needs the engine's hit), and is wound back (EX_PHASE001,
+		// full wire (EX_PHASE006), finds nothing in its way, and is wound back (EX_PHASE001,
 		// EX_PHASE002) to her wrist; she ends the action in her idle and follows again.
 		[Fact]
 		public void HoldingL3BuddyBAimsHerWireAndReleasingShootsItOutAndBack()
