@@ -102,18 +102,25 @@ namespace Rensaren.Tests.App
 			return master;
 		}
 
-		[Fact]
-		public void TheTopPanelLeadsToTheMissionAndTalkEventPanelsWhosePadButtonsToggleTheSelectedRowsFlags()
+		// The scene's launcher (created in the loaded scene) loads the slot; its panels, built as the scene holds them, open on the top panel.
+		static UXDebugSaveDataMasterPanel Open()
 		{
 			AppServices.BootFresh();
 			var scene = TalkEventScene.Object("DebugSaveDataLauncher", null);
 			scene.AddComponent(typeof(UXHDebugMissionListItem).Assembly.GetType("ChapterDebugSaveData"));
 			scene.SetActive(true);
-			var org = SaveDataOrganizer.Instance;
-			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
+			Assert.True(TalkEventScene.Until(() => SaveDataOrganizer.Instance.IsSlotDataLoaded, 300));
 			var master = Build();
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
 			Engine.Frames(10);
+			return master;
+		}
+
+		[Fact]
+		public void TheTopPanelLeadsToTheMissionAndTalkEventPanelsWhosePadButtonsToggleTheSelectedRowsFlags()
+		{
+			var master = Open();
+			var org = SaveDataOrganizer.Instance;
 
 			// The top panel's first button opens the mission panel.
 			var top = (UXDebugSaveDataTopPanel)master.CurrentPanel;
@@ -177,14 +184,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheTalkEventPanelNamesEveryRowItLists()
 		{
-			AppServices.BootFresh();
-			var scene = TalkEventScene.Object("DebugSaveDataLauncher", null);
-			scene.AddComponent(typeof(UXHDebugMissionListItem).Assembly.GetType("ChapterDebugSaveData"));
-			scene.SetActive(true);
-			Assert.True(TalkEventScene.Until(() => SaveDataOrganizer.Instance.IsSlotDataLoaded, 300));
-			var master = Build();
-			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugSaveDataTopPanel, 300));
-			Engine.Frames(10);
+			var master = Open();
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => master.CurrentPanel is UXDebugTalkEventProgressPanel, 300));

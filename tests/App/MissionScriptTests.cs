@@ -6,7 +6,6 @@ using StandIn;
 using UniRx;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.InputSystem;
 using Xunit;
 using GF = Rensaren.GameFrame.GameFrame;
 
@@ -114,9 +113,7 @@ namespace Rensaren.Tests.App
 			Engine.Frames(30);
 			Assert.Equal(MissionSystem.MISSION_STATE.MISSION, MissionScene.State());
 
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
-			TalkEventScene.Press("<Gamepad>/select");
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			PlayerControlTests.Dodge(1f);
 			Assert.True(TalkEventScene.Until(() => MissionScene.State() != MissionSystem.MISSION_STATE.MISSION, 60), "at " + WorldObjects.Instance.player.transform.position);
 			Assert.Equal(0, Engine.ErrorCount);
 		}

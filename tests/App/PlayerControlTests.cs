@@ -95,9 +95,7 @@ namespace Rensaren.Tests.App
 				Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 			}
 
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
-			Press("<Gamepad>/select");
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Dodge(1f);
 			Assert.Equal(DataTableAct.ID.DODGE_F, player.actPlayback.activeActID);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
 
@@ -131,9 +129,7 @@ namespace Rensaren.Tests.App
 			var player = WorldObjects.Instance.player;
 			Assert.Equal(0f, player.transform.position.y, 2);
 
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 1f);
-			Press("<Gamepad>/select");
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Dodge(1f);
 			Assert.Equal(DataTableAct.ID.DODGE_F, player.actPlayback.activeActID);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.FALL, 30), "" + player.transform.position);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.LANDING, 60));
@@ -142,6 +138,14 @@ namespace Rensaren.Tests.App
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
 			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Select with the stick held to the side: the dodge toward it.
+		internal static void Dodge(float stickX)
+		{
+			InputSystem.SetControl("<Gamepad>/leftStick/x", stickX);
+			Press("<Gamepad>/select");
+			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
 		}
 
 		static void Press(string control)
@@ -250,9 +254,7 @@ namespace Rensaren.Tests.App
 
 			// the dodge button with the stick left: the dodge faces left and dashes 3 that way
 			Vector3 before = player.transform.position;
-			InputSystem.SetControl("<Gamepad>/leftStick/x", -1f);
-			Press("<Gamepad>/select");
-			InputSystem.SetControl("<Gamepad>/leftStick/x", 0f);
+			Dodge(-1f);
 			Assert.Equal(DataTableAct.ID.DODGE_F, player.actPlayback.activeActID);
 			Assert.True(Vector3.Dot(player.transform.forward, Vector3.left) > 0.99f, "faces " + player.transform.forward);
 			Engine.Frames(15);
