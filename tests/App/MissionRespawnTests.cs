@@ -64,7 +64,7 @@ namespace Rensaren.Tests.App
 			MissionScene.StartMission(() => {
 				SaveDataOrganizer.Instance.saveData.treasureBoxData.GetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight);
 				gotten = Box(new Vector3(1, 0, 3), 0);
-				unknown = Box(new Vector3(3, 0, 3), 9);
+				unknown = Box(new Vector3(3, 0, 3), 10);
 			});
 			var sent = new List<GameManagerMessage.Packet>();
 			GameManager.Instance.Reciver().Subscribe(p => sent.Add(p));
