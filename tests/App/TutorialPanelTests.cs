@@ -40,8 +40,10 @@ namespace Rensaren.Tests.App
 				rows.Where(r => r.IsHeader).Select(r => r.CategoryID).ToArray());
 			Assert.Equal(new[] {
 				(Category.BasicControls, Page.NONE), (Category.BasicControls, Page.DoubleJump), (Category.BasicControls, Page.Movement),
-				(Category.SkillBoard, Page.NONE), (Category.Buddies, Page.NONE), (Category.Buddies, Page.IyoLoyaltyAttack) },
-				rows.Take(6).Select(r => (r.CategoryID, r.PageID)).ToArray());
+				(Category.BasicControls, Page.Evasion), (Category.BasicControls, Page.LockOn), (Category.BasicControls, Page.Shortcut),
+				(Category.BasicControls, Page.Attacking), (Category.BasicControls, Page.GuideLockOn),
+				(Category.SkillBoard, Page.NONE), (Category.SkillBoard, Page.SkillboardUsage), (Category.Buddies, Page.NONE), (Category.Buddies, Page.IyoLoyaltyAttack) },
+				rows.Take(12).Select(r => (r.CategoryID, r.PageID)).ToArray());
 			Assert.DoesNotContain(rows, r => r.PageID == Page.IyoLoyaltyAttack_Steam);
 			Assert.False(rows[0].IsSelectable);
 
@@ -50,15 +52,15 @@ namespace Rensaren.Tests.App
 			Assert.Contains("BasicControls", names);
 			Assert.Contains("Double Jump", names);
 
-			// The opened page shows in the pane; down walks the pages (rows 1, 2, 5) and stays on the last; up walks back.
+			// The opened page shows in the pane; down walks the pages (rows 1 to 7, then 9 past the header); up walks back.
 			var title = panel.transform.Find("TutorialGenericPane/TitleText").GetComponent<TextMeshProUGUI>();
-			var walk = new[] { title.text }.Concat(new[] { "down", "down", "down", "up", "up" }.Select(dir =>
+			var walk = new[] { title.text }.Concat(new[] { "down", "down", "down", "down", "down", "down", "down", "up", "up" }.Select(dir =>
 			{
 				TalkEventScene.Press("<Gamepad>/dpad/" + dir);
 				Engine.Frames(5);
 				return title.text + " " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<UXListItem>()?.Index;
 			})).ToArray();
-			Assert.Equal(new[] { "Double Jump", "Movement 2", "Iyo Loyalty Attack 5", "Iyo Loyalty Attack 5", "Movement 2", "Double Jump 1" }, walk);
+			Assert.Equal(new[] { "Double Jump", "Movement 2", "Evasion 3", "Lock On 4", "Shortcut 5", "Attacking 6", "Lock On 7", "スキルボード 9", "Lock On 7", "Attacking 6" }, walk);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
