@@ -99,8 +99,6 @@ namespace Rensaren.Tests.App
 		// The home scene, loaded by the game, built as the engine would; returns once the camp top is open.
 		internal static ChapterHome EnterCamp(bool lateLoad = true)
 		{
-			// The album guide has been seen (its check reads every skill row of the table).
-			SaveDataOrganizer.Instance.saveData.tutorialData.SetPageShown(DataTableTutorialPage.ID.GuideAlbum);
 			var home = BuildHome(lateLoad);
 			Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.IsInCampTop, 900), "camp top not open");
 			return home;
@@ -199,10 +197,12 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 27, job 1: from a fresh save, the first mission chosen in mission select runs its chain (the prologue's
+		// Issue 27, job 1, and issue 31, job 1: from a fresh save, the camp's guides (the album's, the hot spring's) show
+		// in turn, each closed by pad; the first mission chosen in mission select runs its chain (the prologue's
 		// and its own talk events, the mission, its result and the talk event after it) back to the camp (its panels
-		// loaded on first use, or present in the scene), where the album lists the stills in order (the prologue's
-		// named), then the skill board and the equipment open, each back to the top with Cancel.
+		// loaded on first use, or present in the scene), whose guide (the weapon skill's) shows and closes by pad; then
+		// the top takes the pad: the album lists the stills in order (the prologue's named), then the skill board and
+		// the equipment open, each back to the top with Cancel.
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
@@ -219,7 +219,9 @@ namespace Rensaren.Tests.App
 				}
 				Assert.Equal(next, Scene());
 			}
-			var home = EquipmentTests.Camp();
+			string[] Titles(params DataTableText.ID[] texts) => texts.Select(t => t.GetLocalizedText()).ToArray();
+			var home = OpenCamp();
+			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect);
 			Engine.Frames(60);
 			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
@@ -237,8 +239,7 @@ namespace Rensaren.Tests.App
 			var talks = SaveDataOrganizer.Instance.saveData.talkEventProgress;
 			Assert.True(talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01B));
 			home = EnterCamp(lateLoad);
-			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
-			while (TalkEventScene.Until(() => ui.IsTutorialOpen, 120)) EquipmentTests.ReadGuide();
+			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_WeaponSkill), EquipmentTests.ReadGuide());
 
 			// Album: R1 lists the stills in the table's order, the prologue's by its name, the others locked.
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, Panel.Album);
@@ -333,7 +334,7 @@ namespace Rensaren.Tests.App
 			Dialogs(DataTableText.ID.UnlockDialog_Title_CampBGM, DataTableText.ID.UnlockDialog_Title_BattleBGM, DataTableText.ID.UnlockDialog_Title_StaffRoll, DataTableText.ID.UnlockDialog_Title_Hard);
 			// then the guides its save brings (its earlier clears' and the camp's first visit), each closed by pad
 			var guides = new[] { DataTableTutorialPage.ID.WeaponSkill, DataTableTutorialPage.ID.Advice1, DataTableTutorialPage.ID.Advice2, DataTableTutorialPage.ID.Onsen };
-			foreach (var _ in guides) EquipmentTests.ReadGuide();
+			EquipmentTests.ReadGuide();
 			Assert.All(guides, page => Assert.True(SaveDataOrganizer.Instance.saveData.tutorialData.IsPageShown(page)));
 			Assert.False(ChapterHome.ShowNormalGameClearDialogs || ChapterHome.ShowHardGameClearDialogs);
 			// The top takes input again: Options opens.

@@ -12,7 +12,7 @@ namespace Rensaren.Tests.App
 	// writes the slot.
 	public class EquipmentTests : AppServicesTestBase
 	{
-		// The camp open at its top, its first visit's guide (the hot spring page) read and closed.
+		// The camp open at its top, its first visit's guides (the album's and the hot spring's) read and closed.
 		internal static ChapterHome Camp()
 		{
 			var home = CampTests.OpenCamp();
@@ -20,17 +20,20 @@ namespace Rensaren.Tests.App
 			return home;
 		}
 
-		// A screen's first visit guide pops up; OK closes each page.
-		internal static void ReadGuide()
+		// A screen's guides pop up in turn; OK closes each page. Returns the titles shown, in order.
+		internal static string[] ReadGuide()
 		{
 			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
+			var titles = new System.Collections.Generic.List<string>();
 			Assert.True(TalkEventScene.Until(() => ui.IsTutorialOpen, 300), "no guide");
-			while (ui.IsTutorialOpen)
+			do
 			{
 				Engine.Frames(30);
+				titles.Add(ui.Tutorial.transform.Find("Content/TutorialGenericPane/TitleText").GetComponent<TMPro.TextMeshProUGUI>().text);
 				TalkEventScene.Press("<Gamepad>/buttonSouth");
-				TalkEventScene.Until(() => !ui.IsTutorialOpen, 30);
-			}
+				Assert.True(TalkEventScene.Until(() => !ui.IsTutorialOpen, 60), "guide not closed: " + titles[titles.Count - 1]);
+			} while (TalkEventScene.Until(() => ui.IsTutorialOpen, 60));
+			return titles.ToArray();
 		}
 
 		// From the camp top (the cursor on Mission), the pad opens a main button's screen.
