@@ -210,7 +210,7 @@ namespace App.ActorCartridge
 			//重力加速を適用
 			applyGravity(bGravityOff, deltaTime);
 			// Gravity goes into the vertical velocity scaled by the actor's gravityRatio. The
-			// horizontal rbVelocity is rebuilt from zero each step.
+			// rbVelocity is rebuilt from zero each step, and the vertical velocity is used for that step only.
 			m_characterController.verticalVelocity += gravityVelocity * actor.gravityRatio;
 
 

@@ -244,6 +244,8 @@ namespace App.ActorCartridge
                 // 立てる地面の上では縦の速度を足さない（坂で加速しないように）
                 m_rbVelocity += m_verticalVelocity;
             }
+            // The caller gives the running fall speed each step: it is used for that step, not kept.
+            m_verticalVelocity = Vector3.zero;
 
             // 上向きに動くなら地面から離れる
             float upSpeed = Vector3.Dot(m_rbVelocity, rbUp);
