@@ -53,11 +53,11 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 21 job 2, issue 25 job 1: from the mission's start (DROP_RETURN into IDLE), the player standing on the
-		// stage's ground, each of the player's acts by pad ends back in IDLE, where it takes input: Triangle (ATTACK_HIGH_00
-		// and its collider); Cross (the jump rises, falls and lands on touching the ground); at the jump's top Square (the
-		// air attack) and Cross (the air jump), each twice, the ground giving it back; the dodge; R2 + L3 with the special
-		// skill's charge full (the cut-in, then SPECIAL_SKILL_START).
+		// Issue 21 job 2, issue 25 job 1, issue 32: from the mission's start (DROP_RETURN into IDLE), the player standing on
+		// the stage's ground, each of the player's acts by pad ends back in IDLE, where it takes input: Triangle
+		// (ATTACK_HIGH_00 and its collider); Cross (the jump rises over 1 m, falls and lands on touching the ground); in the
+		// jump's rise Square (the air attack) and Cross (the air jump, which climbs above the jump's top), each twice, the
+		// ground giving it back; the dodge; R2 + L3 with the special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
 		[Fact]
 		public void FromTheMissionStartTriangleAJumpWithItsLandingAnAirAttackADodgeAndTheSpecialSkillEachEndInIdle()
 		{
@@ -72,15 +72,21 @@ namespace Rensaren.Tests.App
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60));
 
 			// Cross: the jump rises off the stage's ground, falls and lands on touching it
+			float top = ground;
+			System.Func<DataTableAct.ID, bool> climbsUntil = act => {
+				top = Mathf.Max(top, player.transform.position.y);
+				return player.actPlayback.activeActID == act;
+			};
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
-			Assert.True(TalkEventScene.Until(() => player.transform.position.y > ground + 0.5f, 10));
-			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_FALL, 30));
+			Assert.True(TalkEventScene.Until(() => climbsUntil(DataTableAct.ID.JUMP_FALL), 30));
+			float jumpTop = top;
+			Assert.True(jumpTop > ground + 1f, "top " + jumpTop);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 60));
 			Assert.Equal(ground, player.transform.position.y, 2);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 
-			// at the jump's top Square gives the air attack, Cross the air jump: each once a jump, given back on landing
+			// in the jump's rise (0.1 s on) Square gives the air attack, Cross the air jump: each once a jump, given back on landing
 			foreach (var (button, act) in new[] { ("<Gamepad>/buttonWest", DataTableAct.ID.ATTACK_AIR_LOW_00), ("<Gamepad>/buttonWest", DataTableAct.ID.ATTACK_AIR_LOW_00),
 				("<Gamepad>/buttonSouth", DataTableAct.ID.JUMP_RAISE2), ("<Gamepad>/buttonSouth", DataTableAct.ID.JUMP_RAISE2) }) {
 				Press("<Gamepad>/buttonSouth");
@@ -90,7 +96,11 @@ namespace Rensaren.Tests.App
 				Assert.True(player.transform.position.y > ground + 0.2f, "at " + player.transform.position.y);
 				if (button == "<Gamepad>/buttonWest")
 					Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
-				Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 90));
+				top = player.transform.position.y;
+				Assert.True(TalkEventScene.Until(() => climbsUntil(DataTableAct.ID.JUMP_LANDING), 90));
+				// the air jump climbs on above the jump's top (so above where it was pressed), then falls
+				if (act == DataTableAct.ID.JUMP_RAISE2)
+					Assert.True(top > jumpTop + 0.3f, "air jump's top " + top + ", the jump's " + jumpTop);
 				Assert.Equal(ground, player.transform.position.y, 2);
 				Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 			}
@@ -113,18 +123,19 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 25 job 2: off the edge of a raised ground the player falls (FALL) and lands (LANDING) on the ground below,
-		// then takes input again. The way off is the dodge toward the stick (its travel is the act's; a walk's is the
-		// animation's root motion, which the stand-in's animator, with no clips, does not give).
+		// Issue 25 job 2, issue 32: off the edge of a raised ground the player falls (FALL), its fall speed growing each step
+		// by the actor's gravity, and lands (LANDING) on the ground below, then takes input again. The way off is the dodge
+		// toward the stick (its travel is the act's; a walk's is the animation's root motion, which the stand-in's animator,
+		// with no clips, does not give).
 		[Fact]
 		public void OffTheEdgeOfARaisedGroundThePlayerFallsAndLandsOnTheGroundBelow()
 		{
 			MissionScene.StartMission(() => {
-				// the stage's ground at the player's start is a raised one, 3 across; the ground below is 2 lower
+				// the stage's ground at the player's start is a raised one, 3 across; the ground below is 6 lower
 				var raised = Object.FindObjectOfType<StepMaterial>().GetComponent<BoxCollider>();
 				raised.transform.position = new Vector3(1f, -0.5f, 2f);
 				raised.size = new Vector3(3f, 1f, 3f);
-				MissionScene.Ground(new Vector3(0f, -2f, 0f));
+				MissionScene.Ground(new Vector3(0f, -6f, 0f));
 			});
 			var player = WorldObjects.Instance.player;
 			Assert.Equal(0f, player.transform.position.y, 2);
@@ -132,8 +143,19 @@ namespace Rensaren.Tests.App
 			Dodge(1f);
 			Assert.Equal(DataTableAct.ID.DODGE_F, player.actPlayback.activeActID);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.FALL, 30), "" + player.transform.position);
+
+			// each step in the air the fall speed grows by the same amount: gravity x the actor's multiplier x the step
+			float gain = Physics.gravity.y * player.controller.mulGravity * Time.fixedDeltaTime;
+			var speeds = new System.Collections.Generic.List<float>();
+			while (player.transform.position.y > -5.9f && speeds.Count < 60) {
+				speeds.Add(player.unityRigidbody.velocity.y);
+				Engine.Frame();
+			}
+			Assert.True(speeds.Count > 20, "steps " + speeds.Count);
+			for (int i = 1; i < speeds.Count; i++)
+				Assert.Equal(gain, speeds[i] - speeds[i - 1], 3);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.LANDING, 60));
-			Assert.Equal(-2f, player.transform.position.y, 2);
+			Assert.Equal(-6f, player.transform.position.y, 2);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
