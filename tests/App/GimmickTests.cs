@@ -84,7 +84,7 @@ namespace Rensaren.Tests.App
 		}
 			// In a running mission, the layout's box (entry 0 of the mission's box list: the bomb) opens on the
 		// player's touch; the mission pauses, saves the box as gotten, gives the item, shows the HUD's treasure
-		// dialog and goes on once it is closed.
+		// dialog, then the item's guide page, and goes on once they are closed.
 		[Fact]
 		public void AnItemBoxInAMissionSavesItsBoxAsGottenAndShowsItsItemUntilClosed()
 		{
@@ -107,6 +107,7 @@ namespace Rensaren.Tests.App
 
 			Assert.True(TalkEventScene.Until(() => dialog.State == UXCommonBase.eState.Showing, 60));
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			EquipmentTests.ReadGuide();	// the bomb's guide page (its unlockTutorialID), new on the first bomb gained
 			Assert.True(TalkEventScene.Until(() => MissionSystem.Instance.IsMissionUpdate(), 120));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
