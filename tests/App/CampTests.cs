@@ -86,12 +86,14 @@ namespace Rensaren.Tests.App
 			return home;
 		}
 
-		internal static ChapterHome OpenCamp(ChapterHome.EntryStateId entry = ChapterHome.EntryStateId.Default)
+		// A fresh save's slot loaded (save: the test's starting state set in it), then the camp entered.
+		internal static ChapterHome OpenCamp(ChapterHome.EntryStateId entry = ChapterHome.EntryStateId.Default, System.Action save = null)
 		{
 			AppServices.BootFresh();
 			var org = SaveDataOrganizer.Instance;
 			org.LoadSlotData(0);
 			Assert.True(TalkEventScene.Until(() => org.IsSlotDataLoaded, 300));
+			save?.Invoke();
 			ChapterHome.EntryState = entry;
 			return EnterCamp();
 		}
