@@ -13,8 +13,6 @@ namespace Rensaren.Tests.App
 	// camp top takes the pad after them (the album opens).
 	public class CampGuideTests : AppServicesTestBase
 	{
-		static string[] Titles(params DataTableText.ID[] texts) => texts.Select(t => t.GetLocalizedText()).ToArray();
-
 		// A save whose first mission is cleared (so the pause menu offers retire): mission 2 chosen in mission select, an
 		// infantry enemy's blows take the player's HP to 0 (a wall at his back stops their knockback: a walk has no travel
 		// here, so the enemy would not close in again); the game over retries the mission, whose pause menu's retire goes
@@ -23,7 +21,7 @@ namespace Rensaren.Tests.App
 		public void AfterAGameOverTheCampShowsAdvice3()
 		{
 			var home = CampTests.OpenCamp(save: () => SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true));
-			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_WeaponSkill, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
+			Assert.Equal(EquipmentTests.Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_WeaponSkill, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect);
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/dpad/down");
@@ -66,7 +64,7 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => SceneManager.GetActiveScene().name == "ChapterHome", 1200), SceneManager.GetActiveScene().name);
 			home = CampTests.EnterCamp();
-			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_Advice3), EquipmentTests.ReadGuide());
+			Assert.Equal(EquipmentTests.Titles(DataTableText.ID.TutorialPage_Title_Advice3), EquipmentTests.ReadGuide());
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, Panel.Album);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
@@ -76,7 +74,7 @@ namespace Rensaren.Tests.App
 		public void ACampWith1500GoldShowsTheReinforcingGuide()
 		{
 			var home = CampTests.OpenCamp(save: () => SaveDataOrganizer.Instance.saveData.playerBasic.money = 1500);
-			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_GuideReinforcingWeapons, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
+			Assert.Equal(EquipmentTests.Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_GuideReinforcingWeapons, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, Panel.Album);
 			Assert.Equal(0, Engine.ErrorCount);
 		}

@@ -221,9 +221,8 @@ namespace Rensaren.Tests.App
 				}
 				Assert.Equal(next, Scene());
 			}
-			string[] Titles(params DataTableText.ID[] texts) => texts.Select(t => t.GetLocalizedText()).ToArray();
 			var home = OpenCamp();
-			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
+			Assert.Equal(EquipmentTests.Titles(DataTableText.ID.TutorialPage_Title_GuideAlbum, DataTableText.ID.TutorialPage_Title_Onsen), EquipmentTests.ReadGuide());
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Mission, Panel.MissionSelect);
 			Engine.Frames(60);
 			Assert.Equal(DataTableMission.ID.MISSION_0001, home.FocalMissionID);
@@ -241,7 +240,7 @@ namespace Rensaren.Tests.App
 			var talks = SaveDataOrganizer.Instance.saveData.talkEventProgress;
 			Assert.True(talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main00A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01A) && talks.IsTalkEventWatched(DataTableTalkEvent.ID.Main01B));
 			home = EnterCamp(lateLoad);
-			Assert.Equal(Titles(DataTableText.ID.TutorialPage_Title_WeaponSkill), EquipmentTests.ReadGuide());
+			Assert.Equal(EquipmentTests.Titles(DataTableText.ID.TutorialPage_Title_WeaponSkill), EquipmentTests.ReadGuide());
 
 			// Album: R1 lists the stills in the table's order, the prologue's by its name, the others locked.
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Album, Panel.Album);

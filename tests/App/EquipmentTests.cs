@@ -1,3 +1,4 @@
+using System.Linq;
 using App;
 using App.Core;
 using StandIn;
@@ -35,6 +36,9 @@ namespace Rensaren.Tests.App
 			} while (TalkEventScene.Until(() => ui.IsTutorialOpen, 60));
 			return titles.ToArray();
 		}
+
+		// The guide titles of these text rows, as ReadGuide returns them.
+		internal static string[] Titles(params DataTableText.ID[] texts) => texts.Select(t => t.GetLocalizedText()).ToArray();
 
 		// From the camp top (the cursor on Mission), the pad opens a main button's screen.
 		internal static void OpenFromTop(ChapterHome home, int button, int panel)
