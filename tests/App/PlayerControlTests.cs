@@ -56,8 +56,9 @@ namespace Rensaren.Tests.App
 		// Issue 21 job 2, issue 25 job 1, issue 32: from the mission's start (DROP_RETURN into IDLE), the player standing on
 		// the stage's ground, each of the player's acts by pad ends back in IDLE, where it takes input: Triangle
 		// (ATTACK_HIGH_00 and its collider); Cross (the jump rises over 1 m, falls and lands on touching the ground); in the
-		// jump's rise Square (the air attack) and Cross (the air jump, which climbs above the jump's top), each twice, the
-		// ground giving it back; the dodge; R2 + L3 with the special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
+		// jump's rise Square (the air attack), after its top Cross (the air jump, issue 35: it stays JUMP_RAISE2 while it rises
+		// above where it was pressed and above the jump's top), each twice, the ground giving it back; the dodge; R2 + L3 with
+		// the special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
 		[Fact]
 		public void FromTheMissionStartTriangleAJumpWithItsLandingAnAirAttackADodgeAndTheSpecialSkillEachEndInIdle()
 		{
@@ -86,19 +87,24 @@ namespace Rensaren.Tests.App
 			Assert.Equal(ground, player.transform.position.y, 2);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 
-			// in the jump's rise (0.1 s on) Square gives the air attack, Cross the air jump: each once a jump, given back on landing
+			// in the jump's rise (0.1 s on) Square gives the air attack, after its top (JUMP_FALL) Cross the air jump: each once
+			// a jump, given back on landing
 			foreach (var (button, act) in new[] { ("<Gamepad>/buttonWest", DataTableAct.ID.ATTACK_AIR_LOW_00), ("<Gamepad>/buttonWest", DataTableAct.ID.ATTACK_AIR_LOW_00),
 				("<Gamepad>/buttonSouth", DataTableAct.ID.JUMP_RAISE2), ("<Gamepad>/buttonSouth", DataTableAct.ID.JUMP_RAISE2) }) {
 				Press("<Gamepad>/buttonSouth");
-				Assert.True(TalkEventScene.Until(() => player.actPlayback.actTime >= 0.1, 30));
-				Press(button);
+				Assert.True(TalkEventScene.Until(() => act == DataTableAct.ID.JUMP_RAISE2 ? player.actPlayback.activeActID == DataTableAct.ID.JUMP_FALL
+					: player.actPlayback.actTime >= 0.1, 30));
+				if (act == DataTableAct.ID.JUMP_RAISE2)
+					AirJumpRises(player);
+				else
+					Press(button);
 				Assert.Equal(act, player.actPlayback.activeActID);
 				Assert.True(player.transform.position.y > ground + 0.2f, "at " + player.transform.position.y);
 				if (button == "<Gamepad>/buttonWest")
 					Assert.NotNull(BattleDamageTests.ColliderOf(player, 10));
 				top = player.transform.position.y;
 				Assert.True(TalkEventScene.Until(() => climbsUntil(DataTableAct.ID.JUMP_LANDING), 90));
-				// the air jump climbs on above the jump's top (so above where it was pressed), then falls
+				// the air jump climbs on above the jump's top, then falls
 				if (act == DataTableAct.ID.JUMP_RAISE2)
 					Assert.True(top > jumpTop + 0.3f, "air jump's top " + top + ", the jump's " + jumpTop);
 				Assert.Equal(ground, player.transform.position.y, 2);
@@ -123,10 +129,10 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 25 job 2, issue 32: off the edge of a raised ground the player falls (FALL), its fall speed growing each step
-		// by the actor's gravity, and lands (LANDING) on the ground below, then takes input again. The way off is the dodge
-		// toward the stick (its travel is the act's; a walk's is the animation's root motion, which the stand-in's animator,
-		// with no clips, does not give).
+		// Issue 25 job 2, issue 32, issue 35: off the edge of a raised ground the player falls (FALL), its fall speed growing
+		// each step by the actor's gravity; Cross 3 m down in the fall: the air jump rises; it lands (JUMP_LANDING) on the ground
+		// below, then takes input again. The way off is the dodge toward the stick (its travel is the act's; a walk's is the
+		// animation's root motion, which the stand-in's animator, with no clips, does not give).
 		[Fact]
 		public void OffTheEdgeOfARaisedGroundThePlayerFallsAndLandsOnTheGroundBelow()
 		{
@@ -147,19 +153,30 @@ namespace Rensaren.Tests.App
 			// each step in the air the fall speed grows by the same amount: gravity x the actor's multiplier x the step
 			float gain = Physics.gravity.y * player.controller.mulGravity * Time.fixedDeltaTime;
 			var speeds = new System.Collections.Generic.List<float>();
-			while (player.transform.position.y > -5.9f && speeds.Count < 60) {
+			while (player.transform.position.y > -3f && speeds.Count < 60) {
 				speeds.Add(player.unityRigidbody.velocity.y);
 				Engine.Frame();
 			}
 			Assert.True(speeds.Count > 20, "steps " + speeds.Count);
 			for (int i = 1; i < speeds.Count; i++)
 				Assert.Equal(gain, speeds[i] - speeds[i - 1], 3);
-			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.LANDING, 60));
+			AirJumpRises(player);
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.JUMP_LANDING, 90));
 			Assert.Equal(-6f, player.transform.position.y, 2);
 			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 30));
 			Press("<Gamepad>/buttonSouth");
 			Assert.Equal(DataTableAct.ID.JUMP_START, player.actPlayback.activeActID);
 			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Cross in the air: the air jump stays JUMP_RAISE2 while it rises, and rises above the height at which it was pressed.
+		static void AirJumpRises(Actor player)
+		{
+			float pressed = player.transform.position.y;
+			Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID != DataTableAct.ID.JUMP_RAISE2 || player.unityRigidbody.velocity.y <= 0f, 30));
+			Assert.Equal(DataTableAct.ID.JUMP_RAISE2, player.actPlayback.activeActID);
+			Assert.True(player.transform.position.y > pressed + 0.5f, "pressed at " + pressed + ", top " + player.transform.position.y);
 		}
 
 		// Select with the stick held to the side: the dodge toward it.
