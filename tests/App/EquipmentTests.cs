@@ -71,11 +71,13 @@ namespace Rensaren.Tests.App
 			}
 		}
 
-		// Equipment, the equipment top's guide read, then its row (weapon, clothes, strengthen) by pad.
-		static void OpenEquipment(ChapterHome home, int row, int panel)
+		// Equipment, the equipment top's guide read (then atTop, if given), then its row (weapon, clothes,
+		// strengthen) by pad.
+		static void OpenEquipment(ChapterHome home, int row, int panel, System.Action atTop = null)
 		{
 			OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Equipment, ChapterHome.SubPanel.EquipmentTop);
 			ReadGuide();
+			atTop?.Invoke();
 			Engine.Frames(30);
 			for (int i = 0; i < row; i++) TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
@@ -124,8 +126,14 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// The pop-up offers the levels the gold pays for (below the cap); the chosen ones are bought
-		// and the gold pane shows what is left. MetumanoKen (mission 3's reward) is at its cap: refused.
+		// The texts a weapon detail pane's player parameter rows show, in order: label, value, skill name.
+		static string[] Shown(UnityEngine.Component pane) => pane.transform.Find("WeaponSection/CommonGroup/PlayerParameters").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToArray();
+
+		// Issue 36 job 2: the equipment top's detail shows the equipped sword's level 1 row (attack, HP),
+		// its stun level's name and its skill slots, the second locked until level 3. The pop-up offers
+		// the levels the gold pays for (below the cap); the detail pane shows the chosen level's values
+		// beside the current ones; the chosen levels are bought and the gold pane shows what is left.
+		// MetumanoKen (mission 3's reward) is at its cap: refused.
 		[Fact]
 		public void AWeaponIsStrengthenedByTheLevelsTheGoldAllows()
 		{
@@ -133,7 +141,10 @@ namespace Rensaren.Tests.App
 			var basic = SaveDataOrganizer.Instance.saveData.playerBasic;
 			basic.AddWeapon(new global::App.Weapon(Weapon.MetumanoKen, Level.MetumanoKen_Level01));
 			GameManager.Instance.Money = 350;	// levels 2 and 3 cost 100 + 200, level 4 another 300
-			OpenEquipment(home, 2, ChapterHome.SubPanel.WeaponStrengthen);
+			OpenEquipment(home, 2, ChapterHome.SubPanel.WeaponStrengthen, () => Assert.Equal(new[] {
+				"Attack", "10", "HP", "400", "Stun", "Low",
+				"Skill 1", "Light Attack Up 1: weapon skill explanation", "Light Attack Up 1",
+				"Skill 2", "Unlocks at Lv 3", "Heavy Attack Up 1" }, Shown(home.EquipmentTopPanel.transform.Find("OverviewDetailPane"))));
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");	// MetumanoKen
 			Ok();	// at its max level
@@ -146,6 +157,11 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/dpad/down");	// a third level is more than the gold
 			Assert.Equal(2, popup.LevelDelta);
+			const string to = " <sprite index=224> <color=#00FFFF>";
+			Assert.Equal(new[] {
+				"Attack", "10" + to + "14</color>", "HP", "400" + to + "500</color>", "Stun", "Low",
+				"Skill 1", "Light Attack Up 1: weapon skill explanation", "Light Attack Up 1",
+				"Skill 2", "Heavy Attack Up 1: weapon skill explanation", "<color=#00FFFF>Heavy Attack Up 1</color>" }, Shown(home.WeaponDetailPane));
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Ok();	// Yes
 			Assert.Equal("50", home.GoldPane.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);

@@ -505,20 +505,24 @@ namespace App
 		}
 
 		/// <summary>
-		/// The skill in the slot at the given level; NONE when the chain has no such level.
+		/// The skill in the slot at the given level, or at the chain's last level when the chain ends
+		/// below it (the fully upgraded weapon the detail's level 30 stands for); NONE when the chain
+		/// starts above it.
 		/// </summary>
 		public static DataTableSkill.ID CalcWeaponSkillIDAtLevelInSlot(this DataTableWeapon.DataPack _weaponData, int _nIntLevel, int _nSlotIndex)
 		{
 			var levelTable = GetTable<DataTableWeaponLevel>();
+			var eSkillID = DataTableSkill.ID.NONE;
 			foreach (var eLevelID in WeaponLevelChain(_weaponData))
 			{
 				ref var levelData = ref levelTable.Data(eLevelID);
-				if (_nIntLevel == levelData.intLevel)
+				if (_nIntLevel < levelData.intLevel)
 				{
-					return GetSkillIDInSlot(ref levelData, _nSlotIndex);
+					break;
 				}
+				eSkillID = GetSkillIDInSlot(ref levelData, _nSlotIndex);
 			}
-			return DataTableSkill.ID.NONE;
+			return eSkillID;
 		}
 
 		/// <summary>
