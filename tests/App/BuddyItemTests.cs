@@ -2,6 +2,8 @@ using App;
 using App.Core;
 using StandIn;
 using UnityEngine.InputSystem;
+using UnityEngine;
+using App.ActorCartridge;
 using Xunit;
 using Item = App.DataTableBuddyItem.ID;
 
@@ -9,7 +11,7 @@ namespace Rensaren.Tests.App
 {
 	// Issue 10, job 5 (buddy items), issue 17: the buddy item panel, opened by pad from a mission's
 	// preview (square), puts an item into a slot of the loadout in the slot data; an empty slot is refused.
-	// Issue 31 job 3: in a mission, L3 with A uses the active item.
+	// Issue 31 job 3, issue 35 job 1: in a mission, L3 with A puts down the active item, the time bomb, which blasts.
 	public class BuddyItemTests : AppServicesTestBase
 	{
 		[Fact]
@@ -49,15 +51,20 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// In MISSION_0003 on a fresh save (its first slot holds the time bomb), L3 held and released with A: her act
-		// runs (she takes the item and puts it down once her walk times out, navigation finding no path here), the
-		// slot's held count drops by one, and nothing is logged as an error.
+		// Issue 35 job 1: in MISSION_0003 on a fresh save (its first slot holds the time bomb), with an infantry placed
+		// beside the spot where A goes, L3 held and released with A: she takes the item and puts it down once her walk
+		// times out (navigation finds no path here); the time bomb appears where she puts it and about 5 s later
+		// blasts; its blast, raised on the infantry within its reach, takes HP. The slot's held count
+		// drops by one and nothing is logged as an error.
 		[Fact]
-		public void InAMissionL3WithBuddyAUsesTheTimeBomb()
+		public void InAMissionL3WithBuddyAPutsDownTheTimeBombWhichBlastsTheInfantryBesideIt()
 		{
-			MissionScene.StartMission();
+			MissionScene.StartMission(() => {
+				MissionScene.Place("Enemy", DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(3.5f, 0f, 1.5f)).gameObject.SetActive(true);
+			});
 			var gm = GameManager.Instance;
 			var a = WorldObjects.Instance.buddyA;
+			var enemy = Assert.Single(WorldObjects.Instance.enemyList);
 			Assert.Equal((Item.TimeBomb, 0), (gm.ActiveBuddyItem, gm.ActiveBuddyItemIndex));
 			var held = gm.GetBuddyItemHeldCount(0);
 			Assert.True(held > 0);
@@ -66,6 +73,25 @@ namespace Rensaren.Tests.App
 			InputSystem.SetControl("<Gamepad>/leftStickPress", 0f);
 			Assert.True(TalkEventScene.Until(() => a.actPlayback.activeActID == DataTableAct.ID.BUDDY_ACTION_01, 600), "in " + a.actPlayback.activeActID);
 			Assert.Equal(held - 1, gm.GetBuddyItemHeldCount(0));
+
+			// the bomb appears where A puts it down
+			Actor bomb = null;
+			Assert.True(TalkEventScene.Until(() => (bomb = System.Array.Find(Object.FindObjectsOfType<Actor>(), x => x.actorID == DataTableActor.ID.GIMMICK_CHAR_081 && x.IsActive())) != null, 60), "no bomb");
+			Assert.Equal(a.transform.position, bomb.transform.position);
+
+			// about 5 s later it blasts; the infantry beside it is within the blast's reach and takes HP
+			float fuse = 0f;
+			AttackCollider blast = null;
+			for (; fuse < 10f && blast == null; fuse += Time.deltaTime) {
+				Engine.Frame();
+				blast = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == bomb);
+			}
+			Assert.NotNull(blast);
+			Assert.InRange(fuse, 4.8f, 5.3f);
+			Assert.True(Vector3.Distance(enemy.transform.position, blast.transform.position) < blast.parameter.radius, "out of reach");
+			var hp = enemy.parameter.actorParameter.hp.t;
+			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, blast.GetComponent<Collider>());
+			Assert.True(enemy.parameter.actorParameter.hp.t < hp, "hp " + enemy.parameter.actorParameter.hp.t);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
