@@ -1,3 +1,4 @@
+using System.Linq;
 using App;
 using App.Core;
 using StandIn;
@@ -6,21 +7,33 @@ using Skill = App.DataTableSkill.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 4 (skill board), issue 17: the camp's skill board, opened by pad from the camp top,
-	// shows a skill's unlock conditions in its detail pane, refuses a skill whose conditions are not
-	// met, and unlocks it once they are; its Cancel writes the slot.
+	// Issue 10, job 4 (skill board), issue 17, issue 36 job 1: the camp's skill board, opened by pad from the camp top,
+	// lists each buddy's skills, shows a skill's unlock conditions in its detail pane, refuses a skill whose conditions
+	// are not met, and unlocks it once they are (its talk events played, then its dialog); its Cancel writes the slot.
 	public class SkillBoardTests : AppServicesTestBase
 	{
 		static TMPro.TextMeshProUGUI Text(UnityEngine.Component root, string path) => root.transform.Find(path).GetComponent<TMPro.TextMeshProUGUI>();
 
+		// A buddy's board in order: its skills named for it, the trait and the ninja technique.
+		static string[] Board(string buddy, string trait, string technique) =>
+			new[] { "GoldDropsUp_", "SuperArmer_", "UnlockSubMission1_", "ShinobiGaugeMaxUp_", "UnlockSubMission2_", trait, "UnlockSubMission3_", "BondsOfAffection_", "UnlockSubMission4_", "ShinobiGaugeMaxUp2_", "UnlockSubMission5_", technique }
+				.Select(s => s.EndsWith("_") ? s + buddy : s).ToArray();
+
 		[Fact]
-		public void ASkillUnlocksOnceItsConditionsAreMetAndIsSaved()
+		public void TheBoardListsEachBuddysSkillsAndUnlocksThemWithTheirTalkEventsAndDialogs()
 		{
 			var home = EquipmentTests.Camp();
 			var org = SaveDataOrganizer.Instance;
+			var ui = PersistentUIControllerGF.Instance.PersistentUIController;
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.SkillBoard, ChapterHome.SubPanel.SkillBoard);
 			EquipmentTests.ReadGuide();
 			var detail = home.CurrentPanel.GetComponentInChildren<UXHSkillBoardDetailPane>(true);
+
+			// Each buddy's tab lists its twelve skills.
+			var lists = home.SkillBoardListPanel.PerBuddyAffectionSkillIDListArray.Select(l => l.Select(s => s.ToString())).ToArray();
+			Assert.Equal(Board("Iyo", "Nature_Iyo", "Kasodoraku1"), lists[(int)BuddyType.A]);
+			Assert.Equal(Board("Hagane", "Personality_Hagane", "Kikisyorai1"), lists[(int)BuddyType.B]);
+			Assert.Equal(Board("Komimi", "Trust_Komimi", "Fubukisenpu1"), lists[(int)BuddyType.C]);
 
 			// Iyo's tab: the first skill waits on affection level 2 (Iyo is at 1): refused.
 			Assert.Equal("イヨの親密度Lv2", Text(detail, "Incomplete/InProgress/Condition0/Explanation").text);
@@ -33,22 +46,56 @@ namespace Rensaren.Tests.App
 			Assert.Equal("5", Text(detail, "Incomplete/Locked/AffectionLevel").text);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Engine.Frames(30);
-			Assert.False(PersistentUIControllerGF.Instance.PersistentUIController.IsAnyDialogOpen);
+			Assert.False(ui.IsAnyDialogOpen);
 			Assert.False(org.saveData.playerBasic.IsSkillOpen(Skill.SuperArmer_Iyo));
 
-			// At level 2, on the next visit (no guide, the cursor back on the board's button), the
-			// first unlocks.
+			// The unlock's talk events play through (by pad), then the camp comes back to the board, where the
+			// skill's dialog shows.
+			void Unlock(string dialog, params DataTableTalkEvent.ID[] talks)
+			{
+				TalkEventScene.Press("<Gamepad>/buttonSouth");
+				foreach (var talk in talks)
+				{
+					Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterTalkEvent" && GameManager.Instance.TalkEvent.PlayID == talk, 1800), "no talk event " + talk);
+					var chapter = MissionScene.PlayTalkEvent();
+					Assert.True(TalkEventScene.Until(() => chapter == null, 1800), "talk event not over");
+				}
+				Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterHome", 1800), "not back home");
+				home = CampTests.BuildHome(lateLoad: false);
+				Assert.True(TalkEventScene.Until(() => home.IsAsyncInitComplete && home.CheckPanelActive(ChapterHome.SubPanel.SkillBoard), 900), "skill board not reopened");
+				Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen, 300), "no dialog");
+				Assert.Contains(dialog, ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+				EquipmentTests.Ok();
+			}
+
+			// At level 6, on the next visit (no guide, the cursor back on the board's button), the
+			// first (a general unlock) plays its start and end talk events, and its dialog names Iyo and the skill.
 			EquipmentTests.BackToTop(home);
-			org.saveData.playerBasic.SetAffectionLevel(BuddyType.A, 2);
+			org.saveData.playerBasic.SetAffectionLevel(BuddyType.A, 6);
 			Engine.Frames(30);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.SkillBoard), 300), "skill board not open");
 			Engine.Frames(60);
-			Assert.Equal("2/2", Text(detail, "Incomplete/InProgress/Condition0/Progress").text);
-			TalkEventScene.Press("<Gamepad>/buttonSouth");
-			EquipmentTests.Ok();
+			Assert.Equal("6/2", Text(detail, "Incomplete/InProgress/Condition0/Progress").text);
+			Unlock("イヨのお金アップを解放しました", DataTableTalkEvent.ID.Skill11A, DataTableTalkEvent.ID.Skill11C);
+
+			// The third, the first sub mission's, plays Sub00A (no sub mission is open yet).
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			Unlock("イヨのUnlock Sub Mission 1 Iyoでサブミッションが解放されました", DataTableTalkEvent.ID.Sub00A);
+
+			// Back at the top the slot holds both; mission select's sub tab (R1) lists the sub mission.
 			EquipmentTests.BackToTop(home);
 			Assert.True(org.CheckSaveDataInSlot(0).playerBasic.IsSkillOpen(Skill.GoldDropsUp_Iyo));
+			Assert.True(org.CheckSaveDataInSlot(0).playerBasic.IsSkillOpen(Skill.UnlockSubMission1_Iyo));
+			Engine.Frames(30);
+			for (int i = UXHCampTopPanel.MainButtonIndex.SkillBoard; i > UXHCampTopPanel.MainButtonIndex.Mission; i--) TalkEventScene.Press("<Gamepad>/dpad/up");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.MissionSelect), 300), "no mission select");
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			Assert.Equal(DataTableMission.ID.SUBMISSION_A01, home.FocalMissionID);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
