@@ -359,16 +359,17 @@ public sealed class UXHSkillBoardListPanel : UXJKSMultiContentListPanel<BuddyTyp
     {
       case DataTableAffectionSkillResult.ID.MissionUnlock:
         // With no sub mission unlocked yet, the Sub00A talk event plays and the panel closes.
-        // Otherwise the dialog is shown and the mission select rows are rebuilt.
+        // Otherwise the mission select rows are rebuilt, then the dialog is shown: the rebuild
+        // selects the hidden list's row, which would take the focus from the dialog's button.
         if (bNoMissionSkillUnlockedAtConfirmStart)
         {
           StartTalkEventUnlockSequence(eSkillID, DataTableTalkEvent.ID.Sub00A);
         }
         else
         {
-          ShowSkillUnlockDialogAndReturnToList(eSkillID);
-
           ChapterHomeMaster.RequestRebuildMissionSelectPanelContentTypeRowData();
+
+          ShowSkillUnlockDialogAndReturnToList(eSkillID);
         }
         break;
       case DataTableAffectionSkillResult.ID.GeneralUnlock:

@@ -68,10 +68,11 @@ namespace Rensaren.Tests.App
 				EquipmentTests.Ok();
 			}
 
-			// At level 6, on the next visit (no guide, the cursor back on the board's button), the
+			// At level 6 (Hagane too), on the next visit (no guide, the cursor back on the board's button), the
 			// first (a general unlock) plays its start and end talk events, and its dialog names Iyo and the skill.
 			EquipmentTests.BackToTop(home);
 			org.saveData.playerBasic.SetAffectionLevel(BuddyType.A, 6);
+			org.saveData.playerBasic.SetAffectionLevel(BuddyType.B, 6);
 			Engine.Frames(30);
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
 			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(ChapterHome.SubPanel.SkillBoard), 300), "skill board not open");
@@ -96,6 +97,17 @@ namespace Rensaren.Tests.App
 			Engine.Frames(60);
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Assert.Equal(DataTableMission.ID.SUBMISSION_A01, home.FocalMissionID);
+
+			// With a sub mission open, Hagane's first (R1 on the board) shows its dialog at once, answered by pad.
+			EquipmentTests.BackToTop(home);
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.SkillBoard, ChapterHome.SubPanel.SkillBoard);
+			Engine.Frames(60);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/dpad/down");
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			EquipmentTests.Ok();
+			Assert.True(org.saveData.playerBasic.IsSkillOpen(Skill.UnlockSubMission1_Hagane));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 	}
