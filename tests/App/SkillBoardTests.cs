@@ -98,7 +98,7 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/rightShoulder");
 			Assert.Equal(DataTableMission.ID.SUBMISSION_A01, home.FocalMissionID);
 
-			// With a sub mission open, Hagane's first (R1 on the board) shows its dialog at once, answered by pad.
+			// With a sub mission open, Hagane's first (R1 on the board) shows its dialog, naming her, at once, answered by pad.
 			EquipmentTests.BackToTop(home);
 			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.SkillBoard, ChapterHome.SubPanel.SkillBoard);
 			Engine.Frames(60);
@@ -106,6 +106,8 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/dpad/down");
 			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => ui.IsAlertOpen, 60), "no dialog");
+			Assert.Contains(ui.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.StartsWith("ハガネの"));
 			EquipmentTests.Ok();
 			Assert.True(org.saveData.playerBasic.IsSkillOpen(Skill.UnlockSubMission1_Hagane));
 			Assert.Equal(0, Engine.ErrorCount);
