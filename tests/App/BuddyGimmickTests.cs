@@ -56,7 +56,9 @@ namespace Rensaren.Tests.App
 					put = Object.FindObjectsOfType<Actor>().FirstOrDefault(g => g.actorID == gimmick && g.IsActive());
 				}
 				Assert.True(put != null, item + " not put; A in " + a.actPlayback.activeActID);
-				Assert.True(TalkEventScene.Until(() => put.actPlayback.activeActID != DataTableAct.ID.NONE, 5), "no act");	// its first act begun
+				// carried (EX_CARRY) until she puts it down (EX_CARRY_END), then its first act begun
+				var carried = new[] { DataTableAct.ID.NONE, DataTableAct.ID.EX_CARRY, DataTableAct.ID.EX_CARRY_END };
+				Assert.True(TalkEventScene.Until(() => !carried.Contains(put.actPlayback.activeActID), 30), "in " + put.actPlayback.activeActID);
 				Assert.True((put.transform.position - a.transform.position).magnitude < 0.01f, "put at " + put.transform.position);
 				Assert.Equal(0, gm.GetBuddyItemHeldCount(gm.ActiveBuddyItemIndex));
 				return put;

@@ -53,7 +53,9 @@ namespace Rensaren.Tests.App
 
 		// Issue 35 job 1: in MISSION_0003 on a fresh save (its first slot holds the time bomb), with an infantry placed
 		// beside the spot where A goes, L3 held and released with A: she takes the item and puts it down once her walk
-		// times out (navigation finds no path here); the time bomb appears where she puts it and about 5 s later
+		// times out (navigation finds no path here); the time bomb appears where she puts it, carried, and once she puts
+		// it down it stays there in the world: the player dodges away (the dodge's travel is the act's) until A, left
+		// more than 20 m behind, warps in behind the player, and the bomb stays put. About 5 s after it appeared it
 		// blasts; its blast, raised on the infantry within its reach, takes HP. The slot's held count
 		// drops by one and nothing is logged as an error.
 		[Fact]
@@ -77,17 +79,30 @@ namespace Rensaren.Tests.App
 			// the bomb appears where A puts it down
 			Actor bomb = null;
 			Assert.True(TalkEventScene.Until(() => (bomb = System.Array.Find(Object.FindObjectsOfType<Actor>(), x => x.actorID == DataTableActor.ID.GIMMICK_CHAR_081 && x.IsActive())) != null, 60), "no bomb");
-			Assert.Equal(a.transform.position, bomb.transform.position);
+			float appeared = Time.time;
+			var put = a.transform.position;
+			Assert.Equal(put, bomb.transform.position);
+			var world = WorldObjects.Instance.worldObjectRoot.transform;
+			Assert.True(TalkEventScene.Until(() => bomb.transform.parent == world, 30), "under " + bomb.transform.parent);
 
-			// about 5 s later it blasts; the infantry beside it is within the blast's reach and takes HP
-			float fuse = 0f;
+			// the player dodges away until A warps in behind the player; the bomb stays where she put it
+			var player = WorldObjects.Instance.player;
+			for (int i = 0; i < 10 && (a.transform.position - put).magnitude < 1f; i++) {
+				PlayerControlTests.Dodge(-1f);
+				Assert.True(TalkEventScene.Until(() => player.actPlayback.activeActID == DataTableAct.ID.IDLE, 60), "in " + player.actPlayback.activeActID);
+			}
+			Assert.True((a.transform.position - put).magnitude > 15f, "A at " + a.transform.position);
+			Assert.Equal(put, bomb.transform.position);
+			Assert.Same(world, bomb.transform.parent);
+
+			// about 5 s after it appeared it blasts; the infantry beside it is within the blast's reach and takes HP
 			AttackCollider blast = null;
-			for (; fuse < 10f && blast == null; fuse += Time.deltaTime) {
+			while (Time.time - appeared < 10f && blast == null) {
 				Engine.Frame();
 				blast = System.Array.Find(Object.FindObjectsOfType<AttackCollider>(), c => c.actor == bomb);
 			}
 			Assert.NotNull(blast);
-			Assert.InRange(fuse, 4.8f, 5.3f);
+			Assert.InRange(Time.time - appeared, 4.8f, 5.3f);
 			Assert.True(Vector3.Distance(enemy.transform.position, blast.transform.position) < blast.parameter.radius, "out of reach");
 			var hp = enemy.parameter.actorParameter.hp.t;
 			Engine.RaiseTrigger("OnTriggerStay", enemy.physicsCollider, blast.GetComponent<Collider>());
