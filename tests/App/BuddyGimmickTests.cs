@@ -44,12 +44,11 @@ namespace Rensaren.Tests.App
 			void Hold(params Item[] items) {
 				for (int i = 0; i < 3; i++) { gm.SetEquippedBuddyItem(i, items[i]); gm.SetBuddyItemHeldCount(i, 1); }
 			}
-			void Press(string control) { InputSystem.SetControl(control, 1f); Engine.Frames(5); InputSystem.SetControl(control, 0f); Engine.Frames(2); }
 			// L3 with A, once she is back beside the player: the active item's gimmick appears where she puts it down
 			Actor Use(Item item, DataTableActor.ID gimmick) {
 				Assert.True(TalkEventScene.Until(() => ((AIBuddyBase)a.brain.brainClass).thinkModeActive == ThinkMode.Trace, 600), "A in " + a.actPlayback.activeActID);
 				Assert.Equal(item, gm.ActiveBuddyItem);
-				Press("<Gamepad>/leftStickPress");
+				TalkEventScene.Press("<Gamepad>/leftStickPress", 5);
 				Actor put = null;
 				for (int i = 0; i < 900 && put == null; i++) {
 					Engine.Frame();
@@ -73,7 +72,7 @@ namespace Rensaren.Tests.App
 			Assert.True(Hp(bombed) < 30f, "bombed HP " + Hp(bombed));
 
 			// the Mine (R1): an infantry placed on it sets it off
-			Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder", 5);
 			var mine = Use(Item.Mine, DataTableActor.ID.GIMMICK_CHAR_061);
 			var mined = Enemy("Mined");
 			mined.transform.position = mine.transform.position;
@@ -83,7 +82,7 @@ namespace Rensaren.Tests.App
 
 			// the Decoy (R1): the infantry ahead takes it as its target for the decoy's lifetime; at its end it plays DEAD_F
 			// and is gone, and the infantry's target is the player again
-			Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder", 5);
 			var decoy = Use(Item.Decoy, DataTableActor.ID.GIMMICK_CHAR_041);
 			var watcher = (AIEnemyBase)Enemy("Watcher").brain.brainClass;
 			Engine.Frames(2);
@@ -109,14 +108,14 @@ namespace Rensaren.Tests.App
 			float lowered = hp.t;
 			Assert.True(lowered < hp.max, "HP " + lowered);
 			Engine.Frames(60);
-			Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder", 5);
 			var jar = Use(Item.RecoveryPotion, DataTableActor.ID.GIMMICK_CHAR_091);
 			Assert.True((jar.transform.position - player.transform.position).magnitude < 3f, "jar out of reach");
 			Assert.True(TalkEventScene.Until(() => hp.t > lowered, 60), "HP " + hp.t);
 
 			// the Shield (R1) between the infantry and the player takes its blow: the shield's HP falls, not the player's, and
 			// the infantry is thrown back
-			Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder", 5);
 			var shield = Use(Item.Shield, DataTableActor.ID.GIMMICK_CHAR_031);
 			var away = shield.transform.position - player.transform.position;
 			away.y = 0f;
@@ -135,7 +134,7 @@ namespace Rensaren.Tests.App
 			Assert.True((striker.transform.position - shield.transform.position).magnitude > 1.5f, "striker at " + striker.transform.position);
 
 			// the Spike (R1): the infantry on it is hurt, and again after the interval
-			Press("<Gamepad>/rightShoulder");
+			TalkEventScene.Press("<Gamepad>/rightShoulder", 5);
 			var spike = Use(Item.Spike, DataTableActor.ID.GIMMICK_CHAR_051);
 			striker.transform.position = spike.transform.position;
 			var spikes = Blow(spike, 10);
