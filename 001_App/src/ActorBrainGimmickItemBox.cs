@@ -34,8 +34,8 @@ public class ActorBrainGimmickItemBox : AIGimmickLayoutBase
     {
         base.AIUpdate(deltaTime);
 
-        // Once the item is taken, by this box or another, this box removes itself.
-        if (layout.IsGottenItem)
+        // Once another box of the same item takes it, this box removes itself unless it has opened.
+        if (!isExecuted && layout.IsGottenItem)
         {
             CartridgeBase<ActorManager>.Instance.RemoveActor(actor, false);
             return;

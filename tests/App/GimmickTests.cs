@@ -65,6 +65,38 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// A box whose twin (same itemboxId) gave the item leaves; the next box placed takes its actor from the
+		// pool, written with its own layout as the mission writes it before activating, and stays and opens.
+		[Fact]
+		public void ABoxTakenFromThePoolAfterItsTwinGaveTheItemStaysAndOpens()
+		{
+			BattleDamageTests.World(true);
+			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			var box = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, new Vector3(0, 0, 1));
+			var twin = BattleDamageTests.Create(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, new Vector3(4, 0, 1));
+			Layout<LayoutParameterGimmickItemBox>(box, "{\"m_guid\":7,\"data\":{\"itemboxId\":2}}");
+			Layout<LayoutParameterGimmickItemBox>(twin, "{\"m_guid\":8,\"data\":{\"itemboxId\":2}}");
+			Engine.RaiseTrigger("OnTriggerEnter", player.physicsCollider, box.physicsCollider);
+			Engine.Frames(3);
+			Assert.False(twin.gameObject.activeSelf);
+
+			Actor next = null;
+			Cysharp.Threading.Tasks.UniTask.Void(async () => next = await ActorManager.Instance.CreateActor(DataTableActor.ID.GIMMICK_PROP_ITEMBOX_000, false, new Vector3(0, 0, -2), Quaternion.identity, true));
+			Engine.Frames(3);
+			Assert.Same(twin, next);
+			Layout<LayoutParameterGimmickItemBox>(next, "{\"m_guid\":9,\"data\":{\"itemboxId\":3}}");
+			next.SetActive(true);
+			Engine.Frames(5);
+			var sent = new List<GameManagerMessage.Packet>();
+			GameManager.Instance.Reciver().Subscribe(p => sent.Add(p));
+			Engine.RaiseTrigger("OnTriggerEnter", player.physicsCollider, next.physicsCollider);
+			Engine.Frames(3);
+			Assert.True(next.gameObject.activeSelf);
+			Assert.Single(sent, p => p.id == DataTableMessage.ID.InGame_ItemGetTBOX && p.argInt == 3);
+			Assert.Equal(DataTableAct.ID.EX_PHASE000, next.actPlayback.activeActID);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		[Fact]
 		public void ACheckpointsMessageLightsItAndMakesItsSpawnTheRespawnPoint()
 		{

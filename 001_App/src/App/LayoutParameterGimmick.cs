@@ -214,6 +214,14 @@ namespace App
                 m_isGottenItem = true;
             }
         }
+
+        public override void WriteLayoutParameter(UnityEngine.Object srcObject)
+        {
+            base.WriteLayoutParameter(srcObject);
+            // 取得の状態は書き込んだ配置から数え直す（プールから再利用されたとき）
+            m_isGottenItem = false;
+            m_isSendGetItem = false;
+        }
     }
 
     /// <summary>
