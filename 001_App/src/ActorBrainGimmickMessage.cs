@@ -64,9 +64,8 @@ public class ActorBrainGimmickMessage : AIGimmickLayoutBase
 
             if (checkFlag == false)
             {
-                // This returns rather than continues, so the first unmet setting stops all later
-                // ones for this message.
-                return;
+                // An unmet setting is skipped, so later settings are still checked for this message.
+                continue;
             }
 
             this.layout.SendMessage(sendMessageSetting.sendMessageID);
