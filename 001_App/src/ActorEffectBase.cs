@@ -171,8 +171,8 @@ public abstract class ActorEffectBase : IActorEffect
     #region ConditionEffectController
     /// <summary>
     /// Plays and stops status-ailment effects. The effect ids for fire, electric, ice and stun come
-    /// from the actor's effect data, and each main effect id is registered with the owner so it
-    /// gets its own pooled slot.
+    /// from the actor's effect data, and each main, start and finish effect id is registered with
+    /// the owner so it gets its own pooled slot.
     /// </summary>
     protected class ConditionEffectController
     {
@@ -209,6 +209,8 @@ public abstract class ActorEffectBase : IActorEffect
 
             m_conditionEffectDataList.Add(conditionEffectId, conditionEffectTable.Data((DataTableConditionEffect.ID)conditionEffectId));
             m_actorEffect.RegisterEffectId(m_conditionEffectDataList[conditionEffectId].mainEffectId);
+            m_actorEffect.RegisterEffectId(m_conditionEffectDataList[conditionEffectId].startEffectId);
+            m_actorEffect.RegisterEffectId(m_conditionEffectDataList[conditionEffectId].finishEffectId);
         }
 
         /// <summary>
