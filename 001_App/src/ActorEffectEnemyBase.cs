@@ -51,6 +51,11 @@ public abstract class ActorEffectEnemyBase : ActorEffectBase
     {
         base.Update(actor, deltaTime);
 
+        if (m_conditionEffectController == null)
+        {
+            return;
+        }
+
         // On death every condition effect is stopped and tracking is not updated for that frame.
         if(actor.actPlayback.isState(ActPlaybackState.State.Dead))
         {
