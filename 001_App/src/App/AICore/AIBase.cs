@@ -532,7 +532,7 @@ namespace App.AICore
             }
 
             // パスが無ければ計算する（次フレームもらうまで待っても良いだが）
-            if (navMeshCornerNum <= 0)
+            if (navMeshCornerNum <= 0 && IsOnNavMesh())
             {
                 if (navMeshPath == null)
                 {
@@ -638,7 +638,7 @@ namespace App.AICore
 
         protected bool RequestAttackAct(DataTableAct.ID actid, bool force = false)
         {
-            return isAttackShift && actor.actPlayback.RequestAct(actid);
+            return isAttackShift && actor.actPlayback.RequestAct(actid, force);
         }
 
 
@@ -936,7 +936,7 @@ namespace App.AICore
                     int nextAfterIndex = nextIndex + 1;
                     if (nextAfterIndex < cornerCount)
                     {
-                        afterNext = corners[nextIndex];
+                        afterNext = corners[nextAfterIndex];
                         return true;
                     }
                 }
