@@ -194,7 +194,7 @@ namespace App.AIEnemy
         {
             // Nothing runs until CustomInitialize has supplied the body and eyes, because every
             // later step dereferences them.
-            if (IsInitialised == false)
+            if (IsInitialised == false || m_bodyActor == null)
             {
                 return;
             }
@@ -526,11 +526,11 @@ namespace App.AIEnemy
                     {
                         // Once the player has been found, the player stays found until they leave
                         // activeRangePlayer; no squared distance is taken on the first search.
-                        m_isFindPlayer = HeadAI.TargetDistanceSqr > HeadAI.BodyAI.aiTableRecord.activeRangePlayer * HeadAI.BodyAI.aiTableRecord.activeRangePlayer;
+                        m_isFindPlayer = HeadAI.TargetDistanceSqr <= HeadAI.BodyAI.aiTableRecord.activeRangePlayer * HeadAI.BodyAI.aiTableRecord.activeRangePlayer;
                     }
                     else
                     {
-                        m_isFindPlayer = HeadAI.TargetDistanceSqr > HeadAI.aiTableRecord.activeRangePlayer * HeadAI.aiTableRecord.activeRangePlayer;
+                        m_isFindPlayer = HeadAI.TargetDistanceSqr <= HeadAI.aiTableRecord.activeRangePlayer * HeadAI.aiTableRecord.activeRangePlayer;
                     }
                 }
 
