@@ -891,7 +891,7 @@ namespace App.AIEnemy
 				//	ジャンプ中の滞空時間の算出
 				var	flightTime			=	( raiseVelocity + Mathf.Sqrt( Mathf.Pow( raiseVelocity, 2 ) + 2 * gravity * verticalDistance ) ) / gravity;
 				//	ジャンプベクトルの算出
-				var	velocity			=	ai.myForward * horizontalDistance / flightTime;
+				var	velocity			=	flightTime > 0 ? ai.myForward * horizontalDistance / flightTime : Vector3.zero;
 				velocity.y				=	raiseVelocity;
 
 				ai.actor.actPlayback.actVelocity = velocity;
