@@ -1558,7 +1558,7 @@ namespace App.AIEnemy
 			// Aiming starts off and is switched on only when the player is first seen.
 			this.actor.secondaryAnimation.aimStart = false;
 
-			m_isNew = false;
+			m_isNew = true;
 
 			// 索敵値を更新させずに維持させたいとき.
 			this.SearchUpdate(this.aiTableRecord.searchAngle, -20f, 20f, this.aiTableRecord.searchLength);

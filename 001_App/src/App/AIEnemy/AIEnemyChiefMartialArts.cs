@@ -1343,9 +1343,8 @@ namespace App.AIEnemy
 			}
 
 			actor.secondaryAnimation.aimStart = false;
-			// Cleared after the pooled branch set it, so the entrance act never runs from here as
-			// the code stands.
-			m_isNew                          = false;
+			// Set on every initialize, fresh or pooled, so the entrance act runs once per spawn.
+			m_isNew                          = true;
 
 			// Search cone uses the table angle and length with a vertical limit of -20 to 20.
 			SearchUpdate(aiTableRecord.searchAngle, -20.0f, 20.0f, aiTableRecord.searchLength);

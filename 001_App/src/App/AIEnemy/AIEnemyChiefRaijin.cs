@@ -65,7 +65,7 @@ namespace App.AIEnemy
             actor.secondaryAnimation.aimStart = false;//どうしても見下ろし視線になるのでaimはしない
 
             // 最後に必ず初期化
-            m_isNew = false;
+            m_isNew = true;
             //千引用の探知ルーチンを上書き
             SearchUpdate(aiTableRecord.searchAngle, -20.0f, 20.0f, aiTableRecord.searchLength);
         }
