@@ -955,7 +955,7 @@ namespace App.AIEnemy
                                     var targetPositionSqrLengthMagnitude = targetPositionSqrLength.sqrMagnitude;
 
                                     // MEMO: モーションのBlendTreeを参照
-                                    if (targetPositionSqrLengthMagnitude > targetLengthSlowDown)
+                                    if (targetPositionSqrLengthMagnitude > targetLengthSlowDown * targetLengthSlowDown)
                                     {
                                         moveDirParam = moveDirParam.normalized;
                                     }

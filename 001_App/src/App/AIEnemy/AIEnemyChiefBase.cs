@@ -996,12 +996,11 @@ namespace App.AIEnemy
                                         UnityEngine.Vector3.Dot(v, ai.myRight), 0,
                                         UnityEngine.Vector3.Dot(v, ai.myForward));
 
-                                    // This is a squared distance but is compared with
-                                    // targetLengthSlowDown unsquared, while the goal check below
-                                    // squares targetLength.
+                                    // A squared distance, so both targetLengthSlowDown and
+                                    // targetLength are squared before comparing.
                                     var distanceOfHorizontal = (this.targetPos - ai.myPosition).sqrMagnitude;
 
-                                    if (distanceOfHorizontal > this.targetLengthSlowDown)
+                                    if (distanceOfHorizontal > this.targetLengthSlowDown * this.targetLengthSlowDown)
                                     {
                                         // 減速開始まで最速のテンポで移動
                                         moveParameter = moveParameter.normalized;

@@ -647,11 +647,10 @@ namespace App.AIEnemy
 						var l2 = (this.targetPos - this.ai.myPosition).sqrMagnitude;
 
 						// ターゲットと距離がlength近づいてきたら徐々に減速.
-						if (l2 > this.targetLengthSlowDown)
+						if (l2 > this.targetLengthSlowDown * this.targetLengthSlowDown)
 						{
-							// targetLengthSlowDown is compared with a squared length, so 2.5 takes
-							// effect at about 1.58 units; nearer than that, the raw vector's
-							// shorter length slows the move.
+							// Nearer than targetLengthSlowDown, the raw vector's shorter length
+							// slows the move.
 							v = v.normalized;
 						}
 						// Eases toward the new vector at 5 times deltaTime per frame; at 60 fps

@@ -535,10 +535,9 @@ namespace App.AIEnemy
 							    Vector3.Dot(nextVelocity, ai.myForward));
 							
 							float targetSqrLength = (targetPos - ai.myPosition).sqrMagnitude;
-							// Compared against a squared distance, so targetLengthSlowDown of 2.5
-							// means about 1.58 units; inside it the velocity keeps its raw smaller
-							// length and the move slows down.
-							if(targetSqrLength > targetLengthSlowDown)
+							// Inside targetLengthSlowDown the velocity keeps its raw smaller length
+							// and the move slows down.
+							if(targetSqrLength > targetLengthSlowDown * targetLengthSlowDown)
 							{
 								localVelocity = localVelocity.normalized;
 							}

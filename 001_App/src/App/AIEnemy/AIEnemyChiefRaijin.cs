@@ -746,11 +746,10 @@ namespace App.AIEnemy
 
                             var targetLengthVec = targetPos - ai.myPosition;
                             var targetLengthVecSqrMagnitude = targetLengthVec.sqrMagnitude;
-                            // targetLengthSlowDown is compared with a squared distance, so 2.5
-                            // means a radius of about 1.58 units. Inside that radius the stick
-                            // vector keeps its raw length and the walk eases off; outside it the
-                            // vector is normalized to full input.
-                            if (targetLengthVecSqrMagnitude > targetLengthSlowDown)
+                            // Inside the targetLengthSlowDown radius the stick vector keeps its raw
+                            // length and the walk eases off; outside it the vector is normalized
+                            // to full input.
+                            if (targetLengthVecSqrMagnitude > targetLengthSlowDown * targetLengthSlowDown)
                             {
                                 cross1 = cross1.normalized;
                             }

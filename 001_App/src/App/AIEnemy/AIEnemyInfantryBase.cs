@@ -447,7 +447,7 @@ namespace App.AIEnemy
                                 Vector3 moveVecLocal = new Vector3(Vector3.Dot(moveVec, ai.myRight), 0f,
                                                                    Vector3.Dot(moveVec, ai.myForward));
                                 float target = (targetPos - ai.myPosition).sqrMagnitude;
-                                if (target > targetLengthSlowDown)
+                                if (target > targetLengthSlowDown * targetLengthSlowDown)
                                 {
                                     moveVecLocal = moveVecLocal.normalized;
                                 }
@@ -626,7 +626,7 @@ namespace App.AIEnemy
                                     Vector3 moveVecLocal = new Vector3(Vector3.Dot(moveVec, ai.myRight), 0f,
                                                                        Vector3.Dot(moveVec, ai.myForward));
                                     float target = (targetPos - ai.myPosition).sqrMagnitude;
-                                    if (target > targetLengthSlowDown)
+                                    if (target > targetLengthSlowDown * targetLengthSlowDown)
                                     {
                                         moveVecLocal = moveVecLocal.normalized;
                                     }

@@ -391,11 +391,10 @@ namespace App.AIEnemy
 
                             //	前進速度を調整
                             var vector = targetPos - ai.myPosition;
-                            // Squared distance. targetLengthSlowDown is compared against it
-                            // unsquared, so 2.5 means about 1.58 m. Closer than that, dMove is not
-                            // normalised and the move slows.
+                            // Squared distance, compared with targetLengthSlowDown squared. Closer
+                            // than that, dMove is not normalised and the move slows.
                             var t_dist = vector.sqrMagnitude;
-                            if(t_dist > targetLengthSlowDown)
+                            if(t_dist > targetLengthSlowDown * targetLengthSlowDown)
                             {
                                 dMove = dMove.normalized;
                             }

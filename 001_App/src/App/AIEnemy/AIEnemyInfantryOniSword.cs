@@ -440,10 +440,10 @@ namespace App.AIEnemy
                         var length = (targetLength);
                         var target = (targetPos - ai.myPosition);
                         var lengthDistanceSqr = target.sqrMagnitude;
-                        // targetLengthSlowDown is compared to a squared distance. For example, 2.5
-                        // means within about 1.58 units the direction is left unnormalised, so the
-                        // move input shrinks as the next corner nears.
-                        if (lengthDistanceSqr > targetLengthSlowDown)
+                        // Within targetLengthSlowDown (squared to match the squared distance) the
+                        // direction is left unnormalised, so the move input shrinks as the next
+                        // corner nears.
+                        if (lengthDistanceSqr > targetLengthSlowDown * targetLengthSlowDown)
                         {
                             nextDirection = nextDirection.normalized;
                         }

@@ -389,10 +389,9 @@ namespace App.AIEnemy
 
                                     Vector3 playersToMe = targetPos - ai.myPosition;
                                     float length = playersToMe.sqrMagnitude;
-                                    // targetLengthSlowDown is compared with a squared distance.
-                                    // Example: 2.5 means full-speed input only beyond about 1.58
-                                    // units; closer in, the raw smaller input slows the approach.
-                                    if (length > targetLengthSlowDown)
+                                    // Full-speed input only beyond targetLengthSlowDown; closer
+                                    // in, the raw smaller input slows the approach.
+                                    if (length > targetLengthSlowDown * targetLengthSlowDown)
                                     {
                                         input = input.normalized;
                                     }
