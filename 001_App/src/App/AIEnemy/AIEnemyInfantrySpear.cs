@@ -994,7 +994,7 @@ namespace App.AIEnemy
                 public override void UpdateMoveRotate(float deltatime)
                 {
                     moveDirection = Vector3.ProjectOnPlane(nextPosition - ai.myPosition, Vector3.up);
-                    ai.RotateTo(moveDirection, ai.FormationAttack.DegreePerSec);
+                    ai.RotateTo(moveDirection, ai.FormationAttack.DegreePerSec * deltatime);
                 }
 
                 public override bool UpdateFinshState()
