@@ -39,7 +39,7 @@ namespace App.AIEnemy
 
         private LayoutParameterEnemy.FormationAttackSword
 			FormationAttack =>
-			this.layoutParameter.formationAttackSword;
+			this.layoutParameter?.formationAttackSword;
 
 		private bool
 			IsMovePatternUntilApproaching =>

@@ -12,7 +12,7 @@ namespace App.AIEnemy
         private bool m_isFindPlayer = false;
         public bool IsFindPlayer { get => m_isFindPlayer; set => m_isFindPlayer = value; }
 
-        private LayoutParameterEnemy.FormationAttackSword FormationAttack => layoutParameter.formationAttackSword;
+        private LayoutParameterEnemy.FormationAttackSword FormationAttack => layoutParameter?.formationAttackSword;
 
         private bool IsMovePatternUntilApproaching
             => FormationAttack?.movementPattern == LayoutParameterEnemy.FormationAttack.MovementPattern.UntilApproaching;
