@@ -167,7 +167,8 @@ namespace App.AIEnemy
             {
                 if (ai.waitRayTimer >= WAIT_RAY_TIME)
                 {
-                    if (!IsCanHitToTarget(ai.myPosition, targetPos, ai.actor, ai.targetActor.actorType != DataTableActorType.ID.PLAYER))
+                    var hitType = GetHitToTargetType(ai.myPosition, targetPos, ai.actor, ai.targetActor.actorType != DataTableActorType.ID.PLAYER);
+                    if (this is ThinkGoHomeCustom ? hitType == HitActorType.OTHER : hitType != HitActorType.TARGET)
                     {
                         ai.waitRayTimer = 0f;
                         CantGoToTarget(deltaTime);
