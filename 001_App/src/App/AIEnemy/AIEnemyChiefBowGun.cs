@@ -580,7 +580,7 @@ namespace App.AIEnemy
 					float qSqrMagnitude = (targetPos - ai.myPosition).sqrMagnitude;
 					// Full blend far from the target; within the slow-down radius the blend is
 					// about 5 per second, which eases the stop.
-					ai.MoveTo(moveDir, qSqrMagnitude >
+					ai.MoveTo(moveDir.normalized, qSqrMagnitude >
 						(targetLengthSlowDown * targetLengthSlowDown) ? 1F : deltaTime * 5F);
 					if (ai.NavMeshSearchIsGoalTarget())
 					{

@@ -484,7 +484,7 @@ namespace App.AIEnemy {
                     // Beyond the slow-down distance the move parameter jumps straight to the full
                     // direction; inside it, it blends by deltaTime*5, for example about 0.083 of
                     // the way per frame at 60 fps.
-                    ai.MoveTo(direction, (toGoalSqrMagnitude > (targetLengthSlowDown * targetLengthSlowDown)) ? 1.0f : deltaTime * 5.0f);
+                    ai.MoveTo(direction.normalized, (toGoalSqrMagnitude > (targetLengthSlowDown * targetLengthSlowDown)) ? 1.0f : deltaTime * 5.0f);
                     if (ai.NavMeshSearchIsGoalTarget()) {
                         // Arrival needs both the inner distance and near alignment, since a
                         // quaternion dot above 0.95 means the facing is already close to the path

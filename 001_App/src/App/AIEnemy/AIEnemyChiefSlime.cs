@@ -419,7 +419,7 @@ namespace App.AIEnemy
                     float sqrDistancePlayer = (targetPos - ai.myPosition).sqrMagnitude;
                     // Outside the slow-down radius the move parameter is set at once. Inside it,
                     // the parameter eases at five times deltaTime per frame.
-                    ai.MoveTo(toPoint, sqrDistancePlayer > targetLengthSlowDown * targetLengthSlowDown ? 1 : deltaTime * 5);
+                    ai.MoveTo(toPoint.normalized, sqrDistancePlayer > targetLengthSlowDown * targetLengthSlowDown ? 1 : deltaTime * 5);
 
                     if (ai.NavMeshSearchIsGoalTarget())
                     {

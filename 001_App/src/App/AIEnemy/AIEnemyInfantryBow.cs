@@ -403,7 +403,7 @@ namespace App.AIEnemy
 
 					// Beyond the slow-down distance the move is set at once. Nearer, it eases in
 					// at 5·deltaTime per frame.
-					ai.MoveTo(dir, sqrDistance > (targetLengthSlowDown * targetLengthSlowDown) ? 1.0f : deltaTime * 5.0f);
+					ai.MoveTo(dir.normalized, sqrDistance > (targetLengthSlowDown * targetLengthSlowDown) ? 1.0f : deltaTime * 5.0f);
 
 					if (ai.NavMeshSearchIsGoalTarget())
 					{

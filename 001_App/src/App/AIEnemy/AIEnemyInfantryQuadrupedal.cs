@@ -157,7 +157,7 @@ namespace App.AIEnemy
 					float sqrMagToTarget = (targetPos - ai.myPosition).sqrMagnitude;
 					// Past the slow-down radius the blend jumps straight to the new direction;
 					// inside it, the blend moves 5*deltaTime per frame toward it.
-					ai.MoveTo(tmp_v3, (sqrMagToTarget > targetLengthSlowDown * targetLengthSlowDown) ? 1.0f : deltaTime * 5.0f);	//速めに追い付く
+					ai.MoveTo(tmp_v3.normalized, (sqrMagToTarget > targetLengthSlowDown * targetLengthSlowDown) ? 1.0f : deltaTime * 5.0f);	//速めに追い付く
 
 					if (ai.NavMeshSearchIsGoalTarget())
 					{

@@ -508,7 +508,7 @@ namespace App.AIEnemy
                     // 60 fps.
                     var deltaTime2 = toTargetSqrMag > (targetLengthSlowDown * targetLengthSlowDown) ?  1f : deltaTime * 5f;
 
-                    ai.MoveTo(lookDir , deltaTime2);
+                    ai.MoveTo(lookDir.normalized, deltaTime2);
                     if (ai.NavMeshSearchIsGoalTarget())
                     {
                         // Stops only when the goal is reachable, the target is within

@@ -435,7 +435,7 @@ namespace App.AIEnemy
                     var distance = (targetPos - ai.myPosition).sqrMagnitude;
                     // Full input while farther than targetLengthSlowDown; inside it the blend step
                     // is deltaTime * 5, about 0.083 at 60 fps, so the slime eases in.
-                    ai.MoveTo(moveDirection, distance > targetLengthSlowDown*targetLengthSlowDown ? 1f : ((deltaTime) * 0.2f) * 25f);
+                    ai.MoveTo(moveDirection.normalized, distance > targetLengthSlowDown*targetLengthSlowDown ? 1f : ((deltaTime) * 0.2f) * 25f);
                     if (ai.NavMeshSearchIsGoalTarget())
                     {   
                         // ゴール付近の場合

@@ -192,7 +192,7 @@ namespace App.AIEnemy
                     // Beyond targetLengthSlowDown the move parameter snaps fully to the new
                     // direction (step 1); inside it the lerp factor is deltaTime * 5, so at 60 fps
                     // each frame moves about 8% toward the new value and the approach eases out.
-                    ai.MoveTo(vec, goalToDir > targetLengthSlowDown * targetLengthSlowDown ? 1.0f : deltaTime * 5.0f);
+                    ai.MoveTo(vec.normalized, goalToDir > targetLengthSlowDown * targetLengthSlowDown ? 1.0f : deltaTime * 5.0f);
                     if (ai.NavMeshSearchIsGoalTarget() == true)
                     {
                         // ゴールの３m / ゴールではない、近場まで来たら到着とする
