@@ -34,6 +34,8 @@ namespace App
 		{
 			base.AIInitialize(fromPool);
 			this.retentionIndex = -1;
+			this.timer = 0;
+			this.bDeparture = false;
 			// Keyframe positions and angles are offsets from the pose at initialization.
 			this.m_firstPosition = this.actor.transform.position;
 			Vector3 angle = this.actor.transform.rotation.eulerAngles;
