@@ -184,8 +184,11 @@ namespace App
 
 		private void OnActionEvent(Actor otherActor, StatusToSwitch status)
 		{
-			// Requests for the current status and any request after sending has ended are ignored.
-			if (!isExecute || status == currStatus) { return; }
+			// Requests for the current status (except ON entries that must still be tracked for
+			// auto-off) and any request after sending has ended are ignored.
+			if (!isExecute || (status == currStatus && !(status == StatusToSwitch.ON
+				&& this.SensingType == SwitchSensingType.Event
+				&& this.layout.switchGimmickSetting.m_autoOffSwitch))) { return; }
 
 			switch (status)
 			{
@@ -236,7 +239,7 @@ namespace App
 								otherActor.onRemoveActor += this.ActorVanishExit;
 								this.enterActorList.Add(otherActor);
 							}
-							if (this.enterActorList.Count > 1)
+							if (this.enterActorList.Count > 1 || currStatus == StatusToSwitch.ON)
 							{
 								return;
 							}
