@@ -259,6 +259,26 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Stunned, the player shakes it off by mashing: each step the left stick jumps by more than 0.4 cuts the stun's
+		// 5 s by 0.5 s, pushed up and down as well as left and right, so ten steps of up/down end it.
+		[Fact]
+		public void MashingTheLeftStickUpAndDownShortensThePlayersStun()
+		{
+			BattleDamageTests.World(true);
+			var player = BattleDamageTests.Create(DataTableActor.ID.PLAYER00, Vector3.zero);
+			Engine.Frames(10);
+			player.parameter.battleDefenseParameter.conditionStun.Zero();
+			Assert.True(player.parameter.isConditionStun);
+			for (int i = 0; i < 12; i++)
+			{
+				InputSystem.SetControl("<Gamepad>/leftStick/y", i % 2 == 0 ? 1f : -1f);
+				Engine.Frame();
+			}
+			InputSystem.SetControl("<Gamepad>/leftStick/y", 0f);
+			Assert.False(player.parameter.isConditionStun);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// The parry's window is its first 0.13 s: pressed as the enemy's attack starts, the blow (at 0.2 s) lands as a hit.
 		[Fact]
 		public void AParryPressedTooEarlyLetsTheBlowLand()

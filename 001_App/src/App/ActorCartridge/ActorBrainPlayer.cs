@@ -925,7 +925,7 @@ namespace App.ActorCartridge {
 			if (Mathf.Abs(m_stickL.x - m_stickLLast.x) > 0.4f) {
 				return true;
 			}
-			if (Mathf.Abs(m_stickL.y - m_stickLLast.y) > 0.4f) {
+			if (Mathf.Abs(m_stickL.z - m_stickLLast.z) > 0.4f) {
 				return true;
 			}
 			for (int i = 0; i < (int)ButtonType.PadUp; i++) {
