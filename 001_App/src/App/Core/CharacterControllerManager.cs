@@ -591,7 +591,7 @@ namespace App.Core
                 Vector3 sphereOriginPos = item.ccp.bodyInformation.OffsettedBottomCenter(item.position, characterUp, item.ccp.stepOffset);
                 float sphereRadius = item.ccp.bodyInformation.skinRadius;
                 float castDistance = item.ccp.stepOffset + 0.01f;
-                float probingDistance = math.max(kGroundCheckDistance, item.ccp.stepDownDistance);
+                float probingDistance = item.b_groundProbingDistance;
                 // The total reach is the raised start plus the probe depth. For example,
                 // stepOffset 0.3 and probe 0.1 give 0.3 + 0.01 + 0.1 = 0.41.
                 Vector3 dir = -characterUp * (castDistance + probingDistance);
@@ -702,12 +702,12 @@ namespace App.Core
                         continue;
                     }
 
-                    item.ccp.bodyInformation.BottomCenter(item.position, item.ccp.rbUp);
+                    Vector3 sphereOriginPos = item.ccp.bodyInformation.BottomCenter(item.position, item.ccp.rbUp);
                     // The sphere is cast down the steep surface to see whether the actor slides
                     // onto a walkable floor.
                     Vector3 dir = item.b_downwardsDirection * (0.11f + item.ccp.stepOffset);
                     *_actorListIndexs = new ActorIndex(i);
-                    *_commands = new SpherecastCommand(item.position, item.ccp.bodyInformation.skinRadius, dir.normalized, dir.magnitude, kGroundLayerMaskBit);
+                    *_commands = new SpherecastCommand(sphereOriginPos, item.ccp.bodyInformation.skinRadius, dir.normalized, dir.magnitude, kGroundLayerMaskBit);
                     _actorListIndexs += 1;
                     _commands += 1;
                 }
