@@ -56,13 +56,16 @@ namespace App.Core
 
 				ahandle.Completed += (AsyncOperationHandle<DataTableScriptableObject> obj) =>
 				{
-					obj.Result.RuntimeInitialize();
-					// One table per concrete type: Add throws if two registered assets share a
-					// type, in either list.
-					m_dictionary.Add(obj.Result.GetType(), obj.Result);
+					if (obj.Status == AsyncOperationStatus.Succeeded && obj.Result != null)
+					{
+						obj.Result.RuntimeInitialize();
+						// One table per concrete type: Add throws if two registered assets share a
+						// type, in either list.
+						m_dictionary.Add(obj.Result.GetType(), obj.Result);
+					}
 
-					// Decremented only in Completed; a failed load that never reaches here leaves
-					// loadCount above zero and readiness is never reached.
+					// Decremented in Completed for both success and failure, so a failed load
+					// still lets loadCount reach zero.
 					loadCount--;
 				};
 			}
@@ -93,8 +96,11 @@ namespace App.Core
 
 				ahandle.Completed += (AsyncOperationHandle<DataTableScriptableObject> obj) =>
 				{
-					obj.Result.RuntimeInitialize();
-					m_dictionary.Add(obj.Result.GetType(), obj.Result);
+					if (obj.Status == AsyncOperationStatus.Succeeded && obj.Result != null)
+					{
+						obj.Result.RuntimeInitialize();
+						m_dictionary.Add(obj.Result.GetType(), obj.Result);
+					}
 
 					loadCount--;
 				};
