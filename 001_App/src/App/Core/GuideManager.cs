@@ -64,13 +64,15 @@ namespace App.Core {
                 // Incremented before the request starts, so the wait below cannot see zero while
                 // any request is still outstanding.
                 ++loadCount;
-                // If a load fails, r.Result is null and the callback throws before decrementing,
-                // so the wait below never finishes.
+                // If a load fails, r.Result is null; the slot stays empty and the counter is still
+                // decremented, so the wait below finishes.
                 Addressables.InstantiateAsync( guideAddress[i], Vector3.zero, Quaternion.identity ).Completed += ( r ) => {
                     GameObject obj = r.Result;
-                    obj.SetActive( false );
-                    this.m_guide[idx] = obj.GetComponent<IBuddyGuide>();
-                    obj.transform.SetParent( SingletonBehaviour<GameFrame>.instance.transform );
+                    if ( r.Status == AsyncOperationStatus.Succeeded && obj != null ) {
+                        obj.SetActive( false );
+                        this.m_guide[idx] = obj.GetComponent<IBuddyGuide>();
+                        obj.transform.SetParent( SingletonBehaviour<GameFrame>.instance.transform );
+                    }
                     --loadCount;
                 };
             }
