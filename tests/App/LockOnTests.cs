@@ -51,6 +51,19 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
+		public void R3LocksTheHigherPriorityEnemyBeyondANearerLowerOne()
+		{
+			BattleHudTests.BuildCanvas();
+			BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 10), 180f);
+			var chief = BattleDamageTests.Create(DataTableActor.ID.ENEMY_CHIEF_0001_A_LV1, new Vector3(5, 0, 20), 180f);
+			chief.lockOnPriority = 1;
+
+			R3();
+			Assert.Same(chief, WorldObjects.Instance.lockTarget);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		[Fact]
 		public void R3WithTheOnlyEnemyBeyondRangeLocksNothingAndALockedEnemyBeyondTheKeepRangeIsReleased()
 		{
 			BattleHudTests.BuildCanvas();

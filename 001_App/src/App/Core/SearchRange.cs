@@ -169,12 +169,11 @@ namespace App.Core
                 if (target_actor.lockOnPriority < priority) { continue; }
 
                 // A higher priority replaces the current choice whenever the actor is in the fan.
-                // It is measured against rangeSqr, which may already have shrunk to a
-                // lower-priority hit's distance.
+                // It is measured against the full range, not a lower-priority hit's distance.
                 if (target_actor.lockOnPriority > priority)
                 {
                     // 内部処理へ受け渡して範囲内か検索する
-                    var resultDist = InnerSearchTargetLockOn(target_actor, rangeSqr, mulRadius, in plane_right_normal, in plane_left_normal);
+                    var resultDist = InnerSearchTargetLockOn(target_actor, this.range * this.range, mulRadius, in plane_right_normal, in plane_left_normal);
                     if (resultDist != float.MaxValue)
                     {
                         rangeSqr = resultDist;
