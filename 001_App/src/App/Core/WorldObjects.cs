@@ -362,12 +362,14 @@ namespace App.Core {
 			// リストから開放
 			activelList.Remove(objectType, node);
 
+			if (objectType == DataTableWorldObject.ID.PLAYER) {
+                                // 索敵対象
+                                this.RegmoveObjectSubList(SubListType.EnemyTarget, actor);
+			}
 			// A shortcut is cleared only when it still points at this actor, so removing an older
 			// registration does not clear a newer one.
 			if (objectType == DataTableWorldObject.ID.PLAYER && player == actor) {
 				player = null;
-                                // 索敵対象
-                                this.RegmoveObjectSubList(SubListType.EnemyTarget, actor);
 			}
 			if (objectType == DataTableWorldObject.ID.BUDDY_A && buddyA == actor) {
 				buddyA = null;
