@@ -30,8 +30,8 @@ public partial class DataTableAct :
 		// nothing later in this method reads it.
 		var xCrcNone = Rensaren.Core.CRC32.ComputeWithCheck("NONE");
 
-		// Every exception thrown inside this block is caught and ignored below, so a bad row ends
-		// loading silently and the rows after it never load.
+		// Every exception thrown inside this block is caught and rethrown below, so a bad row ends
+		// loading and the error reaches the caller.
 		try
 		{
 			// Each element is one row of text cells, and column 0 holds that row's key name.
@@ -59,6 +59,7 @@ public partial class DataTableAct :
 		}
 		catch (System.Exception)
 		{
+			throw;
 		}
 	}
 
