@@ -54,6 +54,7 @@ public class DataTableActEffectSwap :
 		}
 		catch (System.Exception)
 		{
+			throw;
 		}
 	}
 
