@@ -200,6 +200,7 @@ namespace App
                 }
             }
             catch(Exception) {
+                throw;
             }
 
 
