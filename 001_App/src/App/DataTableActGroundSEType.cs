@@ -115,6 +115,7 @@ namespace App
                 }
             }
             catch(Exception) {
+                throw;
             }
 
 
