@@ -181,6 +181,7 @@ namespace App
                 }
             }
             catch(Exception) {
+                throw;
             }
 
 
