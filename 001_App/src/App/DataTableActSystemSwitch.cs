@@ -122,6 +122,7 @@ namespace App
                 }
             }
             catch(Exception) {
+                throw;
             }
 
 
