@@ -789,6 +789,7 @@ namespace App
                 }
             }
             catch(Exception) {
+                throw;
             }
 
 
