@@ -56,8 +56,9 @@ public class DataTableAffection : BaseClass<DataTableAffection, DataTableAffecti
                 i++;
 			}
 		}
-		catch( Exception )
+		catch( Exception e )
 		{
+			Debug.LogException( e );
 		}
 	}
 
