@@ -82,6 +82,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 	}

@@ -65,6 +65,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		/// <summary>
