@@ -40,10 +40,10 @@ namespace App
                     i++;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // 消してはいけないcatch節
-                ;
+                UnityEngine.Debug.LogException(e);
             }
         }
 
