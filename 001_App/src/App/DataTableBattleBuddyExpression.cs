@@ -47,6 +47,7 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
             }
         }
 
