@@ -56,6 +56,7 @@ public class DataTableBattleCharacter : BaseClass<DataTableBattleCharacter, Data
 		}
 		catch( Exception )
 		{
+			throw;
 		}
 	}
 
