@@ -43,6 +43,7 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
             }
         }
 
