@@ -61,6 +61,7 @@ public class DataTableBuddy : BaseClass<DataTableBuddy, DataTableBuddy.DataPack,
 		}
 		catch( Exception )
 		{
+			throw;
 		}
 	}
 
