@@ -55,6 +55,7 @@ public class DataTableCampMap : BaseClass<DataTableCampMap, DataTableCampMap.Dat
 		}
 		catch( Exception )
 		{
+			throw;
 		}
 	}
 
