@@ -21,8 +21,8 @@ public class DataTableConditionEffect : Rensaren.Tool.DataTable.BaseClass<DataTa
 
         int i = 0;
         uint keyNONE = CRC32.ComputeWithCheck("NONE");
-        // A duplicate ID or a malformed row throws and is swallowed here, leaving that row and all
-        // later ones at their default values.
+        // A duplicate ID or a malformed row throws, and the exception is logged and passed on to
+        // the caller.
         try {
             foreach (System.Collections.Generic.List<string> row in rows) {
                 string strId = row[0];
@@ -41,7 +41,9 @@ public class DataTableConditionEffect : Rensaren.Tool.DataTable.BaseClass<DataTa
                 i++;
             }
         }
-        catch (Exception) {
+        catch (Exception e) {
+            Debug.LogException(e);
+            throw;
         }
     }
 
