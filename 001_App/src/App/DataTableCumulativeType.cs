@@ -44,6 +44,7 @@ public class DataTableCumulativeType : BaseClass<DataTableCumulativeType, DataTa
 		}
 		catch( Exception )
 		{
+			throw;
 		}
 	}
 
