@@ -60,8 +60,9 @@ public class DataTableDLCEntitlement : BaseClass<DataTableDLCEntitlement, DataTa
                 i++;
 			}
 		}
-		catch( Exception )
+		catch( Exception e )
 		{
+			Debug.LogErrorFormat( "DataTableDLCEntitlement: failed to load row {0}: {1}", i, e );
 		}
 	}
 
