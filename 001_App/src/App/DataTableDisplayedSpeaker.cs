@@ -87,6 +87,7 @@ namespace App
    }
    catch(System.Exception)
    {
+    throw;
    }
   }
   /// <summary>
