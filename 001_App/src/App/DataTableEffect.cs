@@ -63,6 +63,7 @@ namespace App
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
