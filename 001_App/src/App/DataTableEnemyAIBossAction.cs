@@ -306,6 +306,7 @@ namespace App
             }
             catch(System.Exception)
             {
+                throw;
             }
         }
     }
