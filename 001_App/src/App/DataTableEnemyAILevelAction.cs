@@ -278,6 +278,7 @@ namespace App
             }
             catch(System.Exception)
             {
+                throw;
             }
         }
     }
