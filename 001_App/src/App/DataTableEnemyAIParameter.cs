@@ -398,6 +398,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
 		}
 		#endregion
