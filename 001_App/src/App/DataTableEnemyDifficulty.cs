@@ -69,7 +69,7 @@ namespace App
 				}
 			}catch(Exception )
 			{
-
+				throw;
 			}
 		}
 		/// <summary>
