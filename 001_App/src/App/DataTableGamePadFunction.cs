@@ -106,6 +106,7 @@ namespace App
                     }
                     catch (System.Exception)
                     {
+                        throw;
                     }
                 }
             }
