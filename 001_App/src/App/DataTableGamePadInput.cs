@@ -118,6 +118,7 @@ namespace App
                     }
                     catch (System.Exception)
                     {
+                        throw;
                     }
                 }
             }
