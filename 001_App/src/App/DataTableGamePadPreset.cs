@@ -172,6 +172,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 	}
