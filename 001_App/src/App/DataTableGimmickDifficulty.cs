@@ -28,7 +28,7 @@ public class DataTableGimmickDifficulty : Rensaren.Tool.DataTable.BaseClass<Data
         int i = 0;
         uint keyNONE = CRC32.ComputeWithCheck("NONE");
         // Any exception, including the duplicate-ID check and a failed number conversion, ends the
-        // loop silently; rows from that point on keep default keys and zeroed DataPacks.
+        // loop and is passed on to the caller.
         try {
             foreach (System.Collections.Generic.List<string> row in rows) {
                 string strId = row[0];
@@ -41,6 +41,7 @@ public class DataTableGimmickDifficulty : Rensaren.Tool.DataTable.BaseClass<Data
                 // Columns are read by fixed position: 1 is the numeric level, 2 is the next
                 // level's ID string, which is hashed here, and 3 to 9 are floats in the same order
                 // as the fields below. A row shorter than ten columns throws and stops the load.
+                // The exception reaches the caller.
                 DataPack dataPack = new DataPack(
                     Convert.ToInt32(row[1]),
                     CRC32.ComputeIntWithCheck(row[2]),
@@ -57,6 +58,7 @@ public class DataTableGimmickDifficulty : Rensaren.Tool.DataTable.BaseClass<Data
             }
         }
         catch (Exception) {
+            throw;
         }
     }
 
