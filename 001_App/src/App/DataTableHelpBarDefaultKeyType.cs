@@ -79,6 +79,7 @@ namespace App
    }
    catch(System.Exception)
    {
+    throw;
    }
   }
   /// <summary>

@@ -74,6 +74,7 @@ namespace App
    }
    catch(System.Exception)
    {
+    throw;
    }
   }
   /// <summary>
