@@ -137,6 +137,7 @@ namespace App
    }
    catch(System.Exception)
    {
+    throw;
    }
   }
   /// <summary>
