@@ -20,8 +20,8 @@ namespace App {
 			// shown code.
 			uint NONE = Rensaren.Core.CRC32.ComputeWithCheck("NONE");
 			
-			// Any conversion or index failure ends the loop silently. Rows already parsed stay in
-			// place and nothing is reported to the caller.
+			// Any conversion or index failure ends the loop. Rows already parsed stay in place
+			// and the exception is passed on to the caller.
 			try {
 				foreach(global::System.Collections.Generic.List<string> element in rows) {
 					// Column 0 holds the ID string. Its CRC32 hash becomes the key, so renaming a
@@ -34,7 +34,7 @@ namespace App {
 					// overwrites this slot before the check raises.
 					this.m_keys[index] = (ID)key;
 					// Duplicate hashes, either from the same string or from a collision, raise an
-					// argument error. The surrounding catch swallows that error and stops parsing.
+					// argument error. The surrounding catch passes that error on and stops parsing.
 					Rensaren.Core.ExceptionCheck.Argument(hash.Add(key), "重複したIDが使用されています[{0}][{1}]", key, keyString);
 					
 					// Columns map by fixed position: 0 is the key, 1 to 84 are the DataPack fields
@@ -143,6 +143,7 @@ namespace App {
 				}
 			} catch(global::System.Exception) {
 				//不正ファイルが処理されていたときに失敗する
+				throw;
 			}
 		}
 
