@@ -128,6 +128,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 	}
