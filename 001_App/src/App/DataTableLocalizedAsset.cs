@@ -284,6 +284,7 @@ namespace App
 			}
 			catch(System.Exception)
 			{
+				throw;
 			}
 
 		}
