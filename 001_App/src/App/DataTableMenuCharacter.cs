@@ -143,6 +143,7 @@ namespace App
 			}
 			catch(System.Exception)
 			{
+				throw;
 			}
 
 		}
