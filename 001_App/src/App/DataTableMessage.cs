@@ -1162,6 +1162,7 @@ namespace App
 			}
 			catch(System.Exception)
 			{
+				throw;
 			}
 
 		}
