@@ -195,6 +195,8 @@ namespace App
 
             catch (Exception e)
             {
+                UnityEngine.Debug.LogErrorFormat("DataTableOverrideBGMSelection: row {0} could not be loaded", i);
+                UnityEngine.Debug.LogException(e);
             }
         }
         #endregion
