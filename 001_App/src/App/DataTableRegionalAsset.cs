@@ -70,6 +70,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 				
 			}
 			
