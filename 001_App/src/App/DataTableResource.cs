@@ -56,6 +56,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 				
 			}
 			
