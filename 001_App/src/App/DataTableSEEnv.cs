@@ -31,7 +31,7 @@ public partial class DataTableSEEnv : Rensaren.Tool.DataTable.BaseClass<DataTabl
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
         }
     public enum ID 

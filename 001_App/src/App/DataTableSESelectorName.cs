@@ -34,7 +34,7 @@ public class DataTableSESelectorName : Rensaren.Tool.DataTable.BaseClass<DataTab
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
         }
     [System.Serializable]

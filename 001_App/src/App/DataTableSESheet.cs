@@ -34,7 +34,7 @@ public class DataTableSESheet : Rensaren.Tool.DataTable.BaseClass<DataTableSEShe
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
         }
     [System.Serializable]

@@ -34,7 +34,7 @@ public class DataTableSESnapshot : Rensaren.Tool.DataTable.BaseClass<DataTableSE
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
         }
     [System.Serializable]
