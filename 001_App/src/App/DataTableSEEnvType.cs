@@ -31,7 +31,7 @@ public partial class DataTableSEEnvType : Rensaren.Tool.DataTable.BaseClass<Data
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
         }
     public enum ID 
