@@ -34,7 +34,7 @@ public class DataTableSESelectorLabel : Rensaren.Tool.DataTable.BaseClass<DataTa
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
         }
     [System.Serializable]
