@@ -108,7 +108,7 @@ namespace App
 					m_keys[index] = (DataTableSample.ID)ID_crc32;
 
 					// A duplicate CRC, whether from a repeated name or a collision, is reported
-					// here; when that throws, the empty catch below stops the fill silently.
+					// here; when that throws, the fill stops and the catch below passes it to the caller.
 					ExceptionCheck.Argument(hash_set.Add(ID_crc32), "重複したIDが使用されています[{0}][{1}]", ID_crc32, ID_str);
 
 					// Columns 1 and 5 are hashed names rather than numbers; any Convert failure
@@ -121,6 +121,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 	}
