@@ -78,8 +78,8 @@ public class DataTableScreenTitle : BaseClass<DataTableScreenTitle, DataTableScr
 				var idCrc32   = CRC32.ComputeWithCheck(id);
 				m_keys[index] = (ID) idCrc32;
 
-				// A duplicate ID throws here, and the empty catch ends loading with the remaining
-				// slots left at their defaults.
+				// A duplicate ID throws here, and the catch logs the error and rethrows it to the
+				// caller.
 				ExceptionCheck.Argument(ids.Add(idCrc32), "重複したIDが使用されています[{0}][{1}]", idCrc32, id);
 
 				// Columns: 0 ID, 1 index, 2 belt address, 3 icon address kept as text, 4 localized
@@ -94,8 +94,10 @@ public class DataTableScreenTitle : BaseClass<DataTableScreenTitle, DataTableScr
 				index++;
 			}
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
+			UnityEngine.Debug.LogException(e);
+			throw;
 		}
 	}
 }
