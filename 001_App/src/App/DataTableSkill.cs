@@ -110,7 +110,7 @@ namespace App
             catch (Exception e)
             {
                 // 消してはいけないcatch節
-                ;
+                Debug.LogException(e);
             }
         }
     
