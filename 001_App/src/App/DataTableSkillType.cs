@@ -53,7 +53,7 @@ namespace App
             catch (Exception e)
             {
                 // 消してはいけないcatch節
-                ;
+                Debug.LogException(e);
             }
         }
     
