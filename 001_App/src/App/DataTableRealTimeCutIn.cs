@@ -90,6 +90,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 	}

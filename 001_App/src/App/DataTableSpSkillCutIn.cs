@@ -55,6 +55,7 @@ public class DataTableSpSkillCutIn : BaseClass<DataTableSpSkillCutIn, DataTableS
 		}
 		catch( Exception )
 		{
+			throw;
 		}
 	}
 
