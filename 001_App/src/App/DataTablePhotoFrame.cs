@@ -119,8 +119,8 @@ public class DataTablePhotoFrame : BaseClass<DataTablePhotoFrame, DataTablePhoto
 				var idCrc32   = CRC32.ComputeWithCheck(id);
 				m_keys[index] = (ID) idCrc32;
 
-				// Throws on a repeated ID checksum; the empty catch below swallows it and loading
-				// stops at that row.
+				// Throws on a repeated ID checksum; loading stops at that row and the catch below
+				// passes it on to the caller.
 				ExceptionCheck.Argument(ids.Add(idCrc32), "重複したIDが使用されています[{0}][{1}]", idCrc32, id);
 
 				// Columns: 0 ID, 1 index, 2 sprite address, 3 name text ID, 4 entitlement ID;
@@ -137,6 +137,7 @@ public class DataTablePhotoFrame : BaseClass<DataTablePhotoFrame, DataTablePhoto
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 	}
 }

@@ -101,7 +101,7 @@ public class DataTableSpeakerFaceIcon : BaseClass<DataTableSpeakerFaceIcon, Data
 				var idCrc32   = CRC32.ComputeWithCheck(id);
 				m_keys[index] = (ID) idCrc32;
 
-				// Duplicate IDs throw; the catch swallows the exception without reporting it.
+				// Duplicate IDs throw; the exception is passed on to the caller.
 				ExceptionCheck.Argument(ids.Add(idCrc32), "重複したIDが使用されています[{0}][{1}]", idCrc32, id);
 
 				// Column 1 is the asset address, stored as given.
@@ -114,6 +114,7 @@ public class DataTableSpeakerFaceIcon : BaseClass<DataTableSpeakerFaceIcon, Data
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 	}
 }
