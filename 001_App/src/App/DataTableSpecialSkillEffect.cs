@@ -74,6 +74,7 @@ namespace App
             catch (Exception)
             {
                 // ここまで来たらCSV設定ミスです。そのままではゲームの実行に支障が出る箇所のため、修正依頼を出してください。
+                throw;
             }
         }
 
