@@ -52,8 +52,10 @@ public class DataTableStaffRoll : BaseClass<DataTableStaffRoll, DataTableStaffRo
                 i++;
 			}
 		}
-		catch( Exception )
+		catch( Exception e )
 		{
+			Debug.LogErrorFormat( "DataTableStaffRoll row {0}: {1}", i, e.Message );
+			throw;
 		}
 	}
 
