@@ -43,6 +43,7 @@ public class DataTableStaffRollCommand : BaseClass<DataTableStaffRollCommand, Da
 		}
 		catch( Exception )
 		{
+			throw;
 		}
 	}
 
