@@ -22,8 +22,8 @@ namespace App
 		public void SetDataFromTableDataPack(List<List<string>> rows)
 		{
 			var keySet = new HashSet<uint>();
-			// One slot per row. A row that throws stops filling, and the remaining slots stay
-			// default.
+			// One slot per row. A row that throws stops filling, and the exception is passed
+			// on to the caller.
 			m_keys = new ID[rows.Count];
 			m_datas = new DataPack[rows.Count];
 			
@@ -64,7 +64,7 @@ namespace App
 			}
 			catch (Exception)
 			{
-				
+				throw;
 			}
 			
 		}
