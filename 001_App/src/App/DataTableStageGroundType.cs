@@ -54,7 +54,7 @@ namespace App
 			}
 			catch (Exception)
 			{
-				
+				throw;
 			}
 			
 		}
