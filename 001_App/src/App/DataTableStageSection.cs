@@ -63,9 +63,9 @@ namespace App
 					
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-				
+				UnityEngine.Debug.LogException(e);
 			}
 			
 		}
