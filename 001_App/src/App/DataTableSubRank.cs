@@ -57,6 +57,7 @@ namespace App
 			}
 			catch (Exception)
 			{
+				throw;
 				
 			}
 			
