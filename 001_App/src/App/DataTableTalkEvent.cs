@@ -255,6 +255,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
+				throw;
 
 			}
 		}

@@ -153,7 +153,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
-
+				throw;
 			}
 		}
 

@@ -83,7 +83,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
-
+				throw;
 			}
 		}
 

@@ -108,8 +108,8 @@ namespace App
 					uint crcTalkEventCommand = Rensaren.Core.CRC32.ComputeWithCheck(keyTalkEventCommand);
 					// Talkイベントで使うコマンド
 					m_keys[index_rows] = (ID)crcTalkEventCommand;
-					// A duplicate command name throws, and the empty catch keeps the keys read so
-					// far, leaving later slots at default.
+					// A duplicate command name throws, and the catch passes it on to the caller; the keys
+					// read so far stay, later slots at default.
 					Rensaren.Core.ExceptionCheck.Argument(set.Add(crcTalkEventCommand), "重複したIDが使用されています[{0}][{1}]", crcTalkEventCommand, keyTalkEventCommand);
 
 					index_rows++;
@@ -117,7 +117,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
-
+				throw;
 			}
 		}
 

@@ -45,7 +45,7 @@ namespace App
 		}
 
 		/// <summary>
-		/// Editor only; a duplicate key throws and the empty catch keeps the rows read before it.
+		/// Editor only; a duplicate key throws and the catch passes it on to the caller.
 		/// </summary>
 		[System.Diagnostics.Conditional("UNITY_EDITOR")]
 		public void SetDataFromTableDataPack(System.Collections.Generic.List<System.Collections.Generic.List<string>> rows)
@@ -76,7 +76,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
-
+				throw;
 			}
 		}
 
