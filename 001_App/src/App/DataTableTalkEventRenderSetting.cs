@@ -73,6 +73,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
+				throw;
 
 			}
 		}
