@@ -64,6 +64,8 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
+                throw;
             }
         }
 
