@@ -47,6 +47,8 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
+                throw;
             }
         }
 
