@@ -38,6 +38,7 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
             }
         }
 
