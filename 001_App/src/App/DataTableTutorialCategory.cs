@@ -46,6 +46,7 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
             }
         }
 
