@@ -61,6 +61,8 @@ namespace App
             }
             catch (Exception ex)
             {
+                Debug.LogException(ex);
+                throw;
             }
         }
 
