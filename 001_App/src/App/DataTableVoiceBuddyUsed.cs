@@ -443,6 +443,7 @@ namespace App
 			}
 			catch (Exception )
 			{
+				throw;
 			}
 		}
 	}
