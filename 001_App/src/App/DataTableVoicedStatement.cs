@@ -85,8 +85,10 @@ namespace App
                     index++;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                UnityEngine.Debug.LogError(string.Format("DataTableVoicedStatement row {0}: {1}", index, e));
+                throw;
             }
         }
 
