@@ -217,6 +217,7 @@ namespace App
                     }
                     catch (System.Exception)
                     {
+                        throw;
                     }
                 }
             }
