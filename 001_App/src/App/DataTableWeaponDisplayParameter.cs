@@ -57,8 +57,8 @@ public partial class DataTableWeaponDisplayParameter : BaseClass<DataTableWeapon
 				var idCrc32   = CRC32.ComputeWithCheck(id);
 				m_keys[index] = (ID) idCrc32;
 
-				// A duplicate throws and the empty catch stops loading at that row without
-				// reporting it.
+				// A duplicate throws, which stops loading at that row and is passed on to
+				// the caller.
 				ExceptionCheck.Argument(ids.Add(idCrc32), "重複したIDが使用されています[{0}][{1}]", idCrc32, id);
 
 				index++;
@@ -66,6 +66,7 @@ public partial class DataTableWeaponDisplayParameter : BaseClass<DataTableWeapon
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 	}
 
