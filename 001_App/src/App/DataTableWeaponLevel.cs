@@ -479,6 +479,7 @@ namespace App
                     }
                     catch (System.Exception)
                     {
+                        throw;
                     }
                 }
             }
