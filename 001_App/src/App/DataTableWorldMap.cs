@@ -64,12 +64,12 @@ public class DataTableWorldMap : BaseClass<DataTableWorldMap, DataTableWorldMap.
 				var idCrc32   = CRC32.ComputeWithCheck(id);
 				m_keys[index] = (ID) idCrc32;
 
-				// A duplicate ID throws; the empty catch leaves the rest of the arrays at their
+				// A duplicate ID throws; the catch logs it and leaves the rest of the arrays at their
 				// defaults.
 				ExceptionCheck.Argument(ids.Add(idCrc32), "重複したIDが使用されています[{0}][{1}]", idCrc32, id);
 
 				// Column 1 must parse as an Int32; otherwise Convert throws and loading stops
-				// silently.
+				// with a logged error.
 				var dataPack = new DataPack(
 					Convert.ToInt32(row[1]));
 				m_datas[index] = dataPack;
@@ -77,8 +77,9 @@ public class DataTableWorldMap : BaseClass<DataTableWorldMap, DataTableWorldMap.
 				index++;
 			}
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
+			UnityEngine.Debug.LogException(e);
 		}
 	}
 }
