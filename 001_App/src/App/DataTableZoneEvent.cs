@@ -53,8 +53,8 @@ namespace App
 					uint crcZoneEvent = Rensaren.Core.CRC32.ComputeWithCheck(keyZoneEvent);
 					// ゾーンイベント
 					m_keys[index_rows] = (ID)crcZoneEvent;
-					// A repeated key raises an exception, and the empty catch below ends the load
-					// at that row: earlier rows stay filled, later array slots keep their
+					// A repeated key raises an exception, and the catch below passes it on to
+					// the caller: earlier rows stay filled, later array slots keep their
 					// defaults.
 					Rensaren.Core.ExceptionCheck.Argument(set.Add(crcZoneEvent), "重複したIDが使用されています[{0}][{1}]", crcZoneEvent, keyZoneEvent);
 
@@ -63,7 +63,7 @@ namespace App
 			}
 			catch (System.Exception)
 			{
-
+				throw;
 			}
 		}
 
