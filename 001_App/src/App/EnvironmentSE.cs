@@ -272,6 +272,7 @@ namespace App
             _inner = false;
 
             var player = CartridgeBase<WorldObjects>.Instance.player as ActorCartridge.Actor;
+            if( null == player || null == _gameObject ) return;
             // Leaving the trigger snaps the helper to the player so the next box-based position
             // starts from there.
             _gameObject.transform.position = player.unityRigidbody.position;
