@@ -148,9 +148,8 @@ namespace App
 			if( !CartridgeBase<GFCInput>.isInstancing ) return;
 
 			Vector2 eventWheel = GFCInput.MouseWheel();
-			// Set on the frame the wheel stops moving, not the frame it starts: a nonzero y last
-			// frame and zero now.
-			if( 0.0f != oldMouseWheelvalue.y && 0.0f == eventWheel.y )
+			// Set on the frame the wheel starts moving: a zero y last frame and nonzero now.
+			if( 0.0f == oldMouseWheelvalue.y && 0.0f != eventWheel.y )
 			{
 				m_bMouseWheelScroll = true;
 			}
@@ -232,10 +231,9 @@ namespace App
 		/// <returns></returns>
 		public GFCInputButton.ButtonBuffer[] GetHistoryButtonBuffer( int index )
 		{
-			// The index points at the oldest snapshot, the next one to be overwritten, so index 0
-			// gives the oldest frame and 9 the newest; with current 3, index 9 gives slot 2. A
-			// negative index can yield a negative position and throw.
-			int pos = ( m_historyCurrent + index ) % kHistoryMax;
+			// The slot before m_historyCurrent holds the newest snapshot, so index 0 gives the
+			// current frame and 9 the oldest; with current 3, index 0 gives slot 2.
+			int pos = ( ( m_historyCurrent - 1 - index ) % kHistoryMax + kHistoryMax ) % kHistoryMax;
 			return m_history[pos];
 		}
 
