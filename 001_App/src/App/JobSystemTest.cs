@@ -50,6 +50,8 @@ class JobSystemTest : LauncherCartridgeBase<JobSystemTest>
 	{
 		base.OnDestroy();
 
+		jobend();
+
 		if(position.IsCreated)
 		{
 			position.Dispose();
