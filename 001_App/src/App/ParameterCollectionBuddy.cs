@@ -301,10 +301,10 @@ namespace App
             // only once it reaches zero.
             m_sweatTimer.t -= deltaTime;
             var body = actor.secondaryAnimation;
-            // The face and tears follow damage.ratio here, not hp.ratio. Above 2/3 gives Fun,
+            // The face and tears follow hp.ratio here. Above 2/3 gives Fun,
             // above 1/3 gives Serious, and the rest gives Weary with tears. For example, 0.5 gives
             // Serious.
-            float _h = damage.ratio;
+            float _h = hp.ratio;
             if (_h > kHpRatioLow)
             {
                 body.effectFacialExpression = SecondaryAnimation.EffectFacialExpression.Fun;

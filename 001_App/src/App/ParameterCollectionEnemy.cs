@@ -479,8 +479,7 @@ namespace App
 			m_wet.RecoveryUpdate(deltaTime, 0);
             m_sweatTimer.t -= deltaTime;
 			var body = actor.secondaryAnimation;
-			// Enemies drive the face and tears from hp.ratio. Buddies use damage.ratio for the
-			// same thresholds.
+			// Enemies drive the face and tears from hp.ratio, as buddies do.
 			float _h = hp.ratio;
 			if(_h > kHpRatioLow)
 			{
