@@ -121,6 +121,7 @@ namespace Rensaren.Tests.App
 			var org = SaveDataOrganizer.Instance;
 			org.LoadSlotData(2);
 			org.saveData.playerBasic.money = 500;
+			org.saveData.treasureBoxData.GetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight);
 			org.saveData.info.developVersion = SaveDataInfo.kDevelopVersion - 1;
 			org.UnloadSlotData();
 
@@ -129,6 +130,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(500, org.CheckSaveDataInSlot(2).playerBasic.money);
 			org.LoadSlotData(2);
 			Assert.Equal(0, org.saveData.playerBasic.money);
+			Assert.False(org.saveData.treasureBoxData.IsGetTreasureBox(DataTableTreasureBox.ID.Battle12OpenRight));
 			var onDisk = org.CheckSaveDataInSlot(2);
 			Assert.Equal(SaveDataInfo.kDevelopVersion, onDisk.info.developVersion);
 			Assert.Equal(0, onDisk.playerBasic.money);

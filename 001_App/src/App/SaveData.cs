@@ -121,7 +121,7 @@ namespace App
 		/// </summary>
 		public void AllInitialize()
 		{
-			// treasureBoxData is not reset here, unlike every other member.
+			// Every member is reset here.
 			info					= new SaveDataInfo();
 
 			playerBasic				= new ParameterPlayerBasic();
@@ -133,6 +133,7 @@ namespace App
 			optionsData				= new OptionsData();
 			tutorialData			= new TutorialData();
 			uiData					= new UIData();
+			treasureBoxData			= new TreasureBoxData();
 			steamData				= new SteamData();
 			cutinPlayedFlags		= new CutinPlayedFlags();
 		}
