@@ -1698,13 +1698,14 @@ namespace App.Core
                 {
                     foreach (var volume in go.GetComponents<Volume>())
                     {
-                        // TryGet writes m_orgBloom on every call, so a later volume without bloom
-                        // can set it back to null. The break leaves only the inner loop.
+                        // TryGet writes m_orgBloom on every call, so the search stops at the
+                        // first bloom found, leaving both loops.
                         if (volume.profile.TryGet(out m_orgBloom))
                         {
                             break;
                         }
                     }
+                    if (m_orgBloom != null) { break; }
                 }
                 if (m_orgBloom != null)
                 {

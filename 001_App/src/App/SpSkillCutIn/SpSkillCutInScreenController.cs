@@ -163,6 +163,7 @@ namespace App.SpSkillCutIn
 						break;
 					}
 				}
+				if (m_orgBloom != null) { break; }
 			}
 			if (m_orgBloom != null)
 			{
