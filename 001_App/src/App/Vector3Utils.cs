@@ -45,7 +45,7 @@ namespace App
 
 			dirDistH	= Vector3.ProjectOnPlane( launchDirection, Vector3.up ).sqrMagnitude;
 			dirDist		= Mathf.Sqrt( dirDistH );
-			dirH		= Mathf.Abs( launchDirection.y );
+			dirH		= launchDirection.y;
 
 			//---------------------------------------
 			//	速度
