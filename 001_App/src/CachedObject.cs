@@ -125,26 +125,29 @@ public abstract class BaseCachedObject<T> where T : UnityEngine.Object
   }
 
   /// <summary>
-  /// Runs on the finalizer thread at an unpredictable time, so handle release here is not tied to
-  /// any frame.
+  /// Runs on the finalizer thread at an unpredictable time, so the handles are released on the
+  /// main loop's next update.
   /// </summary>
   ~BaseCachedObject()
   {
-    if (null != m_addressableHandleList)
+    UniTask.Post(() =>
     {
-      m_addressableHandleList.ForEach(x =>
+      if (null != m_addressableHandleList)
       {
-        if (x.IsValid())
+        m_addressableHandleList.ForEach(x =>
         {
-          Addressables.Release(x);
-        }
-      });
-      m_addressableHandleList.Clear();
-      m_addressableHandleList = null;
-    }
+          if (x.IsValid())
+          {
+            Addressables.Release(x);
+          }
+        });
+        m_addressableHandleList.Clear();
+        m_addressableHandleList = null;
+      }
 
-    m_customObjectInitAction = null;
-    m_parent = null;
+      m_customObjectInitAction = null;
+      m_parent = null;
+    });
   }
 
   protected void TrackAddressableHandle(AsyncOperationHandle<GameObject> _handle)
@@ -555,9 +558,12 @@ public class CachedObject<T> : BaseCachedObject<T>
 
   ~CachedObject()
   {
-    RequestClearAllObjects();
+    UniTask.Post(() =>
+    {
+      RequestClearAllObjects();
 
-    m_metadata = null;
+      m_metadata = null;
+    });
   }
 
   protected override bool ShouldIncrementNames => false;
@@ -747,13 +753,16 @@ public class CachedObjectList<T> : BaseCachedObject<T>
 
   ~CachedObjectList()
   {
-    RequestClearAllObjects();
-
-    if (null != m_metadataList)
+    UniTask.Post(() =>
     {
-      m_metadataList.Clear();
-      m_metadataList = null;
-    }
+      RequestClearAllObjects();
+
+      if (null != m_metadataList)
+      {
+        m_metadataList.Clear();
+        m_metadataList = null;
+      }
+    });
   }
 
   protected override bool ShouldIncrementNames => true;
@@ -768,13 +777,13 @@ public class CachedObjectList<T> : BaseCachedObject<T>
   {
     get
     {
-      if (null == m_metadataList)
+      if (null == m_metadataList || 0 == m_metadataList.Count)
       {
         return true;
       }
       for (int ii = 0; ii < m_metadataList.Count; ii++)
       {
-        if (null == m_metadataList[ii])
+        if (null == m_metadataList[ii] || m_metadataList[ii].IsObjectNull)
         {
           return true;
         }
@@ -851,7 +860,11 @@ public class CachedObjectList<T> : BaseCachedObject<T>
       }
       else
       {
-        loadedObjs = AddressableUtils.InstantiatePrefabArrayWithComponent<Component>(templateObject as Component, m_nPreparingCount, Parent) as T[];
+        Component[] clones = AddressableUtils.InstantiatePrefabArrayWithComponent<Component>(templateObject as Component, m_nPreparingCount, Parent);
+        if (null != clones)
+        {
+          loadedObjs = Array.ConvertAll(clones, x => x as T);
+        }
       }
     }
     else
@@ -957,6 +970,11 @@ public class CachedObjectList<T> : BaseCachedObject<T>
       return true;
     }
 
+    if (IsLoading)
+    {
+      return false;
+    }
+
     // Only the shortfall is queued, for example a request of 10 against 6 expected gives 4
     // preparing.
     m_nPreparingCount = _nNewRequestCount - CurrentExpectedMaxObjectCount;
@@ -969,9 +987,11 @@ public class CachedObjectList<T> : BaseCachedObject<T>
 
   protected override bool TryReload()
   {
-    // Asks for at least one object, which starts a load only when the list and preparing count are
-    // both empty.
-    return GrowMaxObjectCount(1);
+    // Entries whose objects were destroyed are dropped and as many loaded again; an emptied list
+    // loads one.
+    int nCount = Mathf.Max(1, CurrentExpectedMaxObjectCount);
+    m_metadataList.RemoveAll(x => null == x || x.IsObjectNull);
+    return GrowMaxObjectCount(nCount);
   }
 
   public override int FreeObjectCount

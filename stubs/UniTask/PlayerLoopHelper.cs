@@ -1,7 +1,8 @@
 // Stand-in for UniTask's player-loop runner (Cysharp.Threading.Tasks): waits are queued per
 // PlayerLoopTiming and run when the stand-in engine (StandIn.Engine) starts the category of that
-// name, or finishes it for a "Last..." timing. A queue is emptied by StandIn.Engine.Resetting.
+// name, or finishes it for a "Last..." timing. The queues (and posted actions) are emptied by StandIn.Engine.Resetting.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using StandIn;
@@ -26,8 +27,13 @@ namespace Cysharp.Threading.Tasks
 		{
 			Engine.CategoryStarting += category => Run(category.Name);
 			Engine.CategoryFinished += category => Run("Last" + category.Name);
-			Engine.Resetting += queues.Clear;
+			Engine.Resetting += () => { queues.Clear(); while (posted.TryDequeue(out _)) { } };
 		}
+
+		// Actions posted from any thread (a finalizer's, say), queued at the next run of any timing.
+		static readonly ConcurrentQueue<(PlayerLoopTiming timing, Action action)> posted = new ConcurrentQueue<(PlayerLoopTiming, Action)>();
+
+		public static void Post(PlayerLoopTiming timing, Action action) => posted.Enqueue((timing, action));
 
 		public static void Add(PlayerLoopTiming timing, Func<bool> moveNext)
 		{
@@ -38,6 +44,11 @@ namespace Cysharp.Threading.Tasks
 		// Items added while a queue runs wait for its next run, as in the engine's next frame.
 		static void Run(string timingName)
 		{
+			while (posted.TryDequeue(out var item))
+			{
+				var action = item.action;
+				Add(item.timing, () => { action(); return false; });
+			}
 			if (!Enum.TryParse(timingName, out PlayerLoopTiming timing) || !queues.TryGetValue(timing, out var running)) return;
 			var added = queues[timing] = new List<Func<bool>>();
 			var kept = new List<Func<bool>>();
@@ -67,6 +78,10 @@ namespace Cysharp.Threading.Tasks
 			int start = Time.frameCount;
 			return Wait(() => Time.frameCount - start >= delayFrameCount, delayTiming, cancellationToken);
 		}
+
+		// Runs the action on the engine's loop at the timing's next run; callable from any thread.
+		public static void Post(Action action, PlayerLoopTiming timing = PlayerLoopTiming.Update)
+			=> PlayerLoopHelper.Post(timing, action);
 
 		// Waits for the timing's next run.
 		public static UniTask Yield(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
