@@ -92,7 +92,7 @@ public class CharacterCheck : MonoBehaviour
 
         Camera_rot_Y.Rotate(0f, rot, 0f);
 
-        TotalRot += rot;
+        TotalRot = Mathf.Min(TotalRot + rot, 720f);
 
     }
     void Character_Change()
