@@ -38,6 +38,13 @@ public class CloneList<T> : SimpleCloneList<T> where T : MonoBehaviour, ICloneLi
             if ((null != m_cloneArray[i]))
                 m_cloneArray[i].transform.SetParent(null, false);
         }
+        // The copies that base.Destroy destroys release their memory first; the template is kept
+        // for the next Create and only reset.
+        for (int i = 1; i < Length; i++)
+        {
+            if ((null != m_cloneArray[i]))
+                m_cloneArray[i].RequestClearMemory();
+        }
         base.Destroy();
 
         // Runs after base.Destroy, so the template is reset only once every copy is gone.
