@@ -91,7 +91,7 @@ public static class CollisionUtils
 
     public static float MassOfUniformDisc(float _fArea, float _fDensity)
     {
-        return Mathf.Pow(Mathf.PI * _fArea, 2) * _fDensity;
+        return _fArea * _fDensity;
     }
 
     /// <summary>
@@ -224,7 +224,7 @@ public static class CollisionUtils
         {
             _cB.pos -= (moveB * dir);
             _cB.pos_dirty = true;
-            _cA.hit_dirty = true;
+            _cB.hit_dirty = true;
         }
     }
 
@@ -270,7 +270,7 @@ public static class CollisionUtils
         if (0.0f != fNdotU)
         {
             fLength = fDot / fNdotU;
-            Vector3 vec = SetVectorLength(_v3LineVec, fLength);
+            Vector3 vec = _v3LineVec * fLength;
             _v3Intersection = _v3LinePoint + vec;
             return true;
         }
