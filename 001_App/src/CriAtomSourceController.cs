@@ -275,6 +275,7 @@ public sealed class CriAtomSourceController : LauncherCartridgeBase<CriAtomSourc
     /// </summary>
     private void EndUsage()
     {
+        CancelFadeOut();
         IsPaused = false;
         m_criAtomSource.Stop();
 

@@ -361,6 +361,23 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0.8f, sound.GetBGMDynamicVolume(DataTableBGM.ID.BGMOPENING), 3);
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void ABgmStoppedWhileFadingOutLeavesTheNextBgmOnItsSourcePlaying()
+		{
+			AppServices.BootFresh();
+			var sound = SoundPlayerGF.Instance;
+
+			// The result's BGM starts its 1 s fade and is stopped at once; the camp's BGM takes its source.
+			var result = sound.PlayBGMFromTableID(DataTableBGM.ID.BGMRESULT);
+			result.StartFadeOut(1f);
+			Engine.Frames(10);
+			sound.StopAllBGM();
+			Assert.Same(result, sound.PlayBGMFromTableID(DataTableBGM.ID.BGMMENU));
+			Engine.Frames(90);
+			Assert.True(sound.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMMENU));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 	public class AppEffectTests : AppServicesTestBase
 	{
