@@ -128,6 +128,15 @@ public class DataTableAssetManager<TAsset, TID> : IDisposable
 
             (TAsset asset, AsyncOperationHandle<TAsset> handle) = await AddressableUtils.LoadAsset<TAsset>(sAddress);
 
+            if (null == m_handleList || _cancellationToken.IsCancellationRequested)
+            {
+                if (handle.IsValid())
+                {
+                    Addressables.Release(handle);
+                }
+                return;
+            }
+
             cachedAddressToAssetDictionary.Add(sAddress, asset);
             m_assetDictionary.Add(eID, asset);
             m_handleList.Add(handle);
@@ -138,8 +147,8 @@ public class DataTableAssetManager<TAsset, TID> : IDisposable
     }
 
     /// <summary>
-    /// Releases each handle only once. Calling Dispose while loading is still running does not stop
-    /// the loop, which may then use the cleared fields.
+    /// Releases each handle only once. Calling Dispose while loading is still running stops the loop
+    /// once the pending load ends, and that load's handle is released.
     /// </summary>
     public void Dispose()
     {
