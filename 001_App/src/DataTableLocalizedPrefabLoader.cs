@@ -33,8 +33,8 @@ public sealed class DataTableLocalizedPrefabLoader<TComponent> : DataTableLocali
 
         if (null != m_instance)
         {
-            // This destroys the component only; its GameObject stays in the scene.
-            Object.Destroy(m_instance);
+            // This destroys the whole instance GameObject, not only the component.
+            Object.Destroy(m_instance.gameObject);
             m_instance = null;
         }
     }
