@@ -156,11 +156,21 @@ public class DataTableViewerCommonController : MonoBehaviour
 
     void UpdateTableDataText()
     {
+        if (0 == ArrayCount)
+        {
+            return;
+        }
+
         m_Text.text = Module.ModifyToString(m_current.GetDataFromIndex(IDIndex).ToString());
     }
 
     void UpdateIndex()
     {
+        if (0 == ArrayCount)
+        {
+            return;
+        }
+
         UpdateIndexText();
         Module.OnUpdateSelectedIndex(IDIndex);
     }
