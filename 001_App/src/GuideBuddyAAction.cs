@@ -33,7 +33,7 @@ public class GuideBuddyAAction : GuideBuddyBase
 	{
 		hitResult = new RayCast3D.HitInfo();
 
-		m_material = new Material(m_originalMaterial.shader);
+		m_material = new Material(m_originalMaterial);
 		m_renderer.material = m_material;
 		color = m_material.GetColor("_Color");
 		enableColor = color;
