@@ -62,6 +62,8 @@ public class HierarchyQuicksortParent : UXFormattedTransform
         nSortChild += 1;
       }
     }
+
+    m_bBuiltBasisOrderedArray = true;
   }
 
   /// <summary>
@@ -276,6 +278,7 @@ public class HierarchyQuicksortParent : UXFormattedTransform
       }
 
       m_basisOrderedSortChildArray = null;
+      m_bBuiltBasisOrderedArray = false;
     }
 
     if(null != m_sortChildArray)
