@@ -61,13 +61,25 @@ public class InGamePerformanceProfiler : MonoBehaviour
         RefreshCPUCounterText();
     }
 
+    private static TimeSpan GetProcessorTime(Process process)
+    {
+        try
+        {
+            return process.TotalProcessorTime;
+        }
+        catch (Exception)
+        {
+            return TimeSpan.Zero;
+        }
+    }
+
     void UpdateCPUUsage()
     {
         TimeSpan curCpuTime = new TimeSpan(0);
         while (true)
         {
             TimeSpan newCpuTime = new TimeSpan(0);
-            newCpuTime = Process.GetProcesses().Aggregate(newCpuTime, (current, process) => current + process.TotalProcessorTime);
+            newCpuTime = Process.GetProcesses().Aggregate(newCpuTime, (current, process) => current + GetProcessorTime(process));
             TimeSpan deltaTime = newCpuTime - curCpuTime;
             curCpuTime = newCpuTime;
             m_fCpuUsage = 100f * (float)deltaTime.TotalSeconds / m_updateInterval / m_nProcessorCount;
