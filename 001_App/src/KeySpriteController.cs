@@ -810,7 +810,7 @@ public sealed class KeySpriteController : IDisposable
         {
             DataTableHelpBarDefaultKeyType.ID eDefaultKeyType    = _eDefaultKeyTypeArray[ii];
             DataTableHelpBarDefaultKeyType.ID eTargetKeyType;
-            // The saved-preset correction applies only to gamepads. Every other case goes through
+            // The saved-preset correction applies only to gamepads. Other gamepad cases go through
             // the OK/Cancel correction, unless it is told to ignore it.
             if (_bShowInMissionBindings && IsActiveInputUITypeGamePad)
             {
@@ -818,7 +818,7 @@ public sealed class KeySpriteController : IDisposable
             }
             else
             {
-                eTargetKeyType = _bIgnoreOKCancelCorrection ? eDefaultKeyType : CorrectGamePadOKCancelDefaultKeyType(eDefaultKeyType);
+                eTargetKeyType = (_bIgnoreOKCancelCorrection || !IsActiveInputUITypeGamePad) ? eDefaultKeyType : CorrectGamePadOKCancelDefaultKeyType(eDefaultKeyType);
             }
 
             DefaultKeyTypeDatum datum0 = GetDefaultKeyTypeDatum(eTargetKeyType);
