@@ -131,6 +131,9 @@ namespace LoadStage
             if (addBaseScene)
                 scenes.Add(BaseScene);
 
+            if (addSkyboxScene)
+                scenes.Add(SkyboxScene);
+
             if (IsNotSplitSection)
                     return scenes;
 
@@ -155,6 +158,8 @@ namespace LoadStage
                     return;
 
             _isRunning = true;
+            try
+            {
             
             _activeSectionNo.Clear();
 
@@ -218,7 +223,11 @@ namespace LoadStage
 
             _currentSectionData = sectionData;
             
-            _isRunning = false;
+            }
+            finally
+            {
+                _isRunning = false;
+            }
         }
 
         
@@ -286,7 +295,7 @@ namespace LoadStage
                             listGameObject.AddRange(scenes[i].GetRootGameObjects()[j].GetAllObjectList());
                 }
                 
-                _objDic.Add(sectionOrder, listGameObject);
+                _objDic.Add(sectionOrder, listGameObject ?? new List<GameObject>());
             }
 
             // Example: with ActiveGameObjectNumOneFrame at 60, 61 objects switch before each
