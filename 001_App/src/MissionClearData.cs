@@ -432,12 +432,13 @@ public class MissionClearData : ISerializationCallbackReceiver
 		if (bAcquired) theData.SetupBorder(m_missionTable);
 
 		// 以下、各データのクリア条件を取得する
-		bool bAllMissionCleared = true;
+		bool bAllMissionCleared = bAcquired;
 		// Stops at the first record that is not S rank. Debug missions never count toward or
 		// against the trophy.
 		foreach (Data data in m_missionClearDatas)
 		{
 			// クリア条件を取得ミッションの取得
+			if (!bAcquired) break;
 			if(m_missionTable.Data(data.MissionID).debugMission)
             {
 				// デバッグミッションをクリアしていようとしていまいとクリア条件を取得しない
