@@ -399,9 +399,9 @@ public partial class    MissionScript
                 workCommands.group     = this;
                 commands.Add( workCommands );
             }
-            // A group with no commands still has cursor 0, and ActiveCommand would then index an
+            // A group with no commands starts finished at -1, so ActiveCommand never indexes an
             // empty list.
-            cursor      = 0;
+            cursor      = ( commands.Count > 0 ) ? 0 : -1;
 
             fTimer      = 0.0f;
             iCounter    = 0;

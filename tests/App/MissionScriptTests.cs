@@ -44,6 +44,36 @@ namespace Rensaren.Tests.App
 			Assert.Equal(new[] { DataTableMessage.ID.InGameEvent_Dummy }, sent.ToArray());
 			Assert.Equal(new[] { MissionSystem.MISSION_STATE.MISSION, MissionSystem.MISSION_STATE.WIN, MissionSystem.MISSION_STATE.LOSE }, states.ToArray());
 		}
+
+		// A script built from the given groups of command names, run for ten frames as MissionSystem.Update runs it;
+		// gives the mission state it asked for.
+		static MissionSystem.MISSION_STATE RunScript(params string[][] groups)
+		{
+			AppWorld.Boot();
+			Assert.True(AppWorld.FramesUntilReady(600) > 0);
+			var asset = ScriptableObject.CreateInstance<MissionScriptableObject>();
+			foreach (var names in groups) {
+				var group = new MissionScriptCommandGroup();
+				foreach (var name in names)
+					group.commands.Add(new MissionScriptCommand { commandStr = name });
+				asset.data.commands.Add(group);
+			}
+			var script = new MissionScript();
+			script.Setup(asset);
+			for (int i = 0; i < 10; i++) {
+				Engine.Frame();
+				script.Update();
+			}
+			return GF.GetCartridge<MissionSystem>().state_req;
+		}
+
+		// Issue 39: a group with no lines is finished from the start, and the groups after it run.
+		[Fact]
+		public void AGroupWithNoLinesLetsTheGroupsAfterItRun()
+		{
+			Assert.Equal(MissionSystem.MISSION_STATE.WIN, RunScript(new string[0], new[] { "MSN_WIN", "CMD_END" }));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 			// In a running mission (the layout's header gives the script), ACTIVE switches the named position's
 		// chief off, then, once the script hears its message, on again, and EN_SUMMON asks it for wave 1.
 		[Fact]
