@@ -507,9 +507,10 @@ public partial class    MissionScript
     private void _CommandBGMDefault( WorkCommand command )
     {
         DataTableBGM.ID        id  = MissionUnitility.GetDefaultBGM();
-        // With no default BGM the command never advances, so its group stops on this line.
+        // With no default BGM nothing is played and the command advances.
         if(id == DataTableBGM.ID.NONE)
         {
+            command.Next();
             return;
         }
 

@@ -67,6 +67,14 @@ namespace Rensaren.Tests.App
 			return GF.GetCartridge<MissionSystem>().state_req;
 		}
 
+		// Issue 39: a line playing the default BGM, with no default BGM set, goes on to the next line.
+		[Fact]
+		public void ADefaultBgmLineWithNoDefaultBgmGoesOnToTheNextLine()
+		{
+			Assert.Equal(MissionSystem.MISSION_STATE.WIN, RunScript(new[] { "CMD_BGM_DEFAULT", "MSN_WIN", "CMD_END" }));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// Issue 39: a group with no lines is finished from the start, and the groups after it run.
 		[Fact]
 		public void AGroupWithNoLinesLetsTheGroupsAfterItRun()
