@@ -25,6 +25,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     /// The Canvas that all persistent UI gets parented to. Holds the SortingOrder.
     /// </summary>
     Canvas? m_baseCanvas;
+    AsyncLazy<Canvas>? m_baseCanvasLazy;
     /// <summary>
     /// The Transforms that CalcParentTransform returns. See comment on that function for an explanation.
     /// </summary>
@@ -42,6 +43,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     UXSubtitlePane? m_subtitlePane;
     bool m_bIgnoreSubtitleRequests;
     UXLoadingScreen? m_loadingScreen;
+    AsyncLazy<UXLoadingScreen>? m_loadingScreenLazy;
 
     const float c_fLoadingFadeDuration = 1f;
     bool m_bIsLoadingSequenceEnter;
@@ -50,8 +52,11 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     CancellableTask? m_loadingSequenceCancellableTask;
 
     UXAnimatedScreenTransition? m_animatedScreenTransition;
+    AsyncLazy<UXAnimatedScreenTransition>? m_animatedScreenTransitionLazy;
     UXScreenBorder? m_horizontalScreenBorder;
+    AsyncLazy<UXScreenBorder>? m_horizontalScreenBorderLazy;
     UXScreenBorder? m_verticalScreenBorder;
+    AsyncLazy<UXScreenBorder>? m_verticalScreenBorderLazy;
 
     bool m_bUseHorizontalScreenBorder = true;
     bool m_bUseVerticalScreenBorder = true;
@@ -75,10 +80,10 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     }
 
     /// <summary>
-    /// Each read of this property builds a new AsyncLazy. The null check on m_baseCanvas is what
-    /// stops the prefab from being instantiated again once the first load has stored its result.
+    /// The AsyncLazy is built once and shared by every read, so all awaits share a single load of
+    /// the prefab.
     /// </summary>
-    public AsyncLazy<Canvas> BaseCanvas => new(async () =>
+    public AsyncLazy<Canvas> BaseCanvas => m_baseCanvasLazy ??= new AsyncLazy<Canvas>(async () =>
     {
         if (null == m_baseCanvas)
         {
@@ -507,9 +512,9 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     /// </summary>
     public UXAutocloseDialog ShowAutoclose(char[] _cMessageContent, Action<object>? _onClosedCallback = null, float _fShowDelay = 0f)
     {
-        // Autoclose is null until AutocloseAsync has completed, and Show is then called on it
-        // directly.
+        // Autoclose is null until AutocloseAsync has completed, and null is then returned.
         var autoclose = this.Autoclose;
+        if (null == autoclose) { return null!; }
         autoclose.ShowAutoclose(_cMessageContent, _onClosedCallback, _fShowDelay, UXBaseDialog.ePopUpSound.PopUp);
         return autoclose;
     }
@@ -521,6 +526,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     public UXAutocloseDialog ShowAutoclose(string _sMessageContent, Action<object>? _onClosedCallback = null, float _fShowDelay = 0f)
     {
         var autoclose = this.Autoclose;
+        if (null == autoclose) { return null!; }
         autoclose.ShowAutoclose(_sMessageContent, _onClosedCallback, _fShowDelay, UXBaseDialog.ePopUpSound.PopUp);
         return autoclose;
     }
@@ -1069,10 +1075,11 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
     public UXHelpBar? ShowHelpBar(DataTableHelpBarProfile.ID _eHelpBarProfileID)
     {
         // When requests are ignored, this returns null. Otherwise, HelpBar is null until the help
-        // bar is loaded, and Show is then called on it directly.
+        // bar is loaded, and null is then returned as well.
         if (m_bIgnoreHelpBarRequests) { return null; }
 
         var helpBar = HelpBar;
+        if (null == helpBar) { return null; }
         helpBar.Show(_eHelpBarProfileID);
         return helpBar;
     }
@@ -1179,10 +1186,11 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
         LipSyncController? _lipSyncController = null)
     {
         // When requests are ignored, this returns null. Otherwise, SubtitlePane is null until the
-        // subtitle pane is loaded, and Show is then called on it directly.
+        // subtitle pane is loaded, and null is then returned as well.
         if (m_bIgnoreSubtitleRequests) { return null; }
 
         var subtitlePane = this.SubtitlePane;
+        if (null == subtitlePane) { return null; }
         subtitlePane.Show(_eVoicedStatementID, _lipSyncController);
         return subtitlePane;
     }
@@ -1224,7 +1232,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
         }
     }
 
-    public AsyncLazy<UXLoadingScreen> LoadingScreenAsync => new(async () =>
+    public AsyncLazy<UXLoadingScreen> LoadingScreenAsync => m_loadingScreenLazy ??= new AsyncLazy<UXLoadingScreen>(async () =>
         {
             if (!IsLoadingScreenLoaded)
             {
@@ -1435,9 +1443,9 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
             }
 
             // Once the task itself has finished, an active transition or a running fader still
-            // counts as being in the sequence. AnimatedScreenTransition logs an error and returns
-            // null if it has not been loaded.
-            if (AnimatedScreenTransition.IsActive ||            // These two should be exclusive; the flags suffice, but let's protect against bugs
+            // counts as being in the sequence. A transition that has not been loaded counts as
+            // inactive.
+            if ((IsAnimatedScreenTransitionLoaded && AnimatedScreenTransition.IsActive) ||            // These two should be exclusive; the flags suffice, but let's protect against bugs
                 Fader.Instance.IsFadeExec())
             {
                 return true;
@@ -1488,7 +1496,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
         }
     }
 
-    public AsyncLazy<UXAnimatedScreenTransition> AnimatedScreenTransitionAsync => new(async () =>
+    public AsyncLazy<UXAnimatedScreenTransition> AnimatedScreenTransitionAsync => m_animatedScreenTransitionLazy ??= new AsyncLazy<UXAnimatedScreenTransition>(async () =>
         {
             if (!IsAnimatedScreenTransitionLoaded)
             {
@@ -1534,7 +1542,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
         }
     }
 
-    private AsyncLazy<UXScreenBorder> HorizontalScreenBorderAsync => new(async () =>
+    private AsyncLazy<UXScreenBorder> HorizontalScreenBorderAsync => m_horizontalScreenBorderLazy ??= new AsyncLazy<UXScreenBorder>(async () =>
         {
             if (!IsHorizontalScreenBorderLoaded)
             {
@@ -1599,7 +1607,7 @@ public sealed class PersistentUIController : LauncherWakeupCartridgeBase<Persist
         }
     }
 
-    private AsyncLazy<UXScreenBorder> VerticalScreenBorderAsync => new(async () =>
+    private AsyncLazy<UXScreenBorder> VerticalScreenBorderAsync => m_verticalScreenBorderLazy ??= new AsyncLazy<UXScreenBorder>(async () =>
         {
             if (!IsVerticalScreenBorderLoaded)
             {
