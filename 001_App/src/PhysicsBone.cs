@@ -739,6 +739,9 @@ public class PhysicsBone : MonoBehaviour
             {
                 if (m_colliders[i] == null)
                 {
+                    //このスロットは当たり判定に使わない
+                    colliderArray->radius = float.NegativeInfinity;
+                    colliderArray++;
                     continue;
                 }
 
@@ -962,7 +965,7 @@ public class PhysicsBone : MonoBehaviour
                 bone.prevTipPos = newTipPos;
 
                 //回転
-                float3 a = math.mul(rotation, bone.boneAxis);
+                float3 a = math.mul(quat, bone.boneAxis);
                 float3 b = bone.currTipPos - offsetPosition;
                 float magnitude = math.length(a - b);
                 // This skips FromToRotation when the difference between the two vectors is not
