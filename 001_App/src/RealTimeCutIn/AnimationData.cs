@@ -11,6 +11,10 @@ namespace RealTimeCutIn {
 
         public RealTimeCutInAnmDataContainer Container { get { return m_container; } }
 
+        private bool m_loading = false;
+
+        public bool IsLoading { get { return m_loading; } }
+
         /// <summary>
         /// Release runs first so a repeated setup drops any earlier object before loading. IsReady
         /// is set only when both the asset and its container component are found; either early
@@ -19,16 +23,20 @@ namespace RealTimeCutIn {
         public async UniTaskVoid SetupAsync(string addr) {
             // 初期化.
             Release();
+            m_loading = true;
+            try {
+                // Assetbundle の読み込み.
+                m_obj = await Addressables.LoadAssetAsync<UnityEngine.GameObject>(addr);
+                if (m_obj == null) return;
 
-            // Assetbundle の読み込み.
-            m_obj = await Addressables.LoadAssetAsync<UnityEngine.GameObject>(addr);
-            if (m_obj == null) return;
+                // データコンテナ.
+                m_container = m_obj.GetComponent<RealTimeCutInAnmDataContainer>();
+                if (m_container == null) return;
 
-            // データコンテナ.
-            m_container = m_obj.GetComponent<RealTimeCutInAnmDataContainer>();
-            if (m_container == null) return;
-
-            IsReady = true;
+                IsReady = true;
+            } finally {
+                m_loading = false;
+            }
         }
 
         /// <summary>
@@ -71,9 +79,9 @@ namespace RealTimeCutIn {
                 }
 
                 data.SetupAsync(addr).Forget();
-                // Waits for the loading task to set IsReady, so the returned container is
-                // non-null.
-                await UniTask.WaitUntil(() => { return data.IsReady; });
+                // Waits for the loading task to finish; the returned container is null when
+                // loading did not succeed.
+                await UniTask.WaitUntil(() => { return !data.IsLoading; });
             }
 
             return data.Container;
