@@ -53,6 +53,25 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 39: the object clip's prefab is the timeline's own, so a second battle cut-in shows its object again.
+		[Fact]
+		public void ASecondBattleCutInShowsItsObjectAgain()
+		{
+			var rt = BootRealTime();
+			for (int play = 0; play < 2; play++)
+			{
+				bool finished = false;
+				Assert.True(rt.PlayBattle(DataTableRealTimeCutIn.ID.BATTLE_CUTIN01, () => finished = true));
+				for (int i = 0; i < 60 && !rt.IsPlaying(); i++) Engine.Frame();
+				Engine.Frames(20);
+				Assert.NotNull(Camera.main.transform.Find("RTCUTIN_OBJ_SPEEDLINE(Clone)"));
+				for (int i = 0; i < 120 && !finished; i++) Engine.Frame();
+				Assert.True(finished);
+				Engine.Frames(2);
+			}
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		[Fact]
 		public void TheMissionStartPlaysTheBuddysPartThenThePlayersAndCallsBackOnce()
 		{

@@ -39,12 +39,12 @@ namespace RealTimeCutIn
                 this.scale = Vector3.one;
             }
             /// <summary>
-            /// Destroys the referenced object and resets every field, including the prefab
-            /// reference.
+            /// Resets every field, including the prefab reference; the referenced object itself
+            /// is shared and left intact.
             /// </summary>
             public void Destroy()
             {
-                this.gameObject.SafeDestroy();
+                this.gameObject = null;
                 this.Initialize();
             }
         }
