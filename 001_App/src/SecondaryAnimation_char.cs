@@ -1599,6 +1599,7 @@ public class SecondaryAnimation_char : App.SecondaryAnimation
         }
         this.facial_effect_tear_pre = this.facial_effect_tear;
         _tearPower = animator_body.GetFloat(this.animParam_material_value_06);
+        float _tearPowerPre = this.animParam_material_value_06_pre;
         if (_tearPower > 0f || this.animParam_material_value_06_pre > 0f) this.mat_face.SetFloat(this.propId_TearPower, _tearPower);
         this.animParam_material_value_06_pre = _tearPower;
 
@@ -1638,9 +1639,9 @@ public class SecondaryAnimation_char : App.SecondaryAnimation
             );
         }
         this.facial_effect_eyesAnim_pre = this.facial_effect_eyesAnim;
-        // While the Animator tear value is positive, it also drives the eye animation and
-        // overrides the faded value for that frame.
-        if (_tearPower > 0f) this.mat_eyes.SetFloat(this.propId_SphereAnime, _tearPower);
+        // While the Animator tear value is positive, and on the frame it returns to zero, it
+        // also drives the eye animation and overrides the faded value for that frame.
+        if (_tearPower > 0f || _tearPowerPre > 0f) this.mat_eyes.SetFloat(this.propId_SphereAnime, _tearPower);
 
         //汚れパワー----------
         if (this.facial_effect_dirt != this.facial_effect_dirt_pre)
