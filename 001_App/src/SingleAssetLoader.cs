@@ -63,6 +63,7 @@ public class SingleAssetLoader<TAsset> : System.IDisposable
         ReleaseHandle();
 
         m_sCachedAssetAddress = string.Empty;
+        m_cachedAssetReference = null;
     }
 
     public bool IsLoading
@@ -165,6 +166,7 @@ public class SingleAssetLoader<TAsset> : System.IDisposable
         // The address is cached before the await, so a repeat request made during the load is
         // treated as already satisfied.
         m_sCachedAssetAddress = _sAssetAddress;
+        m_cachedAssetReference = null;
 
         (TAsset asset, AsyncOperationHandle<TAsset> handle) =
             await AddressableUtils.LoadAsset<TAsset>(_sAssetAddress);
@@ -177,6 +179,7 @@ public class SingleAssetLoader<TAsset> : System.IDisposable
         DoStartLoadAsset();
 
         m_cachedAssetReference = _assetReference;
+        m_sCachedAssetAddress = string.Empty;
 
         (TAsset asset, AsyncOperationHandle<TAsset> handle) =
             await AddressableUtils.LoadAsset<TAsset>(_assetReference);
