@@ -266,11 +266,12 @@ internal class SoundPlayer : Rensaren.GameFrame.LauncherCartridgeBase<SoundPlaye
 				continue;
 			}
 
-			// Skipped NONE entries leave null slots at the end of the array. For example, input
-			// {A, NONE, B} gives {"A", "B", null}, and the consumers then log that null as "does
-			// not exist".
+			// Skipped NONE entries are dropped by trimming the array afterwards. For example, input
+			// {A, NONE, B} gives {"A", "B"}.
 			sheetNamesArray[savedArrayIndex++] = m_sheetTable.Data( _sheetID ).name;
 		}
+
+		Array.Resize( ref sheetNamesArray, savedArrayIndex );
 
 		return sheetNamesArray;
 	}
@@ -799,6 +800,15 @@ internal class SoundPlayer : Rensaren.GameFrame.LauncherCartridgeBase<SoundPlaye
 		return bgmAsc.DynamicVolume;
 	}
 
+	/// <summary>
+	/// The dynamic volume as a fraction of the saved BGM volume, the value SetBGMDynamicVolume takes.
+	/// </summary>
+	public float GetBGMDynamicVolumeFraction( App.DataTableBGM.ID _eTableId )
+	{
+		float fSystemVolume = CalcSystemVolume( SystemVolumeCategory.BGM );
+		return ( fSystemVolume > 0f ) ? GetBGMDynamicVolume( _eTableId ) / fSystemVolume : 0f;
+	}
+
 	public void SetBGMDynamicVolume( App.DataTableBGM.ID _eTableId, float _fDynamicVolume )
 	{
 		var bgmAsc = GetPlayingBGMFromTableID( _eTableId );
@@ -871,16 +881,16 @@ internal class SoundPlayer : Rensaren.GameFrame.LauncherCartridgeBase<SoundPlaye
 
 	private async UniTask FadeBGMVolume( System.Threading.CancellationToken _cancellationToken )
 	{
-		float fVolume = GetBGMDynamicVolume( m_eFadeOutTargetBGMID );
-		// The tween starts from the source's current dynamic volume, which already includes the
-		// system scale, and SetBGMDynamicVolume multiplies by that scale again. With a system
-		// volume of 0.8, the start point becomes 0.64 rather than 0.8.
+		// The source's current dynamic volume already includes the system scale, and
+		// SetBGMDynamicVolume multiplies by that scale again, so the tween starts from the
+		// unscaled fraction.
+		float fVolume = GetBGMDynamicVolumeFraction( m_eFadeOutTargetBGMID );
 		await DOTween.To( () => fVolume, x =>
 			{
 				fVolume = x;
 
 				SetBGMDynamicVolume( m_eFadeOutTargetBGMID, fVolume );
-			}, 0f, m_fFadeOutDurationSecs );
+			}, 0f, m_fFadeOutDurationSecs ).ToUniTask( TweenCancelBehaviour.KillAndCancelAwait, _cancellationToken );
 
 		// Zero is forced after the tween so the final level does not depend on the last tween
 		// step.
@@ -892,7 +902,7 @@ internal class SoundPlayer : Rensaren.GameFrame.LauncherCartridgeBase<SoundPlaye
 		{
 			if(m_fFadeOutNextWaitDurationSecs > 0f)
 			{
-				// Only this delay observes the cancellation token. A cancel during the wait
+				// The tween and this delay observe the cancellation token. A cancel during the wait
 				// therefore skips starting the next track, and m_eFadeOutNextBGMID keeps its
 				// value.
 				await UniTask.Delay(

@@ -338,7 +338,7 @@ public sealed class TalkEventExecutionController : ScriptExecutionController<Tal
     {
         var soundPlayer = CartridgeBase<SoundPlayerGF>.Instance;
         m_eFadingBGMID = _eBGMID;
-        m_fBGMFadeFrom = soundPlayer.GetBGMDynamicVolume(_eBGMID);
+        m_fBGMFadeFrom = soundPlayer.GetBGMDynamicVolumeFraction(_eBGMID);
         m_fBGMFadeTo = _fVolumeCoefficient;
         m_fBGMFadeDuration = _fDuration;
         m_fBGMFadeElapsed = 0.0f;

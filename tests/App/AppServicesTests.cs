@@ -378,6 +378,25 @@ namespace Rensaren.Tests.App
 			Assert.True(sound.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMMENU));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void AFadeStartsFromThePlayingVolumeAndAStopDuringItStartsNoNextBgm()
+		{
+			AppServices.BootFresh();
+			var org = SaveDataOrganizer.Instance;
+			org.LoadSlotData(0);
+			org.saveData.optionsData.BGMVolumeAbsolute = 80;
+			var sound = SoundPlayerGF.Instance;
+
+			var menu = sound.PlayBGMFromTableID(DataTableBGM.ID.BGMMENU);
+			sound.RequestFadeMostRecentlyStartedBGMIntoNextBGM(1f, DataTableBGM.ID.BGMOPENING);
+			Engine.Frames(2);
+			Assert.InRange(menu.DynamicVolume, 0.7f, 0.8f);	// down from 0.8, with no jump to 0.64
+			sound.StopAllBGM();
+			Engine.Frames(90);
+			Assert.False(sound.IsPlayingBGMFromTableID(DataTableBGM.ID.BGMOPENING));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 	public class AppEffectTests : AppServicesTestBase
 	{

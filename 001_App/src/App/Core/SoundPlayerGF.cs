@@ -299,6 +299,13 @@ namespace App.Core
             return player.GetBGMDynamicVolume(_eTableId);
         }
 
+        public float GetBGMDynamicVolumeFraction(DataTableBGM.ID _eTableId)
+        {
+            if(null == player) return default;
+
+            return player.GetBGMDynamicVolumeFraction(_eTableId);
+        }
+
         public void SetBGMDynamicVolume(DataTableBGM.ID _eTableId, float _fDynamicVolume)
         {
             if(null == player) return;
