@@ -241,6 +241,7 @@ public sealed class TalkEventCameraController : UXFormattedComponent
 
         // Cancels the previous token source before starting the new move.
         m_moveCameraCancellationTokenSource.Cancel();
+        m_moveCameraCancellationTokenSource = new CancellationTokenSource();
         DoMoveCamera(MainCameraTransform.position, MainCameraTransform.rotation, vEndCameraPosition, qEndCameraRotation, _fDuration, m_moveCameraCancellationTokenSource.Token);
     }
 
@@ -256,7 +257,11 @@ public sealed class TalkEventCameraController : UXFormattedComponent
         {
             fT = x;
             MainCameraTransform.SetPositionAndRotation(Vector3.Lerp(_vStartPos, _vEndPos, fT), Quaternion.Lerp(_qStartRot, _qEndRot, fT));
-        }, 1.0f, _fDuration);
+        }, 1.0f, _fDuration).ToUniTask(TweenCancelBehaviour.Kill, _cancellationToken);
+        if (_cancellationToken.IsCancellationRequested)
+        {
+            return;
+        }
         m_bIsDoingCameraMove = false;
     }
 
