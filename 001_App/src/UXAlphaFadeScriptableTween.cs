@@ -125,9 +125,9 @@ public class UXAlphaFadeScriptableTweenInstanceData : UXBaseScriptableTweenInsta
             fStartAlphaCorrected *= (fadeScriptableTween.HardResetStartAlpha);
         }
         
-        // TargetAlpha here is the current alpha, scaled by the base alpha again so it matches the
-        // corrected destination's units.
-        float fTargetAlphaCorrected = (m_fBaseAlpha * TargetAlpha);
+        // TargetAlpha here is the current alpha, already in the same units as the corrected
+        // destination.
+        float fTargetAlphaCorrected = (TargetAlpha);
         
         float fDestinationAlphaCorrected = CalcScriptTargetAlphaCorrected();
         
@@ -135,7 +135,7 @@ public class UXAlphaFadeScriptableTweenInstanceData : UXBaseScriptableTweenInsta
         float fDiffTotal           = (MathUtils.Diff(fStartAlphaCorrected, fDestinationAlphaCorrected));
         // A partly finished fade gets a proportional duration: remaining 0.25 of a total 0.5
         // halves the configured duration.
-        float fDurationScriptAdjust = ((Mathf.Approximately(1f, fDiffTotal)) ? (1f) : (fDiffRemaining / fDiffTotal));
+        float fDurationScriptAdjust = ((Mathf.Approximately(0f, fDiffTotal)) ? (1f) : (fDiffRemaining / fDiffTotal));
         float fDurationAdjusted    = ((fDurationScriptAdjust) * (fadeScriptableTween.Duration));
         
         return (DOTween.To(()     => (fTargetAlphaCorrected), 
