@@ -433,9 +433,9 @@ public sealed class UXBBuddyActionCrosshairController
 			}
 
 			m_eCachedBuddyType = value;
-			// Only the colour is refreshed here. Item controller visibility is re-evaluated only
-			// the next time CanExecute is assigned.
+			// The colour and the item controller visibility depend on the buddy type.
 			ReflectCanExecuteColor();
+			ReflectCanExecuteEnableBuddyItemController();
 		}
 	}
 	#endregion
