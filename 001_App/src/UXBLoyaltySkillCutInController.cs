@@ -290,6 +290,14 @@ public sealed class UXBLoyaltySkillCutInController : UXPlayOnOffAnimatorAutoDisa
                 }
 
                 var result = await AddressableUtils.LoadAsset<Sprite>(facetRecord.assetAddress);
+                if (ctoken.IsCancellationRequested)
+                {
+                    if (result.Item2.IsValid())
+                    {
+                        Addressables.Release(result.Item2);
+                    }
+                    return;
+                }
                 // The handle is stored before the sprite is shown so the next pass or DoDispose
                 // can release it.
                 m_faceIconHandle = result.Item2;
