@@ -349,8 +349,11 @@ public class UXBPartyStatusPane : UXFormattedComponent, IUXAnimationSynchronizer
             return;
         }
 
-        // Unlike the other handlers, this does not check the pane for null, so a companion with no
-        // rendering pane cannot receive affection here.
+        // Like the other handlers, a companion with no rendering pane is skipped here.
+        if (null == renderingPane)
+        {
+            return;
+        }
         renderingPane.RequestAddAffection(_nAffectionPointCount);
     }
 
@@ -399,6 +402,10 @@ public class UXBPartyStatusPane : UXFormattedComponent, IUXAnimationSynchronizer
                 if (!GetBuddySlotState(m_eSelectedBuddyTypeSlot).IsUnlocked)
                 {
                     effectiveSelected = m_buddySlotInPhysicalPos[i];
+                }
+                else
+                {
+                    effectiveSelected = m_eSelectedBuddyTypeSlot;
                 }
             }
         }
