@@ -258,9 +258,9 @@ public sealed class UXBResultMainUI : UXFormattedComponent
             bool condition = m_savedClearData.clearTimeInt > clearData.clearTimeInt;
             m_scoreElements[(int)ElementType.Time].InitDisplay(condition, condition && clearData.SubRankClearTime != m_savedClearData.SubRankClearTime);
             condition = m_savedClearData.money < clearData.money;
-            m_scoreElements[(int)ElementType.Score].InitDisplay(condition, clearData.SubRankMoney != m_savedClearData.SubRankMoney);
+            m_scoreElements[(int)ElementType.Score].InitDisplay(condition, condition && clearData.SubRankMoney != m_savedClearData.SubRankMoney);
             condition = m_savedClearData.defeats < clearData.defeats;
-            m_scoreElements[(int)ElementType.Defeat].InitDisplay(condition, clearData.SubRankDefeats != m_savedClearData.SubRankDefeats);
+            m_scoreElements[(int)ElementType.Defeat].InitDisplay(condition, condition && clearData.SubRankDefeats != m_savedClearData.SubRankDefeats);
         }
         else
         {
