@@ -92,10 +92,11 @@ public sealed class UXBTelopController : UXMultiTypeAutoHide<UXBTelopController.
             return;
         }
 
-        // Cleared after the call, so an action that starts a new telop from inside itself is
-        // rejected as still pending.
-        m_onCompleteAction();
+        // Cleared before the call, so an action that starts a new telop from inside itself is
+        // accepted.
+        Action onCompleteAction = m_onCompleteAction;
         m_onCompleteAction = null;
+        onCompleteAction();
     }
 
     //---------------------------------------------		
