@@ -170,8 +170,8 @@ public abstract class UXCommonBase : UXFormattedComponent
 		// 自动关闭的计时器开始
 		if (m_bIsAutoclose)
 		{
-			// Display time is the constant divided by AutoCloseSpeed; a speed of 2 gives 0.5 s.
-			await UniTask.Delay(TimeSpan.FromSeconds(MathUtils.DivideByZeroSafe(c_fAutocloseDisplayDuration, AutoCloseSpeed)), true);
+			// Display time is the given duration (or the constant) divided by AutoCloseSpeed; a speed of 2 halves it.
+			await UniTask.Delay(TimeSpan.FromSeconds(MathUtils.DivideByZeroSafe(_fDisplayDuration ?? c_fAutocloseDisplayDuration, AutoCloseSpeed)), true);
 			Hide();
 		}
 
