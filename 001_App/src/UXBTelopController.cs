@@ -123,7 +123,12 @@ public sealed class UXBTelopController : UXMultiTypeAutoHide<UXBTelopController.
                 {
                     // nItr is captured by the lambda, but each wait finishes before the loop
                     // increments it, so it reads the intended element.
-                    await UniTask.WaitUntil(() => { return !m_localizedSpriteImageArray[nItr].IsLoading; });
+                    await UniTask.WaitUntil(() => { return null == m_localizedSpriteImageArray || !m_localizedSpriteImageArray[nItr].IsLoading; });
+                    // Disposal (destruction too) clears the image array; the loading ends there.
+                    if (null == m_localizedSpriteImageArray)
+                    {
+                        return;
+                    }
                 }
             };
         }

@@ -94,7 +94,7 @@ public class UXDifficultyImageSet : UXFormattedComponent
     private async UniTask AsyncInit(CancellationToken _cancellationToken)
     {
         // The check runs every Update until the data table reports it is instancing.
-        await UniTask.WaitUntil(() => App.Core.DataTable.isInstancing, PlayerLoopTiming.Update);
+        await UniTask.WaitUntil(() => App.Core.DataTable.isInstancing, PlayerLoopTiming.Update, _cancellationToken);
 
         m_dataTableDifficulty = App.Core.DataTable.Instance.GetTable<DataTableDifficulty>();
 
@@ -107,6 +107,10 @@ public class UXDifficultyImageSet : UXFormattedComponent
         // Every enum value except NONE is loaded, so each needs a table row and an image slot.
         foreach (DataTableDifficulty.ID eDiffID in difficultyIDArray)
         {
+            // Disposal (destruction too) clears the image array; the loading ends there.
+            if (null == m_imageArray)
+                return;
+
             if (eDiffID == DataTableDifficulty.ID.NONE)
                 continue;
 
@@ -127,8 +131,9 @@ public class UXDifficultyImageSet : UXFormattedComponent
             m_validIDList.Add(eDiffID);
 
             // Icons load one at a time, each awaited before the next starts.
-            await UniTask.WaitUntil(() => !m_imageArray[difficultyDatum.index].IsLoading
+            await UniTask.WaitUntil(() => null == m_imageArray || !m_imageArray[difficultyDatum.index].IsLoading
                                   , PlayerLoopTiming.Update
+                                  , _cancellationToken
                                   );
         }
     }
