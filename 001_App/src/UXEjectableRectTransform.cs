@@ -92,7 +92,7 @@ public class UXEjectableRectTransform : UXBaseEjectableRectTransform
                 // 再生時間のオーバーライドがある場合は、Tweenのイージング再生時間を書き換える.
                 if(OverrideDuration)
                 {
-                    m_transitionTweener.easePeriod = OverrideDurationValue;
+                    m_transitionTweener.timeScale *= m_transitionTweener.Duration(false) / OverrideDurationValue;
                 }
 
                 // Added with +=, so callbacks already on the tween's onComplete still fire.

@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): Tween, Tweener, Sequence, TweenCallback, Ease and UpdateType. A tween plays as soon as it
 // is made: each frame (after Update for UpdateType.Normal, after LateUpdate for Late) it advances by the stand-in's Time.deltaTime
-// (unscaledDeltaTime when independent of the time scale), first waiting out its delay; when it starts it reads its start value
+// (unscaledDeltaTime when independent of the time scale) times its own timeScale, first waiting out its delay; when it starts it reads its start value
 // and raises onPlay, then sets its eased value each frame; at its end it raises onComplete and stops being active (killed).
 using System;
 using System.Collections.Generic;
@@ -20,6 +20,7 @@ namespace DG.Tweening
         public TweenCallback onPlay;
         public TweenCallback onComplete;
         public float easePeriod;
+        public float timeScale = 1f;
         public bool active { get; internal set; } = true;
 
         internal Ease m_Ease = Ease.Linear;
@@ -179,7 +180,7 @@ namespace DG.Tweening
             {
                 if (!t.active || t.m_Sequence != null || t.m_UpdateType != type) continue;
                 // As the library's safe mode: a tween whose target fails (a destroyed object) is logged and killed.
-                try { t.Update(t.m_Independent ? Time.unscaledDeltaTime : Time.deltaTime); }
+                try { t.Update((t.m_Independent ? Time.unscaledDeltaTime : Time.deltaTime) * t.timeScale); }
                 catch (Exception e) { Debug.LogException(e); t.active = false; }
             }
             s_Tweens.RemoveAll(t => !t.active || t.m_Sequence != null);
