@@ -433,8 +433,8 @@ public class UXEventButton : Selectable, IPointerEnterHandler, IPointerExitHandl
             _executeAction();
             return;
         }
-        // When a receiver exists but ExpectsPressAnimation is false, the action is never run, so
-        // the confirmed event does not fire. Only the early event and the sound still happen.
+        // When a receiver exists but ExpectsPressAnimation is false, the action runs at once
+        // without the press animation.
         if(ExpectsPressAnimation) {
             confirmedExecuteAnimationPlayer.RequestPressAnimation(_executeAction);
             if(HasParentPanel) {
@@ -442,6 +442,8 @@ public class UXEventButton : Selectable, IPointerEnterHandler, IPointerExitHandl
                 // sets it back to false.
                 ParentPanel.SetIsWaitingOnPressAnimation(true);
             }
+        } else {
+            _executeAction();
         }
     }
 
