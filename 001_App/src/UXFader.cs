@@ -77,6 +77,10 @@ public class UXFader : UXFormattedImage, IFader
 	/// </summary>
 	public void FadeFromExecuter(Rensaren.GameFrame.Cartridge.Fader.FadeExecuterBase executer, Action _onFinish = null)
 	{
+		if(m_bFadeStartCallBan)
+		{
+			return;
+		}
 		CancelFinish();
 		Image.gameObject.SetActive(false);
 		m_fadeExecuter = executer;

@@ -163,6 +163,24 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
+		public void TheFaderIgnoresAFadeThatTheFinishOfACutFadeStarts()
+		{
+			AppServices.BootFresh();
+			var go = TalkEventScene.Object("Fader", null);
+			go.AddComponent<Image>();
+			var fader = go.AddComponent<UXFader>();
+			go.SetActive(true);
+			fader.Create();
+			int finished = 0;
+			// The finish starts a fade only on its first run, so a fault repeats it once rather than without end.
+			fader.FadeOutBlack(1f, () => { if (++finished == 1) fader.FadeInBlack(1f); });
+			fader.FadeOutWhite(0f);
+			Assert.Equal(1, finished);
+			Assert.Equal(Color.white, fader.FillerColor);
+			Assert.True(fader.IsFillerActive);
+		}
+
+		[Fact]
 		public void TalkEventRunsItsScriptInOrderAndTheSequenceGoesOn()
 		{
 			var eventID = global::App.DataTableTalkEvent.ID.Main00A;

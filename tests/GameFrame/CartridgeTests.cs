@@ -58,6 +58,20 @@ namespace Rensaren.Tests.GameFrame
 		}
 
 		[Fact]
+		public void FaderIgnoresAFadeThatTheFinishOfACutFadeStarts()
+		{
+			var fader = FrameWorld.Boot().fader;
+			int finished = 0;
+			// The finish starts a fade only on its first run, so a fault repeats it once rather than without end.
+			fader.FadeOutBlack(1f, () => { if (++finished == 1) fader.FadeInBlack(1f); });
+			Engine.Frame();
+			fader.FadeOutWhite(0.1f);
+			Assert.Equal(1, finished);
+			Engine.Frames(10);
+			Assert.Equal(Color.white, fader.FillerColor);
+		}
+
+		[Fact]
 		public void FaderFadesOutAndInOverTimeAndCallsFinishOnce()
 		{
 			var gf = FrameWorld.Boot();

@@ -148,6 +148,9 @@ namespace Rensaren.GameFrame.Cartridge
          */
         public void FadeFromExecuter(FadeExecuterBase executer, System.Action _onFinish = null)
         {
+            // A fade started by the finish handler of a fade being cancelled is ignored.
+            if (fadeStartCallBan)
+                return;
             // The previous fade's finish handler runs before the new fade replaces it;
             // fadeStartCallBan is true only for that duration.
             CancelFinish();
