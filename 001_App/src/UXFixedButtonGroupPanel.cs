@@ -18,9 +18,15 @@ public abstract class UXFixedButtonGroupPanel : UXButtonGroupPanel
     private void AutoSetup()
     {
         GetButtonGroupReferences();
-        // A length mismatch replaces the array with an empty one of the expected size, which drops
-        // any buttons set in the scene.
-        if (ButtonArray == null || ExpectedButtonCount != ButtonArray.Length) ButtonArray = new UXEventButton[ExpectedButtonCount];
+        // A length mismatch resizes the array to the expected size, which keeps
+        // the buttons set in the scene.
+        if (ButtonArray == null) ButtonArray = new UXEventButton[ExpectedButtonCount];
+        else if (ExpectedButtonCount != ButtonArray.Length)
+        {
+            UXEventButton[] buttons = ButtonArray;
+            System.Array.Resize(ref buttons, ExpectedButtonCount);
+            ButtonArray = buttons;
+        }
 
         // @note 実質privateだが、このクラスの責任範囲だと判断したので
         if (ButtonArray != null && 0 < ButtonArray.Length)
@@ -45,7 +51,7 @@ public abstract class UXFixedButtonGroupPanel : UXButtonGroupPanel
             // their meaning.
             for(int i = UsableButtonCount; i < ButtonCount; i++)
             {
-                ButtonArray[i].IsGOActive = false;
+                if (ButtonArray[i] != null) ButtonArray[i].IsGOActive = false;
             }
         }
 
