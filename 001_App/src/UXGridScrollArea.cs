@@ -885,7 +885,7 @@ public class UXGridScrollArea : UXListScrollArea
             {
                 // Freed cells are pushed onto the invisible stack before the second pass runs, so
                 // they can be popped again for newly visible indices in the same call.
-                if (nIdx < nFirstCellToView || nIdx > nLastCellToView)
+                if (nIdx < nFirstCellToView || nIdx > nLastCellToView || nIdx >= nDataCount)
                 {
                     RectTransform pTransform = m_visibleCellArray[nIdx];
                     if (null != pTransform)
