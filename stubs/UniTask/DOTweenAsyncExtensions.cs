@@ -27,12 +27,7 @@ namespace Cysharp.Threading.Tasks
 					await UniTask.WaitUntil(() => !tween.active);
 				}
 			}
-			if (!cancellationToken.IsCancellationRequested)
-			{
-				return;
-			}
-			tween?.Kill();
-			if (tweenCancelBehaviour == TweenCancelBehaviour.KillAndCancelAwait)
+			if (cancellationToken.IsCancellationRequested && tweenCancelBehaviour == TweenCancelBehaviour.KillAndCancelAwait)
 			{
 				throw new OperationCanceledException(cancellationToken);
 			}
