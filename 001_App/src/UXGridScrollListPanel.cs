@@ -130,8 +130,10 @@ public abstract class UXGridScrollListPanel<T> : UXListPanel
         DataSource.HasEmptyElement = false;
         DataSource.SelectedIndex = m_nSelectedIndex;
         DataSource.ActiveIndex = m_nSelectedIndex;
-        // Adds listeners on every apply.
+        // Removed before adding, so each listener is held once however often this applies.
+        DataSource.OnSelectedIndexChanged.RemoveListener(OnSelectedIndexChanged);
         DataSource.OnSelectedIndexChanged.AddListener(OnSelectedIndexChanged);
+        DataSource.OnSetData.RemoveListener(OnSetData);
         DataSource.OnSetData.AddListener(OnSetData);
 
         GridScrollArea.SetDataSource(DataSource);
@@ -180,7 +182,11 @@ public abstract class UXGridScrollListPanel<T> : UXListPanel
             {
                 return rowA.FixedIndex.CompareTo(rowB.FixedIndex);
             });
-        m_rowData.Sort(_comparison);
+        m_rowData.Sort((T rowA, T rowB) =>
+            {
+                int nResult = _comparison(rowA, rowB);
+                return (0 != nResult) ? nResult : rowA.FixedIndex.CompareTo(rowB.FixedIndex);
+            });
 
         // DynamicIndex becomes the row's position after sorting; for example, the row now third
         // gets 2.
