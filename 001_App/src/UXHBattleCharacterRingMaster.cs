@@ -62,6 +62,7 @@ public class UXHBattleCharacterRingMaster : IDisposable, IUXBattleCharacterRingT
 
 	private ChapterHome m_chapterHome;
 	private Action<App.DataTableBattleCharacter.ID> m_onSelectCharacterAction;
+	private Action<App.DataTableBattleCharacter.ID> m_onActiveCharacterChangedAction;
 
 	public UXRingMaster<UXBattleCharacterRingTargetDatum> TargetRingMaster { get { return ( m_targetRingMaster ); } }
 
@@ -85,12 +86,18 @@ public class UXHBattleCharacterRingMaster : IDisposable, IUXBattleCharacterRingT
 		m_targetRingMaster = new UXRingMaster<UXBattleCharacterRingTargetDatum>( _targetRingItemData, _panel.gameObject, _panel, null, null, false );
 		m_targetRingMaster.InputController.SetCycleMethodActive( _eCycleMethod, true );
 
-		// The ring starts on the first element, whichever character is active.
-		m_targetRingMaster.SelectedElementIndex = 0;
+		// The ring starts on the active character's element, or on the first element if the active
+		// character is not in the list.
+		var _nStartIdx = 0;
+		for( var _nIdx = 0; _nIdx < _targetRingItemData.Length; ++_nIdx )
+		{
+			if( _targetRingItemData[_nIdx].BattleCharacterID == _chapterHome.ActiveCharacterID ) { _nStartIdx = _nIdx; break; }
+		}
+		m_targetRingMaster.SetSelectedElementSilent( _nStartIdx );
 
 		// Outside changes to the active character move the ring silently, so no selection callback
 		// fires and the change is not sent back.
-		_chapterHome.OnActiveCharacterChanged.AddListener( ( App.DataTableBattleCharacter.ID _eActiveCharacterID ) =>
+		m_onActiveCharacterChangedAction = ( App.DataTableBattleCharacter.ID _eActiveCharacterID ) =>
 			{
 				var _nActiveElementIdx = -1;
 				foreach( var _name in _targetRingItemData )
@@ -112,8 +119,8 @@ public class UXHBattleCharacterRingMaster : IDisposable, IUXBattleCharacterRingT
 				m_targetRingMaster.SetSelectedElementSilent( _nActiveElementIdx );
 
 				return;
-			}
-			);
+			};
+		_chapterHome.OnActiveCharacterChanged.AddListener( m_onActiveCharacterChangedAction.Invoke );
 	}
 
 	public void OnSelectCharacter( App.DataTableBattleCharacter.ID _eBattleCharacterID )
@@ -138,6 +145,12 @@ public class UXHBattleCharacterRingMaster : IDisposable, IUXBattleCharacterRingT
 			m_targetRingMaster.Dispose();
 			m_targetRingMaster = null;
 		}
+
+		if( null != m_chapterHome && null != m_onActiveCharacterChangedAction )
+		{
+			m_chapterHome.OnActiveCharacterChanged.RemoveListener( m_onActiveCharacterChangedAction.Invoke );
+		}
+		m_onActiveCharacterChangedAction = null;
 
 		m_chapterHome = null;
 	}
