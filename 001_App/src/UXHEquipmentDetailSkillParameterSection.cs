@@ -13,7 +13,10 @@ public class UXHEquipmentDetailSkillParameterSection : UXHEquipmentDetailParamet
     protected override void OnCreate()
     {
         base.OnCreate();
-        m_secondaryValueText.Create();
+        if (null != m_secondaryValueText)
+        {
+            m_secondaryValueText.Create();
+        }
     }
 
     protected override void DoDispose()
