@@ -283,8 +283,9 @@ public abstract class UXJKSEditElementMultiContentListPanel<TContentType, TEditE
             m_fRangeMin = RangeScaleDown(_fRangeMin);
             m_fRangeMax = RangeScaleDown(_fRangeMax);
             m_nStepCount = _nStepCount;
-            // The backup starts at the default value, in the same scale as the range.
-            m_fBackupValue = m_fDefaultValue = RangeScaleDown(_fDefaultValue);
+            // The backup starts at the default value, stored scaled up as the setter stores it.
+            m_fDefaultValue = RangeScaleDown(_fDefaultValue);
+            m_fBackupValue = RangeScaleUp(m_fDefaultValue);
             m_sValueFormat = _sValueFormat;
         }
 
