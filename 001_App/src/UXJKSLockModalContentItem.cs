@@ -34,6 +34,9 @@ public sealed class UXJKSLockModalContentItem : UXJKSValueModalContentItem
 
 	protected override void DoDispose()
 	{
+		// The datum's own dispose may have dropped its event already.
+		if (m_datum != null && m_datum.RefreshTextEvent != null)
+			m_datum.RefreshTextEvent.RemoveListener(OnRefreshText);
 		m_datum = null;
 		base.DoDispose();
 	}

@@ -135,6 +135,31 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// Issue 41: the keyboard tab's rows are let go without errors when the camp is left (here
+		// for the staff roll) after the tab was shown.
+		[Fact]
+		public void LeavingTheCampAfterTheKeyboardTabLogsNoError()
+		{
+			var home = EquipmentTests.Camp();
+			SaveDataOrganizer.Instance.saveData.talkEventProgress.SetTalkEventWatched(DataTableTalkEvent.ID.Main28A);
+			EquipmentTests.OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Options, Panel.OptionsTop);
+			Engine.Frames(30);
+			Down(1);
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsMonotype), 300), "no controls list");
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/rightShoulder");	// the keyboard tab
+			Engine.Frames(30);
+			TalkEventScene.Press("<Gamepad>/buttonEast");
+			Assert.True(TalkEventScene.Until(() => home.CheckPanelActive(Panel.OptionsTop), 300), "not back at the options top");
+			Engine.Frames(30);
+			Down(2);	// the staff roll row
+			TalkEventScene.Press("<Gamepad>/buttonSouth");
+			Assert.True(TalkEventScene.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "ChapterStaffRoll", 600), "no staff roll");
+			Engine.Frames(30);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// Issue 22, job 6: after the staff roll was seen (its last talk event, Main28A, watched) the options top
 		// lists it; choosing it plays the staff roll and comes back on its row. Quit asks first; Cancel keeps the game.
 		[Fact]
