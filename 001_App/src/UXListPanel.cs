@@ -84,12 +84,14 @@ public abstract class UXListPanel : UXSlavePanel
     // ========================================
     public override void ShowMutable(IUXMutableValue _mutableValue, System.Action<int> _onClose = null, bool _bSkipHideShowAnims = false)
     {
-        // Only null is passed to the base; a non-null value is ignored here.
+        // A non-null value applies its help-bar override before the base show.
         if (null == _mutableValue)
         {
             base.ShowMutable(_mutableValue, _onClose, _bSkipHideShowAnims);
             return;
         }
+        OverrideNaviPanelFromMutableValue(_mutableValue);
+        base.ShowMutable(_mutableValue, _onClose, _bSkipHideShowAnims);
     }
 
     public void OverrideNaviPanelFromMutableValue(IUXMutableValue _mutableValue)
