@@ -165,11 +165,11 @@ public class UXLockRectOffsetUpdater : UXFormattedRectTransform
         // 関係ある方向に向かわせる.
         if(CurrentT  < TargetT)
         {
-            CurrentT += m_trackSpeed * _fDeltaTime;
+            CurrentT = Mathf.Min(CurrentT + m_trackSpeed * _fDeltaTime, TargetT);
         }
         else
         {
-            CurrentT -= m_trackSpeed * _fDeltaTime;
+            CurrentT = Mathf.Max(CurrentT - m_trackSpeed * _fDeltaTime, TargetT);
         }
 
         ReflectT();
