@@ -158,12 +158,15 @@ public abstract class UXMasterPanel : UXPanelBase
 
 		UXSlavePanel panel;
 		if (null == m_subPanels[_nPanelIdx]) {
-			AssetReference panelRef = m_subPanelAssetReferenceArray[_nPanelIdx];
-			ComponentInstanceSingleAssetLoader<UXSlavePanel> loader = new ComponentInstanceSingleAssetLoader<UXSlavePanel>();
-			// Needs m_subPanelAssetLoaderArray, which SetupPanelProperties allocates whenever a
-			// slot is empty or late loading is forced; that method must run first.
-			m_subPanelAssetLoaderArray[_nPanelIdx] = loader;
-			loader.LoadAssetFromReference(panelRef, m_subPanelParentArray[_nPanelIdx].transform);
+			ComponentInstanceSingleAssetLoader<UXSlavePanel> loader = m_subPanelAssetLoaderArray[_nPanelIdx];
+			if (null == loader) {
+				AssetReference panelRef = m_subPanelAssetReferenceArray[_nPanelIdx];
+				loader = new ComponentInstanceSingleAssetLoader<UXSlavePanel>();
+				// Needs m_subPanelAssetLoaderArray, which SetupPanelProperties allocates whenever a
+				// slot is empty or late loading is forced; that method must run first.
+				m_subPanelAssetLoaderArray[_nPanelIdx] = loader;
+				loader.LoadAssetFromReference(panelRef, m_subPanelParentArray[_nPanelIdx].transform);
+			}
 			// Polls each frame until the loader finishes; the loaded instance is then stored in
 			// the slot so later calls take the reparent branch.
 			await UniTask.WaitUntil(() => !loader.IsLoading);
@@ -420,8 +423,8 @@ public abstract class UXMasterPanel : UXPanelBase
 
         // A requested panel change waits until the current panel finishes animating, and is
         // requested again each update until then.
-        if (-1 != nNextPanel && false == current.IsAnimating) {
-            ChangeActivePanel(nNextPanel, current.LastSelectedMutableValue);
+        if (-1 != nNextPanel && (null == current || false == current.IsAnimating)) {
+            ChangeActivePanel(nNextPanel, null != current ? current.LastSelectedMutableValue : null);
         }
     }
 
