@@ -16,7 +16,7 @@ public abstract class UXMutableButton : UXLockableButton
 			// Clearing first keeps exactly one forwarding listener. The lambda reads MutableValue
 			// when it runs, so it always forwards to the latest value.
 			OnIsSelectedChangedEvent.RemoveAllListeners();
-			OnIsSelectedChangedEvent.AddListener((bool _bIsSelected) => { MutableValue.onIsSelectedChanged.Invoke(MutableValue, _bIsSelected); } );
+			OnIsSelectedChangedEvent.AddListener((bool _bIsSelected) => { if (HasMutableValue) { MutableValue.onIsSelectedChanged.Invoke(MutableValue, _bIsSelected); } } );
 		}
 	}
 	public bool HasMutableValue  {
