@@ -289,9 +289,9 @@ public class UXPanel : UXPanelBase
    protected bool CancelInProgressTweens()
       {
       bool bTweenCancelled = false;
-      // This assumes both groups are non-null. Any caller that reached here through PlayTweenGroup
+      // Each loop skips a group that is null. Any caller that reached here through PlayTweenGroup
       // passed a non-empty group, but the other array may still be null.
-      for( int i = 0; i < m_inTweenGroup.Length; ++i )
+      for( int i = 0; HasInTweenGroup && i < m_inTweenGroup.Length; ++i )
          {
          // Create is called before ActiveTween is read, so a player that has not yet been created
          // can still be inspected.
@@ -305,7 +305,7 @@ public class UXPanel : UXPanelBase
             activeTween.Kill( false );
             }
          }
-      for( int i = 0; i < m_outTweenGroup.Length; ++i )
+      for( int i = 0; HasOutTweenGroup && i < m_outTweenGroup.Length; ++i )
          {
          m_outTweenGroup[i].Create();
          Tweener activeTween = m_outTweenGroup[i].ActiveTween;
@@ -325,7 +325,7 @@ public class UXPanel : UXPanelBase
    public bool CompleteInProgressTweens()
       {
       bool bTweenCompleted = false;
-      for( int i = 0; i < m_inTweenGroup.Length; ++i )
+      for( int i = 0; HasInTweenGroup && i < m_inTweenGroup.Length; ++i )
          {
          Tweener activeTween = m_inTweenGroup[i].ActiveTween;
          if( null != activeTween && true == activeTween.active )
@@ -334,7 +334,7 @@ public class UXPanel : UXPanelBase
             activeTween.Complete();
             }
          }
-      for( int i = 0; i < m_outTweenGroup.Length; ++i )
+      for( int i = 0; HasOutTweenGroup && i < m_outTweenGroup.Length; ++i )
          {
          Tweener activeTween = m_outTweenGroup[i].ActiveTween;
          if( null != activeTween && true == activeTween.active )
@@ -438,6 +438,8 @@ public class UXPanel : UXPanelBase
       if( null != m_customTweenCompleteConditionTask )
          {
          m_customTweenCompleteConditionTask.StopExec();
+         m_customTweenCompleteConditionTask.Dispose();
+         m_customTweenCompleteConditionTask = null;
          }
       if( null != _customCompleteCondition )
          {
@@ -448,7 +450,7 @@ public class UXPanel : UXPanelBase
             {
             m_customTweenCompleteConditionTask = new CancellableTask( async _ctoken =>
                {
-               await UniTask.WaitUntil( () => _customCompleteCondition( ) , PlayerLoopTiming.Update );
+               await UniTask.WaitUntil( () => _customCompleteCondition( ) , PlayerLoopTiming.Update , _ctoken );
                onCompleteCallback( );
                } );
             }
@@ -727,8 +729,8 @@ public class UXPanel : UXPanelBase
       }
 
    /// <summary>
-   /// Skips animation entirely. Input is forced on only when requested; otherwise it stays off as
-   /// ShowStart set it, and then SelectFirstSelectable is skipped.
+   /// Skips animation entirely. Input is forced on only when requested, and then the first
+   /// selectable, if the panel has one, is selected; otherwise input stays off as ShowStart set it.
    /// </summary>
    public void ShowWithoutAnim( bool _bForceAllowInput = false )
       {
@@ -738,6 +740,11 @@ public class UXPanel : UXPanelBase
       if( true == _bForceAllowInput )
          {
          AllowInput = true;
+         // A panel with no first selectable keeps the selection its show made.
+         if( null != FirstSelectable || null != m_defaultFirstSelectable )
+            {
+            SelectFirstSelectable();
+            }
          }
 
       OnEndAnim();
@@ -918,7 +925,7 @@ public class UXPanel : UXPanelBase
 
       DoOnHide();
 
-      if( true == _bForceSkipAnims || ( false == HasAnimator && false == HasInTweenGroup ) )
+      if( true == _bForceSkipAnims || ( false == HasAnimator && false == HasOutTweenGroup ) )
          {
          if( true == HideGameObjectOnOutComplete )
             {
