@@ -132,6 +132,7 @@ public class UXPlayOnOffAnimatorAutoDisable : UXPlayOnOffAnimator
         // time for an animator that is already off.
         if (!IsPlaying) return;
 
+        base.IsPlaying = false;
         IsAnimatorEnabled = false;
     }
 
@@ -148,6 +149,7 @@ public class UXPlayOnOffAnimatorAutoDisable : UXPlayOnOffAnimator
 
         // The animator is switched off first, so overrides of OnAnimationEnd run after
         // OnCompleteEvent has fired.
+        base.IsPlaying = false;
         IsAnimatorEnabled = false;
 
         OnAnimationEnd();
