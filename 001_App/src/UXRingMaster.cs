@@ -25,11 +25,16 @@ public class UXRingMaster<T> : IRingMaster, IControllableRing where T : IRingEle
             }
 
             m_isEnabled = value;
+            if (null == m_inputController)
+            {
+                return;
+            }
+
             if (m_isEnabled)
             {
                 // Re-enabling restores the input controller state last chosen through
-                // EnableInputControl, rather than forcing it on. This assumes an input controller
-                // was created.
+                // EnableInputControl, rather than forcing it on. This applies only when an input
+                // controller was created.
                 m_inputController.enabled = m_bBackupEnableInputControl;
                 return;
             }
