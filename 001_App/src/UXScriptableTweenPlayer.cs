@@ -195,8 +195,8 @@ public class UXScriptableTweenPlayer : IDisposable
             }
         }
 
-        // Also set when no asset is assigned, which leaves instance data null.
-        m_bHasCachedReferences = true;
+        // Only set once an asset is assigned and its instance data was created.
+        m_bHasCachedReferences = (null != m_scriptableTween);
     }
     
     
