@@ -148,7 +148,13 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 		// Sizes are local units, so the offset is scaled by lossy scale to get world positions.
 		Vector2 vector = (flag ? new Vector2(lossyScale.x, 0f) : new Vector2(0f, lossyScale.y));
 		m_fCurrentGaugeSize = 0f;
-		Vector2 vector2 = Vector2.zero;
+		Vector2 vector2 = m_gaugeArray[0].rectTransform.position;
+		if (!m_fillClockwise)
+		{
+			// Counter-clockwise reaches the start piece last, so the walk begins the middle and end
+			// lengths beyond it, where the end piece goes.
+			vector2 += vector * (num + m_gaugeSizeArray[2]);
+		}
 		for (int i = 0; i < 3; i++)
 		{
 			// Counter-clockwise walks end, middle, start; the start piece is the anchor and never
@@ -176,6 +182,7 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 			}
 			m_fCurrentGaugeSize += num2 * m_gaugeSizeArray[num3];
 		}
+		m_fCurrentGaugeSize = Mathf.Abs(m_fCurrentGaugeSize);
 		RecalcGaugeNormalizedLimits();
 		if (HasFrames)
 		{
@@ -206,10 +213,10 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 		for (int i = 0; i < 3; i++)
 		{
 			int num2 = (m_fillClockwise ? i : (2 - i));
-			num += m_gaugeSizeArray[i] / m_fCurrentGaugeSize;
+			num += m_gaugeSizeArray[num2] / m_fCurrentGaugeSize;
 			m_gaugeNormalizedLimitArray[num2] = num;
 		}
-		m_gaugeNormalizedLimitArray[2] = 1f;
+		m_gaugeNormalizedLimitArray[m_fillClockwise ? 2 : 0] = 1f;
 	}
 
 	/// <summary>
@@ -219,6 +226,7 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 	{
 		_fNormalizedSize = MathUtils.ClampToTSpace(_fNormalizedSize);
 		RebuildGauge(_fNormalizedSize * m_fBasisGaugeSize);
+		ReflectFillAmount();
 	}
 
 	public bool fillClockwise
