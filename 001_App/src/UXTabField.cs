@@ -191,14 +191,14 @@ public sealed class UXTabField : UXBehaviour, IUXKeySpriteRefreshable {
 	/// <param name="_nTabIdx">_nTabIdx.</param>
 	/// <param name="_bActive">If set to <c>true</c> b active.</param>
 	public void SetTabActive (int _nTabIdx, bool _bActive) {
-		// Read before the change so that, if the tab being switched was selected, selection passes
-		// to the first active tab in array order.
+		// Read before the change so that, if the tab being switched off was selected, selection
+		// passes to the first active tab in array order.
 		bool bOld = m_tabArray [_nTabIdx].Selected;
 		m_tabArray [_nTabIdx].Active = _bActive;
 		// Keeps the ring element's Selectable flag in step with the tab's Active flag so the ring
 		// cannot land on a disabled tab.
 		m_ringMaster.GetElement (_nTabIdx).Selectable = _bActive;
-		if (bOld) {
+		if (bOld && !_bActive) {
 			for (int i = 0; i < m_tabCount; ++i) {
 				if (m_tabArray [i].Active) {
 					m_tabArray [i].Selected = true;
