@@ -86,9 +86,9 @@ public static class UXTextFormatUtility
                 {
                     int nTimeColumnMinutes; int nTimeColumnSeconds; int nTimeColumnHundredths;
                     SplitDurationMinutesHundredths(_fDuration, out nTimeColumnMinutes, out nTimeColumnSeconds, out nTimeColumnHundredths);
-                    // This pads the hundredths to three digits, so 45 hundredths prints as "045"
-                    // and is not converted to milliseconds.
-                    _workStringBuilder.AppendFormat("{0:00}:{1:00}.{2:000}", nTimeColumnMinutes, nTimeColumnSeconds, nTimeColumnHundredths);
+                    // This shows the hundredths as a three-digit fraction, so 45 hundredths prints as "450"
+                    // and no millisecond precision is added.
+                    _workStringBuilder.AppendFormat("{0:00}:{1:00}.{2:000}", nTimeColumnMinutes, nTimeColumnSeconds, nTimeColumnHundredths * 10);
                 }
                 break;
             case eDurationFormat.M2S2:
