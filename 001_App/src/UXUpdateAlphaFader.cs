@@ -66,7 +66,8 @@ public class UXUpdateAlphaFader : UXFormattedComponent
             enabled = false;
             // m_master is set only through Create(UXLockAlphaFade); the plain Create leaves it
             // null.
-            m_master.OnUpdateFaderFinished();
+            if (m_master != null)
+                m_master.OnUpdateFaderFinished();
         }
     }
 
