@@ -13,8 +13,8 @@ public class jointmoe : MonoBehaviour
     void Update()
     {
         if (GFCInput.Instance.Button(GFCInput.ButtonType.Button01))
-            rb.velocity += Vector3.forward * 0.1f / Time.deltaTime;
+            rb.velocity += Vector3.forward * 0.1f * Time.deltaTime;
         if (GFCInput.Instance.Button(GFCInput.ButtonType.Button03))
-            rb.velocity += -Vector3.forward * 0.1f / Time.deltaTime;
+            rb.velocity += -Vector3.forward * 0.1f * Time.deltaTime;
     }
 }
