@@ -95,9 +95,8 @@ namespace Rensaren.Core
 				file_info = string.Format(string.Format("[{0}:{1}]", file_name, line_number));
 			}
 
-				// format is concatenated into the final format string, so braces in the message
-				// can make LogFormat throw.
-				Debug.LogFormat(string.Format("<color=#" + _color_code + ">" + format + "  " + file_info + "</color>"));
+				// format is concatenated into the final message and logged as plain text.
+				Debug.Log("<color=#" + _color_code + ">" + format + "  " + file_info + "</color>");
 		}
 
 
@@ -116,9 +115,8 @@ namespace Rensaren.Core
 				file_info = string.Format(string.Format("[{0}:{1}]", file_name, line_number));
 			}
 
-			// Braces in the message are passed on to LogFormat as format items, as in the colored
-			// path.
-			Debug.LogFormat(string.Format("{0}  {1}", format, file_info));
+			// The message is passed to LogFormat as an argument, so braces in it are logged as text.
+			Debug.LogFormat("{0}  {1}", format, file_info);
 		}
 	}
 }
