@@ -30,6 +30,7 @@ namespace Rensaren.Core
         {
             var filepathStr = filepath;
             Directory.CreateDirectory(Path.GetDirectoryName(filepathStr));
+            var tmpPathStr  = filepathStr + ".tmp";
             // JsonUtility serializes only the public and [SerializeField] fields of the derived
             // class.
             string   jsonStr = JsonUtility.ToJson(this);
@@ -39,9 +40,9 @@ namespace Rensaren.Core
             jsonStr         = SaveDataEncryption.Archive( jsonStr );
 
             // ファイルで保存
-            using (StreamWriter writer = new StreamWriter(filepathStr, false))
+            using (StreamWriter writer = new StreamWriter(tmpPathStr, false))
             {
-                // A write error is swallowed, so the file may be left empty or partial.
+                // A write error is passed to the caller, and the existing file is left untouched.
                 try
                 {
                     writer.WriteLine(jsonStr);
@@ -49,9 +50,18 @@ namespace Rensaren.Core
                 catch(System.Exception)
                 {
                     // 保存に失敗した
+                    throw;
                 }
                 writer.Flush();
                 writer.Close();
+            }
+            if (File.Exists(filepathStr))
+            {
+                File.Replace(tmpPathStr, filepathStr, null);
+            }
+            else
+            {
+                File.Move(tmpPathStr, filepathStr);
             }
         }
 
