@@ -196,10 +196,11 @@ public class UXFader : UXFormattedImage, IFader
 	{
 		if(m_fadeExecuter != null)
 		{
-			if(m_fadeExecuter.OnUpdate(_fDeltaTime) == true)
+			var current = m_fadeExecuter;
+			if(current.OnUpdate(_fDeltaTime) == true && m_fadeExecuter == current)
 			{
 				// OnUpdate returns true once the fade is complete; dropping the executer makes
-				// IsFadeExec false.
+				// IsFadeExec false. A fade its finish started stays.
 				m_fadeExecuter = null;	//Execution done
 			}
 		}

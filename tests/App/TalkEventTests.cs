@@ -181,6 +181,23 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
+		public void TheFaderRunsTheFadeInThatTheFinishOfAFadeOutStarts()
+		{
+			AppServices.BootFresh();
+			var go = TalkEventScene.Object("Fader", null);
+			go.AddComponent<Image>();
+			var fader = go.AddComponent<UXFader>();
+			go.SetActive(true);
+			fader.Create();
+			int fadedOut = 0, fadedIn = 0;
+			fader.FadeOutBlack(0.1f, () => { fadedOut++; fader.FadeInBlack(0.1f, () => fadedIn++); });
+			Engine.Frames(20);
+			Assert.Equal((1, 1), (fadedOut, fadedIn));
+			Assert.False(fader.IsFadeExec());
+			Assert.False(fader.IsFillerActive);
+		}
+
+		[Fact]
 		public void TalkEventRunsItsScriptInOrderAndTheSequenceGoesOn()
 		{
 			var eventID = global::App.DataTableTalkEvent.ID.Main00A;

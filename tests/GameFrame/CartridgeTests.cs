@@ -72,6 +72,18 @@ namespace Rensaren.Tests.GameFrame
 		}
 
 		[Fact]
+		public void FaderRunsTheFadeInThatTheFinishOfAFadeOutStarts()
+		{
+			var fader = FrameWorld.Boot().fader;
+			int fadedOut = 0, fadedIn = 0;
+			fader.FadeOutBlack(0.1f, () => { fadedOut++; fader.FadeInBlack(0.1f, () => fadedIn++); });
+			Engine.Frames(20);
+			Assert.Equal((1, 1), (fadedOut, fadedIn));
+			Assert.False(fader.IsFadeExec());
+			Assert.Equal(new Color(0, 0, 0, 0), fader.FillerColor);
+		}
+
+		[Fact]
 		public void FaderFadesOutAndInOverTimeAndCallsFinishOnce()
 		{
 			var gf = FrameWorld.Boot();

@@ -235,8 +235,11 @@ namespace Rensaren.GameFrame.Cartridge
             {
                 // フェード実行
                 if (m_fadeExecuter != null)
-                    if (m_fadeExecuter.OnUpdate(dt))
+                {
+                    FadeExecuterBase current = m_fadeExecuter;
+                    if (current.OnUpdate(dt) && m_fadeExecuter == current)
                         m_fadeExecuter = null;
+                }
             });
             // The filler is replaced with the frame's filler after subscribing; fades started
             // before Entry use whatever was serialized.
@@ -365,10 +368,11 @@ namespace Rensaren.GameFrame.Cartridge
             public void OnFinish()
             {
                 finish();
-                // Handler is cleared after invoking, so repeated OnFinish calls run it at most
+                // Handler is cleared before invoking, so repeated OnFinish calls run it at most
                 // once.
-                m_onFinish?.Invoke();
+                System.Action onFinish = m_onFinish;
                 m_onFinish = null;
+                onFinish?.Invoke();
             }
 
             //--------------------------------------------------------
