@@ -1,4 +1,5 @@
-// Stand-in for UniRx's AddTo (namespace UniRx): ties a subscription's life to a GameObject's.
+// Stand-in for UniRx's AddTo (namespace UniRx): ties a subscription's life to a GameObject's, or to a
+// CompositeDisposable, which hands on to System.Reactive's.
 using System;
 using UnityEngine;
 using UniRx.Triggers;
@@ -30,5 +31,20 @@ namespace UniRx
 			}
 			return AddTo(disposable, gameObjectComponent.gameObject);
 		}
+
+		public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
+		{
+			container.Add(disposable);
+			return disposable;
+		}
+	}
+
+	public sealed class CompositeDisposable
+	{
+		readonly System.Reactive.Disposables.CompositeDisposable m_disposables = new System.Reactive.Disposables.CompositeDisposable();
+
+		public void Add(IDisposable item) => m_disposables.Add(item);
+		// Disposes and removes every item; the container stays usable.
+		public void Clear() => m_disposables.Clear();
 	}
 }

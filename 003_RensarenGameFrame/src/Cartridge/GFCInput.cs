@@ -644,6 +644,8 @@ namespace Rensaren.GameFrame.Cartridge
 
         public InputSystemActions m_input;
 
+        private readonly CompositeDisposable m_subscriptions = new CompositeDisposable();
+
         /// <summary>
         /// Creates the buffers and hooks before subscribing to lifecycle events. The callbacks and
         /// update hooks dereference these buffers.
@@ -670,7 +672,7 @@ namespace Rensaren.GameFrame.Cartridge
                 EnhancedTouchSupport.Enable();
 
                 ResetBuffer();
-            });
+            }).AddTo(m_subscriptions);
             
             gameFrame.entryPoints.onDisable.Subscribe(_ =>
             {
@@ -678,7 +680,7 @@ namespace Rensaren.GameFrame.Cartridge
                 m_input.Main.Disable();
 
                 ResetBuffer();
-            });
+            }).AddTo(m_subscriptions);
 
             // When focus is lost, held buttons are dropped, because a release may never arrive.
             // When focus returns, the cursor visibility is re-sent to the callback.
@@ -688,7 +690,7 @@ namespace Rensaren.GameFrame.Cartridge
                     ResetBuffer();
                 if( hasFocus )
                     RecalcMouseCursorVisiblility();
-            });
+            }).AddTo(m_subscriptions);
             
             SetReady();
         }
@@ -696,6 +698,17 @@ namespace Rensaren.GameFrame.Cartridge
         public override void Remove()
         {
             m_mouseCursorVisibilityCallback = null;
+
+            InputSystem.onBeforeUpdate -= BeforeUpdate;
+            InputSystem.onAfterUpdate -= AfterUpdate;
+            InputSystem.onDeviceChange -= ChangeDevice;
+            // AfterUpdate no longer runs to stop a running vibration when its time is up.
+            StopVibration();
+
+            m_subscriptions.Clear();
+
+            m_input?.Main.Disable();
+            m_input?.Dispose();
         }
 
         /// <summary>
