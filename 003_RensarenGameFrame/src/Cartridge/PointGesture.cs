@@ -541,6 +541,7 @@ namespace Rensaren.GameFrame.Cartridge
                             nextPhase();
                             setStatus(Status.ON);
                             input.point.PointPosition(out m_startPosition);
+                            m_currentPosition = m_startPosition;
                         }
                         else
                         {
@@ -566,8 +567,8 @@ namespace Rensaren.GameFrame.Cartridge
                     }
                     else
                     {
-                        // The current position is not set in phase 1, so on the first ON frame it
-                        // still holds the previous gesture's value.
+                        // The current position starts at the start position in phase 1 and
+                        // follows the press here.
                         input.point.PointPosition(out m_currentPosition);
                     }
                     break;
