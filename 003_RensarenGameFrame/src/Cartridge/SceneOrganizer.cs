@@ -40,6 +40,7 @@ namespace Rensaren.GameFrame.Cartridge
         readonly List<SceneInstance> m_subScenes = new List<SceneInstance>();       // 追加シーン群
 
         AssetReference m_requestChapter;                               // リクエストしてあるチャプター
+        bool m_isChanging;                                             // シーン切り替え中
         ChapterScenes m_chapterScenes;
         #endregion DATA
 
@@ -66,8 +67,8 @@ namespace Rensaren.GameFrame.Cartridge
         /// </summary>
         public void RequestChapterScene(AssetReference ar)
         {
-            // This only stores the request; the switch happens on the next Update tick, and a
-            // later call before then replaces it.
+            // This only stores the request; the switch happens on the next Update tick with no
+            // switch running, and a later call before then replaces it.
             m_requestChapter = ar;
         }
 
@@ -147,6 +148,9 @@ namespace Rensaren.GameFrame.Cartridge
             // Clearing the request before the first await keeps the next Update from starting a
             // second SceneChange.
             m_requestChapter = null;                // リクエストクリア
+            m_isChanging = true;
+            try
+            {
 
             // シーン切り替わったイベント
             m_sceneChange.OnNext(Unit.Default);
@@ -182,12 +186,17 @@ namespace Rensaren.GameFrame.Cartridge
             }
 
             await UniTask.DelayFrame(0);
+            }
+            finally
+            {
+                m_isChanging = false;
+            }
         }
 
         void Update(float deltaTime)
         {
-            // A non-null request triggers one fire-and-forget switch on this tick.
-            if (m_requestChapter != null)
+            // A non-null request triggers one fire-and-forget switch on this tick once no switch is running.
+            if (m_requestChapter != null && !m_isChanging)
             {
                 SceneChange(GameFrame.appCoreCancelToken).Forget();
             }
