@@ -113,13 +113,13 @@ namespace Rensaren.GameFrame
 			get{ return gameObject.activeSelf;}
 			set{ 
 				if(value == false) {
+					m_activeRequest = false;
 					gameObject.SetActive(false);
 				} else {
 					m_activeRequest = true; 
 				}
 
-				// A request left pending is sent again on any set, including false, while the
-				// organizer exists.
+				// A pending request is sent while the organizer exists.
 				if(m_activeRequest)
 				if(LauncherOrganizer.isInstancing) {
 					LauncherOrganizer.Instance.EntryActivationRequest(this);

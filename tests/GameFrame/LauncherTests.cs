@@ -56,6 +56,20 @@ namespace Rensaren.Tests.GameFrame
 		}
 
 		[Fact]
+		public void SafetyActiveFalseAfterTrueInTheSameFrameKeepsTheLauncherOff()
+		{
+			FrameWorld.Boot();
+			var a = Make("a");
+			Engine.Frame();
+			a.safetyActive = true;
+			a.safetyActive = false;
+			LogCartridge.Log.Clear();
+			Engine.Frame();
+			Assert.False(a.gameObject.activeSelf);
+			Assert.DoesNotContain("a:update", LogCartridge.Log);
+		}
+
+		[Fact]
 		public void DestroyedLaunchersStopGiveBackTheirSlotAndTheListsCompact()
 		{
 			FrameWorld.Setting().numLauncherWork = 34;
