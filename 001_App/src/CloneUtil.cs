@@ -33,17 +33,14 @@ public class CloneList<T> : SimpleCloneList<T> where T : MonoBehaviour, ICloneLi
         // 생성 클론 부모 제거
         for (int i = 1; i < Length; i++)
         {
-            // Copies are detached before base.Destroy so they leave the layout at once; the
-            // template at slot 0 keeps its parent.
+            // Copies are detached before base.Destroy so they leave the layout at once, and release
+            // their memory before it destroys them; the template at slot 0 keeps its parent and is
+            // kept for the next Create and only reset.
             if ((null != m_cloneArray[i]))
+            {
                 m_cloneArray[i].transform.SetParent(null, false);
-        }
-        // The copies that base.Destroy destroys release their memory first; the template is kept
-        // for the next Create and only reset.
-        for (int i = 1; i < Length; i++)
-        {
-            if ((null != m_cloneArray[i]))
                 m_cloneArray[i].RequestClearMemory();
+            }
         }
         base.Destroy();
 

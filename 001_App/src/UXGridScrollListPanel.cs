@@ -178,10 +178,7 @@ public abstract class UXGridScrollListPanel<T> : UXListPanel
         int nInitialSelectedIdx = SelectedIndex; // RowData 교체 이전에 먼저 검출해야 함.
 
         // FixedIndex 값으로 일단 정렬한 다음, 조건에 맞게 정렬
-        m_rowData.Sort((T rowA, T rowB) =>
-            {
-                return rowA.FixedIndex.CompareTo(rowB.FixedIndex);
-            });
+        // One sort does both: rows the condition ranks equal keep their FixedIndex order.
         m_rowData.Sort((T rowA, T rowB) =>
             {
                 int nResult = _comparison(rowA, rowB);

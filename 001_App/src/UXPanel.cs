@@ -446,14 +446,12 @@ public class UXPanel : UXPanelBase
          // The custom condition counts as one more pending tween. The group only completes after
          // every tween finishes and the condition turns true.
          ++m_activeTweenReferenceCount;
-         if( null == m_customTweenCompleteConditionTask )
+         // A new task each time, so the wait reads this group's condition and callback.
+         m_customTweenCompleteConditionTask = new CancellableTask( async _ctoken =>
             {
-            m_customTweenCompleteConditionTask = new CancellableTask( async _ctoken =>
-               {
-               await UniTask.WaitUntil( () => _customCompleteCondition( ) , PlayerLoopTiming.Update , _ctoken );
-               onCompleteCallback( );
-               } );
-            }
+            await UniTask.WaitUntil( () => _customCompleteCondition( ) , PlayerLoopTiming.Update , _ctoken );
+            onCompleteCallback( );
+            } );
          m_customTweenCompleteConditionTask.RestartExec();
          }
 

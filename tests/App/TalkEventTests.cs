@@ -162,8 +162,8 @@ namespace Rensaren.Tests.App
 			throw new MissingFieldException(o.GetType().Name, field);
 		}
 
-		[Fact]
-		public void TheFaderIgnoresAFadeThatTheFinishOfACutFadeStarts()
+		// A fresh boot with a UXFader on an active object of the talk event scene.
+		static UXFader BootFader()
 		{
 			AppServices.BootFresh();
 			var go = TalkEventScene.Object("Fader", null);
@@ -171,6 +171,13 @@ namespace Rensaren.Tests.App
 			var fader = go.AddComponent<UXFader>();
 			go.SetActive(true);
 			fader.Create();
+			return fader;
+		}
+
+		[Fact]
+		public void TheFaderIgnoresAFadeThatTheFinishOfACutFadeStarts()
+		{
+			var fader = BootFader();
 			int finished = 0;
 			// The finish starts a fade only on its first run, so a fault repeats it once rather than without end.
 			fader.FadeOutBlack(1f, () => { if (++finished == 1) fader.FadeInBlack(1f); });
@@ -183,12 +190,7 @@ namespace Rensaren.Tests.App
 		[Fact]
 		public void TheFaderRunsTheFadeInThatTheFinishOfAFadeOutStarts()
 		{
-			AppServices.BootFresh();
-			var go = TalkEventScene.Object("Fader", null);
-			go.AddComponent<Image>();
-			var fader = go.AddComponent<UXFader>();
-			go.SetActive(true);
-			fader.Create();
+			var fader = BootFader();
 			int fadedOut = 0, fadedIn = 0;
 			fader.FadeOutBlack(0.1f, () => { fadedOut++; fader.FadeInBlack(0.1f, () => fadedIn++); });
 			Engine.Frames(20);
