@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 3 (act playback): an act's tracks take effect when the act's time reaches their start.
+	// Act playback: an act's tracks take effect when the act's time reaches their start.
 	// The enemy's act: state, message, add-move, effect, shift; the player's act: animation, SE (loop slot), system switch
 	// (gravity ratio), gimmick spawn and ground touch; look-at.
 	public class ActPlaybackTests

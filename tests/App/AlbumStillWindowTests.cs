@@ -9,7 +9,7 @@ using Still = App.DataTableTalkEventStill.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Job 6 (album), part: the album's fullscreen still window (a pop-up the camp's album panel loads
+	// The album's fullscreen still window (a pop-up the camp's album panel loads
 	// from its prefab), created with the stills the album lists; and the album's stills by pad from the camp.
 	public class AlbumStillWindowTests : AppServicesTestBase
 	{

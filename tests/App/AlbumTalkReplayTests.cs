@@ -7,7 +7,7 @@ using Panel = ChapterHome.SubPanel;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 6 (album), part: a watched talk event chosen in the camp's album replays and the returning
+	// A watched talk event chosen in the camp's album replays and the returning
 	// camp reopens the album on it.
 	public class AlbumTalkReplayTests : AppServicesTestBase
 	{

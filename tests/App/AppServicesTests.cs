@@ -11,7 +11,7 @@ using Language = AppConsts.Options.Language;
 
 namespace Rensaren.Tests.App
 {
-	// App's services (issue 8, jobs 2 to 12), each through App's own code after AppWorld's boot.
+	// App's services, each through App's own code after AppWorld's boot.
 	static class AppServices
 	{
 		internal static string SaveFolder => Path.Combine(Application.persistentDataPath, Rensaren.Core.SaveDataBase.DirectoryName);

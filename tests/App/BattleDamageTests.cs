@@ -9,7 +9,7 @@ using GF = Rensaren.GameFrame.GameFrame;
 
 namespace Rensaren.Tests.App
 {
-	// Job 4 (damage): actors made by ActorManager from their table rows and prefabs; the engine's trigger
+	// Damage: actors made by ActorManager from their table rows and prefabs; the engine's trigger
 	// message raised as on contact.
 	public class BattleDamageTests
 	{

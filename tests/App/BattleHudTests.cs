@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10 job 8 (battle HUD): BattleUIManager builds the battle canvas from its resource row; the HUD follows
+	// Battle HUD: BattleUIManager builds the battle canvas from its resource row; the HUD follows
 	// the mission's values.
 	public class BattleHudTests
 	{

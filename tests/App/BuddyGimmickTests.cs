@@ -13,7 +13,7 @@ using Item = App.DataTableBuddyItem.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 35, done when 2: buddy A puts down each item she is given and it does its work.
+	// Buddy A puts down each item she is given and it does its work.
 	public class BuddyGimmickTests : AppServicesTestBase
 	{
 		// From MISSION_0003's start, the items taken in turn by pad (L3 held and released with A; R1 steps the active item):

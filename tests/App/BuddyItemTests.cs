@@ -9,9 +9,9 @@ using Item = App.DataTableBuddyItem.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 5 (buddy items), issue 17: the buddy item panel, opened by pad from a mission's
+	// Buddy items: the buddy item panel, opened by pad from a mission's
 	// preview (square), puts an item into a slot of the loadout in the slot data; an empty slot is refused.
-	// Issue 31 job 3, issue 35 job 1: in a mission, L3 with A puts down the active item, the time bomb, which blasts.
+	// In a mission, L3 with A puts down the active item, the time bomb, which blasts.
 	public class BuddyItemTests : AppServicesTestBase
 	{
 		[Fact]

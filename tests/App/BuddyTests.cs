@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 6 (buddies): the active buddy made by ActorManager from its prefab, its brain thinking beside the player.
+	// Buddies: the active buddy made by ActorManager from its prefab, its brain thinking beside the player.
 	public class BuddyTests : AppServicesTestBase
 	{
 		[Fact]

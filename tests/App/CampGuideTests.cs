@@ -9,7 +9,7 @@ using Panel = ChapterHome.SubPanel;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 31, done when 2: the camp's guides of a game over and of 1500 gold show in turn, each closed by pad, and the
+	// The camp's guides of a game over and of 1500 gold show in turn, each closed by pad, and the
 	// camp top takes the pad after them (the album opens).
 	public class CampGuideTests : AppServicesTestBase
 	{

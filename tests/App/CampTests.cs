@@ -9,7 +9,7 @@ using Panel = ChapterHome.SubPanel;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 1: the camp. ChapterHome, as the engine builds it from the home scene file:
+	// The camp. ChapterHome, as the engine builds it from the home scene file:
 	// the launcher (a canvas) with its camera, light, volume, character holders, 2D background and
 	// camp sub-scene manager; its panels load from the project's prefabs.
 	public class CampTests : AppServicesTestBase

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Jobs 5 and 6 (cut-ins): the real-time cut-in system plays its director's timelines; the special-skill cut-in
+	// Cut-ins: the real-time cut-in system plays its director's timelines; the special-skill cut-in
 	// shows the buddy's UI cut-in and its 3D timeline.
 	public class CutInTests
 	{

@@ -9,7 +9,7 @@ using Flag = App.MissionProgress.MissionFlag;
 
 namespace Rensaren.Tests.App
 {
-	// Job 11 (debug panels): the save data debug scene. ChapterDebugSaveData (created in the loaded scene)
+	// Debug panels: the save data debug scene. ChapterDebugSaveData (created in the loaded scene)
 	// loads a slot; the lamps of the mission and talk event rows (bound by the panels' datums), confirmed by
 	// the pointer, toggle the save data's flags, which a flush keeps for the next run.
 	public class DebugSaveDataPanelTests : AppServicesTestBase

@@ -11,7 +11,7 @@ using Flag = App.MissionProgress.MissionFlag;
 
 namespace Rensaren.Tests.App
 {
-	// Job 11 (debug panels), through the panels: the save data debug scene as the engine builds it from
+	// Debug panels: the save data debug scene, through its panels, as the engine builds it from
 	// the scene file: the master panel (canvas) with its top panel (two buttons), the mission progress
 	// panel (a grid scroll list of mission rows) and the talk event progress panel.
 	public class DebugSaveDataSceneTests : AppServicesTestBase

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 5 (enemy AI): enemies made by ActorManager from their prefabs, whose brains think from the AI tables.
+	// Enemy AI: enemies made by ActorManager from their prefabs, whose brains think from the AI tables.
 	public class EnemyAITests
 	{
 		// the battle HUD built over the camera and the player (the party status pane hears the player's hits)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 21 job 3, issue 25 job 3 (a defeated enemy leaves): the layout's enemy, standing on the stage's ground (moved by
+	// A defeated enemy leaves: the layout's enemy, standing on the stage's ground (moved by
 	// CharacterControllerPlus), cut down by the player's Square attacks, plays its dead act, is removed from the world when
 	// its dead timer runs out, and the mission script's IF_NOT_EXIST_ENEMY then holds and wins the mission.
 	public class EnemyDefeatTests : AppServicesTestBase

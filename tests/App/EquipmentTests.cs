@@ -8,7 +8,7 @@ using Level = App.DataTableWeaponLevel.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 3 (equipment), issue 17: the camp's equipment panels (ChapterHome of the test-built
+	// Equipment: the camp's equipment panels (ChapterHome of the test-built
 	// home scene, tests/App/CampTests.cs), reached by pad from the camp top; the equipment top's Cancel
 	// writes the slot.
 	public class EquipmentTests : AppServicesTestBase

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 7 (gimmicks): a lever struck by the player's attack switches on and its message opens the gate
+	// Gimmicks: a lever struck by the player's attack switches on and its message opens the gate
 	// that listens for it; the player's body touching an item box opens it and asks for its item; a
 	// checkpoint's message lights it and makes the spawn beside it the respawn point.
 	public class GimmickTests

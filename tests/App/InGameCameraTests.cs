@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 10 (camera): InGame_SwitchCamera blends the in-game camera to the requested controller over the given time;
+	// Camera: InGame_SwitchCamera blends the in-game camera to the requested controller over the given time;
 	// the stage's start camera (a scene object, made here as the scene file would) eases between its two marks.
 	public class InGameCameraTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 16 (lock-on): the pad's R3 reaches the player's brain through GFCInput; the in-game camera and the HUD's
+	// Lock-on: the pad's R3 reaches the player's brain through GFCInput; the in-game camera and the HUD's
 	// lock-on marker follow WorldObjects.lockTarget.
 	public class LockOnTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 9 job 9 (clear, fail, retry): the mission's messages, as the stage's zones, the player's death and
+	// Clear, fail, retry: the mission's messages, as the stage's zones, the player's death and
 	// the mission script send them, take the mission to its result, a respawn, a game over and a retry.
 	public class MissionEndTests : AppServicesTestBase
 	{

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 21: the mission sends the player to DROP_RETURN at its start and at each respawn; from there the pad
+	// The mission sends the player to DROP_RETURN at its start and at each respawn; from there the pad
 	// drives the player as soon as the mission runs, and the layout's item boxes are created with their content.
 	public class MissionRespawnTests : AppServicesTestBase
 	{

@@ -11,7 +11,7 @@ using GF = Rensaren.GameFrame.GameFrame;
 
 namespace Rensaren.Tests.App
 {
-	// Job 8 (mission script): the script runs one command a frame per group, as MissionSystem.Update calls it,
+	// Mission script: the script runs one command a frame per group, as MissionSystem.Update calls it,
 	// and hears GameManager's messages as MissionSystem passes them on.
 	public class MissionScriptTests
 	{

@@ -11,7 +11,7 @@ using Flag = App.MissionProgress.MissionFlag;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 2 (mission select), part: the camp's mission list rows and its world map, each
+	// Mission select: the camp's mission list rows and its world map, each
 	// panel on its own (the camp's master panel, ChapterHome, is not built here: its scene's
 	// controllers, characters and sub-scene are not in the assets yet).
 	public class MissionSelectTests : AppServicesTestBase

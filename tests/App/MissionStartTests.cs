@@ -11,7 +11,7 @@ using GF = Rensaren.GameFrame.GameFrame;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 9 job 1 (mission start): GameManager's mission sequence requests ChapterInGame; its launcher, created
+	// Mission start: GameManager's mission sequence requests ChapterInGame; its launcher, created
 	// in the loaded (empty) chapter scene as the engine would from the scene file, runs MissionInitialize over the
 	// mission's stage and layout; the layout's player start (a scene object of the layout) is created by the test.
 	static class MissionScene

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 11 job 2 (talk event inside a mission; issue 18: its movie): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
+	// A talk event inside a mission (and its movie): MissionSystem.TalkEvent (the mission script's TALK) for a talk event,
 	// which hides the mission, plays the event in ChapterTalkEvent loaded as a sub-scene (its launcher made there
 	// by the test, as the engine would from the scene file) and resumes the mission after it; a watched event is
 	// not played again. The mission is one whose pre-mission talk event plays before it (its row had no script: the

@@ -8,7 +8,7 @@ using Panel = ChapterHome.SubPanel;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 7: the options, from the camp (CampTests builds the home scene).
+	// The options, from the camp (CampTests builds the home scene).
 	public class OptionsTests : AppServicesTestBase
 	{
 		static void Down(int rows)

@@ -11,7 +11,7 @@ using Action = UXBPauseMenuInternal.eEndpointAction;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10 job 9 (pause and photo mode): the battle canvas's pause menu answers its buttons; photo mode takes a
+	// Pause and photo mode: the battle canvas's pause menu answers its buttons; photo mode takes a
 	// screenshot, its edit panel changes the stage volume and the frame, and the UI hides and shows.
 	public class PauseTests : AppServicesTestBase
 	{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 2 (player control): the pad's left stick reaches the player's brain through GFCInput. Travel comes from
+	// Player control: the pad's left stick reaches the player's brain through GFCInput. Travel comes from
 	// the acts' data (no root motion: the animator has no clips): the jump's rise and the dodge's dash are add-move
 	// tracks, and in the air the stick steers through the act velocity.
 	public class PlayerControlTests : AppServicesTestBase

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 10 (result), part: a score element of the result screen (its animator's states as
+	// A score element of the result screen (its animator's states as
 	// the element names them): shown, it counts its figure up over its roll with the count-up sound,
 	// then plays its rank badge (a better rank) or jumps to its last state (no better rank), and
 	// reports completion so the next element can start.

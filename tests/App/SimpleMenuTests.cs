@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 11 (debug panels): the debug scenes' SimpleMenu, made from its prefab Resources/SimpleMenu.
+	// Debug panels: the debug scenes' SimpleMenu, made from its prefab Resources/SimpleMenu.
 	public class SimpleMenuTests
 	{
 		static void Submit(Component c) => c.GetComponent<Button>().OnSubmit(new BaseEventData(EventSystem.current));

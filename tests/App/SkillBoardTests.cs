@@ -7,7 +7,7 @@ using Skill = App.DataTableSkill.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 4 (skill board), issue 17, issue 36 job 1: the camp's skill board, opened by pad from the camp top,
+	// The camp's skill board, opened by pad from the camp top,
 	// lists each buddy's skills, shows a skill's unlock conditions in its detail pane, refuses a skill whose conditions
 	// are not met, and unlocks it once they are (its talk events played, then its dialog); its Cancel writes the slot.
 	public class SkillBoardTests : AppServicesTestBase

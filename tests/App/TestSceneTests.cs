@@ -10,7 +10,7 @@ using Line = App.DataTableVoicedStatement.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Job 8: the test scenes' controllers, each created in its scene as the engine would.
+	// The test scenes' controllers, each created in its scene as the engine would.
 	public class TestSceneTests : AppServicesTestBase
 	{
 		static Component Create(string typeName, string name)

@@ -11,7 +11,7 @@ using Page = App.DataTableTutorialPage.ID;
 
 namespace Rensaren.Tests.App
 {
-	// Issue 10, job 6 (album and tutorial), the tutorial part, and issue 17: the camp's tutorial panel, opened by
+	// The camp's tutorial panel, opened by
 	// pad from the camp top, lists each category under its header with its pages in order, leaves out the pages
 	// that stand in for another on the keyboard; the opened list's page shows in the tutorial pane and the pad
 	// walks the pages in order, passing the headers, and stays in the list.

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Rensaren.Tests.App
 {
-	// Job 7 (zones): zones are scene objects, made by the test as the scene file would; the player's body
+	// Zones are scene objects, made by the test as the scene file would; the player's body
 	// entering one is the engine's trigger message raised on the two colliders.
 	public class ZoneEventTests
 	{
