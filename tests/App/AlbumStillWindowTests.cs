@@ -65,7 +65,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(1, Engine.ErrorCount);
 		}
 
-		// Issue 17: in the camp's album, R1 (the multi-content list's switch) lists the stills; an unlocked still
+		// In the camp's album, R1 (the multi-content list's switch) lists the stills; an unlocked still
 		// opens in the window, marked viewed in the save; a locked one is refused with an alert and stays unviewed.
 		[Fact]
 		public void TheAlbumSwitchesToTheStillsOpensAnUnlockedOneAndRefusesALockedOne()

@@ -147,7 +147,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10 job 9: the pause menu (as MissionSystem opens it on System_Pause) answers resume, retry and retire.
+		// The pause menu (as MissionSystem opens it on System_Pause) answers resume, retry and retire.
 		[Fact]
 		public void ThePauseMenuAnswersResumeRetryAndRetire()
 		{
@@ -180,7 +180,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10 job 10: the result records the clear, rolls the score, moves the mission's gold to the purse, and OK advances
+		// The result records the clear, rolls the score, moves the mission's gold to the purse, and OK advances
 		// it page by page to completion.
 		[Fact]
 		public void TheResultRecordsTheClearRollsTheScoreAndOkAdvancesItToCompletion()

@@ -51,7 +51,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 35 job 1: in MISSION_0003 on a fresh save (its first slot holds the time bomb), with an infantry placed
+		// In MISSION_0003 on a fresh save (its first slot holds the time bomb), with an infantry placed
 		// beside the spot where A goes, L3 held and released with A: she takes the item and puts it down once her walk
 		// times out (navigation finds no path here); the time bomb appears where she puts it, carried, and once she puts
 		// it down it stays there in the world: the player dodges away (the dodge's travel is the act's) until A, left

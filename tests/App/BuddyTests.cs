@@ -46,7 +46,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 26 jobs 1 and 2: in MISSION_0011 (Hagane has joined from MISSION_0006, Komimi from MISSION_0011) the HUD's three
+		// In MISSION_0011 (Hagane has joined from MISSION_0006, Komimi from MISSION_0011) the HUD's three
 		// slots are open; R1 steps A -> B -> C -> A, each coming in at the player's side, thinking and attacking on Circle;
 		// L1 from A steps back past the start of the list to C.
 		[Fact]
@@ -182,7 +182,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 26 job 2: in MISSION_0011, B called in by R1 aims her wire while L3 is held; on release her hand flies out its
+		// In MISSION_0011, B called in by R1 aims her wire while L3 is held; on release her hand flies out its
 		// full wire (EX_PHASE006), finds nothing in its way, and is wound back (EX_PHASE001,
 		// EX_PHASE002) to her wrist; she ends the action in her idle and follows again.
 		[Fact]
@@ -218,7 +218,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 25 job 4: in MISSION_0006, where Hagane joins, B called in by R1 aims her wire at the infantry ahead while L3
+		// In MISSION_0006, where Hagane joins, B called in by R1 aims her wire at the infantry ahead while L3
 		// is held; released, her hand catches it and pulls it to a step and a half in front of the player, where it reels
 		// (DMG_GROUND_2B) and comes back to its idle.
 		[Fact]

@@ -137,7 +137,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10, job 2 (and issue 17): mission select opens with its first row as the focal mission (its world map
+		// Mission select opens with its first row as the focal mission (its world map
 		// shows); rows chosen by pad open the preview of missions 2 and 3 with their texts; square opens the buddy
 		// items and Cancel comes back (from the preview, to the list on its mission); R1 chooses the next opened
 		// difficulty and OK starts the mission sequence.
@@ -199,7 +199,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 27, job 1, and issue 31, job 1: from a fresh save, the camp's guides (the album's, the hot spring's) show
+		// From a fresh save, the camp's guides (the album's, the hot spring's) show
 		// in turn, each closed by pad; the first mission chosen in mission select runs its chain (the prologue's
 		// and its own talk events, the mission, its result and the talk event after it) back to the camp (its panels
 		// loaded on first use, or present in the scene), whose guide (the weapon skill's) shows and closes by pad; then
@@ -273,7 +273,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 26 job 3: MISSION_0011 (every main mission before it cleared), the first where both Hagane and Komimi fight,
+		// MISSION_0011 (every main mission before it cleared), the first where both Hagane and Komimi fight,
 		// started as the game starts it and cleared, its result paged by pad: the camp it returns to has Tsumugi, Iyo,
 		// Hagane and Komimi present, as the next mission's row has them ready.
 		[Fact]
@@ -290,7 +290,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 22, job 6: the final mission, started before the campaign is cleared on Normal, runs its chain (its talk
+		// The final mission, started before the campaign is cleared on Normal, runs its chain (its talk
 		// events, the mission and its result, the staff roll of a first clear, the ending's talk event) to the camp,
 		// whose top shows the Normal clear's unlock dialogs in turn, each closed by pad, then its guides; chosen again
 		// on Hard from mission select, its clear brings the Hard clear's dialog alone (the Normal ones show only once).

@@ -53,7 +53,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 39: the object clip's prefab is the timeline's own, so a second battle cut-in shows its object again.
+		// The object clip's prefab is the timeline's own, so a second battle cut-in shows its object again.
 		[Fact]
 		public void ASecondBattleCutInShowsItsObjectAgain()
 		{

@@ -179,7 +179,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 27, job 2: the talk event panel names every row it lists (its index, ID and title), the pad scrolling
+		// The talk event panel names every row it lists (its index, ID and title), the pad scrolling
 		// the list from the first row to the last.
 		[Fact]
 		public void TheTalkEventPanelNamesEveryRowItLists()

@@ -129,7 +129,7 @@ namespace Rensaren.Tests.App
 		// The texts a weapon detail pane's player parameter rows show, in order: label, value, skill name.
 		static string[] Shown(UnityEngine.Component pane) => pane.transform.Find("WeaponSection/CommonGroup/PlayerParameters").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToArray();
 
-		// Issue 36 job 2: the equipment top's detail shows the equipped sword's level 1 row (attack, HP),
+		// The equipment top's detail shows the equipped sword's level 1 row (attack, HP),
 		// its stun level's name and its skill slots, the second locked until level 3. The pop-up offers
 		// the levels the gold pays for (below the cap); the detail pane shows the chosen level's values
 		// beside the current ones; the chosen levels are bought and the gold pane shows what is left.

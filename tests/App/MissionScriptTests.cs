@@ -67,7 +67,7 @@ namespace Rensaren.Tests.App
 			return GF.GetCartridge<MissionSystem>().state_req;
 		}
 
-		// Issue 39: a line playing the default BGM, with no default BGM set, goes on to the next line.
+		// A line playing the default BGM, with no default BGM set, goes on to the next line.
 		[Fact]
 		public void ADefaultBgmLineWithNoDefaultBgmGoesOnToTheNextLine()
 		{
@@ -75,7 +75,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 39: a group with no lines is finished from the start, and the groups after it run.
+		// A group with no lines is finished from the start, and the groups after it run.
 		[Fact]
 		public void AGroupWithNoLinesLetsTheGroupsAfterItRun()
 		{
@@ -107,7 +107,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 28: in a mission started as the game starts it, CMD_REALTIMECUTIN plays its cut-in once; once it has
+		// In a mission started as the game starts it, CMD_REALTIMECUTIN plays its cut-in once; once it has
 		// ended the world, camera and player come back, the pad drives the player and the script's next line sends its message.
 		[Fact]
 		public void ARealtimeCutInLinePlaysItsCutInOnceThenThePlayerAndTheScriptGoOn()
@@ -134,7 +134,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 25 job 5: a script waiting for the player in an area (IF_AREA_INNER on the layout's 'Area', a trigger box on
+		// A script waiting for the player in an area (IF_AREA_INNER on the layout's 'Area', a trigger box on
 		// the zones' layer, 4 to the player's right) holds until the player comes in by pad (the dodge toward the stick), then
 		// wins.
 		[Fact]

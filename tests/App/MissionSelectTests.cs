@@ -59,7 +59,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 22: a player who has cleared missions 1 to 3 and bought the skill board's skill that unlocks SUBMISSION_A01
+		// A player who has cleared missions 1 to 3 and bought the skill board's skill that unlocks SUBMISSION_A01
 		// has it opened. In mission select R1 switches to the sub missions and L1 back to the main ones (on the row left);
 		// the previews show the missions' titles, and OK starts the sub mission.
 		[Fact]
@@ -100,7 +100,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 26 job 4: with Hagane's other sub missions cleared and the skill that unlocks SUBMISSION_B01 bought, her sub
+		// With Hagane's other sub missions cleared and the skill that unlocks SUBMISSION_B01 bought, her sub
 		// mission chosen in mission select starts with her as the active buddy; its clear, its result paged by pad, counts
 		// for Hagane (all of hers cleared) and not for Iyo, with no error.
 		[Fact]

@@ -135,7 +135,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 41: the keyboard tab's rows are let go without errors when the camp is left (here
+		// The keyboard tab's rows are let go without errors when the camp is left (here
 		// for the staff roll) after the tab was shown.
 		[Fact]
 		public void LeavingTheCampAfterTheKeyboardTabLogsNoError()
@@ -160,7 +160,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 22, job 6: after the staff roll was seen (its last talk event, Main28A, watched) the options top
+		// After the staff roll was seen (its last talk event, Main28A, watched) the options top
 		// lists it; choosing it plays the staff roll and comes back on its row. Quit asks first; Cancel keeps the game.
 		[Fact]
 		public void TheStaffRollRowPlaysItOnceSeenAndQuitAsksFirst()

@@ -32,7 +32,7 @@ namespace Rensaren.Tests.App
 			return answers;
 		}
 
-		// The job: in a running mission the pad's START pauses (TimeKeeper -> System_Pause -> MissionSystem opens the
+		// In a running mission the pad's START pauses (TimeKeeper -> System_Pause -> MissionSystem opens the
 		// canvas's pause menu); Cancel answers Nothing and MissionSystem resumes: time, the mission's clock and input.
 		// (Retry and retire through the mission: MissionEndTests.RetryFromThePauseMenuReloadsTheMissionAndRetireLeavesIt.)
 		[Fact]
@@ -60,7 +60,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 22 job 5: in MISSION_0004 started as the game starts it, START pauses (time scale 0); photo mode's South
+		// In MISSION_0004 started as the game starts it, START pauses (time scale 0); photo mode's South
 		// writes one picture (its white flash runs on unscaled time), East leaves photo mode, and East again the pause.
 		[Fact]
 		public void APhotoInAPausedMissionIsWrittenAndEastLeavesPhotoModeAndThePause()
@@ -91,7 +91,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 10 job 7 from pause: the menu's second button opens the game options; left lowers the BGM volume a
+		// From pause, the menu's second button opens the game options; left lowers the BGM volume a
 		// step in the save data, and Cancel closes them back to the menu on that button.
 		[Fact]
 		public void ThePauseMenusOptionsSaveAChoiceAndCancelComesBack()

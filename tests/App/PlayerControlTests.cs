@@ -53,10 +53,10 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 21 job 2, issue 25 job 1, issue 32: from the mission's start (DROP_RETURN into IDLE), the player standing on
+		// From the mission's start (DROP_RETURN into IDLE), the player standing on
 		// the stage's ground, each of the player's acts by pad ends back in IDLE, where it takes input: Triangle
 		// (ATTACK_HIGH_00 and its collider); Cross (the jump rises over 1 m, falls and lands on touching the ground); in the
-		// jump's rise Square (the air attack), after its top Cross (the air jump, issue 35: it stays JUMP_RAISE2 while it rises
+		// jump's rise Square (the air attack), after its top Cross (the air jump: it stays JUMP_RAISE2 while it rises
 		// above where it was pressed and above the jump's top), each twice, the ground giving it back; the dodge; R2 + L3 with
 		// the special skill's charge full (the cut-in, then SPECIAL_SKILL_START).
 		[Fact]
@@ -129,7 +129,7 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		// Issue 25 job 2, issue 32, issue 35: off the edge of a raised ground the player falls (FALL), its fall speed growing
+		// Off the edge of a raised ground the player falls (FALL), its fall speed growing
 		// each step by the actor's gravity; Cross 3 m down in the fall: the air jump rises; it lands (JUMP_LANDING) on the ground
 		// below, then takes input again. The way off is the dodge toward the stick (its travel is the act's; a walk's is the
 		// animation's root motion, which the stand-in's animator, with no clips, does not give).
