@@ -101,7 +101,7 @@ namespace Rensaren.Tests.App
 			var still = Image<global::App.UXFormattedImage>("Still", root.transform);
 			foreach (var c in new Component[] { fader, bg, still }) c.gameObject.SetActive(true);
 
-			var ui = (GameObject)UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("TALKEVENT_UI").Result, root.transform);
+			var ui = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("TALKEVENT_UI").Result, root.transform);
 			Set(controller, "m_uiController", ui.GetComponent<UXEUIController>());
 			Set(controller, "m_cameraController", cameraController);
 			Set(controller, "m_characterHolderParent", holders);

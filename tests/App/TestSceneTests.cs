@@ -16,8 +16,7 @@ namespace Rensaren.Tests.App
 		static Component Create(string typeName, string name)
 		{
 			var go = TalkEventScene.Object(name, null);
-			var c = go.AddComponent(Type.GetType(typeName, true));
-			return c;
+			return go.AddComponent(Type.GetType(typeName, true));
 		}
 
 		[Fact]
