@@ -42,7 +42,7 @@ namespace Rensaren.Tests.App
 			// A's slots hold the items, as a save's state may; no shipped row gives these items a use (their baseUseCount is 0
 			// and the treasure box table's two boxes hold bombs), so each slot holds one, as a box would give it
 			void Hold(params Item[] items) {
-				for (int i = 0; i < 3; i++) { gm.SetEquippedBuddyItem(i, items[i]); gm.SetBuddyItemHeldCount(i, 1); }
+				for (int i = 0; i < Constants.BuddyMaxEquippableItemCount; i++) { gm.SetEquippedBuddyItem(i, items[i]); gm.SetBuddyItemHeldCount(i, 1); }
 			}
 			// L3 with A, once she is back beside the player: the active item's gimmick appears where she puts it down
 			Actor Use(Item item, DataTableActor.ID gimmick) {

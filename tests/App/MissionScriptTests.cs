@@ -143,7 +143,7 @@ namespace Rensaren.Tests.App
 			MissionScene.StartMission(() => {
 				MissionScene.Header("MissionScript/MISSIONSCRIPT_AREA");
 				var area = TalkEventScene.Object("Area", null);
-				area.layer = 28;
+				area.layer = (int)ConstSettings.LayerNo.ZoneEvent;
 				area.transform.position = new Vector3(5f, 0.5f, 2f);
 				area.AddComponent<BoxCollider>().isTrigger = true;
 				area.SetActive(true);
