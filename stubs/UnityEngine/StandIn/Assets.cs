@@ -1,4 +1,4 @@
-// Stand-in engine: loads assets from the JSON files shipped under <base>/Resources and <base>/Addressables (forms in BRIEF.md).
+// Stand-in engine: loads assets from the JSON files shipped under <base>/Resources and <base>/Addressables.
 using System;
 using System.Collections.Generic;
 using System.IO;
