@@ -96,10 +96,10 @@ namespace UnityEngine.UI
 
         // ---- navigation ----
 
-        public virtual Selectable FindSelectableOnLeft() => Find(Navigation.Mode.Horizontal, m_Navigation.selectOnLeft, new Vector3(-1f, 0f, 0f));
+        public virtual Selectable FindSelectableOnLeft() => Find(Navigation.Mode.Horizontal, m_Navigation.selectOnLeft, Vector3.left);
         public virtual Selectable FindSelectableOnRight() => Find(Navigation.Mode.Horizontal, m_Navigation.selectOnRight, Vector3.right);
         public virtual Selectable FindSelectableOnUp() => Find(Navigation.Mode.Vertical, m_Navigation.selectOnUp, Vector3.up);
-        public virtual Selectable FindSelectableOnDown() => Find(Navigation.Mode.Vertical, m_Navigation.selectOnDown, new Vector3(0f, -1f, 0f));
+        public virtual Selectable FindSelectableOnDown() => Find(Navigation.Mode.Vertical, m_Navigation.selectOnDown, Vector3.down);
 
         // Explicit links win; an automatic axis picks the nearest active, interactable selectable in that direction.
         Selectable Find(Navigation.Mode axis, Selectable link, Vector3 localDir)
