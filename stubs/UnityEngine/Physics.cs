@@ -198,7 +198,7 @@ namespace UnityEngine
         public Vector3 direction { get; set; }
         public float distance { get; set; }
         public int layerMask { get; set; }
-        public SpherecastCommand(Vector3 origin, float radius, Vector3 direction, float distance = float.MaxValue, int layerMask = -5)
+        public SpherecastCommand(Vector3 origin, float radius, Vector3 direction, float distance = float.MaxValue, int layerMask = Physics.DefaultRaycastLayers)
         { this.origin = origin; this.radius = radius; this.direction = direction; this.distance = distance; this.layerMask = layerMask; }
         public static JobHandle ScheduleBatch(NativeArray<SpherecastCommand> commands, NativeArray<RaycastHit> results, int minCommandsPerJob, JobHandle dependsOn = default)
             => Physics.Batch(results, commands.Length, i => { var c = commands[i]; return Physics.Nearest(c.origin, c.origin, c.radius, c.direction, c.distance, c.layerMask); }, dependsOn);
@@ -210,7 +210,7 @@ namespace UnityEngine
         public Vector3 direction { get; set; }
         public float distance { get; set; }
         public int layerMask { get; set; }
-        public CapsulecastCommand(Vector3 p1, Vector3 p2, float radius, Vector3 direction, float distance = float.MaxValue, int layerMask = -5)
+        public CapsulecastCommand(Vector3 p1, Vector3 p2, float radius, Vector3 direction, float distance = float.MaxValue, int layerMask = Physics.DefaultRaycastLayers)
         { point1 = p1; point2 = p2; this.radius = radius; this.direction = direction; this.distance = distance; this.layerMask = layerMask; }
         public static JobHandle ScheduleBatch(NativeArray<CapsulecastCommand> commands, NativeArray<RaycastHit> results, int minCommandsPerJob, JobHandle dependsOn = default)
             => Physics.Batch(results, commands.Length, i => { var c = commands[i]; return Physics.Nearest(c.point1, c.point2, c.radius, c.direction, c.distance, c.layerMask); }, dependsOn);
@@ -219,7 +219,7 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        const int DefaultRaycastLayers = ~(1 << 2);
+        internal const int DefaultRaycastLayers = ~(1 << 2);
 
         // One physics step of dt seconds for every non-kinematic body of an active object.
         internal static void Step(float dt)
