@@ -360,19 +360,19 @@ public sealed class UXHEquipmentTopPanel :
             // Save data is flushed only when leaving the equipment menu, not when moving between
             // its sub-panels.
             CartridgeBase<SaveDataOrganizer>.Instance.RequestFlushLoadedSlotData();
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.CampTop);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.CampTop);
             break;
         case eEndpointAction.ToCharacterViewer:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.CharacterViewer);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.CharacterViewer);
             break;
         case eEndpointAction.ToWeaponEquip:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.WeaponEquip);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.WeaponEquip);
             break;
         case eEndpointAction.ToClothesEquip:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.ClothesEquip);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.ClothesEquip);
             break;
         case eEndpointAction.ToWeaponStrengthen:
-            ChapterHomeMaster.RequestChangeActivePanelDeferred((int)ChapterHome.SubPanel.WeaponStrengthen);
+            ChapterHomeMaster.RequestChangeActivePanelDeferred(ChapterHome.SubPanel.WeaponStrengthen);
             break;
         }
 
