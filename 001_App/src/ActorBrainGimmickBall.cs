@@ -4,7 +4,6 @@ using App.ActorCartridge;
 using App.AIBuddy;
 using Rensaren.Core;
 using App.Gimmick;
-using App;
 
 public class ActorBrainGimmickBall : ActorBrainMovePositionGimmick
 {

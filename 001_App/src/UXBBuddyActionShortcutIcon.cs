@@ -1,8 +1,6 @@
 using UnityEngine;
 using App;
 
-using App;
-
 /// <summary>
 /// UXBBuddyActionShortcut的状态：buddy action ON/OFF
 /// 会根据是buddy还是action切换贴图
