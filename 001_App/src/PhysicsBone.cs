@@ -813,11 +813,11 @@ public class PhysicsBone : MonoBehaviour
 
         if (cache > maxLength * maxLength)
         {
-            float num = (float)math.sqrt(cache);
-            float num2 = vector.x / num;
-            float num3 = vector.y / num;
-            float num4 = vector.z / num;
-            return new float3(num2 * maxLength, num3 * maxLength, num4 * maxLength);
+            float length = math.sqrt(cache);
+            float normalizedX = vector.x / length;
+            float normalizedY = vector.y / length;
+            float normalizedZ = vector.z / length;
+            return new float3(normalizedX * maxLength, normalizedY * maxLength, normalizedZ * maxLength);
         }
 
         return vector;

@@ -99,10 +99,9 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 			}
 		}
 		m_fBasisGaugeSize = 0f;
-		float[] gaugeSizeArray = m_gaugeSizeArray;
-		foreach (float num in gaugeSizeArray)
+		foreach (float size in m_gaugeSizeArray)
 		{
-			m_fBasisGaugeSize += num;
+			m_fBasisGaugeSize += size;
 		}
 		m_fCurrentGaugeSize = m_fBasisGaugeSize;
 		// Start and end keep their size; only the middle stretches, so this is the minimum total
@@ -138,67 +137,67 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 			Debug.LogWarning($"_fRealSize: {_fRealSize} is shorter than minimum (m_fFixedAreaSize) {m_fFixedAreaSize}! Forced to clamp!");
 			_fRealSize = m_fFixedAreaSize;
 		}
-		float num = _fRealSize - m_fFixedAreaSize;
-		m_gaugeSizeArray[1] = num;
+		float middleSize = _fRealSize - m_fFixedAreaSize;
+		m_gaugeSizeArray[1] = middleSize;
 		// Counter-clockwise lays pieces out in the negative direction, so the running size becomes
 		// negative.
-		float num2 = (m_fillClockwise ? 1 : (-1));
-		bool flag = m_fillMethod == UnityEngine.UI.Image.FillMethod.Horizontal;
+		float direction = (m_fillClockwise ? 1 : (-1));
+		bool isHorizontal = m_fillMethod == UnityEngine.UI.Image.FillMethod.Horizontal;
 		Vector3 lossyScale = base.transform.lossyScale;
 		// Sizes are local units, so the offset is scaled by lossy scale to get world positions.
-		Vector2 vector = (flag ? new Vector2(lossyScale.x, 0f) : new Vector2(0f, lossyScale.y));
+		Vector2 axisScale = (isHorizontal ? new Vector2(lossyScale.x, 0f) : new Vector2(0f, lossyScale.y));
 		m_fCurrentGaugeSize = 0f;
-		Vector2 vector2 = m_gaugeArray[0].rectTransform.position;
+		Vector2 origin = m_gaugeArray[0].rectTransform.position;
 		if (!m_fillClockwise)
 		{
 			// Counter-clockwise reaches the start piece last, so the walk begins the middle and end
 			// lengths beyond it, where the end piece goes.
-			vector2 += vector * (num + m_gaugeSizeArray[2]);
+			origin += axisScale * (middleSize + m_gaugeSizeArray[2]);
 		}
 		for (int i = 0; i < 3; i++)
 		{
 			// Counter-clockwise walks end, middle, start; the start piece is the anchor and never
 			// moves.
-			int num3 = (m_fillClockwise ? i : (2 - i));
-			if (num3 == 0)
+			int pieceIndex = (m_fillClockwise ? i : (2 - i));
+			if (pieceIndex == 0)
 			{
-				vector2 = m_gaugeArray[num3].rectTransform.position;
+				origin = m_gaugeArray[pieceIndex].rectTransform.position;
 			}
 			else
 			{
-				RectTransform rectTransform = m_gaugeArray[num3].rectTransform;
-				rectTransform.position = vector2 + vector * m_fCurrentGaugeSize;
-				if (1 == num3)
+				RectTransform rectTransform = m_gaugeArray[pieceIndex].rectTransform;
+				rectTransform.position = origin + axisScale * m_fCurrentGaugeSize;
+				if (1 == pieceIndex)
 				{
-					if (flag)
+					if (isHorizontal)
 					{
-						rectTransform.SetWidth(num);
+						rectTransform.SetWidth(middleSize);
 					}
 					else
 					{
-						rectTransform.SetHeight(num);
+						rectTransform.SetHeight(middleSize);
 					}
 				}
 			}
-			m_fCurrentGaugeSize += num2 * m_gaugeSizeArray[num3];
+			m_fCurrentGaugeSize += direction * m_gaugeSizeArray[pieceIndex];
 		}
 		m_fCurrentGaugeSize = Mathf.Abs(m_fCurrentGaugeSize);
 		RecalcGaugeNormalizedLimits();
 		if (HasFrames)
 		{
 			// Frames are resized to the new gauge length plus the overhang captured at setup.
-			float num4 = m_fCurrentGaugeSize + m_fFrameSizeBeyondGauge;
+			float frameSize = m_fCurrentGaugeSize + m_fFrameSizeBeyondGauge;
 			if (m_fillMethod == UnityEngine.UI.Image.FillMethod.Horizontal)
 			{
 				for (int j = 0; j < m_frameArray.Length; j++)
 				{
-					m_frameArray[j].rectTransform.SetWidth(num4);
+					m_frameArray[j].rectTransform.SetWidth(frameSize);
 				}
 				return;
 			}
 			for (int k = 0; k < m_frameArray.Length; k++)
 			{
-				m_frameArray[k].rectTransform.SetHeight(num4);
+				m_frameArray[k].rectTransform.SetHeight(frameSize);
 			}
 		}
 	}
@@ -209,12 +208,12 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 	/// </summary>
 	private void RecalcGaugeNormalizedLimits()
 	{
-		float num = 0f;
+		float limit = 0f;
 		for (int i = 0; i < 3; i++)
 		{
-			int num2 = (m_fillClockwise ? i : (2 - i));
-			num += m_gaugeSizeArray[num2] / m_fCurrentGaugeSize;
-			m_gaugeNormalizedLimitArray[num2] = num;
+			int pieceIndex = (m_fillClockwise ? i : (2 - i));
+			limit += m_gaugeSizeArray[pieceIndex] / m_fCurrentGaugeSize;
+			m_gaugeNormalizedLimitArray[pieceIndex] = limit;
 		}
 		m_gaugeNormalizedLimitArray[m_fillClockwise ? 2 : 0] = 1f;
 	}
@@ -261,23 +260,23 @@ public class UXSlicedGauge : UXFormattedComponent, IUXGauge, IUXGaugeMinimal
 	private void ReflectFillAmount()
 	{
 		InitGaugeArray();
-		float num = 0f;
+		float lowerLimit = 0f;
 		for (int i = 0; i < 3; i++)
 		{
-			int num2 = (m_fillClockwise ? i : (2 - i));
-			if (m_fillAmount <= num)
+			int pieceIndex = (m_fillClockwise ? i : (2 - i));
+			if (m_fillAmount <= lowerLimit)
 			{
-				m_gaugeArray[num2].fillAmount = 0f;
+				m_gaugeArray[pieceIndex].fillAmount = 0f;
 			}
-			else if (m_fillAmount >= m_gaugeNormalizedLimitArray[num2])
+			else if (m_fillAmount >= m_gaugeNormalizedLimitArray[pieceIndex])
 			{
-				m_gaugeArray[num2].fillAmount = 1f;
+				m_gaugeArray[pieceIndex].fillAmount = 1f;
 			}
 			else
 			{
-				m_gaugeArray[num2].fillAmount = MathUtils.Normalize(m_fillAmount - num, 0f, m_gaugeNormalizedLimitArray[num2] - num);
+				m_gaugeArray[pieceIndex].fillAmount = MathUtils.Normalize(m_fillAmount - lowerLimit, 0f, m_gaugeNormalizedLimitArray[pieceIndex] - lowerLimit);
 			}
-			num = m_gaugeNormalizedLimitArray[num2];
+			lowerLimit = m_gaugeNormalizedLimitArray[pieceIndex];
 		}
 	}
 
