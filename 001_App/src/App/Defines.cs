@@ -8,6 +8,6 @@ namespace App
         /// <summary>
         /// 1 フレームの秒数（60 フレーム/秒）
         /// </summary>
-        public const float SecondsPerFrame = 1.0f / 60.0f;
+        public const float SecondsPerFrame = ConstSettings.FixedTimeUnit;
     }
 }

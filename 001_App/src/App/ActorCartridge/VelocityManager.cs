@@ -78,7 +78,7 @@ namespace App.ActorCartridge
                 float drag = m_vector1.x;
                 // Decays the velocity by a share that depends on drag; with drag 0.1 about
                 // 10 percent is lost per 1/60 second, scaled to the frame time.
-                m_vector0 *= Mathf.Pow(Mathf.Clamp01(1f - drag), deltaTime * 60f);
+                m_vector0 *= Mathf.Pow(Mathf.Clamp01(1f - drag), deltaTime * ConstSettings.UnitFrameRate);
                 // Below about 0.01 speed the force is ended by zeroing its duration.
                 if (m_vector0.sqrMagnitude < 0.0001f)
                 {
