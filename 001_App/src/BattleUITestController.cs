@@ -697,8 +697,8 @@ public class BattleUITestController : LauncherCartridgeBase<BattleUITestControll
                     m_buddyActionShortcutPane.RequestShow();
                 }
 
-                // While RightBumper is held, FaceDown, FaceRight and FaceUp pick A, B and C.
-                // FaceDown and FaceRight also run the HP tests above in the same frame.
+                // While R1 is held, Circle, Cross and Triangle pick A, B and C.
+                // Circle and Cross also run the HP tests above in the same frame.
                 if (inputManager.ButtonDown(GFCInput.ButtonType.Circle))
                 {
                     // スキャン中でない場合A

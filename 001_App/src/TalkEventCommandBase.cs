@@ -92,7 +92,7 @@ public abstract class TalkEventCommandBase : ScriptCommandGenericBase<TalkEventC
             case TalkEventCommandBase.ParameterType.Int32CameraFixedPosition:
                 {
                     // The allowed range runs from 0 up to
-                    // TalkEventFixedCameraPositionParent.PositionCount. Changing the number of
+                    // TalkEventFixedCameraPositionParent.PositionCount - 1. Changing the number of
                     // fixed camera positions changes which values pass.
                     return CompileInt(_sRawValue, out _sErrorContent, 0, TalkEventFixedCameraPositionParent.PositionCount - 1);
                 }

@@ -422,7 +422,7 @@ public sealed class UXBPauseMenu : UXControllableUpdatePopUpPanel
         this.Close();
         break;
       case Mode.PhotoMode:
-        // In photo mode only the Y toggle is handled here; all other input is read by
+        // In photo mode only the Triangle toggle is handled here; all other input is read by
         // PhotoModeTask.
         if (!instance.ButtonDown(GFCInput.ButtonType.Triangle))
           break;

@@ -921,7 +921,7 @@ namespace App.ActorCartridge {
 		}
 		bool IsRecoverInput() {
 			// A stick jump of more than 0.4 on either axis in one step counts as a mash. Any
-			// button below DIR_ADD_X that was pressed this step also counts.
+			// button below PadUp that was pressed this step also counts.
 			if (Mathf.Abs(m_stickL.x - m_stickLLast.x) > 0.4f) {
 				return true;
 			}
