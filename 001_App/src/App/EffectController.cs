@@ -35,8 +35,8 @@ namespace App
 
         private void _update(float deltaTime)
         {
-            bool flag = false;
-            bool flag2 = false;
+            bool shouldRemove = false;
+            bool isCanceled = false;
             switch (this.m_lifeMode)
             {
                 // Killed when the owner is gone, unregistered, or enters damage, down, stun or
@@ -44,19 +44,19 @@ namespace App
                 case ActPlaybackEffect.EffectParameter.LifeMode.KillByShiftDamageAction:
                     if (this.m_owner == null)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     else if (!this.m_owner.worldObject.isWorldObject)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     else if (this.m_owner.actPlayback.isAllEffectKillState)
                     {
-                        flag = flag2 = true;
+                        shouldRemove = isCanceled = true;
                     }
                     else if (((this.m_owner.actPlayback.isState(ActPlaybackState.State.ActTypeDamage) || this.m_owner.actPlayback.isState(ActPlaybackState.State.ActTypeDown)) || this.m_owner.actPlayback.isState(ActPlaybackState.State.ActTypeStun)) || this.m_owner.actPlayback.isState(ActPlaybackState.State.ActTypeDead))
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     break;
 
@@ -65,15 +65,15 @@ namespace App
                 case ActPlaybackEffect.EffectParameter.LifeMode.KillByShiftAction:
                     if (this.m_owner == null)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     else if (!this.m_owner.worldObject.isWorldObject)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     else if (this.m_owner.actPlayback.activeActID != this.m_startAction)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     break;
 
@@ -81,13 +81,13 @@ namespace App
                     this.m_lifeTime -= deltaTime;
                     if (this.m_lifeTime <= 0f)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     // An owner leaving the world only ends the effect when it is attached to a
                     // node; a free-standing effect lives out its time.
                     if ((this.m_owner != null) && (!this.m_owner.worldObject.isWorldObject && (this.m_node != null)))
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     break;
 
@@ -95,16 +95,16 @@ namespace App
                     this.m_lifeTime -= deltaTime;
                     if (this.m_lifeTime <= 0f)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     // A null owner ends this mode at once, unlike plain EffectTime.
                     if ((this.m_owner == null) || (this.m_owner.actPlayback.activeActID != this.m_startAction))
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     else if ((this.m_owner != null) && (!this.m_owner.worldObject.isWorldObject && (this.m_node != null)))
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     break;
 
@@ -114,23 +114,23 @@ namespace App
                     this.m_lifeTime -= deltaTime;
                     if (this.m_lifeTime <= 0f)
                     {
-                        flag = true;
+                        shouldRemove = true;
                     }
                     if (((this.m_owner != null) && (this.m_owner.actPlayback.activeActID == this.m_startAction)) && (this.m_owner.actPlayback.requestActID == DataTableAct.ID.NONE))
                     {
                         if ((this.m_owner != null) && (!this.m_owner.worldObject.isWorldObject && (this.m_node != null)))
                         {
-                            flag2 = flag = true;
+                            isCanceled = shouldRemove = true;
                         }
                         break;
                     }
-                    flag2 = flag = true;
+                    isCanceled = shouldRemove = true;
                     break;
             }
             // Removal happens at most once per frame, after all checks for the mode.
-            if (flag)
+            if (shouldRemove)
             {
-                this.removeThis(flag2);
+                this.removeThis(isCanceled);
             }
         }
 
