@@ -109,7 +109,7 @@ namespace App.Core
                 // The count is read once before the loop because RemoveActor moves each node out
                 // of this group; next is saved first because the moved node's Next no longer
                 // points into this list.
-                for (int i = 0, num = group_list.Count; i < num; ++i)
+                for (int i = 0, group_count = group_list.Count; i < group_count; ++i)
                 {
                     next = node.Next;
                     var actor = node.Value;
@@ -130,7 +130,7 @@ namespace App.Core
                 LinkedListNode<Actor> node = group_list.First;
                 LinkedListNode<Actor> next;
 
-                for (int i = 0, num = group_list.Count; i < num; ++i)
+                for (int i = 0, group_count = group_list.Count; i < group_count; ++i)
                 {
                     next = node.Next;
                     Actor actor = node.Value;
@@ -314,17 +314,17 @@ namespace App.Core
                 }
             }
 
-            var record2 = go.GetComponent<Actor>();
-            record2.actorID = actorID;
+            var newActor = go.GetComponent<Actor>();
+            newActor.actorID = actorID;
             go.SetActive(false);
 
-            record2.SetUIMode(true);
-            record2.dramaActor = true;
+            newActor.SetUIMode(true);
+            newActor.dramaActor = true;
 
             // ドラアクターの場合、カットの切り替え毎にゲームオブジェクトを破棄している為、WorldObjectから親を取る
-            record2.transform.parent = WorldObjects.Instance.worldObjectRoot.transform;
+            newActor.transform.parent = WorldObjects.Instance.worldObjectRoot.transform;
 
-            return record2;
+            return newActor;
         }
 
         async UniTask LoadFailureRetryDelay()
@@ -392,13 +392,13 @@ namespace App.Core
             }
 
             //プールに登録
-            var record2 = go.GetComponent<Actor>();
-            record2.actorID = actorID;
+            var newActor = go.GetComponent<Actor>();
+            newActor.actorID = actorID;
             // Alloc puts the new actor in the cache group, and the node it returns is what Lend,
             // Return and Remove use later.
-            record2.cacheNode = m_cacheList.Alloc(record2.actorID, record2);
+            newActor.cacheNode = m_cacheList.Alloc(newActor.actorID, newActor);
 
-            return record2;
+            return newActor;
         }
 
         public void DeleteCache(DataTableActor.ID actorID, int num = 1)
@@ -479,7 +479,7 @@ namespace App.Core
             // The child count is read once and indexed forward. Destroy is deferred to the end of
             // the frame, so the indices stay valid, but a drama actor released here can change the
             // order right away.
-            for (int i = 0, num = root_trans.transform.childCount; i < num; ++i)
+            for (int i = 0, child_count = root_trans.transform.childCount; i < child_count; ++i)
             {
                 Actor actor = root_trans.transform.GetChild(i).GetComponent<Actor>();
                 if (actor == null)
@@ -498,7 +498,7 @@ namespace App.Core
         public void RemoveWorldObjectTypeUnManagedActor(DataTableWorldObject.ID type, bool isSystemRemove = false)
         {
             Transform root_trans = WorldObjects.Instance.worldObjectRoot.transform;
-            for (int i = 0, num = root_trans.transform.childCount; i < num; ++i)
+            for (int i = 0, child_count = root_trans.transform.childCount; i < child_count; ++i)
             {
                 Actor actor = root_trans.transform.GetChild(i).GetComponent<Actor>();
                 if (actor == null)
