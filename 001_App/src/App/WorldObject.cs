@@ -47,7 +47,7 @@ namespace App
 
         public bool CheckSection(List<int> sectionNoList)
         {
-            bool flag = false;
+            bool inSection = false;
             // -1 means no section; such objects pass every check.
             if (this.m_sectionNo == -1)
             {
@@ -61,12 +61,12 @@ namespace App
                     // A -1 entry in the list matches every section.
                     if ((current == -1) || (this.m_sectionNo == current))
                     {
-                        flag = true;
+                        inSection = true;
                         break;
                     }
                 }
             }
-            return flag;
+            return inSection;
         }
 
         public bool ChkInactive(INACTIVE_TYPE flag)
@@ -91,14 +91,14 @@ namespace App
             for (int i = 0; i < length; i++)
             {
                 int sectionNo;
-                SectionArea component;
+                SectionArea sectionArea;
                 Collider col = results[i];
                 GameObject go = col.transform.gameObject;
                 AcrossStageSection acsSection = null;
-                bool flag = go.TryGetComponent<SectionArea>(out component);
-                if (flag)
+                bool hasSectionArea = go.TryGetComponent<SectionArea>(out sectionArea);
+                if (hasSectionArea)
                 {
-                    sectionNo = component.sectionNo;
+                    sectionNo = sectionArea.sectionNo;
                 }
                 else if (go.TryGetComponent<AcrossStageSection>(out acsSection))
                 {
@@ -119,8 +119,8 @@ namespace App
         public void RegisterObject()
         {
             WorldObjects cartridge = GameFrame.GetCartridge<WorldObjects>();
-            Actor component = base.gameObject.GetComponent<Actor>();
-            this.m_worldObjectNode = cartridge.RegisterObject(this.m_objectType, component);
+            Actor actor = base.gameObject.GetComponent<Actor>();
+            this.m_worldObjectNode = cartridge.RegisterObject(this.m_objectType, actor);
         }
 
         public void RemoveObject()
