@@ -627,13 +627,13 @@ namespace App.AIEnemy
 
 						// The turn target is the next path point, not the target itself, so the
 						// boss faces along the path around obstacles.
-						var quaternion = Quaternion.LookRotation(front.normalized, Vector3.up);
+						var lookRotation = Quaternion.LookRotation(front.normalized, Vector3.up);
 
 						// 回転.
 						var rotation = this.ai.actor.gameObject.transform.rotation;
 						// Turning is capped at 40 degrees per second; a half turn takes 4.5
 						// seconds.
-						this.ai.actor.gameObject.transform.rotation = Quaternion.RotateTowards(rotation, quaternion, kRotationAnglePerSeconds * deltaTime);
+						this.ai.actor.gameObject.transform.rotation = Quaternion.RotateTowards(rotation, lookRotation, kRotationAnglePerSeconds * deltaTime);
 
 						// 回転補正.
 						front = (Quaternion.Euler(new Vector3(0f, this.directionRotate, 0f)) * front);
@@ -672,7 +672,7 @@ namespace App.AIEnemy
 							// && binds tighter than ||, so this is (timer out and within
 							// targetLength) or within 2 units (4 squared), plus facing within a
 							// Dot of 0.95.
-							if ((this.traceTimer <= 0 && l2 < l * l || l2 < 4) && Mathf.Abs(Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, quaternion)) > 0.95f)
+							if ((this.traceTimer <= 0 && l2 < l * l || l2 < 4) && Mathf.Abs(Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, lookRotation)) > 0.95f)
 							{
 								// 抵抗距離に達したら停止.
 								this.ai.RequestThinkMode(App.AICore.ThinkMode.Wait);
@@ -955,10 +955,10 @@ namespace App.AIEnemy
 								var front = Vector3.ProjectOnPlane(this.ai.targetPosition - this.ai.myPosition, Vector3.up) * 1.1f;
 								// front is already stretched by 1.1, so the jump aims 10 percent
 								// past the target.
-								var quaternion = Quaternion.LookRotation(front.normalized, Vector3.up);
+								var lookRotation = Quaternion.LookRotation(front.normalized, Vector3.up);
 
 								// 目的方向の差異.
-								var dot = Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, quaternion);
+								var dot = Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, lookRotation);
 
 								// This caps the jump. With Attack08Params[0] of 10 the cap is 11;
 								// a target 8 ahead with Dot 1 gives a move of 8.8, and one 15
@@ -999,10 +999,10 @@ namespace App.AIEnemy
 						// プレイヤーの位置を向く.
 						var front2 = Vector3.ProjectOnPlane(this.ai.targetPosition - this.ai.myPosition, Vector3.up);
 						// Arrival is judged against the live target, not against m_targetPosition.
-						var quaternion = Quaternion.LookRotation(front2.normalized, Vector3.up);
+						var lookRotation = Quaternion.LookRotation(front2.normalized, Vector3.up);
 
 						// 到着したら.
-						if (front2.sqrMagnitude < 2.25f && Mathf.Abs(Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, quaternion)) > 0.9f)
+						if (front2.sqrMagnitude < 2.25f && Mathf.Abs(Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, lookRotation)) > 0.9f)
 						{
 							// Moves to the next entry after the jump; past the end of the array,
 							// the think exits.
@@ -1158,10 +1158,10 @@ namespace App.AIEnemy
 						var front = Vector3.ProjectOnPlane(this.ai.targetPosition - this.ai.myPosition, Vector3.up);
 						// Arrival means within 1.5 units (2.25 squared) and facing the target
 						// within a Dot of 0.9.
-						var quaternion = Quaternion.LookRotation(front.normalized, Vector3.up);
+						var lookRotation = Quaternion.LookRotation(front.normalized, Vector3.up);
 
 						// 到着したら.
-						if (front.sqrMagnitude < 2.25f && Mathf.Abs(Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, quaternion)) > 0.9f)
+						if (front.sqrMagnitude < 2.25f && Mathf.Abs(Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, lookRotation)) > 0.9f)
 						{
 							// 突撃へ切り替え.
 							this.m_actIndex = this.m_actIndex + 1;
@@ -1316,8 +1316,8 @@ namespace App.AIEnemy
 						if (this.ai.actor.controller.characterController.verticalVelocity.y > 0.00001f && front.sqrMagnitude > 1f)
 						{
 							const float Speed = 21.798365f;
-							var quaternion = Quaternion.LookRotation(front.normalized, Vector3.up);
-							var dot = Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, quaternion);
+							var lookRotation = Quaternion.LookRotation(front.normalized, Vector3.up);
+							var dot = Quaternion.Dot(this.ai.actor.gameObject.transform.rotation, lookRotation);
 
 							// Forward speed is scaled by how closely the boss faces the target, so
 							// it stalls when it faces away.
