@@ -451,9 +451,9 @@ namespace App.AIEnemy
         {
             // The same range value selects both the weight row and rangeGroup, so a behaviour's
             // duration comes from the group it was drawn in.
-            GetLotteryTable(range, out float[] array, out float total, out rangeGroup);
+            GetLotteryTable(range, out float[] rates, out float total, out rangeGroup);
             // When the draw fails, None (-1) is returned instead of the index past the end.
-            if (!LotteryBehaviour(out LotsBehavior lostBehaviour, total, array)) return LotsBehavior.None;
+            if (!LotteryBehaviour(out LotsBehavior lostBehaviour, total, rates)) return LotsBehavior.None;
             return lostBehaviour;
         }
 

@@ -525,8 +525,8 @@ namespace App.AIEnemy
                     // フラグを使っているため召喚中には召喚しない
                     if (!requestSummonFlag)
                     {
-                        var num = getStaffValue();
-                        if (condition.value >= num)
+                        var liveStaffCount = getStaffValue();
+                        if (condition.value >= liveStaffCount)
                         {
                             return true;
                         }
