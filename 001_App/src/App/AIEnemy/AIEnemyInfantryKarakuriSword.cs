@@ -359,8 +359,8 @@ namespace App.AIEnemy
                     //	警戒範囲を脱したら戻る
                     if(targetActor != null)
                     {
-                        var vector = targetPos - ai.myPosition;
-                        if( vector.sqrMagnitude > ai.aiTableRecord.activeRangePlayer * ai.aiTableRecord.activeRangePlayer)
+                        var toTarget = targetPos - ai.myPosition;
+                        if( toTarget.sqrMagnitude > ai.aiTableRecord.activeRangePlayer * ai.aiTableRecord.activeRangePlayer)
                         {
                             ai.RequestThinkMode(ThinkMode.Wait);
                         }
@@ -390,10 +390,10 @@ namespace App.AIEnemy
                             var dMove = new Vector3(Vector3.Dot(dLookDir, ai.myRight), 0f, Vector3.Dot(dLookDir, ai.myForward));
 
                             //	前進速度を調整
-                            var vector = targetPos - ai.myPosition;
+                            var toTarget = targetPos - ai.myPosition;
                             // Squared distance, compared with targetLengthSlowDown squared. Closer
                             // than that, dMove is not normalised and the move slows.
-                            var t_dist = vector.sqrMagnitude;
+                            var t_dist = toTarget.sqrMagnitude;
                             if(t_dist > targetLengthSlowDown * targetLengthSlowDown)
                             {
                                 dMove = dMove.normalized;
@@ -600,8 +600,8 @@ namespace App.AIEnemy
 						if (m_waitState == WaitState.UntilApproaching)
 						{   //	進んで距離を近づける
 							//	プレイヤーとの現在の距離を比較
-							var vector = (ai.targetPosition - ai.myPosition);
-							var square = vector.sqrMagnitude;
+							var toTarget = (ai.targetPosition - ai.myPosition);
+							var square = toTarget.sqrMagnitude;
 							if (square <= ai.FormationAttack.startRange * ai.FormationAttack.startRange)
 							{   //	距離に到着、遅延待機へ
 								// WaitState values are ordered UntilApproaching, DelayTime, None,

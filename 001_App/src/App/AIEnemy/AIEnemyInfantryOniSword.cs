@@ -704,9 +704,9 @@ namespace App.AIEnemy
                         {
                             //## 着地演出
 
-                            float num = Mathf.Lerp(0.05f, 0.5f, Mathf.Clamp01(ai.actor.actPlayback.actVelocity.magnitude / 10f));
+                            float stopRate = Mathf.Lerp(0.05f, 0.5f, Mathf.Clamp01(ai.actor.actPlayback.actVelocity.magnitude / 10f));
                             //### 動きを止める
-                            ai.actor.actPlayback.actVelocity = Vector3.Lerp(ai.actor.actPlayback.actVelocity, Vector3.zero, num);
+                            ai.actor.actPlayback.actVelocity = Vector3.Lerp(ai.actor.actPlayback.actVelocity, Vector3.zero, stopRate);
                             return;
                         }
                         if (ai.activeActID == DataTableAct.ID.IDLE)
