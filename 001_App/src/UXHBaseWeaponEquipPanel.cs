@@ -153,10 +153,10 @@ public abstract class UXHBaseWeaponEquipPanel : UXHBaseEquipPanel
 			orderby m_weaponTable.Data(eID).index
 			select eID).ToList();
 		// Row indices are assigned after sorting, so they match on-screen positions starting at 0.
-		int num = 0;
+		int rowIndex = 0;
 		foreach (DataTableWeapon.ID weaponID in weaponIDs)
 		{
-			_contentTypeRowData.Add(new ListDatum(num++, this, weaponID));
+			_contentTypeRowData.Add(new ListDatum(rowIndex++, this, weaponID));
 		}
 	}
 

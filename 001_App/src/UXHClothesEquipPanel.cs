@@ -115,10 +115,10 @@ public sealed class UXHClothesEquipPanel : UXHBaseEquipPanel
 			where eBattleCharacterID == EnumUtils.IntCast<DataTableBattleCharacter.ID>(m_clothesTable.Data(eID).equipCharacter) && DataTableClothes.ID.NONE != eID && m_unlockedOrSoldInGameClothesIDCollection.Contains(eID)
 			orderby m_clothesTable.Data(eID).index
 			select eID).ToList();
-		int num = 0;
+		int rowIndex = 0;
 		foreach (DataTableClothes.ID clothesID in clothesIDs)
 		{
-			_contentTypeRowData.Add(new ListDatum(num++, this, clothesID));
+			_contentTypeRowData.Add(new ListDatum(rowIndex++, this, clothesID));
 		}
 	}
 
