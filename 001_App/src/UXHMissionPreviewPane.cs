@@ -155,10 +155,10 @@ public class UXHMissionPreviewPane : UXFormattedComponent
             return;
         }
         MissionProgress.MissionFlag missionFlagConformDifficulty = MissionProgress.GetMissionFlagConformDifficulty(_eDifficultyID);
-        bool flag = this.m_missionProgress.IsEnabledMissionFlag(this.m_eCachedMissionID, missionFlagConformDifficulty);
+        bool isCleared = this.m_missionProgress.IsEnabledMissionFlag(this.m_eCachedMissionID, missionFlagConformDifficulty);
         this.m_difficultyImageSet.ShowDifficultyIDExclusive = _eDifficultyID;
-        this.IsClearParentActive = flag;
-        this.RefreshResult(this.m_eCachedMissionID, _eDifficultyID, flag);
+        this.IsClearParentActive = isCleared;
+        this.RefreshResult(this.m_eCachedMissionID, _eDifficultyID, isCleared);
         // The treasure pane is refreshed whether or not the mission is cleared.
         this.m_treasurePane.Refresh(ref this.m_dataTableMission.Data(this.m_eCachedMissionID), _eDifficultyID);
     }
@@ -208,8 +208,8 @@ public class UXHMissionPreviewPane : UXFormattedComponent
                         // Capped at 9999999 so the text has a fixed maximum width. The "{0:n0}"
                         // format adds group separators with no decimals, so 1234567 shows as
                         // "1,234,567" in a culture that uses commas.
-                        int num = Mathf.Clamp(missionClearData.money, 0, c_nMoneyMaxValue);
-                        uxmissionSubRankElement.ValueText.SetTextFormatted<int>(c_sMoneyFormat, num);
+                        int nMoney = Mathf.Clamp(missionClearData.money, 0, c_nMoneyMaxValue);
+                        uxmissionSubRankElement.ValueText.SetTextFormatted<int>(c_sMoneyFormat, nMoney);
                         break;
                     }
                     case UXHMissionPreviewPane.SubRankElement.DefeatCount:
