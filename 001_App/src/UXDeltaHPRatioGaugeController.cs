@@ -41,10 +41,10 @@ public class UXDeltaHPRatioGaugeController : UXFormattedComponent
 	protected void OnHPChanged(float _fHPValue, float _fHPMax)
 	{
 		float basisFillAmount = m_deltaFillGauge.BasisFillAmount;
-		float num = MathUtils.DivideByZeroSafe(_fHPValue, _fHPMax);
-		if (num < basisFillAmount)
+		float hpRatio = MathUtils.DivideByZeroSafe(_fHPValue, _fHPMax);
+		if (hpRatio < basisFillAmount)
 		{
-			m_deltaFillGauge.BasisFillAmount = num;
+			m_deltaFillGauge.BasisFillAmount = hpRatio;
 			// If a drain is already showing, the delta keeps its higher start so repeated hits
 			// extend one trailing segment instead of resetting it.
 			if (!m_deltaFillGauge.IsDeltaActive)
@@ -57,9 +57,9 @@ public class UXDeltaHPRatioGaugeController : UXFormattedComponent
 		}
 		else
 		{
-			m_deltaFillGauge.BasisFillAmount = num;
+			m_deltaFillGauge.BasisFillAmount = hpRatio;
 		}
-		m_onHPRatioChanged.Invoke(num);
+		m_onHPRatioChanged.Invoke(hpRatio);
 	}
 
 	private void ClearValueChangeCallback()
