@@ -630,9 +630,9 @@ public sealed class UXBPhotoModeEditPanel : UXJKSEditElementMultiContentListPane
 			// with the new sprite.
 			bool isActive = m_framePane.IsActive;
 			// NONE hides the frame pane and loads no sprite.
-			bool flag = DataTablePhotoFrame.ID.NONE == ePhotoFrameID;
-			m_framePane.IsActive = !flag;
-			if (!flag)
+			bool isNoFrame = DataTablePhotoFrame.ID.NONE == ePhotoFrameID;
+			m_framePane.IsActive = !isNoFrame;
+			if (!isNoFrame)
 			{
 				m_framePane.LoadFrameSprite(m_photoFrameTable.Data(ePhotoFrameID).spriteAssetAddress, isActive);
 			}
@@ -674,9 +674,9 @@ public sealed class UXBPhotoModeEditPanel : UXJKSEditElementMultiContentListPane
 		}
 		if (m_editElementData != null)
 		{
-			foreach (KeyValuePair<EditElement, EditElementDatum> item2 in m_editElementData)
+			foreach (KeyValuePair<EditElement, EditElementDatum> element in m_editElementData)
 			{
-				item2.Value.SetActive(_bIsActive);
+				element.Value.SetActive(_bIsActive);
 			}
 		}
 		if (_bIsActive)
