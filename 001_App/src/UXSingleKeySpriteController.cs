@@ -32,8 +32,8 @@ public sealed class UXSingleKeySpriteController : UXBehaviour, IUXKeySpriteRefre
 	{
 		CacheReferences();
 		// The flag decides whether input rebinding replaces the default key content.
-		DataTableKeySpriteType.ID[] array = CartridgeBase<PersistentUIControllerGF>.Instance.KeySpriteController.GenerateKeySpriteContent(m_defaultKeyTypeID, m_replaceContentInputRebinding);
-		m_textKeySprite.SetKeyTextContent(array);
+		DataTableKeySpriteType.ID[] keySpriteContent = CartridgeBase<PersistentUIControllerGF>.Instance.KeySpriteController.GenerateKeySpriteContent(m_defaultKeyTypeID, m_replaceContentInputRebinding);
+		m_textKeySprite.SetKeyTextContent(keySpriteContent);
 	}
 
 	public void RequestKeySpriteRefresh()
