@@ -53,9 +53,9 @@ public static class AnimatorStateMachineBehaviourUtils
 	/// </summary>
 	public static int[] GenerateAnimStateFullPathHashArray(string[] _animStateName, bool _autoAppendLayerName = true, string _sAppendLayerName = "Base Layer")
 	{
-		int num = _animStateName.Length;
-		int[] numArray = new int[num];
-		for (int index = 0; index < num; index++)
+		int stateCount = _animStateName.Length;
+		int[] hashArray = new int[stateCount];
+		for (int index = 0; index < stateCount; index++)
 		{
 			string name;
 			if (_autoAppendLayerName)
@@ -66,9 +66,9 @@ public static class AnimatorStateMachineBehaviourUtils
 			{
 				name = _animStateName[index];
 			}
-			numArray[index] = Animator.StringToHash(name);
+			hashArray[index] = Animator.StringToHash(name);
 		}
-		return numArray;
+		return hashArray;
 	}
 
 	/// <summary>
