@@ -112,10 +112,10 @@ public class ActorBrainGimmickItemBox : AIGimmickLayoutBase
             dropCount = 9;
         }
 
-        for (int i = 0, num = dropCount + 1; i < num; i++)
+        for (int i = 0, totalDrops = dropCount + 1; i < totalDrops; i++)
         {
             int getMoney = 100;
-            if (i == (num - 1))
+            if (i == (totalDrops - 1))
             {
                 getMoney = addMoney;
             }

@@ -103,7 +103,7 @@ namespace App
                     return;
                 }
 
-                for (int i = 0, num = ReciveMessageCount; i < num; i++)
+                for (int i = 0, count = ReciveMessageCount; i < count; i++)
                 {
                     if (ReciveMessageIDAt(i) == packet.id)
                     {
