@@ -53,14 +53,14 @@ class BuddyBWire : GameFrameBehaviour
                     // points coincide; that segment is hidden by zero scale.
                     if (direction.sqrMagnitude > 0.1f)
                     {
-                        Quaternion quaternion = Quaternion.LookRotation(direction);
+                        Quaternion lookRotation = Quaternion.LookRotation(direction);
 
                         //Set the transform components
-                        transform.SetPositionAndRotation(positions[i], quaternion);
+                        transform.SetPositionAndRotation(positions[i], lookRotation);
                         transform.localScale = Vector3.one;
 
                         //Set the wire position based on the transform
-                        m_wireList[i].SetPositionAndRotation(positions[i], quaternion);
+                        m_wireList[i].SetPositionAndRotation(positions[i], lookRotation);
 
                         //Get the distance
                         distance = positions[nextWireIndex] - positions[i];
