@@ -78,7 +78,7 @@ namespace App
         {
             Vector3 center = gameObject.transform.position;
             // Layer mask bit 28, the same layer ZoneEvent.Reset assigns.
-            int mask = 0x10000000;
+            int mask = (int)ConstSettings.LayerBit.ZoneEvent;
             // At most 16 overlaps are seen; extras are dropped.
             Collider[] results = new Collider[0x10];
             int length = Physics.OverlapSphereNonAlloc(center, 1f, results, mask, QueryTriggerInteraction.Collide);

@@ -308,7 +308,7 @@ namespace App
             this.m_zoneEventArg00 = null;
             this.m_zoneEventArg01 = null;
             // Layer 28 matches the mask GetSectionArea queries.
-            base.gameObject.layer = 0x1c;
+            base.gameObject.layer = (int)ConstSettings.LayerNo.ZoneEvent;
         }
 
         internal DataTableMessage.ID messageID
