@@ -141,7 +141,7 @@ public class AIGimmickThrowCarryUtility
         // itself.
         for (var i = 0; i < hit; ++i)
         {
-            if (workArray[i].collider.gameObject.layer == 10)
+            if (workArray[i].collider.gameObject.layer == (int)App.ConstSettings.LayerNo.Pushing)
             {
                 var otherActor = workArray[i].rigidbody?.GetComponent<Actor>();
                 if (otherActor != null && otherActor.actorType != App.DataTableActorType.ID.ENEMY)
@@ -150,8 +150,8 @@ public class AIGimmickThrowCarryUtility
                 }
             }
 
-            if (workArray[i].collider.gameObject.layer == 9 ||
-                workArray[i].collider.gameObject.layer == 7)
+            if (workArray[i].collider.gameObject.layer == (int)App.ConstSettings.LayerNo.PhysicsGimmick ||
+                workArray[i].collider.gameObject.layer == (int)App.ConstSettings.LayerNo.PhysicsGimmickNoRide)
             {
                 // The actor is looked up through the collider's info first, then through the
                 // rigidbody.

@@ -642,8 +642,8 @@ namespace App.AIEnemy
             {
                 // On these layers, the ignored actor and every non-player actor are skipped. The
                 // first player found ends the scan as TARGET.
-                if (hits[ i ].collider.gameObject.layer == 10 ||
-                    hits[ i ].collider.gameObject.layer == 8)
+                if (hits[ i ].collider.gameObject.layer == (int)ConstSettings.LayerNo.Pushing ||
+                    hits[ i ].collider.gameObject.layer == (int)ConstSettings.LayerNo.PhysicsCharacter)
                 {
                     var targetActor = hits[ i ].rigidbody.GetComponent<Actor>();
                     if (ignoreActor == targetActor || targetActor.actorType != DataTableActorType.ID.PLAYER)
@@ -658,8 +658,8 @@ namespace App.AIEnemy
                 {
                     // On these layers, the actor comes from ActorColliderInfo first and falls back
                     // to the rigidbody.
-                    if (hits[ i ].collider.gameObject.layer == 9 ||
-                        hits[ i ].collider.gameObject.layer == 7)
+                    if (hits[ i ].collider.gameObject.layer == (int)ConstSettings.LayerNo.PhysicsGimmick ||
+                        hits[ i ].collider.gameObject.layer == (int)ConstSettings.LayerNo.PhysicsGimmickNoRide)
                     {
                         Actor targetActor = hits[i].collider.GetComponent<ActorColliderInfo>()?.actor;
                         if (targetActor == null) targetActor = hits[i].rigidbody?.GetComponent<Actor>();
