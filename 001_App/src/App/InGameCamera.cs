@@ -178,7 +178,7 @@ namespace App
             /// <summary>
             /// Only layers 0 and 19 are tested for walls.
             /// </summary>
-            private readonly int kGroundLayerFlag = (1 << 0) | (1 << 19);
+            private readonly int kGroundLayerFlag = (int)ConstSettings.LayerBit.Pack_CameraRaycast;
 
             private readonly float s_fSphereCastRadius = 0.05f;
 
