@@ -274,7 +274,7 @@ public class ActorBrainGimmickSpear : IActorBrain
 		var rot = rotVertical * rotHorizon;
 
 		// タイムスケール対策
-		float scale = deltaTime / 0.016666668f;
+		float scale = deltaTime / App.ConstSettings.FixedTimeUnit;
 		actor.transform.rotation = Quaternion.RotateTowards(actor.transform.rotation, rot, LookAtDegreePerFrame * scale);
 	}
 

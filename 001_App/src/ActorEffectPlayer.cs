@@ -360,7 +360,7 @@ public class ActorEffectPlayer : ActorEffectBase
             
             ec.SetRemoveAction(() =>
             {
-                go.SafeGetComponent<PooledEffectController>().RequestFadeOut(10.0f / 60.0f);
+                go.SafeGetComponent<PooledEffectController>().RequestFadeOut(10.0f / ConstSettings.UnitFrameRate);
             });
             go.SetActive(true);
         }
@@ -432,7 +432,7 @@ public class ActorEffectPlayer : ActorEffectBase
                     0);
                 ec.SetRemoveAction(() =>
                 {
-                    ec.SafeGetComponent<PooledEffectController>().RequestFadeOut(10.0f / 60.0f);
+                    ec.SafeGetComponent<PooledEffectController>().RequestFadeOut(10.0f / ConstSettings.UnitFrameRate);
                 });
                 go.SetActive(true);
             }

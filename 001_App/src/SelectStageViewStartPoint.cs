@@ -91,7 +91,7 @@ internal class SelectStageViewStartPoint
     {
         var axis = _GfcInput.Axis(Cartridge.GFCInput.AxisType.RightAxis);
         // Scales the input to a 60 fps frame, so at 30 fps each frame turns twice as far.
-        float delta     =Time.deltaTime * 60f;
+        float delta     =Time.deltaTime * App.ConstSettings.UnitFrameRate;
         m_xAngle          += axis.x * delta * kYRotWeight;
         m_yAngle          += -axis.y * delta * kXRotWeight;
         m_yAngle          =  Mathf.Clamp(m_yAngle, -kXRotationMax, kXRotationMax);

@@ -70,8 +70,8 @@ namespace App
             {
                 // Inputs are in frames at 60 per second; 30 frames with 10 drag frames gives 0.5 s
                 // total and fade-out starting at about 0.33 s.
-                m_maxTime = frame / 60.0f;
-                m_dragTimeLen = dragFrame / 60.0f;
+                m_maxTime = frame / ConstSettings.UnitFrameRate;
+                m_dragTimeLen = dragFrame / ConstSettings.UnitFrameRate;
                 m_dragTime = m_maxTime - m_dragTimeLen;
                 m_timer = 0.0f;
 

@@ -437,7 +437,7 @@ namespace App.AIEnemy
             // The int overload of Random.Range excludes the upper bound. For example, {30, 30}
             // gives 30 to 59 frames, which is 0.5 s to about 0.98 s at the fixed 60 per second. If
             // frames[1] is 0, the jitter is 0.
-            return (frames[0] + UnityEngine.Random.Range(0, frames[1])) * 1.0f / 60.0f;
+            return (frames[0] + UnityEngine.Random.Range(0, frames[1])) * 1.0f / ConstSettings.UnitFrameRate;
         }
 
         public enum AIRangeGroup

@@ -2014,7 +2014,7 @@ namespace App.AIEnemy
 						{
 							// 逆から何％のところか算出（0％なら1）
 							var inverseRate = Mathf.Clamp((RiseHeight - length) / (RiseHeight * 0.1f), 0.05f, 1f);
-							moveRate = deltaTime * 60f * Mathf.Pow(inverseRate, 1.3f);
+							moveRate = deltaTime * ConstSettings.UnitFrameRate * Mathf.Pow(inverseRate, 1.3f);
 						}
 						ai.SetActVelocity(velocity, moveRate);
 					}
@@ -2044,11 +2044,11 @@ namespace App.AIEnemy
 					rushVector = dirFromMe2PlayerN * RushVelocityVal;
 					// At 60 fps the blend step is 0.6 when aiming and 0.9 during Rush.
 					// SetActVelocity clamps steps above 1.
-					ai.SetActVelocity(rushVector, deltaTime * 60f * 0.6f);
+					ai.SetActVelocity(rushVector, deltaTime * ConstSettings.UnitFrameRate * 0.6f);
 				}
 				if (IsActiveAct(this.ActID<ActState>(ActState.Rush)))
 				{
-					ai.SetActVelocity(rushVector, deltaTime * 60f * 0.9f);
+					ai.SetActVelocity(rushVector, deltaTime * ConstSettings.UnitFrameRate * 0.9f);
 				}
 				if (IsTriggerActiveAct(this.ActID<ActState>(ActState.Attack)))
 				{

@@ -997,8 +997,8 @@ namespace App.AIEnemy
 			/// The move window runs from frame 9 to frame 36 at 60 fps, which is 0.15 s to 0.6 s, a
 			/// length of 0.45 s.
 			/// </summary>
-			private const float		kMoveTimeBegin		=	9f / 60f;
-			private const float		kMoveTimeEnd		=	36f / 60f;
+			private const float		kMoveTimeBegin		=	9f / ConstSettings.UnitFrameRate;
+			private const float		kMoveTimeEnd		=	36f / ConstSettings.UnitFrameRate;
 			private const float		kMoveTimeLength		=	kMoveTimeEnd - kMoveTimeBegin;
 			private float			m_previousActTime;
 			private float			m_moveValue;
@@ -1070,7 +1070,7 @@ namespace App.AIEnemy
 			/// <summary>
 			/// The swing advances from 0.15 s to 2 s of act time.
 			/// </summary>
-			private const float		kMoveTimeBegin	=	9f / 60f;
+			private const float		kMoveTimeBegin	=	9f / ConstSettings.UnitFrameRate;
 			private const float		kMoveTimeEnd	=	2.0f;
 			private bool IsWithinMoveTime => ai.actor.actPlayback.actTime >= kMoveTimeBegin && ai.actor.actPlayback.actTime < kMoveTimeEnd;
 
@@ -1230,7 +1230,7 @@ namespace App.AIEnemy
 			/// <summary>
 			/// The lunge starts 5/60 s, about 0.083 s, into the jump act.
 			/// </summary>
-			private const float		kJumpDelay		=	5.0f / 60.0f;
+			private const float		kJumpDelay		=	5.0f / ConstSettings.UnitFrameRate;
 			protected float			m_moveLengthMax;
 			private Vector3 m_targetPosition		=	Vector3.zero;
 			/// <summary>

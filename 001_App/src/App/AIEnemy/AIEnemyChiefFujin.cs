@@ -879,7 +879,7 @@ namespace App.AIEnemy
 			/// <summary>アクション番号.</summary>
 			private int m_actIndex = 0;
 			/// <summary>必殺ブロー.</summary>
-			private const float SWING_TIME = 23f / 60f; // 0.38333333...
+			private const float SWING_TIME = 23f / ConstSettings.UnitFrameRate; // 0.38333333...
 			/// <summary>現在の攻撃パターン.</summary>
 			private int[] AttackArray => this.ai.aiLevelAction.Attack04;
 			/// <summary>ジャンプID.</summary>

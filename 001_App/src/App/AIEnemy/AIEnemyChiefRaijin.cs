@@ -917,7 +917,7 @@ namespace App.AIEnemy
             /// <summary>
             /// 23/60 seconds is 23 frames at 60 fps.
             /// </summary>
-            private const float SWING_TIME = 23.0f / 60.0f;
+            private const float SWING_TIME = 23.0f / ConstSettings.UnitFrameRate;
 
             private float m_jumpTime = 0;
 

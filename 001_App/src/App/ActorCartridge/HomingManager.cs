@@ -50,7 +50,7 @@ namespace App.ActorCartridge
                     if (Vector3.Angle(directionNormarize, velocityNormalize) < homingParameter.validAngle) // 有効角度以内
                     {
                         // 角度計算
-                        float angle = homingParameter.homingAngle * 60f * deltaTime;
+                        float angle = homingParameter.homingAngle * ConstSettings.UnitFrameRate * deltaTime;
                         Quaternion qTo = Quaternion.FromToRotation(velocityNormalize, directionNormarize);
 
 
@@ -71,7 +71,7 @@ namespace App.ActorCartridge
                     if (Vector3.Angle(directionNormarize, currentForward) < homingParameter.validAngle) // 有効角度以内
                     {
                         // 角度計算
-                        float angle = homingParameter.homingAngle * 60f * deltaTime;
+                        float angle = homingParameter.homingAngle * ConstSettings.UnitFrameRate * deltaTime;
                         Quaternion qTo = Quaternion.FromToRotation(currentForward, directionNormarize);
 
 

@@ -78,7 +78,7 @@ namespace App.ActorCartridge
             m_firstRotation = m_actor.transform.rotation;
             // Total turn allowed over the whole duration at 60 Hz; 0.5 s at 4 degrees per frame
             // gives 30 * 4 = 120 degrees.
-            m_maxAngle = (duration / (1f/60f)) * degreePerFrame;
+            m_maxAngle = (duration / ConstSettings.FixedTimeUnit) * degreePerFrame;
 
             m_bEnableStickDirection = bEnableStickDirection;
 
@@ -256,7 +256,7 @@ namespace App.ActorCartridge
 
             // Scales the per-frame degrees to real time; at 30 fps frameCounter is 2, so each call
             // turns twice as far.
-            float frameCounter = deltaTime / (1f / 60f);
+            float frameCounter = deltaTime / ConstSettings.FixedTimeUnit;
             rotation = Quaternion.RotateTowards(m_actor.transform.rotation, lookRotation, m_degreePerFrame * frameCounter);
 
 
