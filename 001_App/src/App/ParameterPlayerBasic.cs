@@ -429,7 +429,7 @@ namespace App
         /// The setter caps money at 10,000,000. There is no lower bound, so negative values are
         /// stored as given.
         /// </summary>
-        public int money { get { return this.m_money; } set { this.m_money = value; if (m_money >= 10000000) { m_money = 10000000; } } }
+        public int money { get { return this.m_money; } set { this.m_money = value; if (m_money >= Constants.kMoneyMax) { m_money = Constants.kMoneyMax; } } }
 
 
 

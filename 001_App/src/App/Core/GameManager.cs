@@ -642,9 +642,9 @@ namespace App.Core
             set
             {
                 moneyInGame = value;
-                if (moneyInGame >= 10000000)
+                if (moneyInGame >= Constants.kMoneyMax)
                 {
-                    moneyInGame = 10000000;
+                    moneyInGame = Constants.kMoneyMax;
                 }
                 m_moneyInGameChangedEvent.Invoke(moneyInGame);
             }
