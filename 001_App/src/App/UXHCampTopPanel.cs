@@ -367,7 +367,7 @@ namespace App
             }
 
             // Shown once the player holds 1500 money or more.
-            if (!tutorialData.IsPageShown(DataTableTutorialPage.ID.GuideReinforcingWeapons) && gameManager.Money >= 1500) {
+            if (!tutorialData.IsPageShown(DataTableTutorialPage.ID.GuideReinforcingWeapons) && gameManager.Money >= Constants.MoneyNeededForGuideReinforcingWeapons) {
                 popUpPageIDList.Add(DataTableTutorialPage.ID.GuideReinforcingWeapons);
             }
 
