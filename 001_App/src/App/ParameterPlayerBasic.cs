@@ -683,7 +683,7 @@ namespace App
 
         public DataTableBuddyItem.ID getEquippedBuddyItem(int index)
         {
-            if (index < 0 || index >= 3)
+            if (index < 0 || index >= Constants.BuddyMaxEquippableItemCount)
             {
                 Debug.LogError(string.Format("index out of range: {0}", index));
                 return DataTableBuddyItem.ID.NONE;
@@ -692,7 +692,7 @@ namespace App
         }
         public void setEquippedBuddyItem(int index, DataTableBuddyItem.ID item)
         {
-            if (index < 0 || index >= 3)
+            if (index < 0 || index >= Constants.BuddyMaxEquippableItemCount)
             {
                 Debug.LogError(string.Format("index out of range: {0}", index));
                 return;
@@ -710,7 +710,7 @@ namespace App
         {
             bool updated = false;
 
-            for (int indexToDefragment = 0; indexToDefragment < 3 - 1; ++indexToDefragment)
+            for (int indexToDefragment = 0; indexToDefragment < Constants.BuddyMaxEquippableItemCount - 1; ++indexToDefragment)
             {
                 int indexAfterwards = indexToDefragment + 1;
 
@@ -730,7 +730,7 @@ namespace App
         public int getEquippedBuddyItemCount()
         {
             int inUse = 0;
-            for (int index = 0; index < 3; ++index)
+            for (int index = 0; index < Constants.BuddyMaxEquippableItemCount; ++index)
             {
                 if (this.getEquippedBuddyItem(index) != DataTableBuddyItem.ID.NONE)
                 {

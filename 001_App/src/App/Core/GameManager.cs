@@ -39,7 +39,7 @@ namespace App.Core
 
             // Every slot starts at 99 until RefillAllBuddyItemSupplies or SetBuddyItemHeldCount
             // sets real counts. The three entries match the three equip slots.
-            m_buddyItemSlotHeldCount = new int[] { 99, 99, 99 };
+            m_buddyItemSlotHeldCount = new int[] { Constants.BuddyItemDefaultHeldCount, Constants.BuddyItemDefaultHeldCount, Constants.BuddyItemDefaultHeldCount };
             m_inputBindingsManager = new InputBindingsManager();
 
             // The subscription is one-shot. It is disposed after the first call, so later
@@ -238,12 +238,12 @@ namespace App.Core
         {
             // Wraps over the three slots, so moving forward from the last slot returns to the
             // first.
-            return MathUtils.LoopingIncrement(ActiveBuddyItemIndex, 3);
+            return MathUtils.LoopingIncrement(ActiveBuddyItemIndex, Constants.BuddyMaxEquippableItemCount);
         }
 
         private int GetPreviousBuddyItemIndex()
         {
-            return MathUtils.LoopingDecrement(ActiveBuddyItemIndex, 3);
+            return MathUtils.LoopingDecrement(ActiveBuddyItemIndex, Constants.BuddyMaxEquippableItemCount);
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace App.Core
         /// </summary>
         public int GetBuddyItemHeldCount(int index)
         {
-            if (index < 0 || 3 <= index)
+            if (index < 0 || Constants.BuddyMaxEquippableItemCount <= index)
             {
                 UnityEngine.Debug.LogError(string.Format("index out of range: {0}", index));
                 return 0;
@@ -365,7 +365,7 @@ namespace App.Core
         /// </summary>
         public void SetBuddyItemHeldCount(int index, int count)
         {
-            if (index < 0 || 3 <= index)
+            if (index < 0 || Constants.BuddyMaxEquippableItemCount <= index)
             {
                 UnityEngine.Debug.LogError(string.Format("index out of range: {0}", index));
                 return;
@@ -401,13 +401,13 @@ namespace App.Core
             // ソウルチェストからバディアイテム習得処理
 
             DataTableBuddyItem.ID eEquippedSlotBuddyItem;
-            for( int i = 0; i < 3; i++ )
+            for( int i = 0; i < Constants.BuddyMaxEquippableItemCount; i++ )
             {
                 eEquippedSlotBuddyItem = GetEquippedBuddyItem( i );
                 if( DataTableBuddyItem.ID.NONE == eEquippedSlotBuddyItem )
                 {
                     bool bHasBuddyItem = false;
-                    for( int j = 0; j < 3; j++ )
+                    for( int j = 0; j < Constants.BuddyMaxEquippableItemCount; j++ )
                     {
                         if( _eIncrementBuddyItemID == GetEquippedBuddyItem( j ) )
                         {
@@ -426,7 +426,7 @@ namespace App.Core
                 if( _eIncrementBuddyItemID == eEquippedSlotBuddyItem )
                 {
                     // Clamping at CalcCurrentUseCount means a gain at full stock is dropped.
-                    SetBuddyItemHeldCount( i, Mathf.Clamp( GetBuddyItemHeldCount( i ) + 1, 0, eEquippedSlotBuddyItem.CalcCurrentUseCount() ) );
+                    SetBuddyItemHeldCount( i, Mathf.Clamp( GetBuddyItemHeldCount( i ) + Constants.BuddyItemUseCountGainPerTreasureBox, 0, eEquippedSlotBuddyItem.CalcCurrentUseCount() ) );
                     break;
                 }
             }
@@ -448,7 +448,7 @@ namespace App.Core
         {
             DataTableBuddyItem.ID eEquippedSlotBuddyItem;
             int iSlotMaxUseCount;
-            for( int i = 0; i < 3; i++ )
+            for( int i = 0; i < Constants.BuddyMaxEquippableItemCount; i++ )
             {
                 eEquippedSlotBuddyItem = GetEquippedBuddyItem( i );
                 if( DataTableBuddyItem.ID.NONE != eEquippedSlotBuddyItem )
@@ -457,7 +457,7 @@ namespace App.Core
                     SetBuddyItemHeldCount( i, iSlotMaxUseCount );
                 }
             }
-            ActiveBuddyItemIndex = 0;
+            ActiveBuddyItemIndex = Constants.InitialActiveBuddyItemIndex;
         }
 #endregion バディーアイテム
 #region バディ
