@@ -336,12 +336,12 @@ public sealed class UXBBuddyItemPane
 		// アニメーションが始まっていない状態であれば、すぐに表示の所持数を変更
 		if(CanStartPivotAnimation)
 		{
-			for(int i = 0; i < 3; ++i)
+			for(int i = 0; i < App.Constants.BuddyMaxEquippableItemCount; ++i)
 			{
 				UXBBuddyItemSlotController s = m_slotControllerArray[i];
 				// Controller i shows item slot i plus the current index, wrapped into 0 to 2. With
 				// current index 2, controllers 0, 1 and 2 show slots 2, 0 and 1.
-				int nIndex = MathUtils.Repeat(i + m_nCachedSlotIndex, 3);
+				int nIndex = MathUtils.Repeat(i + m_nCachedSlotIndex, App.Constants.BuddyMaxEquippableItemCount);
 				// Slots with no equipped item keep their count hidden.
 				if(s.IsItemIconActive)
 				{
@@ -353,9 +353,9 @@ public sealed class UXBBuddyItemPane
 
 	private void RefreshSlotControllerContent(int _nIndexOffset)
 	{
-		for(int i = 0; i < 3; ++i)
+		for(int i = 0; i < App.Constants.BuddyMaxEquippableItemCount; ++i)
 		{
-			int nIndex = MathUtils.Repeat(i + _nIndexOffset, 3);
+			int nIndex = MathUtils.Repeat(i + _nIndexOffset, App.Constants.BuddyMaxEquippableItemCount);
 			App.DataTableBuddyItem.ID eItemID = m_gameManager.GetEquippedBuddyItem(nIndex);
 
 			// An empty (NONE) slot hides its icon and skips the sprite and count.
@@ -483,8 +483,8 @@ public sealed class UXBBuddyItemPane
 		// The slot index and counts must be cached before AsyncInit draws the slots.
 		m_nCachedSlotIndex = m_gameManager.ActiveBuddyItemIndex;
 		m_gameManager.ActiveBuddyItemIndexChangedEvent.AddListener(OnActiveBuddyItemIndexChanged);
-		m_cachedItemHeldCount = new int[3];
-		for(int i = 0; i < 3; ++i)
+		m_cachedItemHeldCount = new int[App.Constants.BuddyMaxEquippableItemCount];
+		for(int i = 0; i < App.Constants.BuddyMaxEquippableItemCount; ++i)
 		{
 			m_cachedItemHeldCount[i] = m_gameManager.GetBuddyItemHeldCount(i);
 		}
@@ -506,7 +506,7 @@ public sealed class UXBBuddyItemPane
 		// Checked once at init. With any slot empty, every item except NONE passes the filter;
 		// otherwise only the three equipped items pass.
 		bool bHasAnyEmptyBuddyItemSlot = false;
-		for(int i = 0; i < 3; ++i)
+		for(int i = 0; i < App.Constants.BuddyMaxEquippableItemCount; ++i)
 		{
 			if(App.DataTableBuddyItem.ID.NONE == m_gameManager.GetEquippedBuddyItem(i))
 			{
@@ -527,7 +527,7 @@ public sealed class UXBBuddyItemPane
 				return true;
 			}
 
-			for(int i = 0; i < 3; ++i)
+			for(int i = 0; i < App.Constants.BuddyMaxEquippableItemCount; ++i)
 			{
 				if(_eID == m_gameManager.GetEquippedBuddyItem(i))
 				{

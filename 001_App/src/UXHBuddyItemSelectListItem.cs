@@ -74,7 +74,7 @@ public class UXHBuddyItemSelectListItem : UXListItem
 		m_nCachedEquippedSlotIndex = -1;
 		// Three slots are checked. If the same item sits in more than one slot, the highest slot
 		// index wins.
-		for (int nJ = 0; nJ < 3; nJ++)
+		for (int nJ = 0; nJ < Constants.BuddyMaxEquippableItemCount; nJ++)
 		{
 			var shouldBeEquippedID = m_gameManager.GetEquippedBuddyItem(nJ);
 			if (_eBuddyItemID == shouldBeEquippedID)

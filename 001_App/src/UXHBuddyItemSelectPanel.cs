@@ -54,7 +54,7 @@ public sealed class UXHBuddyItemSelectPanel
 
     // Slot count is fixed at 3 here and in the other slot loops. If one ID sat in two slots, the
     // later slot index would win.
-    for ( int idx = 0; 3 > idx; ++idx )
+    for ( int idx = 0; Constants.BuddyMaxEquippableItemCount > idx; ++idx )
     {
       DataTableBuddyItem.ID eEquippedID = gameManager.GetEquippedBuddyItem( idx );
 
@@ -176,7 +176,7 @@ public sealed class UXHBuddyItemSelectPanel
   {
     GameManager gameManager = CartridgeBase<GameManager>.Instance;
 
-    for ( int slotIdx = 0; slotIdx < 3; ++slotIdx )
+    for ( int slotIdx = 0; slotIdx < Constants.BuddyMaxEquippableItemCount; ++slotIdx )
     {
       UXHBuddyItemSlotButton targetButton = m_buddyItemSlotButtonArray[ slotIdx ];
 
@@ -701,7 +701,7 @@ public sealed class UXHBuddyItemSelectPanel
     // Is this item in another already equiped slot?
     int nSlotContainingNewItem = -1;
 
-    for ( int slotIdxCheck = 0; slotIdxCheck < 3; ++slotIdxCheck )
+    for ( int slotIdxCheck = 0; slotIdxCheck < Constants.BuddyMaxEquippableItemCount; ++slotIdxCheck )
     {
       if ( gameManager.GetEquippedBuddyItem( slotIdxCheck ) == eSelectedBuddyItemID )
       {
