@@ -92,7 +92,7 @@ namespace App.ActorCartridge {
 					case PhaseState.Phase00: {
 							// 初期化
 							CartridgeBase<GameManager>.Instance.Send(
-								new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, 	(int)MissionCameraController.CameraEvent.RequestBuddyItem, new Vector3(0.5f, 0, 0)));
+								new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, 	(int)MissionCameraController.CameraEvent.RequestBuddyItem, new Vector3(Constants.kCameraBuddyAActionTransitionDuration, 0, 0)));
 							m_localState.Request((int)PhaseState.Phase01);
 							guide.EnableGuide();
 						}
@@ -173,7 +173,7 @@ namespace App.ActorCartridge {
 				}
 				// カメラ戻ります
 				CartridgeBase<GameManager>.Instance.Send(
-					new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RevertToBattle, new Vector3(0.5f, 0, 0)));
+					new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RevertToBattle, new Vector3(Constants.kCameraBuddyAActionTransitionDuration, 0, 0)));
 
 			}
 		}
@@ -242,7 +242,7 @@ namespace App.ActorCartridge {
 					case PhaseState.Phase00: {
 						// 初期化
 						CartridgeBase<GameManager>.Instance.Send(
-							new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RequestBuddyB, new Vector3(0.2f, 0, 0)));
+							new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RequestBuddyB, new Vector3(Constants.kCameraBuddyBActionTransitionDuration, 0, 0)));
 						m_localState.Request((int)PhaseState.Phase01);
 						// 通知
 						guide.EnableGuide();
@@ -282,7 +282,7 @@ namespace App.ActorCartridge {
 				guide.DisableGuide();
 
 				CartridgeBase<GameManager>.Instance.Send(
-					new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RevertToBattle, new Vector3(0.2f, 0, 0)));
+					new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RevertToBattle, new Vector3(Constants.kCameraBuddyBActionTransitionDuration, 0, 0)));
 
 			}
 		}
@@ -335,7 +335,7 @@ namespace App.ActorCartridge {
 					case PhaseState.Phase00: {
 							// 初期化
 							CartridgeBase<GameManager>.Instance.Send(
-								new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RequestBuddyC, new Vector3(0.2f, 0, 0)));
+								new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RequestBuddyC, new Vector3(Constants.kCameraBuddyCActionTransitionDuration, 0, 0)));
 							// Buddy C's action request goes out on its first update. The player
 							// can keep moving until the action button is ignored.
 							CartridgeBase<GameManager>.Instance.Send(
@@ -366,7 +366,7 @@ namespace App.ActorCartridge {
 			// 戦闘カメラに戻す
 			void RevertToBattleCamera() {
 				CartridgeBase<GameManager>.Instance.Send(
-					new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RevertToBattle, new Vector3(0.2f, 1, 0)));
+					new GameManagerMessage.Packet(DataTableMessage.ID.InGame_SwitchCamera, (int)MissionCameraController.CameraEvent.RevertToBattle, new Vector3(Constants.kCameraBuddyCActionTransitionDuration, 1, 0)));
 			}
 
 		}
