@@ -234,7 +234,7 @@ namespace App
                         float fDestinationDistance = bIsHit ? Mathf.Min(fHitLength, fCurrentLength) : fCurrentLength;
                         // Eases back out at 10 units per second and never past a hit that is still
                         // present.
-                        m_fLastCollisionDistance = Mathf.MoveTowards(m_fLastCollisionDistance, fDestinationDistance, _fDeltaTime * 10.0f);
+                        m_fLastCollisionDistance = Mathf.MoveTowards(m_fLastCollisionDistance, fDestinationDistance, _fDeltaTime * Constants.kCameraRecoverFromCollisionSpeed);
                         // Recovery ends once the eased distance is within 0.01 of the uncorrected
                         // distance.
                         if (MathUtils.ApproximatelyThreshold(m_fLastCollisionDistance, fCurrentLength, 0.01f))
