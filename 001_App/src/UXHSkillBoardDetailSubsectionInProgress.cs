@@ -12,7 +12,7 @@ public sealed class UXHSkillBoardDetailSubsectionInProgress : UXHSkillBoardDetai
     /// </summary>
     public bool AreAllConditionsFulfilled {
         get {
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < Constants.AffectionSkillMaxConditionCount; i++) {
                 if (!m_conditionElementArray[i].IsConditionFulfilled) {
                     return false;
                 }
@@ -28,7 +28,7 @@ public sealed class UXHSkillBoardDetailSubsectionInProgress : UXHSkillBoardDetai
     /// The row count is fixed at four. Refresh, OnCreate and AreAllConditionsFulfilled each loop to
     /// 4, so this array needs four non-null entries.
     /// </summary>
-    [SerializeField] UXHSkillBoardDetailInProgressConditionElement[]    m_conditionElementArray = new UXHSkillBoardDetailInProgressConditionElement[4];
+    [SerializeField] UXHSkillBoardDetailInProgressConditionElement[]    m_conditionElementArray = new UXHSkillBoardDetailInProgressConditionElement[Constants.AffectionSkillMaxConditionCount];
 
     #endregion Conditions
 
@@ -42,7 +42,7 @@ public sealed class UXHSkillBoardDetailSubsectionInProgress : UXHSkillBoardDetai
         int nMetCount      = 0;
         int nConditionCount = 0;
 
-        for (int i = 0; i < 4; i++) {
+        for (int i = 0; i < Constants.AffectionSkillMaxConditionCount; i++) {
             UXHSkillBoardDetailInProgressConditionElement conditionElement = m_conditionElementArray[i];
 
             conditionElement.Refresh(ref _skillDatum);
@@ -72,7 +72,7 @@ public sealed class UXHSkillBoardDetailSubsectionInProgress : UXHSkillBoardDetai
     protected override void OnCreate() {
         base.OnCreate();
 
-        for (int i = 0; i < 4; i++) {
+        for (int i = 0; i < Constants.AffectionSkillMaxConditionCount; i++) {
             // Row i gets index i, which is the condition slot it reads.
             m_conditionElementArray[i].Create(Master, i);
         }

@@ -38,7 +38,7 @@ public sealed class UXHSkillBoardListItem : UXListItem
         // The state's integer value is the pane index, so m_statePaneArray must follow the enum
         // order; exactly one of the three panes ends up active.
         int nActiveIdx = (int)m_eAffectionSkillState;
-        for (int nStateIdx = 0; nStateIdx < 3; nStateIdx++)
+        for (int nStateIdx = 0; nStateIdx < Constants.AffectionSkillStateCount; nStateIdx++)
         {
             m_statePaneArray[nStateIdx].IsActive = (nStateIdx == nActiveIdx);
         } //~forEachState
@@ -77,7 +77,7 @@ public sealed class UXHSkillBoardListItem : UXListItem
         m_previewImage.Create();
 
         // Assumes at least three panes in the serialized array.
-        for (int nIdx = 0; nIdx < 3; nIdx++)
+        for (int nIdx = 0; nIdx < Constants.AffectionSkillStateCount; nIdx++)
         {
             m_statePaneArray[nIdx].Create();
         } //~forEachState

@@ -13,7 +13,7 @@ public class UXHSkillCheckBuddyGroup : UXFormattedComponent
     private Dictionary<DataTableSkill.ID, int> m_skillToIndexDict;
 
     private DataTableBuddy.ID m_eBuddyID = DataTableBuddy.ID.NONE;
-    [SerializeField] private UXHSkillCheckElement[] m_skillElementArray = new UXHSkillCheckElement[12];
+    [SerializeField] private UXHSkillCheckElement[] m_skillElementArray = new UXHSkillCheckElement[Constants.AffectionSkillPerBuddyMaxCount];
     [SerializeField] private UXFormattedText m_titleText;
     [SerializeField] private UXFormattedText m_progressText;
 
@@ -24,7 +24,7 @@ public class UXHSkillCheckBuddyGroup : UXFormattedComponent
     public void RefreshProgressText()
     {
         int nCompletedSkillCount = 0;
-        for (int nSkillIdx = 0; nSkillIdx < 12; nSkillIdx++)
+        for (int nSkillIdx = 0; nSkillIdx < Constants.AffectionSkillPerBuddyMaxCount; nSkillIdx++)
         {
             if (m_skillElementArray[nSkillIdx].IsCheckmarkActive)
                 nCompletedSkillCount++;
@@ -32,7 +32,7 @@ public class UXHSkillCheckBuddyGroup : UXFormattedComponent
 
         m_progressText.SetTextFormatted(DataTableExtensions.GetLocalizedText(DataTableText.ID.SkillBoard_PerBuddyCompletionCount),
                                         nCompletedSkillCount,
-                                        12);
+                                        Constants.AffectionSkillPerBuddyMaxCount);
     } //~RefreshProgressText
     
     /// <summary>
@@ -41,7 +41,7 @@ public class UXHSkillCheckBuddyGroup : UXFormattedComponent
     /// </summary>
     private void RefreshElement(int _nIdx, AffectionSkillState _eAffectionSkillState, bool _bRefreshProgressText= true)
     {
-        if (_nIdx < 0   ||   _nIdx >= 12)
+        if (_nIdx < 0   ||   _nIdx >= Constants.AffectionSkillPerBuddyMaxCount)
         {
             Debug.LogError($"_nIdx: {_nIdx} out of range: {0}~{11}!");
             return;
@@ -108,7 +108,7 @@ public class UXHSkillCheckBuddyGroup : UXFormattedComponent
 
         m_progressText.Create();
 
-        for (int nIdx = 0; nIdx < 12; nIdx++)
+        for (int nIdx = 0; nIdx < Constants.AffectionSkillPerBuddyMaxCount; nIdx++)
         {
             // Rows beyond the list length are hidden and never created.
             if (nIdx >= m_skillIDList.Count)
