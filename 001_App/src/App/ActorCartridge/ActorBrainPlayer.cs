@@ -1086,7 +1086,7 @@ namespace App.ActorCartridge {
 
 			var playerBasic = CartridgeBase<SaveDataOrganizer>.Instance.saveData.playerBasic;
 			var gm = CartridgeBase<GameManager>.Instance;
-			playerBasic.AddAffection(gm.activeBuddy, 1);
+			playerBasic.AddAffection(gm.activeBuddy, Constants.kAffectionAddValueSpecial);
 
 
 			// カメラリセットと強制下カメラ移動
