@@ -1602,8 +1602,8 @@ namespace App.ActorCartridge {
 
 		async UniTask BuddyChangeWait() {
 			SetBuddyLoadBusy(true);
-			await UniTask.DelayFrame(30, PlayerLoopTiming.FixedUpdate);
-			await UniTask.DelayFrame(30, PlayerLoopTiming.FixedUpdate);
+			await UniTask.DelayFrame(Constants.kBuddyChangeWait, PlayerLoopTiming.FixedUpdate);
+			await UniTask.DelayFrame(Constants.kBuddyChangeWait, PlayerLoopTiming.FixedUpdate);
 			SetBuddyLoadBusy(false);
 		}
 
