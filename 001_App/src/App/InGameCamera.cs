@@ -975,7 +975,7 @@ namespace App
         /// <param name="_fNewValue">変更後のカメラ距離</param>
         /// <param name="_eMethod">変更方式</param>
         /// <param name="_fInterpolationDuration">カメラ距離変更にかける時間</param>
-        private void TransitionCameraDistance(float _fNewValue, CameraDistanceTransitionMethod _eMethod, float _fInterpolationDuration = 0.5f)
+        private void TransitionCameraDistance(float _fNewValue, CameraDistanceTransitionMethod _eMethod, float _fInterpolationDuration = Constants.kCameraDistanceDefaultInterpolateDuration)
         {
             // 距離が0or0以下の場合はエラー
             if (_fNewValue <= 0)
@@ -1054,11 +1054,11 @@ namespace App
         /// <summary>
         /// カメラ距離の補間時間
         /// </summary>
-        Timer m_interpolateCameraDistanceTimer = new Timer(0.5f, true); // 補完する時間を計測するタイマー
+        Timer m_interpolateCameraDistanceTimer = new Timer(Constants.kCameraDistanceDefaultInterpolateDuration, true); // 補完する時間を計測するタイマー
 
         /// <summary>
         /// 戦闘カメラのカメラ距離を保存して残す
         /// </summary>
-        float m_fBattleCameraDistance = 4.4f;                     // 戦闘カメラのカメラ距離
+        float m_fBattleCameraDistance = Constants.kCameraDefaultTargetDistance;                     // 戦闘カメラのカメラ距離
     }
 }

@@ -3104,7 +3104,7 @@ namespace App.Core
             {
                 // An override of 0 means the default camera distance of 4.4.
                 float distance = Mathf.Approximately(missionData.missionData.overrideInitCamDist, 0F)
-                    ? 4.4F
+                    ? Constants.kCameraDefaultTargetDistance
                     : missionData.missionData.overrideInitCamDist;
                 InGameCamera.SendSetCameraDistancePacket(distance, 0F);
             }
