@@ -41,7 +41,7 @@ public sealed class MissionAttackTicketManager : IDisposable
     public MissionAttackTicketManager()
     {
         // 今は中ボスの分しかない
-        const int kFixMidBossTicketCount = 2;
+        const int kFixMidBossTicketCount = App.Constants.MaxMidbossAttackTicketCount;
         m_midBossAttackTicketList = new TicketList(kFixMidBossTicketCount);
     }
 
