@@ -108,7 +108,7 @@ namespace App
 			ParameterPlayerBasic playerBasicParameter	= saveDataOrganizer.saveData.playerBasic;
 
 			// Bパラメータ
-			specialSkillCharge.Initialize(1000.0f);
+			specialSkillCharge.Initialize(Constants.kSpecialSkillMaxCharge);
 			// Initialize fills the gauge to max, so Zero is needed for the special gauge to start
 			// empty.
 			specialSkillCharge.Zero();

@@ -1094,7 +1094,7 @@ namespace App.ActorCartridge
 					if (!isSpecialSkillEnable)
 					{
 						//与ダメでも変わる
-						playerParameter.specialSkillCharge.t += 1.5f;
+						playerParameter.specialSkillCharge.t += Constants.kSpecialSkillAddBuddyAttack;
 					}
 				}
 				
@@ -1113,7 +1113,7 @@ namespace App.ActorCartridge
 					if (!isSpecialSkillEnable)
 					{
 						//与ダメでも変わる
-						playerParameter.specialSkillCharge.t += 7.5f;
+						playerParameter.specialSkillCharge.t += Constants.kSpecialSkillAddPlayerAttack;
 					}
 				}
 			}
