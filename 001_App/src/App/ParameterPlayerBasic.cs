@@ -824,28 +824,28 @@ namespace App
         {
             // Base cost is 100. Lv1 doubles to 200 when the buddy's own trait skill is available.
             // Lv2 is a flat 300 for A, B and C.
-            float retval = 100.0f;
+            float retval = Constants.kBuddyAttackNeedPointLv1;
             if (attackType == BuddyAttackType.Lv1)
             {
                 if (buddyType == BuddyType.A)
                 {
                     if (IsSkillAvailable(DataTableSkill.ID.Nature_Iyo))
                     {
-                        retval = 200.0f;
+                        retval = Constants.kBuddyAttackNeedPointLv1Plus;
                     }
                 }
                 else if (buddyType == BuddyType.B)
                 {
                     if (IsSkillAvailable(DataTableSkill.ID.Personality_Hagane))
                     {
-                        retval = 200.0f;
+                        retval = Constants.kBuddyAttackNeedPointLv1Plus;
                     }
                 }
                 else if (buddyType == BuddyType.C)
                 {
                     if (IsSkillAvailable(DataTableSkill.ID.Trust_Komimi))
                     {
-                        retval = 200.0f;
+                        retval = Constants.kBuddyAttackNeedPointLv1Plus;
                     }
                 }
             }
@@ -854,7 +854,7 @@ namespace App
                 // 2022/1/27 スキルの有無に関わらず必要EPは同じ
                 if (buddyType == BuddyType.A || buddyType == BuddyType.B || buddyType == BuddyType.C)
                 {
-                    retval = 300.0f;
+                    retval = Constants.kBuddyAttackNeedPointLv2;
                 }
             }
             return retval;
