@@ -342,7 +342,7 @@ namespace App
             {
                 default:
                     Debug.LogError(string.Format("Unsupported _eBuddyType: {0}!", _eBuddyType));
-                    return 1;
+                    return Constants.BuddyAttackGaugeMinBarCount;
                 case BuddyType.A:
                     eBuddyGaugeMaxUpSkillID = DataTableSkill.ID.ShinobiGaugeMaxUp_Iyo;
                     eBuddyGaugeMaxUp2SkillID = DataTableSkill.ID.ShinobiGaugeMaxUp2_Iyo;
@@ -357,7 +357,7 @@ namespace App
                     break;
             }
 
-            int gaugeCount = 1;
+            int gaugeCount = Constants.BuddyAttackGaugeMinBarCount;
             if (this.IsSkillOpen(eBuddyGaugeMaxUpSkillID))
             {
                 gaugeCount++;
@@ -367,7 +367,7 @@ namespace App
                 gaugeCount++;
             }
 
-            return Mathf.Clamp(gaugeCount, 1, 3);
+            return Mathf.Clamp(gaugeCount, Constants.BuddyAttackGaugeMinBarCount, Constants.BuddyAttackGaugeMaxBarCount);
         }
 
 
