@@ -511,7 +511,7 @@ namespace App.Core
                                     // Wait 4 seconds before declaring the win, then also wait for
                                     // any statement pane still on screen at the bottom to close.
                                     await UniTask.Delay(
-                                        new TimeSpan(TimeSpan.TicksPerSecond * 4),
+                                        new TimeSpan((long)(TimeSpan.TicksPerSecond * Constants.kMissionCompleteDelayDuration)),
                                         false,
                                         PlayerLoopTiming.Update,
                                         cancellationToken: _ctoken
