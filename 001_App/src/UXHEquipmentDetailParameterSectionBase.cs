@@ -328,7 +328,7 @@ public abstract class UXHEquipmentDetailParameterSectionBase : UXHEquipmentDetai
         {
             // Level used as the fully upgraded reference; a slot with no skill even here is hidden
             // entirely.
-            const int kDefaultWeaponLevel = 30;
+            const int kDefaultWeaponLevel = App.Constants.WeaponMaxLevel;
 
             // Get skill ID for the weapon at max level. If no skill, then stop.
             var eSkillIDAtMaxWeaponLevel = _weaponDatum.CalcWeaponSkillIDAtLevelInSlot(
