@@ -999,7 +999,7 @@ public sealed class ChapterHome : MenuSceneController
 
         #region Size m_battleCharacterIDListOrdered lists.
         // Capacity hint only; the lists grow if more battle characters are defined.
-        var nCharacterCount = 4;
+        var nCharacterCount = App.Constants.BattleCharacterCount;
 
         m_battleCharacterIDList     = new List< App.DataTableBattleCharacter.ID >( nCharacterCount );
         m_characterMetadataDictionary = new Dictionary< App.DataTableBattleCharacter.ID, CharacterMetadata >( nCharacterCount );

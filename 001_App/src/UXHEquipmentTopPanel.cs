@@ -22,7 +22,7 @@ public sealed class UXHEquipmentTopPanel :
     /// Must equal the number of character tabs; OnCreate and the changed-mark refresh index tabs
     /// 0..3 and cast each index to BattleCharacterType.
     /// </summary>
-    private const int c_nBattleCharacterTypeCount = 4;
+    private const int c_nBattleCharacterTypeCount = Constants.BattleCharacterCount;
 
     //------------------------------ Non-Serialized ----------------------
     private App.Core.GameManager m_gameManager = null;

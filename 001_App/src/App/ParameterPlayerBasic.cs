@@ -43,9 +43,9 @@ namespace App
             m_buddyBattleCharacterDictionary.Add(BuddyType.C, BattleCharacterType.Komimi);
             m_buddyBattleCharacterDictionary.Add(BuddyType.NONE, BattleCharacterType.NONE);
 
-            m_battleCharacter = new ParameterBattleCharacter[4];
+            m_battleCharacter = new ParameterBattleCharacter[Constants.BattleCharacterCount];
 
-            for (int index = 0; index < 4; ++index)
+            for (int index = 0; index < Constants.BattleCharacterCount; ++index)
             {
                 DataTableWeapon.ID weaponID;
                 DataTableWeaponLevel.ID weaponLevelID;

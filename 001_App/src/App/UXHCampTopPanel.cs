@@ -162,7 +162,7 @@ namespace App
             get {
                 UXHEquipmentTopPanel operatingPanel = ChapterHomeMaster?.EquipmentTopPanel;
                 if (null != operatingPanel) {
-                    for (int iType = 0; 4 > iType; ++iType) {
+                    for (int iType = 0; Constants.BattleCharacterCount > iType; ++iType) {
                         if (operatingPanel.DoesBattleCharacterHaveAffordableStrengthenForEquippedWeapon((BattleCharacterType)iType)) {
                             return true;
                         }
