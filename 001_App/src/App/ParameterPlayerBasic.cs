@@ -37,7 +37,7 @@ namespace App
 
             // NONE maps to BattleCharacterType.NONE, so buddy lookups with NONE reach the NONE
             // guard in getBattleCharacterActiveWeapon instead of throwing.
-            m_buddyBattleCharacterDictionary = new Dictionary<BuddyType, BattleCharacterType>(4);
+            m_buddyBattleCharacterDictionary = new Dictionary<BuddyType, BattleCharacterType>(Constants.BuddyTypeWithNoneCount);
             m_buddyBattleCharacterDictionary.Add(BuddyType.A, BattleCharacterType.Iyo);
             m_buddyBattleCharacterDictionary.Add(BuddyType.B, BattleCharacterType.Hagane);
             m_buddyBattleCharacterDictionary.Add(BuddyType.C, BattleCharacterType.Komimi);
