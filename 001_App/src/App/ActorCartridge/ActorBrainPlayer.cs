@@ -607,7 +607,7 @@ namespace App.ActorCartridge {
 					// 普通の角度の場合
 					if (angle <= 2f && angle >= -2f) {
 						// 傾き終了
-						m_katamuki = m_katamuki.ExApplyDrag(3f / 100f, deltaTime);
+						m_katamuki = m_katamuki.ExApplyDrag(Constants.kPlayerTiltDrag, deltaTime);
 					}
 					else if (angle < -2f) {
 						// 右に傾く
