@@ -783,7 +783,7 @@ namespace App
 		public static int CalcContentKeyCount(this DataTableGamePadInput.DataPack _inputData)
 		{
 			int nCount = 0;
-			while (nCount < 2 && IsKeyType(_inputData.GetContentDefaultKeyType(nCount)))
+			while (nCount < Constants.MaxGamePadInputContentCount && IsKeyType(_inputData.GetContentDefaultKeyType(nCount)))
 			{
 				++nCount;
 			}
