@@ -594,7 +594,7 @@ namespace App
 
                 foreach (KeyValuePair<DataTableWeapon.ID, Weapon> weaponKeyValue in this.m_weapon)
                 {
-                    if (weaponLevelTable.Data(weaponKeyValue.Value.currentLevel).intLevel > 1)
+                    if (weaponLevelTable.Data(weaponKeyValue.Value.currentLevel).intLevel > Constants.WeaponMinLevel)
                     {
                         return true;
                     }
