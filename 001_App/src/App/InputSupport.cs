@@ -233,7 +233,7 @@ namespace App
 		{
 			// The slot before m_historyCurrent holds the newest snapshot, so index 0 gives the
 			// current frame and 9 the oldest; with current 3, index 0 gives slot 2.
-			int pos = ( ( m_historyCurrent - 1 - index ) % kHistoryMax + kHistoryMax ) % kHistoryMax;
+			int pos = MathUtils.Repeat( m_historyCurrent - 1 - index, kHistoryMax );
 			return m_history[pos];
 		}
 
