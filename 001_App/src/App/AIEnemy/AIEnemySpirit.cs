@@ -168,7 +168,7 @@ namespace App.AIEnemy
                 if (ai.waitRayTimer >= WAIT_RAY_TIME)
                 {
                     var hitType = GetHitToTargetType(ai.myPosition, targetPos, ai.actor, ai.targetActor.actorType != DataTableActorType.ID.PLAYER);
-                    if (this is ThinkGoHomeCustom ? hitType == HitActorType.OTHER : hitType != HitActorType.TARGET)
+                    if (IsPathBlocked(hitType))
                     {
                         ai.waitRayTimer = 0f;
                         CantGoToTarget(deltaTime);
@@ -183,6 +183,8 @@ namespace App.AIEnemy
                 return true;
             }
 
+            // The way to the target is blocked unless the cast reaches the target itself.
+            protected virtual bool IsPathBlocked(HitActorType hitType) => hitType != HitActorType.TARGET;
             protected abstract void CantGoToTarget(float deltaTime);
             protected abstract void TryNextThink(float deltaTime);
 
@@ -196,6 +198,9 @@ namespace App.AIEnemy
 
         protected class ThinkGoHomeCustom : ThinkMoveCustomBase
         {
+            // The spawn point is no actor, so only another actor in the way blocks the trip home.
+            protected override bool IsPathBlocked(HitActorType hitType) => hitType == HitActorType.OTHER;
+
             protected override void CantGoToTarget(float deltaTime)
             {
                 ai.isFoundPlayer = false;
@@ -618,7 +623,7 @@ namespace App.AIEnemy
         public Vector3 currentVelocity { get; set; }
         // 移動できないレイ
         public float waitRayTimer { get; set; }
-        private enum HitActorType
+        protected enum HitActorType
         {
             NONE,
             TARGET, // ターゲット
