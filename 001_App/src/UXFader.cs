@@ -84,6 +84,7 @@ public class UXFader : UXFormattedImage, IFader
 		CancelFinish();
 		Image.gameObject.SetActive(false);
 		m_fadeExecuter = executer;
+		m_fadeExecuter.m_onFinish += _onFinish;
 		m_fadeExecuter.OnFirstUpdate();
 	}
 

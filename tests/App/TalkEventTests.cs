@@ -188,6 +188,17 @@ namespace Rensaren.Tests.App
 		}
 
 		[Fact]
+		public void TheFaderCallsTheFinishGivenWithAnExecuterWhenItsFadeEnds()
+		{
+			var fader = BootFader();
+			int ended = 0;
+			fader.FadeFromExecuter(new Rensaren.GameFrame.Cartridge.Fader.FadeColorExecuter(0.1f, Color.black, fader.Image, null, false), () => ended++);
+			Engine.Frames(10);
+			Assert.Equal(1, ended);
+			Assert.False(fader.IsFadeExec());
+		}
+
+		[Fact]
 		public void TheFaderRunsTheFadeInThatTheFinishOfAFadeOutStarts()
 		{
 			var fader = BootFader();

@@ -84,6 +84,23 @@ namespace Rensaren.Tests.GameFrame
 		}
 
 		[Fact]
+		public void FaderCallsTheFinishGivenWithAnExecuterWhenItsFadeEndsOrIsCutShort()
+		{
+			var gf = FrameWorld.Boot();
+			var filler = gf.transform.Find("FadeFiller").GetComponent<Image>();
+			int ended = 0, cut = 0;
+			gf.fader.FadeFromExecuter(new Fader.FadeColorExecuter(0.1f, Color.black, filler, null, false), () => ended++);
+			Engine.Frames(10);
+			Assert.Equal(1, ended);
+			gf.fader.FadeFromExecuter(new Fader.FadeColorExecuter(1f, Color.white, filler, null, false), () => cut++);
+			Engine.Frame();
+			gf.fader.FadeInBlack(0.1f);
+			Assert.Equal(1, cut);
+			Engine.Frames(10);
+			Assert.Equal((1, 1), (ended, cut));
+		}
+
+		[Fact]
 		public void FaderFadesOutAndInOverTimeAndCallsFinishOnce()
 		{
 			var gf = FrameWorld.Boot();

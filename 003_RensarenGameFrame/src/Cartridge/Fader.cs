@@ -160,6 +160,7 @@ namespace Rensaren.GameFrame.Cartridge
             // The filler is hidden first, then OnFirstUpdate shows it again through
             // startInitialize.
             m_fadeExecuter = executer;
+            m_fadeExecuter.m_onFinish += _onFinish;
             // With a time of zero or below, the fade completes here and its handler runs
             // immediately, but m_fadeExecuter remains set until the next update clears it.
             m_fadeExecuter.OnFirstUpdate();
@@ -298,7 +299,7 @@ namespace Rensaren.GameFrame.Cartridge
             /// </summary>
             protected float m_maxFadeTime;
             protected float m_currentFadeTime;
-            protected System.Action m_onFinish;
+            public System.Action m_onFinish;
             private bool m_isTimeUnscaled;
     
             //--------------------------------------------------------
