@@ -46,6 +46,18 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// the decoy-aware search run without its owner (no attract-decoy spec) keeps only the player: the enemy's
+		// own cone toward the player finds it
+		[Fact]
+		public void TheDecoySearchWithoutAnOwnerFindsThePlayerInItsCone()
+		{
+			var player = Boot();
+			var enemy = BattleDamageTests.Create(DataTableActor.ID.ENEMY_ZAKO_0001_A_LV1, new Vector3(0, 0, 3));
+			var search = new SearchRange(enemy.transform.position, Vector3.back, 60f, -1f, 1f, 15f);
+			Assert.Same(player, search.SearchTargetDecoy(WorldObjects.Instance.enemyTargetList));
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		[Fact]
 		public void AChiefSummonsItsWaveOnSightAgainWhenItsHpConditionHoldsAndAttacksWithATicket()
 		{

@@ -233,12 +233,12 @@ namespace App.Core
         /// <returns>ターゲット</returns>
         public Actor SearchTargetDecoy(LinkedList<Actor> targetActorList, float mulRadius = 1.0f, Actor mine = null)
         {
-            // mine is dereferenced here, so mine must be non-null whenever any active actor
-            // reaches this check. Returning true drops the target.
+            // Without mine (no attract-decoy spec to read) the first branch applies. Returning
+            // true drops the target.
             bool _searchIgnoreFunction(Actor target, Actor mine)
             {
                 // 引き寄せデコイが自分の持ち物かつターゲットがギミックデコイの場合はそちらを優先
-                if (!mine.isSpec(Actor.Spec.specAppAttractDecoy))
+                if (mine == null || !mine.isSpec(Actor.Spec.specAppAttractDecoy))
                 {
                     // デコイ or プレイヤー以外
                     return (target.actorType != DataTableActorType.ID.PLAYER);
