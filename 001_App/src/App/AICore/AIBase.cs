@@ -947,9 +947,11 @@ namespace App.AICore
 
             public bool Goal(out Vector3 goal)
             {
-                if (IsInternalStatus(InternalStatus.HasPath))
+                // The last corner is the end of the path; a path without corners falls back to
+                // the requested goal.
+                if (IsInternalStatus(InternalStatus.HasPath) && cornerCount > 0)
                 {
-                    goal = corners[nextIndex];
+                    goal = corners[cornerCount - 1];
                 }
                 else
                 {
