@@ -173,9 +173,9 @@ public static class CollisionUtils
         switch (_eResolutionMethod)
         {
             case eCollisionResolution.SplitMass:
-                // Circle A's share of the push follows its own mass, e.g. masses 1 and 3 make A
-                // move 0.25 and B move 0.75.
-                fRatioAtoMove = (_cA.mass / (_cA.mass + _cB.mass));
+                // Circle A's share of the push follows the other circle's mass, e.g. masses 1 and 3
+                // make A move 0.75 and B move 0.25.
+                fRatioAtoMove = (_cB.mass / (_cA.mass + _cB.mass));
                 break;
             case eCollisionResolution.LargerMassDominates:
                 // With equal masses, A takes the whole move.
