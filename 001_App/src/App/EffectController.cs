@@ -189,8 +189,8 @@ namespace App
         }
 
         /// <summary>
-        /// Clears state before invoking callbacks so a callback that reuses this object starts from
-        /// a reset state.
+        /// Clears state and disables before invoking callbacks so a callback that reuses this object
+        /// starts from a reset state and stays enabled.
         /// </summary>
         private void removeThis(bool isCanceled = false)
         {
@@ -198,6 +198,7 @@ namespace App
             this.m_owner = null;
             this.m_lifeTime = -1f;
             this.m_startAction = DataTableAct.ID.NONE;
+            base.enabled = false;
             // Cancel falls back to the cancel callback, and a normal removal with no remove
             // callback also uses it; only with neither does the object go back to the EffectPlayer
             // pool.
@@ -213,7 +214,6 @@ namespace App
             {
                 CartridgeBase<EffectPlayer>.Instance.RemoveAndToPool(base.gameObject);
             }
-            base.enabled = false;
         }
 
         public void SetNodeOffsetRTS(Transform node, Quaternion nodeOffsetRotaion, Vector3 nodeOffsetPosition, Vector3 Scale)
