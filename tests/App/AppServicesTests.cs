@@ -431,6 +431,28 @@ namespace Rensaren.Tests.App
 			Assert.Null(effects.Play(DataTableEffect.ID.NONE));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
+
+		[Fact]
+		public void AGoldCoinAskedForWhileThePoolLoadsStillPaysItsMoney()
+		{
+			AppWorld.Boot();
+			if (Directory.Exists(AppServices.SaveFolder))
+				Directory.Delete(AppServices.SaveFolder, true);
+			int paid = 0;
+			bool asked = false;
+			for (int i = 0; i < 600 && !asked; i++) {
+				Engine.Frame();
+				var effects = EffectPlayer.Instance;
+				// Ready before its pool is: the coin cannot be shown, but its money still arrives.
+				if (effects != null && effects.IsReady() && !effects.IsReadyToPlay()) {
+					effects.PlayGoldEffect(Vector3.zero, Vector2.zero, 1, v => paid += v, 100);
+					asked = true;
+				}
+			}
+			Assert.True(asked);
+			Assert.Equal(100, paid);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
 	}
 	public class AppPlatformTests : AppServicesTestBase
 	{
