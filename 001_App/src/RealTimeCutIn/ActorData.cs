@@ -19,7 +19,7 @@ namespace RealTimeCutIn {
             if (actor != null) isSelf = true;
         }
 
-        public async UniTaskVoid SetupAsync(App.DataTableRealTimeCutInActors.ID actorID) {
+        public async UniTask SetupAsync(App.DataTableRealTimeCutInActors.ID actorID) {
 
             // A supplied actor gets no setup, so IsReady stays as it was.
             if (isSelf) return;
@@ -145,8 +145,7 @@ namespace RealTimeCutIn {
             actors.TryGetValue(actorID, out data);
             if (data == null) actors[actorID] = data = new ActorData();
 
-            data.SetupAsync(actorID).Forget();
-            await UniTask.WaitUntil(() => { return data.IsReady; });
+            await data.SetupAsync(actorID);
             return data.actor;
         }
 
