@@ -13,9 +13,6 @@ public abstract class UXSubmitCancelDialog : UXBaseDialog
 {
 	public enum eSelection
 	{
-		/// <summary>
-		/// Cancel results are written as 0, which is Positive here, not Negative.
-		/// </summary>
 		Negative = -1,
 		Positive = 0,
 	}
@@ -128,7 +125,7 @@ public abstract class UXSubmitCancelDialog : UXBaseDialog
 
 	protected virtual void DoOnHideFromCancel()
 	{
-		Result = 0;
+		Result = eSelection.Negative;
 		PlayCancelSE();
 
 		// Locking stops a repeated cancel press while the dialog closes.
