@@ -116,6 +116,7 @@ public class UXGraphicFlasher : UXFormattedGraphic
                                          , m_graphicFlasherSetting.FlashInDuration
                                          );
                 }
+                m_tweener.SetEase(m_graphicFlasherSetting.FlashInEase);
                 break;
             }
 
