@@ -166,6 +166,7 @@ public class UXGraphicFlasher : UXFormattedGraphic
                                          , m_graphicFlasherSetting.FlashOutDuration
                                          );
                 }
+                m_tweener.SetEase(m_graphicFlasherSetting.FlashOutEase);
                 break;
             }
         }
