@@ -126,6 +126,17 @@ namespace Rensaren.Tests.App
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
+		// The equipment top's overview names the worn outfit's category beside its name.
+		[Fact]
+		public void TheEquipmentTopsOverviewShowsTheOutfitsCategory()
+		{
+			var home = Camp();
+			OpenFromTop(home, UXHCampTopPanel.MainButtonIndex.Equipment, ChapterHome.SubPanel.EquipmentTop);
+			ReadGuide();
+			Assert.Equal("Clothes", home.EquipmentTopPanel.transform.Find("OverviewDetailPane/ClothesCategory").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
 		// The texts a weapon detail pane's player parameter rows show, in order: label, value, skill name.
 		static string[] Shown(UnityEngine.Component pane) => pane.transform.Find("WeaponSection/CommonGroup/PlayerParameters").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToArray();
 

@@ -9,6 +9,7 @@ namespace App
         private DataTableBattleCharacter m_dataTableBattleCharacter;
         private DataTableMenuCharacter m_dataTableMenuCharacter;
         private DataTableClothes m_dataTableClothes;
+        private DataTableEquipableItemCategory m_dataTableEquipableItemCategory;
 
         /// <summary>
         /// NONE marks an empty cache, so the next TargetCharacterID assignment always refreshes.
@@ -86,6 +87,7 @@ namespace App
             DataTableClothes.DataPack clothesDataPack = m_dataTableClothes.Data(eEquippedClothesID);
 
             m_clothesNameText.DataTableTextIDAsInt = clothesDataPack.nameTextID;
+            m_clothesCategoryText.DataTableTextIDAsInt = m_dataTableEquipableItemCategory.Data(DataTableEquipableItemCategory.ID.Clothes).nameTextID;
 
             // Shows the character's active weapon in the shared weapon section.
             WeaponSection.TargetWeaponID = GameManager.GetBattleCharacterActiveWeapon(eBattleCharacterType);
@@ -100,6 +102,7 @@ namespace App
             m_dataTableBattleCharacter = dataTableRepository.GetTable<DataTableBattleCharacter>();
             m_dataTableMenuCharacter = dataTableRepository.GetTable<DataTableMenuCharacter>();
             m_dataTableClothes = dataTableRepository.GetTable<DataTableClothes>();
+            m_dataTableEquipableItemCategory = dataTableRepository.GetTable<DataTableEquipableItemCategory>();
 
             m_characterNameText.Create();
             m_characterRoleText.Create();
@@ -129,6 +132,7 @@ namespace App
                 m_characterNameText = null;
             }
 
+            m_dataTableEquipableItemCategory = null;
             m_dataTableClothes = null;
             m_dataTableMenuCharacter = null;
             m_dataTableBattleCharacter = null;
