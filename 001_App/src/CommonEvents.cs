@@ -30,6 +30,11 @@ public static class CommonEvents
     }
 
     [System.Serializable]
+    public class Bool3DChangedEvent : UnityEvent<bool, bool, bool>
+    {
+    }
+
+    [System.Serializable]
     public class FloatChangedEvent : UnityEvent<float>
     {
     }

@@ -490,6 +490,7 @@ public sealed class UXBBuddyItemPane
 		}
 		m_gameManager.BuddyItemHeldCountChangedEvent.AddListener(OnBuddyItemHeldCountChanged);
 		m_gameManager.BuddyItemEquippedStateChangedEvent.AddListener(OnFullRefresh);
+		m_gameManager.BuddyOpenChangedEvent.AddListener(OnBuddyUnlockStatusChanged);
 	}
 
 	/// <summary>
@@ -623,6 +624,11 @@ public sealed class UXBBuddyItemPane
 		if(null != m_gameManager && null != m_gameManager.BuddyItemEquippedStateChangedEvent)
 		{
 			m_gameManager.BuddyItemEquippedStateChangedEvent.RemoveListener(OnFullRefresh);
+		}
+
+		if(null != m_gameManager && null != m_gameManager.BuddyOpenChangedEvent)
+		{
+			m_gameManager.BuddyOpenChangedEvent.RemoveListener(OnBuddyUnlockStatusChanged);
 		}
 
 		m_gameManager = null;

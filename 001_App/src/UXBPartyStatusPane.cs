@@ -604,6 +604,7 @@ public class UXBPartyStatusPane : UXFormattedComponent, IUXAnimationSynchronizer
             m_eSelectedBuddyTypeCached = eSelectedBuddy;
         }
         m_gameManager.ActiveBuddyChangedEvent.AddListener(OnSelectedBuddyChanged);
+        m_gameManager.BuddyOpenChangedEvent.AddListener(OnBuddyUnlockStatusChanged);
 
         m_buddyOnBondRatioChangedDelegateArray = new Action<float, float>[c_nPhysicalBuddyPaneCount];
         for (int i = 0; i < c_nPhysicalBuddyPaneCount; ++i)
@@ -637,6 +638,10 @@ public class UXBPartyStatusPane : UXFormattedComponent, IUXAnimationSynchronizer
             if (null != m_gameManager.ActiveBuddyChangedEvent)
             {
                 m_gameManager.ActiveBuddyChangedEvent.RemoveListener(OnSelectedBuddyChanged);
+            }
+            if (null != m_gameManager.BuddyOpenChangedEvent)
+            {
+                m_gameManager.BuddyOpenChangedEvent.RemoveListener(OnBuddyUnlockStatusChanged);
             }
             { 
                 for (int i = 0; i < c_nPhysicalBuddyPaneCount; ++i)

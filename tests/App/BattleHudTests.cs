@@ -15,14 +15,19 @@ namespace Rensaren.Tests.App
 	public class BattleHudTests
 	{
 		// App booted, a slot loaded, the stage's ground, the camera and the player made (CraeteUI waits for the player), then
-		// the canvas.
-		internal static UXBRootUIController BuildCanvas(bool campOpen = false, bool stageVolume = true)
+		// the canvas. With buddyALocked, A is locked and B active before the canvas is built.
+		internal static UXBRootUIController BuildCanvas(bool campOpen = false, bool stageVolume = true, bool buddyALocked = false)
 		{
 			AppWorld.Boot();
 			Assert.True(AppWorld.FramesUntilReady(600) > 0);
 			SaveDataOrganizer.Instance.LoadSlotData(0);
 			if (campOpen)
 				SaveDataOrganizer.Instance.saveData.missionProgress.EnableMissionFlag(DataTableMission.ID.MISSION_0001, MissionProgress.MissionFlag.NormalCleared, true);
+			if (buddyALocked)
+			{
+				GameManager.Instance.SetBuddyOpen(BuddyType.A, false);
+				GameManager.Instance.activeBuddy = BuddyType.B;
+			}
 			GameManager.Instance.PlayMissionID = DataTableMission.ID.MISSION_0003;
 			// the stage's post-process volume (a scene object with the stage's profile), as its StageHeader hands it over
 			var volume = new GameObject("Volume").AddComponent<UnityEngine.Rendering.Volume>();
@@ -117,6 +122,21 @@ namespace Rensaren.Tests.App
 			TalkEventScene.Press("<Gamepad>/buttonWest");
 			UnityEngine.InputSystem.InputSystem.SetControl("<Gamepad>/rightTrigger", 0f);
 			Assert.Equal(1.5f, Vector3.Distance(buddy.transform.position, player.transform.position), 2);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		// Buddy A, locked when the HUD is built, is unlocked in play: the buddy item pane and a party status pane for her show.
+		[Fact]
+		public void ABuddyUnlockedInPlayShowsHerItemAndStatusPanes()
+		{
+			var root = BuildCanvas(buddyALocked: true);
+			var hud = root.InGameUIController;
+			bool AShown() => System.Array.Exists(hud.PartyStatusPane.GetComponentsInChildren<UXBBuddyStatusPane>(true), b => b.IsActive && b.BuddyType == BuddyType.A);
+			Engine.Frames(30);
+			Assert.Equal((false, false), (hud.BuddyItemPane.IsActive, AShown()));
+			GameManager.Instance.SetBuddyOpen(BuddyType.A, true);
+			Engine.Frames(2);
+			Assert.Equal((true, true), (hud.BuddyItemPane.IsActive, AShown()));
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 

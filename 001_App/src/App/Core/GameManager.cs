@@ -101,6 +101,12 @@ namespace App.Core
                 m_activeBuddyChangedEvent = null;
             }
 
+            if (m_buddyOpenChangedEvent != null)
+            {
+                m_buddyOpenChangedEvent.RemoveAllListeners();
+                m_buddyOpenChangedEvent = null;
+            }
+
             m_talkEvent = null;
             m_staffRoll = null;
         }
@@ -483,6 +489,8 @@ namespace App.Core
         /// </summary>
         bool[] enableBuddyInGame = { true, true, true };
 
+        public Bool3DChangedEvent BuddyOpenChangedEvent { get { return m_buddyOpenChangedEvent; } }
+
         public bool IsBuddyOpen(BuddyType no)
         {
             return enableBuddyInGame[(int)no];
@@ -518,7 +526,11 @@ namespace App.Core
 
         public void SetBuddyOpen(BuddyType no, bool bOpen = true)
         {
-            enableBuddyInGame[(int)no] = bOpen;
+            if (enableBuddyInGame[(int)no] != bOpen)
+            {
+                enableBuddyInGame[(int)no] = bOpen;
+                m_buddyOpenChangedEvent.Invoke(IsBuddyOpen(BuddyType.A), IsBuddyOpen(BuddyType.B), IsBuddyOpen(BuddyType.C));
+            }
         }
 
         public RatioParameter BuddyAttackRatioParameter(BuddyType buddyType)
@@ -1142,6 +1154,7 @@ namespace App.Core
         private CommonEvents.BasicEvent m_buddyItemEquippedStateChangedEvent = new CommonEvents.BasicEvent();
         private CommonEvents.Int2DChangedEvent m_buddyItemHeldCountChangedEvent = new CommonEvents.Int2DChangedEvent();
         private CommonEvents.BuddyChangedEvent m_activeBuddyChangedEvent = new CommonEvents.BuddyChangedEvent();
+        private CommonEvents.Bool3DChangedEvent m_buddyOpenChangedEvent = new CommonEvents.Bool3DChangedEvent();
 
         private int m_activeBuddyItemIndex;
 
