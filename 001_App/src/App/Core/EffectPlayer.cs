@@ -183,7 +183,7 @@ namespace App.Core
 		private void CheckOutGoldEffect(Vector3 instancePosition, Vector3 targetScreenPosition, UnityAction onComplete = null, UnityAction<int> onCompleteInt = null, int completeArg = 0, UnityAction<GoldEffectController> onInitialize = null)
 		{
 			var effid = DataTableEffect.ID.EFF_MONEY;
-			var particle = IsReadyToPlay() ? m_effectPool.RequestCheckOutSingle(effid) : null;
+			var particle = Play(effid);
 			// When the pool is not loaded yet or no object can be checked out, the int callback is
 			// still invoked once so a caller counting arrivals does not stall; the plain onComplete
 			// is not called.
